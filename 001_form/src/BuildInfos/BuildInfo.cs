@@ -1,0 +1,1 @@
+namespace BuildInfos{public class BuildInfo{public const string BUILD_TIMESTAMP="__BUILD_TIMESTAMP__";}}
