@@ -1,0 +1,30 @@
+// Stand-in for the J2ME runtime shim's java.io.OutputStream.
+namespace java.io
+{
+	public abstract class OutputStream
+	{
+		// writes the low 8 bits of b
+		public abstract void Write(int b);
+
+		public virtual void Write(byte[] b)
+		{
+			this.Write(b, 0, b.Length);
+		}
+
+		public virtual void Write(byte[] b, int off, int len)
+		{
+			for (int i = 0; i < len; i++)
+			{
+				this.Write(b[off + i]);
+			}
+		}
+
+		public virtual void Flush()
+		{
+		}
+
+		public virtual void Close()
+		{
+		}
+	}
+}
