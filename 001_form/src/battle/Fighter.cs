@@ -30,6 +30,10 @@ namespace battle
 		public const int TYPE_NPC = 1;
 		public const int TYPE_PET = 2;
 		public const int TYPE_END = 3;
+		// 合戦での陣営（soldierPower_ などの添え字）
+		public const int TYPE_ENEMY = TYPE_NPC;
+		// 合戦の対象にならない（ペット）
+		public const int TYPE_OTHER = TYPE_PET;
 
 		/// <summary>
 		/// 状態
@@ -72,6 +76,30 @@ namespace battle
 		public const int STATE_SNEAK = 4;
 		public const int STATE_SNEAK_HIDE = 5;
 		public const int STATE_ARREST = 6;
+		// 立っている（隠れ状態から出る）
+		public const int STATE_STAND = STATE_NORMAL;
+
+		/// <summary>
+		/// 姿勢（posture_）
+		/// </summary>
+		public const int POSTURE_STAND = 0;
+		// しゃがんで構える（射撃）
+		public const int POSTURE_STAND2 = 1;
+		// 騎乗
+		public const int POSTURE_GUARD = 2;
+
+		/// <summary>
+		/// 合戦の後の移動の速さ（AddCommandMove の rapid、0 は自分の速さ）
+		/// </summary>
+		public const int MOVE_WAIT = 0;
+		public const int MOVE_RESULT = 0;
+		// 演習の後は歩いて戻る
+		public const int MOVE_PRACTICE = 3;
+
+		/// <summary>
+		/// 特殊装備（equipSpecial_[0]）: 0 何度でも、1 動物、2 一度だけの回復
+		/// </summary>
+		public const int SPECIAL_EQUIP_HEAL = 2;
 
 		public const int FUKIDASHI_HEIGHT = 25;
 

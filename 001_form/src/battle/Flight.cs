@@ -6,6 +6,13 @@ namespace battle
 	{
 		public const float G = 0.25f;
 		
+		// 飛ぶ向き（toDir_）
+		public const int DIR_RIGHT = 1;
+		public const int DIR_LEFT = 3;
+		
+		// 飛んでいる最中（mode_）
+		public const int NORMAL = 0;
+		
 		public Fighter shooter_;
 		public int modelId_;
 		public float x_; public float z_; public float h_;

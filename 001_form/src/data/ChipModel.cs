@@ -68,6 +68,12 @@ namespace data {
 		/// <summary>票で品質を求めるチップ</summary>
 		public const int FLAG_VOTES = 1048576;
 
+		/// <summary>周り3x3で繋がり方を決める</summary>
+		public const int FLAG_MERGE_3x3 = 2097152;
+
+		/// <summary>地図に置いた分だけ所持数から減らす</summary>
+		public const int FLAG_UNLIMITED = 4194304;
+
 		// 描画レイヤーデータ
 		public const int DLAY_LAYER = 0;
 
@@ -97,6 +103,17 @@ namespace data {
 		public const int TYPE_MINE = 9;
 
 		public const int TYPE_CASKET = 10;
+
+		// 村人の仕事から見た種類
+		public const int TYPE_STOCK = TYPE_WAREHOUSE;
+
+		public const int TYPE_SALE = TYPE_SHOP;
+
+		public const int TYPE_WORKSHOP = TYPE_PRODUCT;
+
+		public const int TYPE_LOGGING = TYPE_WOODS;
+
+		public const int TYPE_MINING = TYPE_MINE;
 
 		public const int CATEGORY_ENVIRONMENT = 0;
 

@@ -12,6 +12,8 @@ namespace data {
 		public const int TYPE_BALL = 5;
 
 		public const int FLAG_BULLET = 1;
+		// まっすぐ飛ぶ（弾丸）
+		public const int S_ANGULAR = FLAG_BULLET;
 
 		public int type_;
 

@@ -28,6 +28,12 @@ namespace data
 
 		public const int FLAG_BRIRILIN_NINJA = 512;
 
+		/// <summary>隠れていて、合戦ですぐ現れる</summary>
+		public const int F_QUICK = FLAG_BRIRILIN_NINJA;
+
+		/// <summary>盾（矢弾を防ぐ）</summary>
+		public const int F_GUARD = 1024;
+
 		public static readonly string[] CATEGORYNAMES = new string[]
 		{
 			"道具",

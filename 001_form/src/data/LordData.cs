@@ -31,6 +31,14 @@ namespace data
 		public const int TYPE_INDEPENDENT = 4;
 		public const int TYPE_TOKUGAWA = 5;
 
+		// 合戦の相手としての種類
+		public const int BANDIT = TYPE_VILLAGE;
+		public const int NORMAL = TYPE_DAIMYO;
+		public const int MERCENARY = TYPE_ANIMAL;
+		public const int LORD = TYPE_IMPERIAL;
+		public const int IKKO = TYPE_INDEPENDENT;
+		public const int GAMEOVER = TYPE_TOKUGAWA;
+
 		public const int FLAG_MOB = 1;
 		public string name_;
 		public string fname_;

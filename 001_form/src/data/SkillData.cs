@@ -12,6 +12,8 @@ namespace data
 		public const int FLAG_FORCE = 2;
 		// 強化系か
 		public const int FLAG_POWERUP = 4;
+		// 陣形の強化効果を出す
+		public const int BORN = FLAG_POWERUP;
 
 		public const int STATE_UNFINDED = 0;
 		public const int STATE_FINDED = 1;
@@ -31,6 +33,14 @@ namespace data
 		public const int TYPE_GUARD_CAVALRY = 11;
 		public const int TYPE_CARRY = 12;
 		public const int TYPE_DOG_RUN = 14;
+		// 足軽の歩く速さ
+		public const int LAND_WALK = 13;
+		// 合戦で使われる種類
+		public const int DASH_LAUNCH_ATTACK = TYPE_ATTACK;
+		public const int FLIGHT_GUARD_ANUGLES = TYPE_VOID_BULLET;
+		public const int FLIGHT_GUARD_ROUTED = TYPE_VOID_ARROW;
+		public const int FLIGHT_GUARD = TYPE_VOID_FLIGHT;
+		public const int MOVE_END = TYPE_OFFENSE_TACTICS;
 		
 		public String name_;
 		public int type_;

@@ -23,6 +23,12 @@ namespace data
 		public const int STATE_FINDED = 1;
 		public const int STATE_OCCUPY = 2;
 		public const int STATE_PUBLIC = 3;
+		public const int STATE_VIRGIN = STATE_UNFINDED;
+		public const int STATE_FREE = STATE_FINDED;
+		public const int STATE_BUILDED = STATE_OCCUPY;
+		public const int STATE_HIDDEN = STATE_PUBLIC;
+		// 街道の領地
+		public const int ID_ROAD = 0;
 		public const int CATEGORY_ITEM = 0;
 		public const int CATEGORY_WEAPON = 1;
 		public const int CATEGORY_ARMOR = 2;

@@ -34,7 +34,7 @@ public partial class ActionForm : MyFormBase {
 				Fighter f = (Fighter) allFighters_.elementData[i];
 				if (f.type_ != Fighter.TYPE_ENEMY) continue;
 				if (f.hp_ <= 0) continue;
-				f.Damage(1000, false);
+				f.Damage(1000, false,true,null,null);
 			}
 			
 			//兵消滅

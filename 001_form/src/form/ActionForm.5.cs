@@ -47,10 +47,10 @@ namespace form
 			int objx = 0, objy = 0;
 			for (int i = min; i <= max; i ++) {
 				foreach (int[] info in bspList_[i]) {
-					if (info[4] == this.drawCheckCount_) {
+					if (info[4] == drawCheckCount_) {
 						continue;
 					}
-					info[4] = this.drawCheckCount_;
+					info[4] = drawCheckCount_;
 					StageObjectData obj = apdat_.stageObjectData_[info[0]];
 					int x = info[1] + camX - camX / obj.scroll_;
 					int y = - info[3] - info[2] - camY + camY / obj.scroll_ + obj.coord_[0];

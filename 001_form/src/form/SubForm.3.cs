@@ -532,7 +532,7 @@ namespace form
 					y += 24;
 				}
 				
-				y = this.GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
+				y = GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
 				
 				// 説明
 				if(this.select_ == CONFIG_QUALITY)
@@ -653,7 +653,7 @@ namespace form
 			{
 				int[] box = this.DrawWindow(g, 180, 183, "いろは日報", 8, TYPE_UPKEEP,
 					8, WNDFLAG_BOX, this.page_, this.pagesNum_);
-				int titleY = this.GetBoxHeaderY(box[WNDRET_BOX_TOP]);
+				int titleY = GetBoxHeaderY(box[WNDRET_BOX_TOP]);
 				
 				this.apdat_.resCom_.DrawSeb(g, box[WNDRET_BOX_LEFT], box[WNDRET_BOX_TOP], 29);
 				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
@@ -685,7 +685,7 @@ namespace form
 				int x = box[WNDRET_BOX_LEFT] + 10;
 				int rx = box[WNDRET_BOX_RIGHT] - 10;
 				
-				titleY = this.GetBoxHeaderY(box[WNDRET_BOX_TOP]);
+				titleY = GetBoxHeaderY(box[WNDRET_BOX_TOP]);
 				
 				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 				g.DrawString(LT("ｸﾘｱﾎﾟｲﾝﾄの計算") + " " + (char)('A' + this.page_), 120, titleY, 2);
@@ -703,7 +703,7 @@ namespace form
 					if(ind == POINT_PAGE[this.page_] - 1)
 					{
 						g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-						g.DrawString(edItems_[ind], 120, this.GetBoxFooterY(box[WNDRET_BOX_BOTTOM]), 2);
+						g.DrawString(edItems_[ind], 120, GetBoxFooterY(box[WNDRET_BOX_BOTTOM]), 2);
 						break;
 					}
 					
@@ -732,7 +732,7 @@ namespace form
 					plus++;
 				}
 				
-				y = this.GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
+				y = GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
 				
 				if(this.select_ == POINT_PAGE[this.page_])
 					this.DrawCommand(g, "次へ", box[WNDRET_BOX_RIGHT] - 1, y, 4, true, 1, false);
@@ -1003,7 +1003,7 @@ namespace form
 						item = this.apdat_.itemData_[this.building_.GetProductItem()];
 				}
 				
-				int y = this.GetBoxHeaderY(box[WNDRET_BOX_TOP]);
+				int y = GetBoxHeaderY(box[WNDRET_BOX_TOP]);
 				
 				int tab = this.tabs_[this.page_];
 				if(tab == 0)
@@ -1239,7 +1239,7 @@ namespace form
 						}
 					}
 					
-					y = this.GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
+					y = GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
 					
 					if(this.building_ != null && chipType == 3)
 					{
@@ -1295,7 +1295,7 @@ namespace form
 						g.DrawLine(box[WNDRET_BOX_LEFT] + 2, y - 3, box[WNDRET_BOX_RIGHT] - 3, y - 3, 1);
 					}
 					
-					y = this.GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
+					y = GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
 					g.SetColor(60, 100, 200);
 					g.DrawString("周囲から受けている影響です", 120, y, 2);
 				}
@@ -1307,11 +1307,11 @@ namespace form
 				int[] box = this.DrawWindow(g, 218, 186, title , 8, 24, 21, WNDFLAG_BOX);
 				
 				int x = box[WNDRET_BOX_LEFT] + 10;
-				int y = this.GetBoxHeaderY(box[WNDRET_BOX_TOP]);
+				int y = GetBoxHeaderY(box[WNDRET_BOX_TOP]);
 				
 				this.DrawScroll(g, box, this.list1_.Length, 6, 0, 131072);
 				
-				y = this.GetBoxHeaderY(box[WNDRET_BOX_TOP]);
+				y = GetBoxHeaderY(box[WNDRET_BOX_TOP]);
 				int rmx = box[WNDRET_BOX_RIGHT] - 70;
 				g.SetColor(60, 100, 200);
 				g.DrawString("材料", rmx, y, 4);
@@ -1421,7 +1421,7 @@ namespace form
 					}
 				}
 				
-				y = this.GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
+				y = GetBoxFooterY(box[WNDRET_BOX_BOTTOM]);
 				
 				bool foundShort = false;
 				if(this.list1_[this.select_] != -1)

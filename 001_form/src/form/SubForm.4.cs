@@ -15,9 +15,9 @@ namespace form
             {
                 int[] box = base.DrawWindow(g, 218, 156, "土地の情報", 8, 24, 21, MyFormBase.WNDFLAG_BOX);
                 int left = box[MyFormBase.WNDRET_BOX_LEFT] + 10;
-                int y = base.GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
+                int y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 data.Character ruler = this.apdat_.characters_[this.territoryData_.ruler_];
-                y = base.GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
+                y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 g.SetColor(60, 100, 200);
                 if (!this.territoryData_.Check(32))
                 {
@@ -77,12 +77,12 @@ namespace form
                     }
                     g.DrawString(LF("10,,+1"), YEN((long)this.territoryData_.cost_), 130f, (float)rowY);
                 }
-                y = base.GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
+                y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 if (!this.territoryData_.Check(32))
                 {
                     if (this.apdat_.save_.ints[33] > 0)
                     {
-                        int[] cmd = base.DrawCommand(g, "交換する", 120, y, 2, true, 10, true);
+                        int[] cmd = DrawCommand(g, "交換する", 120, y, 2, true, 10, true);
                         GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3]);
                     }
                     else
@@ -99,7 +99,7 @@ namespace form
                 else
                 {
                     g.SetColor(30, 30, 30);
-                    int[] cmd = base.DrawCommand(g, "領地に攻め込む", 120, y, 2, true, 10, true);
+                    int[] cmd = DrawCommand(g, "領地に攻め込む", 120, y, 2, true, 10, true);
                     GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3]);
                 }
             }
@@ -115,11 +115,11 @@ namespace form
                     box = base.DrawWindow(g, 218, 202, "村人の情報", 8, 24, 21, MyFormBase.WNDFLAG_BOX, this.page_, this.list1_.Length);
                 }
                 int left = box[MyFormBase.WNDRET_BOX_LEFT] + 10;
-                int y = base.GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
+                int y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 data.Character chara = this.apdat_.characters_[this.list1_[this.page_]];
                 int tab = this.tabs_[this.tab_];
-                base.DrawScroll(g, box, this.tabs_.Length, 1, 0, 1048576);
-                y = base.GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
+                DrawScroll(g, box, this.tabs_.Length, 1, 0, 1048576);
+                y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 g.SetColor(0, 0, 0);
                 g.DrawString(chara.name_, 100f, (float)y, 2);
                 this.apdat_.resCom_.DrawSeb(g, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - SubForm.TYPE_UPKEEP), (float)y, 23);
@@ -277,7 +277,7 @@ namespace form
                             }
                         }
                         this.apdat_.resCom_.DrawSeb(g, (float)cursorX, (float)cursorY, 11);
-                        y = base.GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
+                        y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                         if (tab == 2)
                         {
                             if (chara.CheckMaxLevel())
@@ -288,7 +288,7 @@ namespace form
                             else
                             {
                                 g.SetColor(30, 30, 30);
-                                int[] cmd = base.DrawCommand(g, "修行する", 120, y, 2, true, 5, true);
+                                int[] cmd = DrawCommand(g, "修行する", 120, y, 2, true, 5, true);
                                 GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3]);
                             }
                         }
@@ -349,9 +349,9 @@ namespace form
                             g.SetColor(200, 0, 0);
                         }
                         g.DrawString(LF("10,,+1"), YEN((long)chara.GetCost()), (float)(drawX + 56), (float)drawY, 4);
-                        y = base.GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
+                        y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                         g.SetColor(30, 30, 30);
-                        int[] cmd = base.DrawCommand(g, "登用する", 120, y, 2, true, 10, true);
+                        int[] cmd = DrawCommand(g, "登用する", 120, y, 2, true, 10, true);
                         GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3]);
                     }
                 }
@@ -369,9 +369,9 @@ namespace form
                 }
                 int[] box = base.DrawWindow(g, 222, 186, title, 10, 24, 21, MyFormBase.WNDFLAG_BOX, this.page_, this.tabs_.Length, 23 << 16);
                 int left = box[MyFormBase.WNDRET_BOX_LEFT] + 10;
-                int y = base.GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
-                base.DrawCharaList(g, box, this.tabs_[this.page_], this.list1_, 7);
-                y = base.GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
+                int y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
+                DrawCharaList(g, box, this.tabs_[this.page_], this.list1_, 7);
+                y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 data.Character chara = null;
                 if (this.list1_.Length > 0)
                 {
@@ -424,9 +424,9 @@ namespace form
             {
                 int[] box = base.DrawWindow(g, 222, 186, "合戦部隊の編成", 10, 24, 21, MyFormBase.WNDFLAG_BOX, this.page_, this.tabs_.Length);
                 int x = box[MyFormBase.WNDRET_BOX_LEFT] + 10;
-                int y = base.GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
+                int y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 int tab = this.tabs_[this.page_];
-                base.DrawCharaList(g, box, tab, this.list1_, 6, this.selectList_);
+                DrawCharaList(g, box, tab, this.list1_, 6, this.selectList_);
                 int battleForceMax = this.apdat_.GetBattleForceMax(this.lordData_);
                 x = box[MyFormBase.WNDRET_BOX_LEFT] + 5;
                 y = box[MyFormBase.WNDRET_BOX_BOTTOM] - 19;
@@ -481,7 +481,7 @@ namespace form
                     g.SetColor(200, 0, 0);
                 }
                 g.DrawString(LF("10,,+1"), YEN((long)cost), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
-                y = base.GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
+                y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
                 g.DrawString("参加する人を選択してください", 120f, (float)y, 2);
             }
@@ -669,10 +669,10 @@ namespace form
             {
                 int[] box = base.DrawWindow(g, 218, 186, "勢力情報", 8, 24, 21, MyFormBase.WNDFLAG_BOX, this.page_, this.list1_.Length);
                 int left = box[MyFormBase.WNDRET_BOX_LEFT] + 10;
-                int y = base.GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
+                int y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 data.LordData lordData = this.apdat_.lordData_[this.list1_[this.page_]];
                 bool conquered = lordData != this.apdat_.lordGeneral_ && lordData.state_ == 2;
-                y = base.GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
+                y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 if (lordData.kamon_ != -1)
                 {
                     this.apdat_.resCom_.DrawSeb(g, (float)box[MyFormBase.WNDRET_BOX_LEFT], (float)(y - 5), 22, lordData.kamon_);
@@ -693,7 +693,7 @@ namespace form
                     {
                         rotAngle = SubForm.TYPE_UPKEEP;
                     }
-                    base.MakeZStageObject(this.apdat_.stageData_[lordData.field_], outX, fieldY, fieldWidth, fieldHeight, rotAngle, 0);
+                    MakeZStageObject(this.apdat_.stageData_[lordData.field_], outX, fieldY, fieldWidth, fieldHeight, rotAngle, 0);
                     if (soldierPowerMax > 0 && !conquered && this.apdat_.viewFighters_.elementData[soldierType] != null)
                     {
                         battle.Fighter fighter = (battle.Fighter)this.apdat_.viewFighters_.elementData[soldierType];
@@ -844,23 +844,23 @@ namespace form
                         }
                     }
                 }
-                y = base.GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
+                y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 if (lordData.id_ == 0)
                 {
                     g.SetColor(30, 30, 30);
-                    int[] cmd = base.DrawCommand(g, "兵力を増強する", 120, y, 2, true, 10, true);
+                    int[] cmd = DrawCommand(g, "兵力を増強する", 120, y, 2, true, 10, true);
                     GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3]);
                 }
                 else if (lordData.type_ == 2)
                 {
                     g.SetColor(30, 30, 30);
-                    int[] cmd = base.DrawCommand(g, "退治する", 120, y, 2, true, 10, true);
+                    int[] cmd = DrawCommand(g, "退治する", 120, y, 2, true, 10, true);
                     GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3]);
                 }
                 else if (lordData.type_ == 4)
                 {
                     g.SetColor(30, 30, 30);
-                    int[] cmd = base.DrawCommand(g, "鎮圧する", 120, y, 2, true, 10, true);
+                    int[] cmd = DrawCommand(g, "鎮圧する", 120, y, 2, true, 10, true);
                     GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3]);
                 }
                 else if (lordData.type_ == 3)
@@ -868,7 +868,7 @@ namespace form
                     if (this.apdat_.save_.ints[53] <= 0)
                     {
                         g.SetColor(30, 30, 30);
-                        int[] cmd = base.DrawCommand(g, "鍛錬する", 120, y, 2, true, 10, true);
+                        int[] cmd = DrawCommand(g, "鍛錬する", 120, y, 2, true, 10, true);
                         GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3]);
                     }
                     else
@@ -885,12 +885,12 @@ namespace form
                         g.SetColor(30, 30, 30);
                         if (lordData.type_ == 5)
                         {
-                            int[] cmd = base.DrawCommand(g, "徳川家と決戦を行う", 120, y, 2, true, 10, true);
+                            int[] cmd = DrawCommand(g, "徳川家と決戦を行う", 120, y, 2, true, 10, true);
                             GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3]);
                         }
                         else
                         {
-                            int[] cmd = base.DrawCommand(g, "攻略を進言する", 120, y, 2, true, 10, true);
+                            int[] cmd = DrawCommand(g, "攻略を進言する", 120, y, 2, true, 10, true);
                             GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3]);
                         }
                     }
@@ -915,10 +915,10 @@ namespace form
             {
                 int[] box = base.DrawWindow(g, 218, 186, "かぼちゃ家", 8, 24, 21, MyFormBase.WNDFLAG_BOX, this.page_, this.tabs_.Length);
                 int x = box[MyFormBase.WNDRET_BOX_LEFT] + 10;
-                int y = base.GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
+                int y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 int tab = this.tabs_[this.page_];
                 java.util.Vector items = this.qary1_[this.page_];
-                base.DrawScroll(g, box, items.Size(), 6, 0, 131072);
+                DrawScroll(g, box, items.Size(), 6, 0, 131072);
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
                 g.DrawString("価格", (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
                 int attackX = box[MyFormBase.WNDRET_BOX_RIGHT] - 95;
@@ -1055,7 +1055,7 @@ namespace form
                     }
                 }
                 x = box[MyFormBase.WNDRET_BOX_LEFT] + 5;
-                y = base.GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
+                y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 if (selectedItem != null && selectedItem.CheckEquip())
                 {
                     g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
@@ -1073,7 +1073,7 @@ namespace form
                 data.LordData lord = this.lordData_;
                 data.StageData stageData = this.apdat_.stageData_[lord.field_];
                 int x = box[MyFormBase.WNDRET_BOX_LEFT] + 10;
-                int y = base.GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
+                int y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 g.SetColor(60, 100, 200);
                 g.DrawString("合戦に参加する人を選びましょう", 120f, (float)y, 2);
                 y = box[MyFormBase.WNDRET_BOX_TOP] + 7;
@@ -1086,7 +1086,7 @@ namespace form
                 {
                     rotAngle = 15;
                 }
-                base.MakeZStageObject(stageData, x, y, fieldWidth, fieldHeight, rotAngle, 0);
+                MakeZStageObject(stageData, x, y, fieldWidth, fieldHeight, rotAngle, 0);
                 int baseY = y + fieldHeight + 20;
                 for (int slot = 0; slot < this.qlist1_.Length; slot++)
                 {
@@ -1153,7 +1153,7 @@ namespace form
                 }
                 g.DrawString(YEN((long)marchCost), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - SubForm.TYPE_UPKEEP), (float)y, 4);
                 x = box[MyFormBase.WNDRET_BOX_LEFT] + 5;
-                y = base.GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
+                y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 for (int command = 2; command >= 0; command--)
                 {
                     int[] area = this.apdat_.GetEvenlyDivisionArea((int)(box[MyFormBase.WNDRET_BOX_LEFT] + ((!MyFormBase.Jp()) ? (-5) : 0)), (int)(box[MyFormBase.WNDRET_BOX_RIGHT] + ((!MyFormBase.Jp()) ? 5 : 0)), 0, command, 3);
@@ -1171,7 +1171,7 @@ namespace form
                         label = "出陣する";
                     }
                     g.SetColor(30, 30, 30);
-                    int[] cmd = base.DrawCommand(LF("9,,+2"), g, label, area[0] + (area[1] - area[0]) / 2, y, 2, this.select_ == command, 5, this.select_ == command);
+                    int[] cmd = DrawCommand(LF("9,,+2"), g, label, area[0] + (area[1] - area[0]) / 2, y, 2, this.select_ == command, 5, this.select_ == command);
                     GameView.AddTouch(g, 2, cmd[0], cmd[1], cmd[2], cmd[3], 131072 | command);
                 }
             }

@@ -6,7 +6,7 @@ using java.util;
 using data;
 using game;
 
-using App=apdat_;
+//using App=apdat_;
 using bririlin;
 using bririlin.unity.ui;
 using surface;

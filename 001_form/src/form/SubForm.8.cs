@@ -259,7 +259,7 @@ namespace form
 					{
 						if (Config.TRIAL_VERSION)
 						{
-							return base.Push(this.MakeTalkForm(0, "ハイスコアは<br>正式版でご利用頂けます!!", null));
+							return base.Push(MakeTalkForm(0, "ハイスコアは<br>正式版でご利用頂けます!!", null));
 						}
 						base.Push(new RankForm());
 					}
@@ -270,12 +270,12 @@ namespace form
 							TalkingDataGA.DoSDKCallQuit();
 							return true;
 						}
-						this.dialog_ = this.MakeDialog("ゲームを終了します", SubForm.BUTTONSTR_HAI_IIE, 1);
+						this.dialog_ = MakeDialog("ゲームを終了します", SubForm.BUTTONSTR_HAI_IIE, 1);
 						return base.Push(this.dialog_);
 					}
 					else if (9 == num8)
 					{
-						this.dialog_ = this.MakeDialog(MyFormBase.En() ? "Return to the title screen without saving?" : "ゲームを保存せず\nタイトルへ戻りますか？", SubForm.BUTTONSTR_HAI_IIE, 1);
+						this.dialog_ = MakeDialog(MyFormBase.En() ? "Return to the title screen without saving?" : "ゲームを保存せず\nタイトルへ戻りますか？", SubForm.BUTTONSTR_HAI_IIE, 1);
 						this.dialog_.dialogId_ = 100; 
 						return base.Push(this.dialog_);
 					}
@@ -310,13 +310,13 @@ namespace form
 					if (7 == num10)
 					{
 						this.result_ = 1;
-						this.dialog_ = this.MakeDialog("今のセーブデータに\n上書きされます", SubForm.BUTTONSTR_HAI_IIE, 1);
+						this.dialog_ = MakeDialog("今のセーブデータに\n上書きされます", SubForm.BUTTONSTR_HAI_IIE, 1);
 						return base.Push(this.dialog_);
 					}
 					if (8 == num10)
 					{
 						this.result_ = 2;
-						this.dialog_ = this.MakeDialog("今のセーブデータは\n消えてしまいます", SubForm.BUTTONSTR_HAI_IIE, 1);
+						this.dialog_ = MakeDialog("今のセーブデータは\n消えてしまいます", SubForm.BUTTONSTR_HAI_IIE, 1);
 						return base.Push(this.dialog_);
 					}
 				}
@@ -764,11 +764,11 @@ namespace form
 					{
 						if (this.select_ < this.buildList_[this.buildCategory_].Length && this.buildList_[this.buildCategory_][this.select_][0] >= 0 && this.apdat_.chipModels_[this.buildList_[this.buildCategory_][this.select_][1]].Check(64))
 						{
-							this.SetSoftLabel(main.AppData.softLabels_[7], main.AppData.softLabels_[this.configData_[this.type_][1]], null, null);
+							this.SetSoftLabel(main.AppData.softLabels_[7], main.AppData.softLabels_[configData_[this.type_][1]], null, null);
 						}
 						else
 						{
-							this.SetSoftLabel(main.AppData.softLabels_[this.configData_[this.type_][0]], main.AppData.softLabels_[this.configData_[this.type_][1]], null, null);
+							this.SetSoftLabel(main.AppData.softLabels_[configData_[this.type_][0]], main.AppData.softLabels_[configData_[this.type_][1]], null, null);
 						}
 					}
 					int num24 = this.select_ / 2;
@@ -807,13 +807,13 @@ namespace form
 								{
 									if (this.apdat_.map_.modelTable_[chipModel2.id_].Size() == 0)
 									{
-										return base.Push(this.MakeDialog("その施設は持っていません"));
+										return base.Push(MakeDialog("その施設は持っていません"));
 									}
-									return base.Push(this.MakeDialog("在庫がありません<br>既存の施設を撤去してください"));
+									return base.Push(MakeDialog("在庫がありません<br>既存の施設を撤去してください"));
 								}
 								else if (!this.apdat_.CheckMoney(price_))
 								{
-									return base.Push(this.MakeDialog("資金が足りません"));
+									return base.Push(MakeDialog("資金が足りません"));
 								}
 								else if (this.apdat_.frmGame_.BuildMode(array8[1], true))
 								{
@@ -821,12 +821,12 @@ namespace form
 									this.formMan_.ChangeCurrentForm(this.apdat_.frmGame_, false);
 									if (this.apdat_.frmGame_.state_ == 1 && !BitUtil.Check(this.apdat_.save_.ints[11], 512))
 									{
-										base.Push(this.MakeTalkForm(0, "画面をスクロールしながら建てる場所を選びます。建物をタッチしながら動かせば細かい調整もできます。", string.Empty));
+										base.Push(MakeTalkForm(0, "画面をスクロールしながら建てる場所を選びます。建物をタッチしながら動かせば細かい調整もできます。", string.Empty));
 										this.apdat_.save_.ints[11] |= 512;
 									}
 									else if (this.apdat_.frmGame_.state_ == 2 && !BitUtil.Check(this.apdat_.save_.ints[11], 1024))
 									{
-										base.Push(this.MakeTalkForm(0, LT("これから<0>を敷きます!!<br>敷き始めたい場所をタッチで決めると、そのままドラッグで<0>を伸ばせます。", chipModel2.name_), string.Empty));
+										base.Push(MakeTalkForm(0, LT("これから<0>を敷きます!!<br>敷き始めたい場所をタッチで決めると、そのままドラッグで<0>を伸ばせます。", chipModel2.name_), string.Empty));
 										this.apdat_.save_.ints[11] |= 1024;
 									}
 									return true;
@@ -1451,7 +1451,7 @@ namespace form
 							data.ItemData itemData = this.apdat_.itemData_[((java.lang.JInteger)vector.ElementAt(this.select_)).IntValue()];
 							if (!this.apdat_.CheckMoney(itemData.price_))
 							{
-								return base.Push(this.MakeDialog("お金が足りません"));
+								return base.Push(MakeDialog("お金が足りません"));
 							}
 							this.apdat_.SubMoney(itemData.price_, 3);
 							itemData.buyNum_++;
@@ -1708,7 +1708,7 @@ namespace form
 						data.ItemData itemData3 = this.apdat_.itemData_[this.list1_[this.select_]];
 						if (!this.apdat_.CheckMoney(itemData3.labCost_))
 						{
-							return base.Push(this.MakeDialog("お金が足りません"));
+							return base.Push(MakeDialog("お金が足りません"));
 						}
 						return this.Push(LT("<0>支払い<br><1>を研究します", YEN((long)itemData3.labCost_) + "\t" + itemData3.name_), SubForm.BUTTONSTR_HAI_IIE);
 					}

@@ -15,6 +15,7 @@ namespace game {
 	 * 地図用クラス
 	 */
 	public class Map {
+		public enum Timezones { DAY, TWILIGHT, NIGHT }
 
 		public const int STEP_X = 60 / 2;
 		public const int STEP_Y = 60 / 4;

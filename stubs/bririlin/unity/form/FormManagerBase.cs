@@ -1,0 +1,161 @@
+// Stand-in for the in-house framework's form stack (bririlin.unity.form.FormManagerBase): pushes and
+// pops forms, runs the top form each frame and draws them all. form.FormManager derives from it and
+// adds the frame pacing (PreUpdate/Updated) and its own SetTargetFps/GetTargetFps.
+using System.Collections.Generic;
+using bririlin.unity.ui;
+
+namespace bririlin.unity.form
+{
+	public class FormManagerBase
+	{
+		private List<FormBase> forms_ = new List<FormBase>();
+		private bool pause_;
+
+		public bool Push(FormBase form)
+		{
+			forms_.Add(form);
+			form.Init();
+			return true;
+		}
+
+		public bool Pop()
+		{
+			if (forms_.Count == 0) {
+				return false;
+			}
+			return Pop(forms_[forms_.Count - 1]);
+		}
+
+		// takes the form off the stack, wherever it is
+		public bool Pop(FormBase form)
+		{
+			int index = GetFormIndex(form);
+			if (index < 0) {
+				return false;
+			}
+			bool top = index == forms_.Count - 1;
+			forms_.RemoveAt(index);
+			form.Finish();
+			if (top && forms_.Count > 0) {
+				GetTopForm().Resume();
+			}
+			return true;
+		}
+
+		public bool RemoveAllForms()
+		{
+			while (forms_.Count > 0) {
+				FormBase form = forms_[forms_.Count - 1];
+				forms_.RemoveAt(forms_.Count - 1);
+				form.Finish();
+			}
+			return true;
+		}
+
+		// the form becomes the only one on the stack (every caller passes keep = false)
+		public bool ChangeCurrentForm(FormBase form, bool keep)
+		{
+			RemoveAllForms();
+			return Push(form);
+		}
+
+		public FormBase GetTopForm()
+		{
+			return forms_.Count == 0 ? null : forms_[forms_.Count - 1];
+		}
+
+		// 0 is the bottom form
+		public FormBase GetForm(int index)
+		{
+			return forms_[index];
+		}
+
+		public int GetFormIndex(FormBase form)
+		{
+			for (int i = 0; i < forms_.Count; i++) {
+				if (forms_[i] == form) {
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		public int GetFormsNum()
+		{
+			return forms_.Count;
+		}
+
+		// one frame: the top form's update
+		public void Execute()
+		{
+			if (pause_ || forms_.Count == 0) {
+				return;
+			}
+			PreUpdate();
+			GetTopForm().Update();
+			Updated();
+		}
+
+		public void OnDraw()
+		{
+			if (forms_.Count == 0) {
+				return;
+			}
+			PreDraw();
+			DrawAllForms();
+			Drawn();
+		}
+
+		public void DrawAllForms()
+		{
+			Graphics g = Canvas.GetInstance().GetGraphics();
+			for (int i = 0; i < forms_.Count; i++) {
+				forms_[i].Draw(g);
+			}
+		}
+
+		protected virtual void PreUpdate()
+		{
+		}
+
+		protected virtual void Updated()
+		{
+		}
+
+		protected virtual void PreDraw()
+		{
+		}
+
+		protected virtual void Drawn()
+		{
+		}
+
+		// the application is suspended: no updates until Resume
+		public virtual void Pause()
+		{
+			pause_ = true;
+		}
+
+		public virtual void Resume()
+		{
+			pause_ = false;
+		}
+
+		public bool IsPause()
+		{
+			return pause_;
+		}
+
+		// no screen capture in this build
+		public bool IsCapturing()
+		{
+			return false;
+		}
+
+		// the quit request (the back key): true lets it go ahead; the host has no back key
+		protected virtual bool DoTerminationDialog()
+		{
+			return true;
+		}
+	}
+}
