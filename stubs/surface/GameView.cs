@@ -74,11 +74,14 @@ namespace surface
 		{
 			this.lastTouchX = x;
 			this.lastTouchY = y;
-			for (int i = this.last_.Count - 1; i >= 0; i--)
+			// whole-screen areas only catch what no other area takes
+			for (int i = 2 * this.last_.Count - 1; i >= 0; i--)
 			{
-				int[] r = this.last_[i].Value;
-				if (r[0] <= x && x < r[0] + r[2] && r[1] <= y && y < r[1] + r[3])
+				int[] r = this.last_[i % this.last_.Count].Value;
+				bool whole = r[2] >= WIDTH && r[3] >= HEIGHT;
+				if (whole == (i < this.last_.Count) && r[0] <= x && x < r[0] + r[2] && r[1] <= y && y < r[1] + r[3])
 				{
+					i %= this.last_.Count;
 					this.touchId_ = this.last_[i].Key.id;
 					return this.last_[i].Key;
 				}

@@ -244,13 +244,13 @@ namespace game {
 			return new int[] {drawX_ + Map.SIZE_W / 2, drawY_ + Map.STEP_Y};
 		}
 
-		/** 通行の避けマップ(3x3がマスの数だけ). なければnull. */
+		/** 通行の避けマップ(1マス3x3、建物の大きさ分). なければnull. */
 		public int[][] GetEvadeMap() {
 			ChipModel model = GetModel();
 			int frame = GetFrame();
 			if (model.moveMapTable_ == null || model.moveMapTable_.Length <= frame) return null;
 			int[][] map = model.moveMapTable_[frame];
-			if (map == null || map.Length == 0) return null;
+			if (map == null || map.Length < model.GetHeightNum(frame) * 3) return null;
 			return map;
 		}
 

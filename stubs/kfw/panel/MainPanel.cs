@@ -26,7 +26,7 @@ namespace kfw.panel
 
 		public virtual string Show(Canvas canvas)
 		{
-			System.Console.WriteLine("input: " + this.label_ + " [" + this.text_ + "]");
+			UnityEngine.Host.WriteLine("input: " + this.label_ + " [" + this.text_ + "]");
 			string text = NextInput != null ? NextInput() : System.Console.ReadLine();
 			if (text != null && text.Length > this.maxLength_)
 			{

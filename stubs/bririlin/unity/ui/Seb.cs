@@ -10,7 +10,7 @@ namespace bririlin.unity.ui
 		private readonly int[][] sprites_;
 		private int curFrame_;
 
-		// a sprite is {flags, image, srcX, srcY, width, height, offsetX, offsetY}
+		// a sprite is {flags, image, srcX, srcY, width, height, offsetX, offsetY, flipX, flipY}
 		public Seb(ResourceManager manager, string name, int frames, int layers, int width, int height)
 		{
 			manager_ = manager;
@@ -18,7 +18,7 @@ namespace bririlin.unity.ui
 			frames_ = System.Math.Max(1, frames);
 			sprites_ = new int[System.Math.Max(1, layers)][];
 			for (int i = 0; i < sprites_.Length; i++) {
-				sprites_[i] = new int[] { 0, 0, 0, 0, width, height, 0, 0 };
+				sprites_[i] = new int[] { 0, 0, 0, 0, width, height, 0, 0, 0, 0 };
 			}
 		}
 

@@ -6,7 +6,8 @@ namespace bririlin.unity.util
 {
 	public static class StringUtil
 	{
-		// every part between the delimiters, empty parts included
+		// the parts between the delimiters, empty ones included, except that a delimiter at the end
+		// does not make an empty last part: "a,,b" -> {"a", "", "b"}; "6,7," -> {"6", "7"}; "" -> {}
 		public static string[] Split(string src, string delimiter)
 		{
 			return Split(src, delimiter, false, false, false);
@@ -16,8 +17,9 @@ namespace bririlin.unity.util
 		public static string[] Split(string src, string delimiter, bool trim, bool skipEmpty, bool unescape)
 		{
 			string[] parts = src.Split(delimiter);
-			List<string> list = new List<string>(parts.Length);
-			for (int i = 0; i < parts.Length; i++) {
+			int n = parts[parts.Length - 1].Length == 0 ? parts.Length - 1 : parts.Length;
+			List<string> list = new List<string>(n);
+			for (int i = 0; i < n; i++) {
 				string s = parts[i];
 				if (trim) {
 					s = s.Trim();
