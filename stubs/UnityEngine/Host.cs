@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop: the program's entry point. It creates the application
-// (main.Main), runs OnCreate, then frames of OnUpdate, coroutines and OnDraw as typed commands ask,
+// (main.Main), runs OnCreate, then frames of OnUpdate, coroutines, the offscreens' renders and OnDraw as typed commands ask,
 // until the game terminates or the input ends. Commands, one a line:
 //   key CODE   hold a game key bit (hex 0x.. or decimal) for one frame and run it: SELECT 0x100000,
 //              left 0x10000, up 0x20000, right 0x40000, down 0x80000, soft keys 0x200000 / 0x400000
@@ -84,6 +84,8 @@ namespace UnityEngine
 				app_.CallUpdate();
 				app_.StepCoroutines();
 				Graphics.ClearDrawnStrings();
+				// the engine renders the offscreen targets each frame (their render methods also age the effects)
+				bririlin.unity.graphics.Offscreen.RenderAll();
 				app_.CallDraw();
 				surface.GameView.GetInstance().BeginFrame();
 			}

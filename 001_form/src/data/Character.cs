@@ -115,6 +115,7 @@ namespace data
 		{
 			id_ = no;
 			Load (src);
+			NewGame ();
 			AddSeries (this);
 		}
 

@@ -104,6 +104,28 @@ namespace form
             }
         }
 
+        /// <summary>地図へのタッチ：触った場所にカーソルを置いて決定キーを押す（調べる・建てる・撤去する）</summary>
+        public override bool OnTouchEvent(bririlin.unity.util.TouchEvent e)
+        {
+            if (e.component.id != 18 || !CheckTouchEnable())
+            {
+                return true;
+            }
+            if (e.type == 5)
+            {
+                int viewX = CheckWorldMode() ? AppData.WORLDVIEW_X : VIEW_X;
+                int viewY = CheckWorldMode() ? AppData.WORLDVIEW_Y : VIEW_Y;
+                int x = CheckWorldMode() ? worldCamX_ : camX_;
+                int y = CheckWorldMode() ? worldCamY_ : camY_;
+                SetCursor(x + (e.x - viewX) * 100 / GetScale(), y + (e.y - viewY) * 100 / GetScale());
+                cursorHideWait_ = CURSOR_HIDE_WAIT;
+                focus_ = null; // 触った所にいる人だけを選ぶ
+                trackingFocus_ = false;
+                canvas_.KeyClick(0x100000);
+            }
+            return false;
+        }
+
         /// <summary>道を敷く時の終点（始点から縦か横にまっすぐ）</summary>
         public MapChip GetBuildRoadLast()
         {

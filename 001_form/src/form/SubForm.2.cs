@@ -55,6 +55,7 @@ namespace form {
 				AddMenu(2, 1);
 				AddMenu(3, 1);
 				AddMenu(4, 1);
+				AddMenu(9, 1);
 				AddMenu(5, 1);
 			}else if(type_ == 6) {
 				AddMenu(2, 1);

@@ -420,9 +420,9 @@ namespace form
 									num15 = 0;
 								}
 								this.humanCharaIndex_ = num14;
-								this.nextIndex_ = java.lang.JInteger.ParseInt(array7[1]);
-								this.textAry_ = new string[array7.Length - 2];
-								java.lang.JSystem.Arraycopy(array7, 2, this.textAry_, 0, array7.Length - 2);
+								this.nextIndex_ = java.lang.JInteger.ParseInt(array7[2]);
+								this.textAry_ = new string[array7.Length - 3];
+								java.lang.JSystem.Arraycopy(array7, 3, this.textAry_, 0, array7.Length - 3);
 								this.textIdx_ = 0;
 								this.textLay_.SetText(this.textAry_[this.textIdx_]);
 							}

@@ -33,6 +33,8 @@ namespace form
 		{
 			base.Update();
 			frame_++;
+			// 閉じたサブフォームが最後に自分のソフトキーを出すので毎フレーム戻す
+			SetSoftLabel(1, 0);
 			if (dialog_ != null) {
 				SubForm sf = dialog_;
 				dialog_ = null;

@@ -19,8 +19,8 @@ namespace game {
 		/** 道がつながって見えるチップ. */
 		public const int MAP_CHIP_FLAG_NO_MERGE_TO = ChipModel.FLAG_ROAD_CONNECT;
 
-		/** 種類なし(地面). */
-		public const int MAP_CHIP_TYPE_NONE = -1;
+		/** 種類なし(道や街道). */
+		public const int MAP_CHIP_TYPE_NONE = ChipModel.TYPE_ROAD;
 		/** 隙間から地面が見える、育っていくチップ(木). */
 		public const int MAP_CHIP_TYPE_SPACE = ChipModel.TYPE_WOODS;
 

@@ -47,6 +47,9 @@ namespace main
 		private FastVector delayScripts_ = new FastVector();
 		// 開始状態を作る間はスクリプトを動かさない
 		private bool scriptLock_;
+		// 実行中のスクリプトが作ったフォーム（一番外の実行の終わりに、行の順に見えるよう積む）
+		private FastVector scriptForms_ = new FastVector();
+		private int scriptDepth_;
 
 		//--------------------------------------------------------------------
 		// データの読み込み（起動時）
@@ -211,6 +214,7 @@ namespace main
 			}
 
 			// 待ちを含むスクリプト（番号がセーブに残るので順番は固定）
+			delayScripts_.RemoveAllElements();
 			for (int i = 0; i < eventData_.Length; i++) {
 				if (eventData_[i] != null) {
 					AddDelayScript(eventData_[i].execsScript_);
@@ -447,7 +451,7 @@ namespace main
 
 		public SubForm ExecuteScript(int[] script, bool message, string args, int[] argi)
 		{
-			return ExecuteScript(new int[][] { script }, message, args, argi, 0);
+			return ExecuteScript(script.Length == 0 ? new int[0][] : new int[][] { script }, message, args, argi, 0);
 		}
 
 		// message: ポップアップを出すか, args: 文章の引数(タブ区切り), argi: 数値の引数, line: 開始行
@@ -456,19 +460,33 @@ namespace main
 			if (scriptLock_) {
 				return null;
 			}
+			scriptDepth_++;
+			try {
+				return RunScript(script, message, args, argi, line);
+			} finally {
+				if (--scriptDepth_ == 0) {
+					// 最初に作ったフォームが一番上になるよう、後ろから積む
+					object[] forms = new object[scriptForms_.elementCount];
+					JSystem.Arraycopy(scriptForms_.elementData, 0, forms, 0, forms.Length);
+					scriptForms_.RemoveAllElements();
+					for (int i = forms.Length - 1; i >= 0; i--) {
+						Push((SubForm)forms[i]);
+					}
+				}
+			}
+		}
+
+		private SubForm RunScript(int[][] script, bool message, string args, int[] argi, int line)
+		{
 			SubForm first = null;
-			SubForm last = null;
 			for (int i = line; i < script.Length; i++) {
 				int[] c = script[i];
 				SubForm form = null;
 				switch (c[0]) {
 				case EventData.SCR_MONEY: {
 						// {0, 金額, 数値引数の番号(省略可)}
-						int money = c.Length > 2 && argi != null ? argi[c[2]] : c[1];
-						AddMoney(money);
-						if (message && money > 0) {
-							AddPopupMessage(0, MyFormBase.LT("お金『<co=0,0,200><0></co>』を入手", MyFormBase.YEN(money)));
-						}
+						// 知らせは呼び出し側（ポップアップか会話の引数）
+						AddMoney(c.Length > 2 && argi != null ? argi[c[2]] : c[1]);
 					}
 					break;
 				case EventData.SCR_EVENT:
@@ -496,17 +514,15 @@ namespace main
 					}
 					return first;
 				case EventData.SCR_WAIT: {
-						// {6, フレーム} 直前のフォーム（なければ待ちフォーム）が閉じてから残りを実行
+						// {6, フレーム} それまでのフォームが閉じ、フレーム待ってから残りを実行
 						if (i + 1 >= script.Length) {
 							return first;
 						}
-						if (last == null || c.Length > 1 && c[1] > 0) {
-							last = SubForm.MakeWait(c.Length > 1 ? c[1] : 1);
-							Push(last);
-							if (first == null) {
-								first = last;
-							}
+						if (scriptForms_.elementCount == 0 || c.Length > 1 && c[1] > 0) {
+							scriptForms_.AddElement(SubForm.MakeWait(c.Length > 1 ? c[1] : 1));
 						}
+						SubForm last = (SubForm)scriptForms_.elementData[scriptForms_.elementCount - 1];
+						SetFirst(ref first, last);
 						last.delayEvent_ = MakeDelayEvent(script, i + 1, args, argi);
 					}
 					return first;
@@ -611,9 +627,8 @@ namespace main
 					break;
 				}
 				if (form != null) {
-					Push(form);
+					scriptForms_.AddElement(form);
 					SetFirst(ref first, form);
-					last = form;
 				}
 			}
 			return first;
@@ -915,6 +930,8 @@ namespace main
 			RecordStore.WriteRecord(REC_SAVE, os.ToByteArray());
 			os.Close();
 			saveLine_ = 6;
+			// 記録（最高得点など）も一緒に
+			SaveSystem();
 		}
 
 		public void DeleteGame()
@@ -1029,6 +1046,9 @@ namespace main
 			ByteArrayInputStream var_is = new ByteArrayInputStream(data);
 			sysSave_ = ReadSaveData(var_is);
 			var_is.Close();
+			// 音量を戻す
+			Main.SetJingle(null);
+			SoundPlayer.GetInstance().SetVolume(1, sysSave_.ints[4] * (255 / 5));
 		}
 
 		// 次のゲームへの引き継ぎ

@@ -1,5 +1,5 @@
 // Stand-in for the kfw text-entry panel: takes the text typed next (from the host's NextInput hook,
-// else a console line), cut to its maximum length; null when there is no more input (cancel).
+// else a console line), cut to its maximum length; null when the line is empty or there is no more input (cancel).
 namespace kfw.panel
 {
 	using bririlin.unity.ui;
@@ -28,6 +28,11 @@ namespace kfw.panel
 		{
 			UnityEngine.Host.WriteLine("input: " + this.label_ + " [" + this.text_ + "]");
 			string text = NextInput != null ? NextInput() : System.Console.ReadLine();
+			// an empty line keeps the shown text (as a cancel)
+			if (text != null && text.Length == 0)
+			{
+				text = null;
+			}
 			if (text != null && text.Length > this.maxLength_)
 			{
 				text = text.Substring(0, this.maxLength_);

@@ -52,11 +52,23 @@ namespace bririlin.unity.form
 			return true;
 		}
 
-		// the form becomes the only one on the stack (every caller passes keep = false)
+		// the form becomes the only one on the stack (every caller passes keep = false); a form already on
+		// the stack is kept as it is and resumed, not initialised again (the build list sets the game
+		// form's mode before it returns to it)
 		public bool ChangeCurrentForm(FormBase form, bool keep)
 		{
-			RemoveAllForms();
-			return Push(form);
+			if (GetFormIndex(form) < 0) {
+				RemoveAllForms();
+				return Push(form);
+			}
+			for (int i = forms_.Count - 1; i >= 0; i--) {
+				if (forms_[i] != form) {
+					FormBase other = forms_[i];
+					forms_.RemoveAt(i);
+					other.Finish();
+				}
+			}
+			return form.Resume();
 		}
 
 		public FormBase GetTopForm()
@@ -88,6 +100,10 @@ namespace bririlin.unity.form
 		// one frame: the top form's update
 		public void Execute()
 		{
+			// the application ends with its last form
+			if (forms_.Count == 0) {
+				IApplication.GetCurrentApp().Terminate();
+			}
 			if (pause_ || forms_.Count == 0) {
 				return;
 			}

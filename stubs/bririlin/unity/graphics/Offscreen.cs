@@ -29,12 +29,20 @@ namespace bririlin.unity.graphics
 			lowDepthScaling_ = scaling;
 		}
 
-		// renders every live offscreen once (the engine does this each frame)
+		// renders every live offscreen once (the engine does this each frame; like the engine, it logs an
+		// exception thrown by a render method and goes on)
 		public static void RenderAll()
 		{
 			foreach (Offscreen off in live_.ToArray())
 			{
-				off.Render();
+				try
+				{
+					off.Render();
+				}
+				catch (System.Exception e)
+				{
+					bririlin.unity.util.Log.Info(e);
+				}
 			}
 		}
 

@@ -71,6 +71,13 @@ namespace bririlin.unity.ui
 
 		public void SetSoftLabel(object left, object right)
 		{
+			// a soft key press belongs to the label it was pressed on, not to the one that replaces it
+			if (!object.Equals(left, softLabelL_)) {
+				pulse_ &= ~0x200000;
+			}
+			if (!object.Equals(right, softLabelR_)) {
+				pulse_ &= ~0x400000;
+			}
 			softLabelL_ = left;
 			softLabelR_ = right;
 		}

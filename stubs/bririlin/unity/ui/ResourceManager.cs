@@ -1,6 +1,6 @@
 // Stand-in for the framework's resource set (bririlin.unity.ui.ResourceManager): reads the plain-text
 // descriptors named at construction from the record's jar (image lines "width<TAB>height"; seb lines
-// "name<TAB>frames<TAB>layers<TAB>width<TAB>height", later columns optional) and makes blank
+// "name<TAB>frames<TAB>layers<TAB>width<TAB>height<TAB>attack frame", later columns optional) and makes blank
 // placeholders of those sizes; entries past a descriptor (or without one) are small placeholders.
 using System.Text;
 
@@ -34,7 +34,7 @@ namespace bririlin.unity.ui
 			}
 			seb = new Seb[DEFAULT_SEBS];
 			for (int i = 0; i < seb.Length; i++) {
-				seb[i] = new Seb(this, null, 1, 1, DEFAULT_SIZE, DEFAULT_SIZE);
+				seb[i] = new Seb(this, null, 1, 1, DEFAULT_SIZE, DEFAULT_SIZE, -1);
 			}
 			sound = new SoundBase[DEFAULT_SOUNDS];
 			for (int i = 0; i < sound.Length; i++) {
@@ -59,7 +59,7 @@ namespace bririlin.unity.ui
 			if (lines != null) {
 				for (int i = 0; i < lines.Length && i < seb.Length; i++) {
 					string[] c = lines[i].Split('\t');
-					seb[i] = new Seb(this, c[0], Column(c, 1, 1), Column(c, 2, 1), Column(c, 3, DEFAULT_SIZE), Column(c, 4, DEFAULT_SIZE));
+					seb[i] = new Seb(this, c[0], Column(c, 1, 1), Column(c, 2, 1), Column(c, 3, DEFAULT_SIZE), Column(c, 4, DEFAULT_SIZE), Column(c, 5, -1));
 				}
 			}
 			ji.Close();

@@ -1,5 +1,6 @@
 // Stand-in for the framework's sprite sheet entry (bririlin.unity.ui.Seb): art is missing, so every
-// frame is one blank sprite of the size its descriptor gives; drawing draws nothing.
+// frame is one blank sprite of the size its descriptor gives, except the descriptor's attack frame, whose
+// first sprite is the attack point (image -10) the motions time their hits by; drawing draws nothing.
 namespace bririlin.unity.ui
 {
 	public class Seb
@@ -8,10 +9,13 @@ namespace bririlin.unity.ui
 		private readonly string name_;
 		private readonly int frames_;
 		private readonly int[][] sprites_;
+		private readonly int[][] attackSprites_;
+		private readonly int attackFrame_;
 		private int curFrame_;
 
 		// a sprite is {flags, image, srcX, srcY, width, height, offsetX, offsetY, flipX, flipY}
-		public Seb(ResourceManager manager, string name, int frames, int layers, int width, int height)
+		// attackFrame: the frame that carries the attack point (-1: none)
+		public Seb(ResourceManager manager, string name, int frames, int layers, int width, int height, int attackFrame)
 		{
 			manager_ = manager;
 			name_ = name;
@@ -20,6 +24,9 @@ namespace bririlin.unity.ui
 			for (int i = 0; i < sprites_.Length; i++) {
 				sprites_[i] = new int[] { 0, 0, 0, 0, width, height, 0, 0, 0, 0 };
 			}
+			attackFrame_ = attackFrame;
+			attackSprites_ = (int[][])sprites_.Clone();
+			attackSprites_[0] = new int[] { 0, -10, 0, 0, 0, 0, 0, 0, 0, 0 };
 		}
 
 		public ResourceManager GetManager() { return manager_; }
@@ -39,12 +46,12 @@ namespace bririlin.unity.ui
 
 		public int[][] GetSprites(int frame)
 		{
-			return sprites_;
+			return frame == attackFrame_ ? attackSprites_ : sprites_;
 		}
 
 		public int[] GetSprite(int frame, int layer)
 		{
-			return sprites_[System.Math.Min(System.Math.Max(layer, 0), sprites_.Length - 1)];
+			return GetSprites(frame)[System.Math.Min(System.Math.Max(layer, 0), sprites_.Length - 1)];
 		}
 
 		// {left, top, right, bottom}

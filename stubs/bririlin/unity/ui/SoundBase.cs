@@ -1,5 +1,5 @@
 // Stand-in for the framework's sound (bririlin.unity.ui.SoundBase): silent; keeps its play state
-// (0 stopped, 2 playing).
+// (0 stopped, 3 played to its end).
 namespace bririlin.unity.ui
 {
 	public class SoundBase

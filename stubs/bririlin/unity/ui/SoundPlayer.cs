@@ -1,5 +1,6 @@
 // Stand-in for the framework's sound player (bririlin.unity.ui.SoundPlayer): silent; keeps the volumes
-// and marks a played sound as playing.
+// and marks a played sound as played to its end (3): a silent sound has no length, so a jingle ends at once
+// and the game gives the BGM its volume back.
 namespace bririlin.unity.ui
 {
 	public class SoundPlayer
@@ -19,7 +20,7 @@ namespace bririlin.unity.ui
 		public void Play(SoundBase sound)
 		{
 			if (sound != null) {
-				sound.SetState(2);
+				sound.SetState(3);
 			}
 		}
 
