@@ -40,8 +40,7 @@ public class BattleTests
 	// a new game (NEWGAME.md) through the opening talk to the village, its soft key 戦況 shown
 	private static AppData NewVillage()
 	{
-		GameDriver.Play("wait 3", "key 0x100000", "wait 2", "key 0x80000", "key 0x100000", "wait 2", "key 0x10000",
-			"key 0x100000", "wait 3", "key 0x20000", "key 0x100000", "wait 10");
+		GameDriver.Play(GameDriver.NEW_GAME);
 		AppData apdat = AppData.GetInstance();
 		Until(() => Top() == apdat.frmGame_ && "戦況".Equals(bririlin.unity.ui.Canvas.GetInstance().GetSoftLabelL()), 80);
 		return apdat;

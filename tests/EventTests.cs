@@ -8,16 +8,12 @@ using Xunit;
 // AppData.ExecuteScript and the conditions through AppData.CheckTermScript.
 public class EventTests
 {
-	// title -> save menu "最初から" -> overwrite "はい" -> new game screen "ｹﾞｰﾑをｽﾀｰﾄする" (notes/NEWGAME.md)
+	// a new game from the title, then the given commands
 	private static void NewGame(params string[] more)
 	{
-		string[] start = {
-			"wait 3", "key 0x100000", "wait 2", "key 0x80000", "key 0x100000", "wait 2", "key 0x10000",
-			"key 0x100000", "wait 3", "key 0x20000", "key 0x100000", "wait 5",
-		};
-		string[] all = new string[start.Length + more.Length];
-		start.CopyTo(all, 0);
-		more.CopyTo(all, start.Length);
+		string[] all = new string[GameDriver.NEW_GAME.Length + more.Length];
+		GameDriver.NEW_GAME.CopyTo(all, 0);
+		more.CopyTo(all, GameDriver.NEW_GAME.Length);
 		GameDriver.Play(all);
 	}
 

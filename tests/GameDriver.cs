@@ -23,6 +23,24 @@ public static class GameDriver
 		return output.ToString();
 	}
 
+	// title -> save menu 最初から -> overwrite はい -> new-game screen ｹﾞｰﾑをｽﾀｰﾄする
+	public static readonly string[] NEW_GAME = {
+		"wait 3", "key 0x100000", "wait 2", "key 0x80000", "key 0x100000", "wait 2", "key 0x10000",
+		"key 0x100000", "wait 3", "key 0x20000", "key 0x100000", "wait 10",
+	};
+
+	// a new game, SELECT through its opening talks until the village map is on top
+	public static main.AppData NewGame()
+	{
+		Play(NEW_GAME);
+		for (int i = 0; i < 20 && !(form.FormManager.GetInstance().GetTopForm() is form.GameForm); i++) {
+			UnityEngine.Host.Step(1, 0x100000);
+			UnityEngine.Host.Step(1);
+		}
+		Assert.IsType<form.GameForm>(form.FormManager.GetInstance().GetTopForm());
+		return main.AppData.GetInstance();
+	}
+
 	public static void DeleteSaves()
 	{
 		if (Directory.Exists(SaveDir)) {

@@ -31,17 +31,11 @@ public class InfoTests
 	private const int SYSTEM_TITLE = 4;
 	private const int SYSTEM_QUIT = 5;
 
-	// a new game from the title (see /work/notes/NEWGAME.md), its opening talks read: the village map is on top
+	// a new game from the title, its opening talks read: the village map is on top
 	private AppData NewGame()
 	{
 		menuFromBottom_ = 0;
-		GameDriver.Play("wait 3", "key 0x100000", "wait 2", "key 0x80000", "key 0x100000", "wait 2", "key 0x10000",
-			"key 0x100000", "wait 3", "key 0x20000", "key 0x100000", "wait 10");
-		for (int i = 0; i < 20 && !(Top() is GameForm); i++) {
-			Press(SELECT);
-		}
-		Assert.IsType<GameForm>(Top());
-		return AppData.GetInstance();
+		return GameDriver.NewGame();
 	}
 
 	private static object Top()

@@ -24,18 +24,6 @@ public class MenuTests
 	private const int PERSON_TRAINING = 2;
 	private const int PERSON_EMPLOY = 3;
 
-	// a new game from the title, its opening talks read: the village map is on top
-	private static AppData NewGame()
-	{
-		GameDriver.Play("wait 3", "key 0x100000", "wait 2", "key 0x80000", "key 0x100000", "wait 2", "key 0x10000",
-			"key 0x100000", "wait 3", "key 0x20000", "key 0x100000", "wait 10");
-		for (int i = 0; i < 20 && !(Top() is GameForm); i++) {
-			Press(SELECT);
-		}
-		Assert.IsType<GameForm>(Top());
-		return AppData.GetInstance();
-	}
-
 	private static object Top()
 	{
 		return form.FormManager.GetInstance().GetTopForm();
@@ -87,7 +75,7 @@ public class MenuTests
 	[Fact]
 	public void ShopSaleItemIsChosenAndBuildingRenamed()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		Building shop = (Building)apdat.map_.modelTable_[102].ElementAt(0);
 		Assert.Equal(3, shop.saleItem_);
 		Inspect(apdat, shop.mapchip_);
@@ -115,7 +103,7 @@ public class MenuTests
 	[Fact]
 	public void HiringPaysTheCostAndTheVillagerAppears()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		long money = apdat.save_.lngs[0];
 		Menu(MENU_PERSON, PERSON_EMPLOY);
 		SubForm employ = TopSub(SubForm.TYPE_EMPLOY);
@@ -131,7 +119,7 @@ public class MenuTests
 	[Fact]
 	public void TrainingPaysAndLevelsUp()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		long money = apdat.save_.lngs[0];
 		Menu(MENU_PERSON, PERSON_TRAINING);
 		Press(SELECT);
@@ -155,7 +143,7 @@ public class MenuTests
 	[Fact]
 	public void BuyAndEquipPaysAndEquips()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		long money = apdat.save_.lngs[0];
 		Menu(MENU_PERSON, PERSON_EQUIP);
 		Press(SELECT);
@@ -174,7 +162,7 @@ public class MenuTests
 	[Fact]
 	public void MerchantSellsForItsPrice()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		long money = apdat.save_.lngs[0];
 		Menu(MENU_SHOP);
 		SubForm shop = TopSub(SubForm.TYPE_SHOP);
@@ -190,7 +178,7 @@ public class MenuTests
 	[Fact]
 	public void MerchantRefusesWithoutMoney()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		apdat.save_.lngs[0] = 10;
 		Menu(MENU_SHOP);
 		SubForm shop = TopSub(SubForm.TYPE_SHOP);
@@ -205,7 +193,7 @@ public class MenuTests
 	[Fact]
 	public void MerchantSoldOutItemLeavesTheList()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		Menu(MENU_SHOP);
 		SubForm shop = TopSub(SubForm.TYPE_SHOP);
 		int id = ((java.lang.JInteger)shop.qary1_[0].ElementAt(0)).IntValue();
@@ -221,7 +209,7 @@ public class MenuTests
 	[Fact]
 	public void ResearchStartsForItsCost()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		long money = apdat.save_.lngs[0];
 		Menu(MENU_LAB);
 		ItemData item = apdat.itemData_[TopSub(SubForm.TYPE_LABORATORY).list1_[0]];
@@ -236,7 +224,7 @@ public class MenuTests
 	[Fact]
 	public void ResearchProgressEndsWhenNoPopupShows()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		Menu(MENU_LAB);
 		ItemData item = apdat.itemData_[TopSub(SubForm.TYPE_LABORATORY).list1_[0]];
 		Press(SELECT);
@@ -258,7 +246,7 @@ public class MenuTests
 	[Fact]
 	public void LandDeedOpensTerritory()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		TerritoryData land = apdat.territoryData_[2];
 		Assert.Equal(1, land.state_);
 		int deeds = apdat.save_.ints[33];
@@ -278,7 +266,7 @@ public class MenuTests
 	[Fact]
 	public void TerritoryNeedsALandDeed()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		apdat.save_.ints[33] = 0;
 		Inspect(apdat, apdat.map_.mapchips_[2][4]);
 		Press(SELECT);
@@ -290,7 +278,7 @@ public class MenuTests
 	[Fact]
 	public void ArmyStrengthRaisedForItsCost()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		LordData lord = apdat.lordData_[0];
 		long money = apdat.save_.lngs[0];
 		int cost = lord.GetSoldierUpCost(0);
@@ -312,7 +300,7 @@ public class MenuTests
 	[Fact]
 	public void UnusableUnitIsNotRaised()
 	{
-		AppData apdat = NewGame();
+		AppData apdat = GameDriver.NewGame();
 		long money = apdat.save_.lngs[0];
 		Menu(MENU_ARMY);
 		SubForm army = TopSub(SubForm.TYPE_SOLDIER_POWERUP);
