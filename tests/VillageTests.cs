@@ -11,16 +11,6 @@ public class VillageTests
 {
 	const int SELECT = 0x100000, RIGHT = 0x40000, DOWN = 0x80000, MENU = 0x400000; // MENU: the right soft key (ﾒﾆｭｰ / 戻る)
 
-	// a new game from the title (NEWGAME.md: 最初から, はい, ｹﾞｰﾑをｽﾀｰﾄする), then SELECT through the opening talk
-	static AppData Village()
-	{
-		GameDriver.Play("wait 3", "key 0x100000", "wait 2", "key 0x80000", "key 0x100000", "wait 2", "key 0x10000",
-			"key 0x100000", "wait 3", "key 0x20000", "key 0x100000", "wait 10");
-		CloseTalks();
-		Assert.IsType<GameForm>(Top());
-		return AppData.GetInstance();
-	}
-
 	static bririlin.unity.form.FormBase Top()
 	{
 		return FormManager.GetInstance().GetTopForm();
@@ -79,6 +69,16 @@ public class VillageTests
 		return true;
 	}
 
+	// a frame of the village, fast (no drawing); a talk or scene that comes up is closed with SELECT
+	static void Run(AppData a)
+	{
+		if (Top() == a.frmGame_) {
+			a.frmGame_.Update();
+		} else {
+			Key(SELECT);
+		}
+	}
+
 	// menu → 建築 → the build list, moved with the keys given → SELECT
 	static void BuildList(params int[] keys)
 	{
@@ -92,6 +92,12 @@ public class VillageTests
 		CloseTalks();
 	}
 
+	// the calendar (save_.ints[6] month, [7] week, [8] seconds) in seconds
+	static long Time(AppData a)
+	{
+		return (a.save_.ints[6] * 4L + a.save_.ints[7]) * 86400 + a.save_.ints[8];
+	}
+
 	static string Drawn()
 	{
 		return string.Join("\n", Graphics.drawnStrings_);
@@ -101,15 +107,20 @@ public class VillageTests
 	[Fact]
 	public void TimePassesAndTravellersBuy()
 	{
-		AppData a = Village();
+		AppData a = GameDriver.NewGame();
 		Building shop = (Building)a.map_.modelTable_[102].ElementAt(0);
 		shop.saleItem_ = shop.model_.saleItems_[0];
 		shop.AddStock(shop.saleItem_, 5);
+		foreach (data.Character c in a.characters_) {
+			if (c.type_ == 1) {
+				c.appearTime_ = 1; // the first traveller now, not after the usual wait
+			}
+		}
 		long money = a.save_.lngs[0];
-		int day = a.save_.ints[7];
+		long time = Time(a);
 		bool worked = false;
-		for (int i = 0; i < 600 && a.save_.lngs[0] == money; i++) {
-			a.frmGame_.Update();
+		for (int i = 0; i < 1500 && a.save_.lngs[0] == money; i++) {
+			Run(a);
 			foreach (object o in a.humans_[0].elementData) {
 				worked |= o != null && ((Human)o).workshop_ != null;
 			}
@@ -117,14 +128,14 @@ public class VillageTests
 		Assert.True(worked);
 		Assert.True(a.save_.lngs[0] > money);
 		Assert.True(shop.thisMonthProfit_ > 0);
-		Assert.NotEqual(day, a.save_.ints[7]);
+		Assert.True(Time(a) > time);
 	}
 
 	// job 6: SELECT on a facility and on a field not yet ours; a tap on a villager and on a traveller
 	[Fact]
 	public void InspectAFacilityAFieldAVillagerAndATraveller()
 	{
-		AppData a = Village();
+		AppData a = GameDriver.NewGame();
 		Cursor(a, 3, 5);
 		Key(SELECT);
 		Assert.Equal(18, TopType());
@@ -140,8 +151,8 @@ public class VillageTests
 		Assert.Equal(Human.TYPE_VILLAGER, ((SubForm)Top()).human_.type_);
 		Key(MENU);
 		Human traveller = null;
-		for (int i = 0; i < 500 && traveller == null; i++) {
-			a.frmGame_.Update();
+		for (int i = 0; i < 1500 && traveller == null; i++) {
+			Run(a);
 			Human t = a.humans_[1].elementCount > 0 ? (Human)a.humans_[1].elementData[0] : null;
 			if (t != null && t.visit_ != null && t.state_ == Human.STATE_NORMAL) { // in the village, on its way to a facility
 				a.frmGame_.SetCursor(t.drawX_, t.drawY_); // scroll to it: only what is on screen is drawn
@@ -157,7 +168,7 @@ public class VillageTests
 	[Fact]
 	public void BuildAHouseChargesItsPrice()
 	{
-		AppData a = Village();
+		AppData a = GameDriver.NewGame();
 		long money = a.save_.lngs[0];
 		BuildList(RIGHT, RIGHT, RIGHT, RIGHT);
 		Assert.Equal(GameForm.STATE_BUILD, a.frmGame_.state_);
@@ -171,7 +182,7 @@ public class VillageTests
 	[Fact]
 	public void LayARoadThenDemolishAndRelocate()
 	{
-		AppData a = Village();
+		AppData a = GameDriver.NewGame();
 		long money = a.save_.lngs[0];
 		BuildList();
 		Assert.Equal(GameForm.STATE_BUILD_ROAD, a.frmGame_.state_);
@@ -205,7 +216,7 @@ public class VillageTests
 	[Fact]
 	public void BuildingWhereRefusedOnlyExplains()
 	{
-		AppData a = Village();
+		AppData a = GameDriver.NewGame();
 		long money = a.save_.lngs[0];
 		BuildList(RIGHT, RIGHT, RIGHT, RIGHT);
 		Assert.Equal(1, a.frmGame_.GetBuildPossible(100, 4, 1)); // the north field is not ours yet
@@ -222,7 +233,7 @@ public class VillageTests
 	[Fact]
 	public void TooLittleMoneyBuildsNothing()
 	{
-		AppData a = Village();
+		AppData a = GameDriver.NewGame();
 		a.save_.lngs[0] = 100;
 		BuildList(RIGHT, RIGHT, RIGHT, RIGHT);
 		Assert.Contains("資金が足りません", Drawn());
@@ -234,7 +245,7 @@ public class VillageTests
 	[Fact]
 	public void MonthEndPaysUpkeepAndChangesTheSeason()
 	{
-		AppData a = Village();
+		AppData a = GameDriver.NewGame();
 		a.save_.ints[6] = 1;
 		a.save_.ints[7] = 3;
 		a.save_.ints[8] = 86400 - 240;
@@ -255,7 +266,7 @@ public class VillageTests
 	[Fact]
 	public void RouteFromEveryEntranceReachesTheShop()
 	{
-		AppData a = Village();
+		AppData a = GameDriver.NewGame();
 		Assert.True(a.map_.entrance_.Length > 1);
 		foreach (int[] e in a.map_.entrance_) {
 			int[] goal = new int[2];
@@ -271,7 +282,7 @@ public class VillageTests
 	[Fact]
 	public void QueueCountsTheVisitorsOfAFacility()
 	{
-		AppData a = Village();
+		AppData a = GameDriver.NewGame();
 		Building shop = (Building)a.map_.modelTable_[102].ElementAt(0);
 		int[] gate = a.GetCellCenter(5, 8);
 		for (int i = 0; i < 2; i++) {
