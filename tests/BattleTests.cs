@@ -37,7 +37,7 @@ public class BattleTests
 		Assert.True(done(), "still " + Top());
 	}
 
-	// a new game (NEWGAME.md) through the opening talk to the village, its soft key 戦況 shown
+	// a new game through the opening talk to the village, its soft key 戦況 shown
 	private static AppData NewVillage()
 	{
 		GameDriver.Play(GameDriver.NEW_GAME);
