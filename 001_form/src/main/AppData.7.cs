@@ -58,95 +58,26 @@ namespace main
 		{
 			JarInflater jar = new JarInflater(RecordStore.ReadRecord(1, REC_TABLE));
 			try {
-				string[] rows = LoadTable(jar, "chip.txt");
-				ChipModel[] chips = new ChipModel[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					chips[i] = new ChipModel(i, rows[i]);
-				}
-				chipModels_ = (ChipModel[])AdjustDataList(chips, 0);
-
-				rows = LoadTable(jar, "item.txt");
-				itemData_ = new ItemData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					itemData_[i] = new ItemData(i, rows[i]);
-				}
-
-				rows = LoadTable(jar, "lord.txt");
-				lordData_ = new LordData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					lordData_[i] = new LordData(i, rows[i]);
-				}
-
-				rows = LoadTable(jar, "territory.txt");
-				TerritoryData[] territories = new TerritoryData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					territories[i] = new TerritoryData(rows[i]);
-				}
-				territoryData_ = (TerritoryData[])AdjustDataList(territories, 2);
-
-				rows = LoadTable(jar, "event.txt");
-				EventData[] events = new EventData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					events[i] = new EventData(rows[i]);
-				}
-				eventData_ = (EventData[])AdjustDataList(events, 1);
+				chipModels_ = (ChipModel[])AdjustDataList(LoadRows(jar, "chip.txt", (i, row) => new ChipModel(i, row)), 0);
+				itemData_ = LoadRows(jar, "item.txt", (i, row) => new ItemData(i, row));
+				lordData_ = LoadRows(jar, "lord.txt", (i, row) => new LordData(i, row));
+				territoryData_ = (TerritoryData[])AdjustDataList(LoadRows(jar, "territory.txt", (i, row) => new TerritoryData(row)), 2);
+				eventData_ = (EventData[])AdjustDataList(LoadRows(jar, "event.txt", (i, row) => new EventData(row)), 1);
 				EventData.LoadStringTable(JString.New(jar.GetEntry("eventstr.txt")));
-
-				rows = LoadTable(jar, "skill.txt");
-				skillData_ = new SkillData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					skillData_[i] = new SkillData(i, rows[i]);
-				}
-
-				rows = LoadTable(jar, "imperial.txt");
-				imperialData_ = new ImperialData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					imperialData_[i] = new ImperialData(i, rows[i]);
-				}
-
-				rows = LoadTable(jar, "stageobj.txt");
-				StageObjectData[] stageObjs = new StageObjectData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					stageObjs[i] = new StageObjectData(rows[i]);
-				}
-				stageObjectData_ = (StageObjectData[])AdjustDataList(stageObjs, 4);
-
-				rows = LoadTable(jar, "stage.txt");
-				stageData_ = new StageData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					stageData_[i] = new StageData(i, rows[i]);
-				}
-
-				rows = LoadTable(jar, "flight.txt");
-				flightData_ = new FlightData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					flightData_[i] = new FlightData(i, rows[i]);
-				}
-
-				rows = LoadTable(jar, "equipimage.txt");
-				equipImageData_ = new EquipImageData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					equipImageData_[i] = new EquipImageData(i, rows[i]);
-				}
-
-				rows = LoadTable(jar, "motionset.txt");
-				MotionSetData[] motions = new MotionSetData[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					motions[i] = new MotionSetData(rows[i]);
-				}
-				motionSetData_ = (MotionSetData[])AdjustDataList(motions, 3);
-
-				rows = LoadTable(jar, "chara.txt");
-				characters_ = new Character[rows.Length];
-				for (int i = 0; i < rows.Length; i++) {
-					characters_[i] = new Character(i, rows[i]);
-				}
+				skillData_ = LoadRows(jar, "skill.txt", (i, row) => new SkillData(i, row));
+				imperialData_ = LoadRows(jar, "imperial.txt", (i, row) => new ImperialData(i, row));
+				stageObjectData_ = (StageObjectData[])AdjustDataList(LoadRows(jar, "stageobj.txt", (i, row) => new StageObjectData(row)), 4);
+				stageData_ = LoadRows(jar, "stage.txt", (i, row) => new StageData(i, row));
+				flightData_ = LoadRows(jar, "flight.txt", (i, row) => new FlightData(i, row));
+				equipImageData_ = LoadRows(jar, "equipimage.txt", (i, row) => new EquipImageData(i, row));
+				motionSetData_ = (MotionSetData[])AdjustDataList(LoadRows(jar, "motionset.txt", (i, row) => new MotionSetData(row)), 3);
+				characters_ = LoadRows(jar, "chara.txt", (i, row) => new Character(i, row));
 
 				// 文章
 				talks_ = LoadText(jar, "talk.txt");
 				eventMsgs_ = LoadText(jar, "eventmsg.txt");
 				manualTexts_ = LoadText(jar, "manual.txt");
-				rows = LoadText(jar, "news.txt");
+				string[] rows = LoadText(jar, "news.txt");
 				newsTitles_ = new string[rows.Length];
 				newsTexts_ = new string[rows.Length];
 				for (int i = 0; i < rows.Length; i++) {
@@ -286,6 +217,17 @@ namespace main
 		}
 
 		// 文章の表（\n は改行）
+		// 表の各行をデータに（i:行番号）
+		private static T[] LoadRows<T>(JarInflater jar, string name, Func<int, string, T> make)
+		{
+			string[] rows = LoadTable(jar, name);
+			T[] list = new T[rows.Length];
+			for (int i = 0; i < rows.Length; i++) {
+				list[i] = make(i, rows[i]);
+			}
+			return list;
+		}
+
 		private static string[] LoadText(JarInflater jar, string name)
 		{
 			string[] rows = LoadTable(jar, name);
