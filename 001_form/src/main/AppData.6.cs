@@ -334,28 +334,29 @@ namespace main
 		// リソースのjar（レコード1の2番）。名前ごとに img名前.inf / seb名前.inf を持つ
 		private const int REC_RESOURCE = 2;
 
-		private static ResourceManager LoadResource(string name)
+		private static ResourceManager LoadResource(byte[] jar, string name)
 		{
 			ResourceManager res = new ResourceManager("img" + name + ".inf", "seb" + name + ".inf", null, null, null, null, null);
-			res.Load(RecordStore.ReadRecord(1, REC_RESOURCE), 3);
+			res.Load(jar, 3);
 			return res;
 		}
 
 		private void LoadResources()
 		{
-			resCom_ = LoadResource("com");
-			resGame_ = LoadResource("game");
-			resGadget_ = LoadResource("gadget");
-			resBody_ = LoadResource("body");
-			resHead_ = LoadResource("head");
-			resResident_ = LoadResource("resident");
-			resEquipAction_[0] = LoadResource("equip");
-			resChip_[0] = LoadResource("chip");
-			resBattle_ = LoadResource("battle");
-			resFlight_ = LoadResource("flight");
-			resStgObj_ = LoadResource("stage");
-			resWorld_ = LoadResource("world");
-			resSound_ = LoadResource("sound");
+			byte[] jar = RecordStore.ReadRecord(1, REC_RESOURCE);
+			resCom_ = LoadResource(jar, "com");
+			resGame_ = LoadResource(jar, "game");
+			resGadget_ = LoadResource(jar, "gadget");
+			resBody_ = LoadResource(jar, "body");
+			resHead_ = LoadResource(jar, "head");
+			resResident_ = LoadResource(jar, "resident");
+			resEquipAction_[0] = LoadResource(jar, "equip");
+			resChip_[0] = LoadResource(jar, "chip");
+			resBattle_ = LoadResource(jar, "battle");
+			resFlight_ = LoadResource(jar, "flight");
+			resStgObj_ = LoadResource(jar, "stage");
+			resWorld_ = LoadResource(jar, "world");
+			resSound_ = LoadResource(jar, "sound");
 
 			// 体の頭の高さ
 			bodyHeadHeight_ = new int[resBody_.seb.Length];
