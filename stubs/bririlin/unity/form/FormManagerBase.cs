@@ -9,7 +9,6 @@ namespace bririlin.unity.form
 	public class FormManagerBase
 	{
 		private List<FormBase> forms_ = new List<FormBase>();
-		private bool pause_;
 
 		public bool Push(FormBase form)
 		{
@@ -104,7 +103,7 @@ namespace bririlin.unity.form
 			if (forms_.Count == 0) {
 				IApplication.GetCurrentApp().Terminate();
 			}
-			if (pause_ || forms_.Count == 0) {
+			if (forms_.Count == 0) {
 				return;
 			}
 			PreUpdate();
@@ -146,20 +145,14 @@ namespace bririlin.unity.form
 		{
 		}
 
-		// the application is suspended: no updates until Resume
-		public virtual void Pause()
-		{
-			pause_ = true;
-		}
-
 		public virtual void Resume()
 		{
-			pause_ = false;
 		}
 
+		// nothing suspends the host in this build
 		public bool IsPause()
 		{
-			return pause_;
+			return false;
 		}
 
 		// no screen capture in this build
