@@ -14,6 +14,9 @@ public class IoTests
 		}
 		byte[] data = bos.ToByteArray();
 		Assert.Equal(new byte[] { 0x4D, 0x17 }, data);
+		// the pending byte is written once; every bit counts
+		Assert.Equal(data, bos.ToByteArray());
+		Assert.Equal(bits.Length, bos.BitCount());
 
 		BitArrayInputStream bis = new BitArrayInputStream(data);
 		for (int i = 0; i < 6; i++)

@@ -113,6 +113,7 @@ public class SaveTests
 				SELECT, "", "key 0x80000", "key 0x80000", SELECT, "サスケ", "key 0x80000", "key 0x80000", SELECT, "wait 3");
 			Assert.Equal("にんじゃ", apdat.save_.strs[0]);
 			Assert.Equal("サスケ", apdat.characters_[take].name_);
+			Assert.Equal("サス", apdat.characters_[take].omit_);
 			Assert.True(apdat.characters_[take].CheckVillage());
 		} finally {
 			apdat.takeCharas_[take] = false;

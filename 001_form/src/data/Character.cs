@@ -100,6 +100,7 @@ namespace data
 
 		// 開始時の値
 		private string firstName_;
+		private string firstOmit_;
 		private int[] images_;
 		private int firstLevel_;
 		private int[] firstStatus_;
@@ -125,7 +126,7 @@ namespace data
 			int i = 0;
 			String[] columns = StringUtil.Split (src, "\t");
 			name_ = firstName_ = columns [i++];
-			omit_ = columns [i++];
+			omit_ = firstOmit_ = columns [i++];
 			type_ = JInteger.ParseInt (columns [i++]);
 			gender_ = JInteger.ParseInt (columns [i++]);
 			head_ = JInteger.ParseInt (columns [i++]);
@@ -203,7 +204,7 @@ namespace data
 		/** 初期化 */
 		public void NewGame ()
 		{
-			name_ = firstName_;
+			SetName (firstName_);
 			state_ = firstState_;
 			level_ = firstLevel_;
 			status_ = AppData.ArrayCopy (firstStatus_);
@@ -452,8 +453,15 @@ namespace data
 				equip_ [i] = StreamUtil.ReadShort (Is);
 			formation_ = StreamUtil.ReadByte (Is);
 			appearTime_ = StreamUtil.ReadInt (Is);
-			name_ = StreamUtil.ReadString (Is);
+			SetName (StreamUtil.ReadString (Is));
 			UpdateRenderInfo ();
+		}
+
+		/** 名前の変更（略名は名前の先頭2文字） */
+		public void SetName (string name)
+		{
+			name_ = name;
+			omit_ = name == firstName_ ? firstOmit_ : name.Substring (0, Math.Min (2, name.Length));
 		}
 
 		/** 書き込み処理 */

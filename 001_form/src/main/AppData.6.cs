@@ -315,6 +315,8 @@ namespace main
 				}
 			}
 			sysSave_ = new SaveData();
+			// 初回起動の音量（最大）
+			sysSave_.ints[3] = sysSave_.ints[4] = 5;
 		}
 
 		// フォームとリソースの作成（GetInstanceから一度だけ）

@@ -676,7 +676,7 @@ namespace main
 			save_.ints[9] = map_.viewX_ + map_.viewW_ / 2;
 			save_.ints[10] = map_.viewY_ + map_.viewH_ / 2;
 			if (takeChara != -1) {
-				characters_[takeChara].name_ = charaName;
+				characters_[takeChara].SetName(charaName);
 			}
 			for (int i = 0; i < characters_.Length; i++) {
 				if (characters_[i].CheckVillage() || i == takeChara) {
