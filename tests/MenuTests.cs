@@ -158,7 +158,18 @@ public class MenuTests
 		Assert.Equal(money - sword.price_, apdat.save_.lngs[0]);
 	}
 
-	// job 13: main menu → 商人 (SubForm(29)) → buy the first item
+	// the row of an item in a merchant's list (-1: not there)
+	private static int Row(java.util.Vector list, int id)
+	{
+		for (int i = 0; i < list.Size(); i++) {
+			if (((java.lang.JInteger)list.ElementAt(i)).IntValue() == id) {
+				return i;
+			}
+		}
+		return -1;
+	}
+
+	// job 13: main menu → 商人 (SubForm(29)) → buy the first item, a basic good sold without a limit
 	[Fact]
 	public void MerchantSellsForItsPrice()
 	{
@@ -170,7 +181,8 @@ public class MenuTests
 		int left = item.saleNum_;
 		Press(SELECT);
 		Assert.Equal(1, item.stock_);
-		Assert.Equal(left - 1, item.saleNum_);
+		Assert.Equal(left, item.saleNum_);
+		Assert.Equal(0, Row(shop.qary1_[0], item.id_));
 		Assert.Equal(money - item.price_, apdat.save_.lngs[0]);
 	}
 
@@ -189,19 +201,25 @@ public class MenuTests
 		Assert.Equal(10, apdat.save_.lngs[0]);
 	}
 
-	// rule: the last one of a limited item leaves the merchant's lists
+	// rule: the last one of a limited item leaves the merchant's lists; the basic goods stay in every tab
 	[Fact]
 	public void MerchantSoldOutItemLeavesTheList()
 	{
 		AppData apdat = GameDriver.NewGame();
 		Menu(MENU_SHOP);
 		SubForm shop = TopSub(SubForm.TYPE_SHOP);
-		int id = ((java.lang.JInteger)shop.qary1_[0].ElementAt(0)).IntValue();
+		int row = 0;
+		while (apdat.itemData_[((java.lang.JInteger)shop.qary1_[0].ElementAt(row)).IntValue()].infinitySale_) {
+			row++;
+		}
+		int id = ((java.lang.JInteger)shop.qary1_[0].ElementAt(row)).IntValue();
 		ItemData item = apdat.itemData_[id];
+		Press(DOWN, row);
 		Press(SELECT, item.saleNum_);
 		Assert.Equal(0, item.saleNum_);
 		foreach (java.util.Vector list in shop.qary1_) {
-			Assert.Equal(-1, list.IndexOf(new java.lang.JInteger(id)));
+			Assert.Equal(-1, Row(list, id));
+			Assert.NotEqual(0, list.Size());
 		}
 	}
 
