@@ -5,7 +5,8 @@ using main;
 using Xunit;
 
 // Events, scripts and talks (job 21): the opening event from a new game, the script opcodes through
-// AppData.ExecuteScript and the conditions through AppData.CheckTermScript.
+// AppData.ExecuteScript and the conditions through AppData.CheckTermScript; in play, the events of the end
+// of the game (job 24) and the stray dog's weekly event that opens the animal book (job 20).
 public class EventTests
 {
 	// a new game from the title, then the given commands
@@ -36,6 +37,16 @@ public class EventTests
 			Close();
 		}
 		return AppData.GetInstance();
+	}
+
+	// SELECT (every other frame) until another form than the village is on top
+	private static SubForm Next()
+	{
+		SubForm form = Top();
+		for (int i = 0; i < 60 && (Top() == form || Top() == null); i++) {
+			UnityEngine.Host.Step(1, Top() == form && i % 2 == 0 ? 0x100000 : 0);
+		}
+		return Top();
 	}
 
 	private static SubForm Run(string script, int[] argi)
@@ -168,5 +179,53 @@ public class EventTests
 		foreach (string term in unmet) {
 			Assert.False(a.CheckTermScript(EventData.ReadScript(term)), term);
 		}
+	}
+
+	[Fact]
+	public void TheClearPointsAreFollowedByTheEndingTalksAWaitAndTheEndingScene()
+	{
+		AppData a = InGame();
+		a.sysSave_.lngs[0] = 0;
+		a.save_.ints[5] = 15;
+		a.save_.ints[6] = 2;
+		a.save_.ints[7] = 3;
+		a.save_.ints[8] = 86400 - 2 * 240;
+		UnityEngine.Host.Step(2);
+		Assert.Equal(SubForm.TYPE_CLEARPOINT, Top().type_);
+		string village = a.save_.strs[0];
+		Assert.Equal(village + "の里づくりの16年が終わりました。", Next().textAry_[0]);
+		SubForm score = Next();
+		Assert.Equal(village + "の里は" + AppData.CommaSeparate(a.sysSave_.lngs[0]) + "点、これまでで最高の得点です!", score.textAry_[0]);
+		Assert.Equal(SubForm.TYPE_WAIT, Next().type_);
+		SubForm scene = Next();
+		Assert.Equal(SubForm.TYPE_EVENT, scene.type_);
+		UnityEngine.Host.Step(1);
+		Assert.Contains("里の仲間たちは、次の里へ引き継がれます。", string.Join("", bririlin.unity.ui.Graphics.drawnStrings_));
+	}
+
+	[Fact]
+	public void AStrayDogJoinsInTheFourthWeekAndTheAnimalBookOpensOnIt()
+	{
+		AppData a = InGame();
+		a.save_.ints[7] = 2;
+		a.save_.ints[8] = 86400 - 2 * 240;
+		bool told = false;
+		for (int i = 0; i < 300 && !a.characters_[9].CheckVillage(); i++) {
+			told |= Top() != null && Top().type_ == SubForm.TYPE_TALK && Top().textAry_[0] == "野犬が里に住みつきました。";
+			UnityEngine.Host.Step(1, Top() != null && i % 2 == 0 ? 0x100000 : 0);
+		}
+		Assert.True(told);
+		Assert.True(a.characters_[9].CheckVillage());
+		while (Top() != null) {
+			Close();
+		}
+		// ﾒﾆｭｰ → 情報 (the second row from the bottom) → 動物図鑑 (its fifth row)
+		int[] keys = { 0x400000, 0x20000, 0x20000, 0x100000, 0x80000, 0x80000, 0x80000, 0x80000, 0x100000 };
+		foreach (int key in keys) {
+			UnityEngine.Host.Step(1, key);
+			UnityEngine.Host.Step(1);
+		}
+		Assert.Equal(SubForm.TYPE_ANIMAL, Top().type_);
+		Assert.Contains("野犬", bririlin.unity.ui.Graphics.drawnStrings_);
 	}
 }
