@@ -180,6 +180,8 @@ public class MenuTests
 		ItemData item = apdat.itemData_[((java.lang.JInteger)shop.qary1_[0].ElementAt(0)).IntValue()];
 		int left = item.saleNum_;
 		Press(SELECT);
+		// the merchant thanks (event 116)
+		Assert.Equal("お買い上げありがとうございます。", TopSub(SubForm.TYPE_TALK).textAry_[0]);
 		Assert.Equal(1, item.stock_);
 		Assert.Equal(left, item.saleNum_);
 		Assert.Equal(0, Row(shop.qary1_[0], item.id_));
@@ -215,7 +217,13 @@ public class MenuTests
 		int id = ((java.lang.JInteger)shop.qary1_[0].ElementAt(row)).IntValue();
 		ItemData item = apdat.itemData_[id];
 		Press(DOWN, row);
-		Press(SELECT, item.saleNum_);
+		for (int left = item.saleNum_; left > 0; left--) {
+			Press(SELECT);
+			// read the merchant's thanks
+			for (int i = 0; i < 10 && Top() != shop; i++) {
+				Press(SELECT);
+			}
+		}
 		Assert.Equal(0, item.saleNum_);
 		foreach (java.util.Vector list in shop.qary1_) {
 			Assert.Equal(-1, Row(list, id));
