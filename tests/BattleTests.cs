@@ -12,6 +12,7 @@ public class BattleTests
 {
 	private const int SELECT = 0x100000;
 	private const int UP = 0x20000;
+	private const int LEFT = 0x10000;
 	private const int RIGHT = 0x40000;
 	private const int SOFT_LEFT = 0x200000;
 	private const int SOFT_RIGHT = 0x400000;
@@ -215,6 +216,62 @@ public class BattleTests
 		Assert.Equal(GameForm.STATE_WORLD, apdat.frmGame_.state_);
 		Assert.Equal(LordData.STATE_FINDED, apdat.lordData_[1].state_);
 		Assert.Empty(apdat.warBattleForce_);
+	}
+
+	// job 17-19 for a territory: the enemy-held territory's info on the village map (SubForm(20)), 領地に攻め込む,
+	// the party SubForm(30), 出陣する, the battle won: the territory opens
+	[Fact]
+	public void TerritoryBattleFromItsInfoIsWonAndOpensTheTerritory()
+	{
+		AppData apdat = NewVillage();
+		TerritoryData fort = apdat.territoryData_[3];
+		int[] c = apdat.map_.mapchips_[1][6].GetCenter();
+		apdat.frmGame_.SetCursor(c[0], c[1]);
+		Key(SELECT);
+		Assert.Same(fort, ((SubForm)Top()).territoryData_);
+		Key(SELECT);
+		Assert.Equal(30, ((SubForm)Top()).type_);
+		Key(SELECT);
+		Until(() => Top() == apdat.frmAction_ && "ｽｷｯﾌﾟ".Equals(bririlin.unity.ui.Canvas.GetInstance().GetSoftLabelL()), 60);
+		ActionForm action = apdat.frmAction_;
+		Assert.Same(apdat.lordData_[fort.lord_], action.lord_);
+		Key(SELECT);
+		KillAll(action.enemies_);
+		Until(() => action.state_ == ActionForm.STATE_RESULT, 60);
+		Assert.Equal(Fighter.TYPE_PLAYER, action.warWinner_);
+		Until(() => Top() == apdat.frmGame_, 200);
+		Assert.Equal(TerritoryData.STATE_OCCUPY, fort.state_);
+		Assert.Equal(GameForm.STATE_TERRITORY, apdat.frmGame_.state_);
+	}
+
+	// the training ground: its event opens it once a daimyo is conquered; from the world map its battle, won,
+	// raises the training level and its record (GameForm.Init)
+	[Fact]
+	public void TrainingGroundOpensAfterAConquestAndItsWinRaisesTheRecord()
+	{
+		AppData apdat = NewVillage();
+		LordData ground = apdat.lordImperial_;
+		Assert.Equal(LordData.STATE_UNFINDED, ground.state_);
+		apdat.sysSave_.lngs[4] = 1;
+		apdat.lordData_[1].ChangeState(LordData.STATE_COMPLETE);
+		Until(() => ground.state_ == LordData.STATE_FINDED, 200);
+		Key(SOFT_LEFT);
+		Key(SELECT);
+		Key(LEFT);
+		SubForm panel = (SubForm)Top();
+		Assert.Equal(ground.id_, panel.list1_[panel.page_]);
+		Key(SELECT);
+		Assert.Equal(30, ((SubForm)Top()).type_);
+		Key(SELECT);
+		Until(() => Top() == apdat.frmAction_ && "ｽｷｯﾌﾟ".Equals(bririlin.unity.ui.Canvas.GetInstance().GetSoftLabelL()), 60);
+		ActionForm action = apdat.frmAction_;
+		Assert.Same(ground, action.lord_);
+		Key(SELECT);
+		KillAll(action.enemies_);
+		Until(() => Top() == apdat.frmGame_, 200);
+		Assert.Equal(2, apdat.save_.ints[40]);
+		Assert.Equal(2, apdat.sysSave_.lngs[4]);
+		Assert.Equal(apdat.save_.strs[0], apdat.sysSave_.strs[2]);
 	}
 
 	[Fact]
