@@ -92,10 +92,10 @@ public class BattleTests
 		Assert.Equal(yamada.GetMarchTime(), apdat.warMarchTimeMax_);
 		Assert.NotEmpty(apdat.warBattleForce_);
 		Assert.Equal(3, apdat.characters_[apdat.warBattleForce_[0]].state_);
-		apdat.frmGame_.ProgressTime(apdat.warMarchTimeMax_ - 1, 1);
-		Host.Step(2);
-		Assert.Same(apdat.frmGame_, Top());
-		apdat.frmGame_.ProgressTime(1, 1);
+		apdat.frmGame_.ProgressTime(apdat.warMarchTimeMax_, 1);
+		Host.Step(1);
+		// the arrival talk (event 119), then the battle
+		Assert.Equal("敵陣に着きました。いざ、勝負!", ((SubForm)Top()).textAry_[0]);
 		Until(() => Top() == apdat.frmAction_, 40);
 		Assert.Same(yamada, apdat.frmAction_.lord_);
 		Assert.NotEmpty(apdat.frmAction_.villagers_);

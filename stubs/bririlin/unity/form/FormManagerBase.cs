@@ -9,6 +9,8 @@ namespace bririlin.unity.form
 	public class FormManagerBase
 	{
 		private List<FormBase> forms_ = new List<FormBase>();
+		private List<FormBase> popped_ = new List<FormBase>();
+		private bool updating_;
 
 		public bool Push(FormBase form)
 		{
@@ -34,11 +36,33 @@ namespace bririlin.unity.form
 			}
 			bool top = index == forms_.Count - 1;
 			forms_.RemoveAt(index);
+			// popped by a form's update, it ends at the start of the next frame: this frame still draws the
+			// forms under it as they were
+			if (updating_) {
+				popped_.Add(form);
+				return true;
+			}
 			form.Finish();
 			if (top && forms_.Count > 0) {
 				GetTopForm().Resume();
 			}
 			return true;
+		}
+
+		// the forms popped in the last frame end, then the form on top resumes
+		private void FinishPopped()
+		{
+			if (popped_.Count == 0) {
+				return;
+			}
+			while (popped_.Count > 0) {
+				FormBase form = popped_[0];
+				popped_.RemoveAt(0);
+				form.Finish();
+			}
+			if (forms_.Count > 0) {
+				GetTopForm().Resume();
+			}
 		}
 
 		public bool RemoveAllForms()
@@ -99,6 +123,7 @@ namespace bririlin.unity.form
 		// one frame: the top form's update
 		public void Execute()
 		{
+			FinishPopped();
 			// the application ends with its last form
 			if (forms_.Count == 0) {
 				IApplication.GetCurrentApp().Terminate();
@@ -107,7 +132,12 @@ namespace bririlin.unity.form
 				return;
 			}
 			PreUpdate();
-			GetTopForm().Update();
+			updating_ = true;
+			try {
+				GetTopForm().Update();
+			} finally {
+				updating_ = false;
+			}
 			Updated();
 		}
 
