@@ -11,6 +11,7 @@ namespace bririlin.unity.form
 		private List<FormBase> forms_ = new List<FormBase>();
 		private List<FormBase> popped_ = new List<FormBase>();
 		private bool updating_;
+		private bool resume_;
 
 		public bool Push(FormBase form)
 		{
@@ -34,35 +35,29 @@ namespace bririlin.unity.form
 			if (index < 0) {
 				return false;
 			}
-			bool top = index == forms_.Count - 1;
+			resume_ |= index == forms_.Count - 1;
 			forms_.RemoveAt(index);
+			popped_.Add(form);
 			// popped by a form's update, it ends at the start of the next frame: this frame still draws the
 			// forms under it as they were
-			if (updating_) {
-				popped_.Add(form);
-				return true;
-			}
-			form.Finish();
-			if (top && forms_.Count > 0) {
-				GetTopForm().Resume();
+			if (!updating_) {
+				FinishPopped();
 			}
 			return true;
 		}
 
-		// the forms popped in the last frame end, then the form on top resumes
+		// the popped forms end, then, if the top one was among them, the form now on top resumes
 		private void FinishPopped()
 		{
-			if (popped_.Count == 0) {
-				return;
-			}
 			while (popped_.Count > 0) {
 				FormBase form = popped_[0];
 				popped_.RemoveAt(0);
 				form.Finish();
 			}
-			if (forms_.Count > 0) {
+			if (resume_ && forms_.Count > 0) {
 				GetTopForm().Resume();
 			}
+			resume_ = false;
 		}
 
 		public bool RemoveAllForms()
