@@ -186,10 +186,7 @@ public class EventTests
 	{
 		AppData a = InGame();
 		a.sysSave_.lngs[0] = 0;
-		a.save_.ints[5] = 15;
-		a.save_.ints[6] = 2;
-		a.save_.ints[7] = 3;
-		a.save_.ints[8] = 86400 - 2 * 240;
+		GameDriver.LastTick(a);
 		UnityEngine.Host.Step(2);
 		Assert.Equal(SubForm.TYPE_CLEARPOINT, Top().type_);
 		string village = a.save_.strs[0];

@@ -41,6 +41,15 @@ public static class GameDriver
 		return main.AppData.GetInstance();
 	}
 
+	// the date at the last tick of the 16th year (save_.ints 5-8: year, month, week, seconds)
+	public static void LastTick(main.AppData apdat)
+	{
+		apdat.save_.ints[5] = 15;
+		apdat.save_.ints[6] = 2;
+		apdat.save_.ints[7] = 3;
+		apdat.save_.ints[8] = 86400 - 2 * 240;
+	}
+
 	public static void DeleteSaves()
 	{
 		if (Directory.Exists(SaveDir)) {

@@ -185,22 +185,13 @@ public class InfoTests
 		Assert.Equal(bgm * (255 / 5), BgmVolume());
 	}
 
-	// the date at the last tick of the 16th year (save_.ints 5-8: year, month, week, seconds)
-	private static void LastTick(AppData apdat)
-	{
-		apdat.save_.ints[5] = 15;
-		apdat.save_.ints[6] = 2;
-		apdat.save_.ints[7] = 3;
-		apdat.save_.ints[8] = 86400 - 2 * 240;
-	}
-
 	[Fact]
 	public void TheEndOfTheGameCountsClearPointsKeepsTheBestScoreAndCarriesVillagersOver()
 	{
 		AppData apdat = NewGame();
 		apdat.sysSave_.lngs[0] = 0;
 		apdat.takeCharas_ = new bool[apdat.takeCharas_.Length];
-		LastTick(apdat);
+		GameDriver.LastTick(apdat);
 		Host.Step(2);
 		SubForm points = TopSub(SubForm.TYPE_CLEARPOINT);
 		Assert.Equal(1, apdat.save_.ints[14]);
@@ -323,7 +314,7 @@ public class InfoTests
 		AppData apdat = NewGame();
 		apdat.sysSave_.lngs[0] = long.MaxValue;
 		apdat.sysSave_.strs[0] = "best";
-		LastTick(apdat);
+		GameDriver.LastTick(apdat);
 		Host.Step(2);
 		SubForm points = TopSub(SubForm.TYPE_CLEARPOINT);
 		for (int i = 0; i < 20 && Top() == points; i++) {
