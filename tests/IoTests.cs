@@ -31,6 +31,19 @@ public class IoTests
 		// the partial last byte is padded with zero bits, then the stream ends
 		Assert.Equal(3, bis.Skip(10));
 		Assert.Equal(-1, bis.Read());
+
+		// a reset drops the pending bits and the count
+		bos.Reset();
+		bos.Write(1);
+		bos.Write(1);
+		bos.Write(1);
+		bos.Reset();
+		for (int i = 0; i < 8; i++)
+		{
+			bos.Write(0);
+		}
+		Assert.Equal(new byte[] { 0x00 }, bos.ToByteArray());
+		Assert.Equal(8, bos.BitCount());
 	}
 
 	[Fact]

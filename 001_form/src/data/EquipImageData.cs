@@ -35,7 +35,7 @@ namespace data {
 			string[] row = bririlin.unity.util.StringUtil.Split(src, "\t");
 			int i = 0;
 			// ブキ名
-			i++;
+			tag_ = row[i++];
 			// 画像リソース
 			resource_ = JInteger.ParseInt(row[i++]);
 			// 画像番号
