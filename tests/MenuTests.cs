@@ -158,17 +158,6 @@ public class MenuTests
 		Assert.Equal(money - sword.price_, apdat.save_.lngs[0]);
 	}
 
-	// the row of an item in a merchant's list (-1: not there)
-	private static int Row(java.util.Vector list, int id)
-	{
-		for (int i = 0; i < list.Size(); i++) {
-			if (((java.lang.JInteger)list.ElementAt(i)).IntValue() == id) {
-				return i;
-			}
-		}
-		return -1;
-	}
-
 	// job 13: main menu → 商人 (SubForm(29)) → buy the first item, a basic good sold without a limit
 	[Fact]
 	public void MerchantSellsForItsPrice()
@@ -184,7 +173,7 @@ public class MenuTests
 		Assert.Equal("お買い上げありがとうございます。", TopSub(SubForm.TYPE_TALK).textAry_[0]);
 		Assert.Equal(1, item.stock_);
 		Assert.Equal(left, item.saleNum_);
-		Assert.Equal(0, Row(shop.qary1_[0], item.id_));
+		Assert.Equal(0, AppData.Search(apdat.IntegerVectorToIntAry(shop.qary1_[0]), item.id_));
 		Assert.Equal(money - item.price_, apdat.save_.lngs[0]);
 	}
 
@@ -226,7 +215,7 @@ public class MenuTests
 		}
 		Assert.Equal(0, item.saleNum_);
 		foreach (java.util.Vector list in shop.qary1_) {
-			Assert.Equal(-1, Row(list, id));
+			Assert.Equal(-1, AppData.Search(apdat.IntegerVectorToIntAry(list), id));
 			Assert.NotEqual(0, list.Size());
 		}
 	}
