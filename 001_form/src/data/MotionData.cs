@@ -78,7 +78,7 @@ namespace data
 
 			// 攻撃タイミング検出
 			attackFrame_ = new int[3];
-			for (int i = 0; i < attackFrame_.Length; i++) {
+			for (int i = 0; seb_ != -1 && i < attackFrame_.Length; i++) {
 				Seb seb = apdat_.resBody_.seb [seb_];
 				for (int j = 0; j < motionFrames_[i].Length; j++) {
 					int[] sprite = seb.GetSprite (motionFrames_ [i] [j], 0);
