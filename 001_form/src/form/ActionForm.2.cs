@@ -175,7 +175,7 @@ namespace form
                     lastGameWidth_ = view_.GetGameWidth();
                     for(int i = effects_.Size() - 1; i >= 0; i--)
                     {
-                        int[] e = (int[])effects_.ElementAt(i);
+                        int[] e = (int[])((Object[])effects_.ElementAt(i))[0];
                         if(e[0] == 6)
                         {
                             effects_.RemoveElementAt(i);
