@@ -479,7 +479,9 @@ public partial class ActionForm : MyFormBase {
 									break;
 								}
 							}
-							apdat_.ExecEvent(173, useFighter.GetCharacter().name_ + "\t" + foundSkill.name_, null);
+							if (useFighter != null) {
+								apdat_.ExecEvent(173, useFighter.GetCharacter().name_ + "\t" + foundSkill.name_, null);
+							}
 						}
 					}
 				}
