@@ -577,6 +577,7 @@ namespace form
                         for (int i = 0; i < apdat_.itemData_.Length; i++)
                         {
                             ItemData item = apdat_.itemData_[i];
+                            if (item == null) continue;
                             if (item.state_ == 0)
                             {
                                 item.ChangeState(3);
@@ -590,6 +591,7 @@ namespace form
                         for (int i = 0; i < apdat_.lordData_.Length; i++)
                         {
                             LordData lord = apdat_.lordData_[i];
+                            if (lord == null) continue;
                             if (lord.type_ == 1 && lord.state_ != 2)
                             {
                                 lord.ChangeState(2);
@@ -790,7 +792,7 @@ namespace form
                         }
                     }
                     // ﾌｷﾀﾞｼ確認
-                    if(select_ == _index++){
+                    if(!bririlin.common.cfg.Config.PTW && select_ == _index++){
                         if(canvas_.CheckKeyRepeat(65536)){
                             fukidashi_ = (fukidashi_ - 1 + 15) % 15;
                         }
@@ -1259,7 +1261,7 @@ namespace form
             actionStructIndex_[2] = AppData.ClampMin(AppData.Search(actionStructList_[2], c.equipImages_[1]), 0);	//img
             for (int i = 2; i < c.equipImages_.Length; i++)
             {
-                actionStructIndex_[i + 1] = AppData.Search(actionStructList_[i + 2], c.equipImages_[i]);
+                actionStructIndex_[i + 1] = AppData.ClampMin(AppData.Search(actionStructList_[i + 1], c.equipImages_[i]), 0);
             }
             ChangeActionEquip();
             UpdateActionMotion();
