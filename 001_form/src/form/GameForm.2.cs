@@ -389,7 +389,7 @@ public partial class GameForm : MyFormBase {
 						int tileX = iso[0];
 						int tileY = iso[1];
 						int depth = iso[1] * DLGID_TESTLIMIT;
-						if (!Math.CheckHitRect(worldCamX_ - AppData.WORLDVIEW_X, worldCamY_ - AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W - worldCamX_, AppData.WORLDVIEW_H + worldCamY_, tileX, tileY - 20, 20, 30)) {
+						if (!Math.CheckHitRect(worldCamX_ - AppData.WORLDVIEW_X, worldCamY_ - AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W, AppData.WORLDVIEW_H, tileX, tileY - 20, 20, 30)) {
 							continue;
 						}
 						int stack = 0;
