@@ -276,6 +276,7 @@ namespace form
 								}
 								else
 								{
+									apdat_.SubMoney(destructPrice, 2);
 									apdat_.PlaySe(6);
 									BuildBefore();
 									Vector buildRoadList = GetBuildRoadList();
@@ -478,9 +479,9 @@ namespace form
 													apdat_.map_.destructDust_ = false;
 													apdat_.map_.Destruct(cC, true);
 													apdat_.map_.destructDust_ = true;
-													for (int replaceCellY = 0; replaceCellY < buildModel.sizeHeight_; replaceCellY++)
+													for (int replaceCellY = 0; replaceCellY < buildModel.GetHeightNum(buildFrame_); replaceCellY++)
 													{
-														for (int replaceCellX = 0; replaceCellX < buildModel.sizeHeight_; replaceCellX++)
+														for (int replaceCellX = 0; replaceCellX < buildModel.GetWidthNum(buildFrame_); replaceCellX++)
 														{
 															int mcX = cC.xi_ - replaceCellX;
 															int mcY = cC.yi_ - replaceCellY;
@@ -549,9 +550,9 @@ namespace form
 												apdat_.PlaySe(5);
 												apdat_.SubMoney(20, 2);
 												BuildBefore();
-												for (int replaceCellY = 0; replaceCellY < buildModel.sizeHeight_; replaceCellY++)
+												for (int replaceCellY = 0; replaceCellY < buildModel.GetHeightNum(buildFrame_); replaceCellY++)
 												{
-													for (int replaceCellX = 0; replaceCellX < buildModel.sizeHeight_; replaceCellX++)
+													for (int replaceCellX = 0; replaceCellX < buildModel.GetWidthNum(buildFrame_); replaceCellX++)
 													{
 														int mcX = cC.xi_ - replaceCellX;
 														int mcY = cC.yi_ - replaceCellY;
