@@ -568,6 +568,7 @@ namespace form {
 			bool alwaysFront = cm.Check(2);
 			Seb s = cm.GetSeb();
 			int[] r = apdat_.GetBRectSeb(s, x, y, frame);
+			zlistBits = this.GetZListBitsFront(frontClips, r);
 			for(int i = 0; i < cm.depthLayers_[frame].Length; i++){
 				int depth_ = cm.depthLayers_[frame][i][1];
 				int alpha_ = alpha;
