@@ -362,8 +362,8 @@ namespace form
                         ItemData data6 = apdat_.itemData_[num7];
                         data6.buyNum_++;
                         data6.stock_++;
-                        data6.RaisePrice();
                         apdat_.SubMoney(data6.price_, 3);
+                        data6.RaisePrice();
                         chara_.SetEquip(page_, data6.id_);
                         return base.Pop();
                     }
@@ -438,7 +438,7 @@ namespace form
                         }
                         else
                         {
-                            if (apdat_.itemData_[num9].stock_ > 0)
+                            if (num9 == -1 || apdat_.itemData_[num9].stock_ > 0)
                             {
                                 this.chara_.SetEquip(this.page_, num9);
                                 return base.Pop();
