@@ -632,7 +632,7 @@ namespace form {
 			form.nextIndex_ = -1;
 			form.textAry_ = StringUtil.Split(text, "\t");
 			form.textIdx_ = 0;
-			form.textLay_ = CreateTextLayout (172, 60, 3000, Graphics.GetColorOfRGB (7,7,7), 4, text);
+			form.textLay_ = CreateTextLayout (172, 60, 3000, Graphics.GetColorOfRGB (7,7,7), 4, form.textAry_ [form.textIdx_]);
 			return form;
 		}
 
