@@ -247,36 +247,38 @@ public class Building {
 			}
 			productItem_ = -1;
 			productTime_ = 0;
-			if (model.type_ == 8) {
-				if (param_ == null || frame != frame_) {
-					param_ = new int[WOODPARAM_END];
-					param_[WOODPARAM_LOGGING] = 0;
-					param_[WOODPARAM_STOCK]   = 0;
+			if (model != null) {
+				if (model.type_ == 8) {
+					if (param_ == null || frame != frame_) {
+						param_ = new int[WOODPARAM_END];
+						param_[WOODPARAM_LOGGING] = 0;
+						param_[WOODPARAM_STOCK]   = 0;
+					}
 				}
-			}
-			if (model.type_ == 9) {
-				if (param_ == null || frame != frame_) {
-					param_ = new int[MINEPARAM_END];
-					param_[MINEPARAM_MINING] = 0;
-					param_[MINEPARAM_STOCK]   = 0;
+				if (model.type_ == 9) {
+					if (param_ == null || frame != frame_) {
+						param_ = new int[MINEPARAM_END];
+						param_[MINEPARAM_MINING] = 0;
+						param_[MINEPARAM_STOCK]   = 0;
+					}
 				}
-			}
-			if (model.id_ == 127 && param_ == null) {
-				param_ = new int[1];
-			}
-			if (model.id_ == 128 && param_ == null) {
-				param_ = new int[4];
-			}
-			if (model.type_ == 3 && param_ == null) {
-				param_ = new int[1];
-			}
-			if (model.Check(32768) && param_ == null) {
-				param_ = new int[1];
-			}
+				if (model.id_ == 127 && param_ == null) {
+					param_ = new int[1];
+				}
+				if (model.id_ == 128 && param_ == null) {
+					param_ = new int[4];
+				}
+				if (model.type_ == 3 && param_ == null) {
+					param_ = new int[1];
+				}
+				if (model.Check(32768) && param_ == null) {
+					param_ = new int[1];
+				}
 			
-			// 来店客数を計算する必要のあるチップなら、visitors_を定義
-			if (model.Check(1048576)) {
-				visitors_ = new int[12];
+				// 来店客数を計算する必要のあるチップなら、visitors_を定義
+				if (model.Check(1048576)) {
+					visitors_ = new int[12];
+				}
 			}
 		}
 
@@ -285,8 +287,9 @@ public class Building {
 		fukidashiNo_ = -1;
 		drawFukidashiNo_ = -1;
 
-		model_.buildCount_++;
-		if (Check(1048576)) {
+		if (model_ != null)
+			model_.buildCount_++;
+		if (model_ != null && Check(1048576)) {
 			if (Language.Japanese())
 				name_ = "その" + model.buildCount_;
 			else
