@@ -1913,7 +1913,7 @@ namespace game {
 				for(int i = 0;i < AppData.DIRECT1.Length;i++) {
 					int nextX = pos[0] + AppData.DIRECT1[i][0];
 					int nextY = pos[1] + AppData.DIRECT1[i][1];
-					if(!(apdat_.map_.CheckDataRange(nextY, nextX)) || check[nextY][nextX]) {
+					if(!(apdat_.map_.CheckDataRange(nextX, nextY)) || check[nextY][nextX]) {
 						continue;
 					}
 					cue.AddElement(new int[2] { nextX, nextY, });
@@ -2480,7 +2480,7 @@ namespace game {
 				return false;
 			}
 			MapChip onChip = this.GetMapChip();
-			int onFacilityId = onChip.GetModelId();
+			int onFacilityId = (onChip != null) ? onChip.GetModelId() : -1;
 			if((onChip != null) && !onChip.IsConstructing()) {
 				if(!onChip.Check(131072) && (onFacilityId != 111) && (onFacilityId != 112)) {
 					float bx = onChip.drawX_;
@@ -3887,6 +3887,9 @@ namespace game {
 			for(int i = 0;i < pickNum;i++) {
 				if(pickItem_[i][0] == item) {
 					pickItem_[i][1] += num;
+					if(fromStock != null) {
+						fromStock.SubStock(item, num);
+					}
 					return;
 				}
 			}
