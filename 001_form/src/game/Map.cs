@@ -237,13 +237,13 @@ namespace game {
 					highway_[i][1] = gate1.mapchip_.yi_;
 					highway_[i][2] = gate2.mapchip_.xi_-gate1.mapchip_.xi_+1;
 					highway_[i][3] = gate2.mapchip_.yi_-gate1.mapchip_.yi_+1;
-					if (highway_[i][2] < 0) {
+					if (highway_[i][2] <= 0) {
 						highway_[i][0] = gate2.mapchip_.xi_;
-						highway_[i][2] = -highway_[i][2];
+						highway_[i][2] = 2 - highway_[i][2];
 					}
-					if (highway_[i][3] < 0) {
+					if (highway_[i][3] <= 0) {
 						highway_[i][1] = gate2.mapchip_.yi_;
-						highway_[i][3] = -highway_[i][3];
+						highway_[i][3] = 2 - highway_[i][3];
 					}
 				}
 			}finally {
@@ -1548,7 +1548,7 @@ namespace game {
 		public void CreateBspList()
 		{
 			int w = worldView_[2] - worldView_[0];
-			int h = worldView_[2] - worldView_[0];
+			int h = worldView_[3] - worldView_[1];
 			int colNum	= (w + BSP_WIDTH  - 1) / BSP_WIDTH;
 			int rowNum	= (h + BSP_HEIGHT - 1) / BSP_HEIGHT;
 			bspList_ = new java.util.Vector[rowNum][];
@@ -1890,6 +1890,7 @@ namespace game {
 		public void UpdateFindTerritory() {
 			for(int i=0; i<apdat_.territoryData_.Length; i++) {
 				data.TerritoryData td = apdat_.territoryData_[i];
+				if (td == null) continue;
 				if (td.state_ != data.TerritoryData.STATE_VIRGIN) continue;
 				if ( td.lord_ == 0 && !apdat_.Check(main.AppData.SAVE_FLAGS_TERRITORY_ENABLE_SEARCH) ) continue;
 				bool enter = false;
