@@ -21,7 +21,7 @@ namespace main
 				}
 				else
 				{
-	                g.DrawImage(img, x + c[6], y + c[7], c[2] + ucnt * c[4], c[3], c[4], c[5]);
+	                g.DrawImage(img, x + c[6], y + c[7], c[2], c[3], c[4], c[5]);
 				}
 			}
 		}
@@ -455,7 +455,7 @@ namespace main
 
 		public long IntsToLong(int hi, int lo)
 		{
-			return hi | lo;
+			return ((long)hi << 32) | (lo & 0xFFFFFFFFL);
 		}
 
 		public static long Sum(long[] list)
