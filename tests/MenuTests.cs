@@ -150,12 +150,15 @@ public class MenuTests
 		SubForm equip = TopSub(SubForm.TYPE_EQUIP);
 		ItemData sword = apdat.itemData_[equip.qlist1_[0][0]];
 		Assert.Equal(0, sword.stock_);
+		sword.purchaseRaise_ = 100; // the price rises after each purchase: the one asked is paid
+		int price = sword.price_;
 		Press(SELECT);
 		Press(SELECT);
 		TopSub(SubForm.TYPE_CHARALIST);
 		Assert.Equal(sword.id_, equip.chara_.equip_[0]);
 		Assert.Equal(0, sword.stock_);
-		Assert.Equal(money - sword.price_, apdat.save_.lngs[0]);
+		Assert.True(sword.price_ > price);
+		Assert.Equal(money - price, apdat.save_.lngs[0]);
 	}
 
 	// job 13: main menu → 商人 (SubForm(29)) → buy the first item, a basic good sold without a limit

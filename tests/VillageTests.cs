@@ -129,6 +129,12 @@ public class VillageTests
 		Assert.True(a.save_.lngs[0] > money);
 		Assert.True(shop.thisMonthProfit_ > 0);
 		Assert.True(Time(a) > time);
+		// what is taken from a stock leaves it, also when the same item is carried already
+		Human h = (Human)a.humans_[0].elementData[0];
+		int stock = shop.stock_[shop.saleItem_];
+		h.Pick(shop.saleItem_, 1, shop);
+		h.Pick(shop.saleItem_, 1, shop);
+		Assert.Equal(stock - 2, shop.stock_[shop.saleItem_]);
 	}
 
 	// job 6: SELECT on a facility and on a field not yet ours; a tap on a villager and on a traveller
@@ -209,7 +215,16 @@ public class VillageTests
 		Key(SELECT);
 		Assert.Equal(102, a.map_.mapchips_[7][7].GetModelId());
 		Assert.NotEqual(102, a.map_.mapchips_[5][3].GetModelId());
-		Assert.Equal(money - 20, a.save_.lngs[0]);
+		Assert.Equal(money -= 20, a.save_.lngs[0]);
+		a.chipModels_[2].removal_ = 5; // a road that costs to remove
+		Key(MENU);
+		BuildList(RIGHT);
+		Cursor(a, 6, 6);
+		Key(SELECT);
+		Cursor(a, 8, 6);
+		Key(SELECT);
+		Assert.NotEqual(2, a.map_.mapchips_[6][7].GetModelId());
+		Assert.Equal(money - 3 * 5, a.save_.lngs[0]);
 	}
 
 	// SELECT where GetBuildPossible refuses: an explaining dialog, no money taken, still building
