@@ -103,7 +103,7 @@ namespace form
 						trackingFocus_ = false;
 					}
 				}
-				if (canvas_.CheckKeyPulse(unchecked((int)(0x100000))))
+				if (canvas_.CheckKeyPulse(0x100000))
 				{
 					if (focus_ != null)
 					{
@@ -167,10 +167,10 @@ namespace form
 					{
 						buildEffectWait_ = 0;
 					}
-					if (canvas_.CheckKeyPulse(unchecked((int)(0x100000))) && cC != null)
+					if (canvas_.CheckKeyPulse(0x100000) && cC != null)
 					{
 						ChipModel cM = apdat_.chipModels_[buildNo_];
-						if (buildPermissions_[(int)(cC.yi_)][(int)(cC.xi_)])
+						if (buildPermissions_[cC.yi_][cC.xi_])
 						{
 							if (cM.price_ > apdat_.save_.lngs[0])
 							{
@@ -204,18 +204,18 @@ namespace form
 									}
 								}
 							}
-							if (cM.Check(unchecked((int)(128))))
+							if (cM.Check(128))
 							{
 								apdat_.chipModels_[buildNo_].haveNum_ = AppData.ClampMin(apdat_.chipModels_[buildNo_].haveNum_ - 1, 0);
 							}
-							MapChip build = apdat_.map_.Build(buildNo_, (int)(cC.xi_), (int)(cC.yi_), false, buildFrame_);
+							MapChip build = apdat_.map_.Build(buildNo_, cC.xi_, cC.yi_, false, buildFrame_);
 							if (firstHuman != null)
 							{
 								Building fB = build.GetBuilding();
 								fB.human_ = firstHuman;
 								firstHuman.house_ = fB;
 							}
-							if (apdat_.chipModels_[buildNo_].Check(unchecked((int)(128))) && apdat_.chipModels_[buildNo_].haveNum_ <= 0)
+							if (apdat_.chipModels_[buildNo_].Check(128) && apdat_.chipModels_[buildNo_].haveNum_ <= 0)
 							{
 								apdat_.RemovePopupMessages(100);
 								ChangeState(0);
@@ -236,7 +236,7 @@ namespace form
 						}
 						else
 						{
-							return Push(SubForm.MakeDialog(GetBuildImpossibleExplain(buildPerInfo_[(int)(cC.yi_)][(int)(cC.xi_)])));
+							return Push(SubForm.MakeDialog(GetBuildImpossibleExplain(buildPerInfo_[cC.yi_][cC.xi_])));
 						}
 					}
 					else
@@ -264,7 +264,7 @@ namespace form
 						int lPX = stateCallback[0];
 						int lPY = stateCallback[1];
 						MoveCursor();
-						if (canvas_.CheckKeyPulse(unchecked((int)(0x100000))))
+						if (canvas_.CheckKeyPulse(0x100000))
 						{
 							bool moneyShortage = false;
 							if (buildRoadStartX_ != -1)
@@ -300,9 +300,9 @@ namespace form
 							else
 							{
 								MapChip sC = GetCursorChip();
-								if (sC != null && buildPermissions_[(int)(sC.yi_)][(int)(sC.xi_)])
+								if (sC != null && buildPermissions_[sC.yi_][sC.xi_])
 								{
-									if (sC.Check(unchecked((int)(512))))
+									if (sC.Check(512))
 									{
 										destructRoadModel_ = sC.GetModelId();
 										buildRoadStartX_ = sC.xi_;
@@ -319,7 +319,7 @@ namespace form
 										if (!moneyShortage)
 										{
 											apdat_.SubMoney(destructModel.removal_, 2);
-											if (sC.Check(unchecked((int)(128))))
+											if (sC.Check(128))
 											{
 												int bm = sC.GetModelId();
 												apdat_.chipModels_[bm].haveNum_++;
@@ -356,7 +356,7 @@ namespace form
 							int y = cell[1];
 							MoveCursor();
 							MapChip cC = GetCursorChip();
-							if (canvas_.CheckKeyPulse(unchecked((int)(0x100000))))
+							if (canvas_.CheckKeyPulse(0x100000))
 							{
 								if (cC != null && apdat_.map_.CheckLot(cC))
 								{
@@ -386,7 +386,7 @@ namespace form
 											int[] position = (int[])buildRoadList.ElementAt(i);
 											MapChip mc = apdat_.map_.mapchips_[position[1]][position[0]];
 											ChipModel m = mc.GetModel();
-											if (IsBuildPossible(apdat_.chipModels_[buildNo_].id_, (int)(mc.xi_), (int)(mc.yi_)))
+											if (IsBuildPossible(apdat_.chipModels_[buildNo_].id_, mc.xi_, mc.yi_))
 											{
 												if (mc.GetModelId() != -1 && mc.GetModelType() != 0)
 												{
@@ -439,12 +439,12 @@ namespace form
 									AutoRotateBuilde();
 								}
 								MapChip cC = GetCursorChip();
-								if (canvas_.CheckKeyPulse(unchecked((int)(0x100000))) && cC != null)
+								if (canvas_.CheckKeyPulse(0x100000) && cC != null)
 								{
 									bool moneyShortage = false;
 									if (buildNo_ != -1)
 									{
-										if (buildPermissions_[(int)(cC.yi_)][(int)(cC.xi_)])
+										if (buildPermissions_[cC.yi_][cC.xi_])
 										{
 											ChipModel buildModel = apdat_.chipModels_[buildNo_];
 											MapChip neckMapChip = apdat_.map_.mapchips_[replaceFromY_][replaceFromX_];
@@ -495,7 +495,7 @@ namespace form
 															}
 														}
 													}
-													neckMapChip = apdat_.map_.Build(buildModel.id_, (int)(cC.xi_), (int)(cC.yi_), true, buildFrame_);
+													neckMapChip = apdat_.map_.Build(buildModel.id_, cC.xi_, cC.yi_, true, buildFrame_);
 													neckBuilding = neckMapChip.GetBuilding();
 													ChipModel m = neckMapChip.GetModel();
 													m.buildCount_--;
@@ -566,7 +566,7 @@ namespace form
 														}
 													}
 												}
-												neckMapChip = apdat_.map_.Build(buildModel.id_, (int)(cC.xi_), (int)(cC.yi_), false, buildFrame_);
+												neckMapChip = apdat_.map_.Build(buildModel.id_, cC.xi_, cC.yi_, false, buildFrame_);
 												neckBuilding = neckMapChip.GetBuilding();
 												ChipModel m_13 = neckMapChip.GetModel();
 												m_13.buildCount_--;
@@ -597,7 +597,7 @@ namespace form
 									}
 									else
 									{
-										if (buildPermissions_[(int)(cC.yi_)][(int)(cC.xi_)])
+										if (buildPermissions_[cC.yi_][cC.xi_])
 										{
 											if (20L > apdat_.save_.lngs[0])
 											{
@@ -678,7 +678,7 @@ namespace form
 											}
 										}
 									}
-									if (canvas_.CheckKeyPulse(unchecked((int)(0x100000))) && worldFocusId_ != -1)
+									if (canvas_.CheckKeyPulse(0x100000) && worldFocusId_ != -1)
 									{
 										LordData ld = apdat_.lordData_[worldFocusId_];
 										if (ld.state_ != 2 || ld == apdat_.lordGeneral_)
@@ -718,7 +718,7 @@ namespace form
 								{
 									if (state_ == 8)
 									{
-										if (worldOpenMode_ == 3 && canvas_.CheckKeyPulse(unchecked((int)(0x100000))) && frame_ < 20)
+										if (worldOpenMode_ == 3 && canvas_.CheckKeyPulse(0x100000) && frame_ < 20)
 										{
 											frame_ = 20;
 											if (worldOpenCasket_[worldOpenCasketIndex_][0] == -1)
@@ -740,7 +740,7 @@ namespace form
 									{
 										if (state_ == GameForm.STATE_CASKET)
 										{
-											if (casketMode_ == 1 && canvas_.CheckKeyPulse(unchecked((int)(0x100000))) && frame_ < 20)
+											if (casketMode_ == 1 && canvas_.CheckKeyPulse(0x100000) && frame_ < 20)
 											{
 												frame_ = 20;
 												ChipModel cM = casket_.GetModel();
@@ -880,12 +880,12 @@ namespace form
 			}
 			if (apdat_.save_.lngs[0] >= 0)
 			{
-				g.SetColor(Graphics.GetColorOfRGB(unchecked((int)(0xff)), unchecked((int)(0xff)), 0)
+				g.SetColor(Graphics.GetColorOfRGB(0xff, 0xff, 0)
 					);
 			}
 			else
 			{
-				g.SetColor(Graphics.GetColorOfRGB(unchecked((int)(0xff)), unchecked((int)(0)), 0));
+				g.SetColor(Graphics.GetColorOfRGB(0xff, 0, 0));
 			}
 			g.DrawStringBold(YEN(apdat_.save_.lngs[0]), view_.GetGameWidth() - 9, 6, Graphics.GetColorOfRGB
 				(34, 16, 9), 4);
