@@ -4,7 +4,7 @@ using main;
 namespace form {
     public partial class SubForm : MyFormBase {
 
-        /// <summary>AppData（SubForm.6.cs で使う名前）</summary>
+        /// <summary>AppData（SubForm.DrawFacilities.cs で使う名前）</summary>
         private AppData App {
             get { return apdat_; }
         }
