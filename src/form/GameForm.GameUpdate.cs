@@ -65,7 +65,7 @@ namespace form
 				int cy;
 				if(catchHuman_ != null){
 					cx = (int)catchHuman_.x_;
-					cy = (int)catchHuman_.y_ - STATE_WORLD_ANIMAL - catchHuman_.h_ - catchHuman_.GetHeight();
+					cy = (int)catchHuman_.y_ - 10 - catchHuman_.h_ - catchHuman_.GetHeight();
 				} else{
 					cx = catchMapChip_.GetDrawX() + 30;
 					cy = catchMapChip_.GetDrawY() + 15;
@@ -124,7 +124,7 @@ namespace form
 				}
 				
 				if(frame_ == 20){
-					apdat_.save_.ints[STATE_CAPTURE] |= 128;
+					apdat_.save_.ints[11] |= 128;
 					apdat_.map_.UpdateFindTerritory();
 					ResetOffscreen();
 				}
@@ -154,7 +154,7 @@ namespace form
 			// 棺桶
 			if(state_ == STATE_CASKET){
 				if(casketMode_ == 0){
-					if(frame_ == STATE_WORLD_ANIMAL){
+					if(frame_ == 10){
 						casketMode_ = 1;
 						frame_ = 0;
 					}
@@ -196,7 +196,7 @@ namespace form
 				}
 				
 				// 陣地内の建物を更新する
-				if(frame_ == STATE_WORLD_ANIMAL){
+				if(frame_ == 10){
 					for(int i = 0; i < territory_.mapchips_.Size(); i++){
 						game.MapChip mapc = (game.MapChip)territory_.mapchips_.ElementAt(i);
 						data.ChipModel model = mapc.GetModel();
@@ -227,7 +227,7 @@ namespace form
 								// モデルタイプテーブルに復活
 								((Vector)apdat_.map_.modelTypeTable_[bld.model_.type_]).AddElement(bld);
 								
-								if(bld != null && bld.model_.type_ == STATE_WORLD_ANIMAL){
+								if(bld != null && bld.model_.type_ == ChipModel.TYPE_CASKET){
 									apdat_.save_.ints[49]++;
 									if(apdat_.save_.ints[49] == 1){
 										// 待機フキダシ
@@ -261,7 +261,7 @@ namespace form
 					// 通行可能エリアを再計算
 					apdat_.map_.UpdateNeighborRouteCost(territory_.rect_[0], territory_.rect_[1], territory_.rect_[2], territory_.rect_[3]);
 				}
-				if(frame_ == STATE_WORLD_ANIMAL){
+				if(frame_ == 10){
 					apdat_.map_.UpdateFindTerritory();
 				}
 				
@@ -290,7 +290,7 @@ namespace form
 			if(state_ == 0 || state_ == 7){
 				
 				// スクリプトを實行しているなら、マップを動かさない
-				errLine_ = STATE_WORLD_ANIMAL;
+				errLine_ = 10;
 				if(script_.elementCount > 0){
 					Script();
 					return true;
@@ -325,13 +325,13 @@ namespace form
 						apdat_.delayEvents_.RemoveElementAt(j);
 						j--;
 						i--;
-						apdat_.save_.ints[STATE_CASKET] = de.rideChara_;
+						apdat_.save_.ints[13] = de.rideChara_;
 						apdat_.ExecuteScript(apdat_.GetDelayScript(de.delayId_), true, de.args_, de.argi_, de.line_);
 					}
 				}
 				
 				// ●毎回確認すること
-				errLine_ = STATE_CASKET;
+				errLine_ = 13;
 				apdat_.checkScriptIndex_[1] = 0;
 				BaseData[] bdz = apdat_.checkScriptData_[1];
 				for(int i = 0; i < bdz.Length; i++){
@@ -367,9 +367,9 @@ namespace form
 				}
 				
 				if(frameCount == 0){
-					apdat_.resCom_.seb[STATE_WORLD_ANIMAL].Frame();
+					apdat_.resCom_.seb[10].Frame();
 					
-					apdat_.resCom_.seb[STATE_CAPTURE].Frame();
+					apdat_.resCom_.seb[11].Frame();
 					
 					//
 					// デバッグ時にボタンを押すとお金が貯まる
@@ -425,7 +425,7 @@ namespace form
 					}
 					else if(fw[0] == 1){
 						if(++fw[1] >= fw[2]){
-							int money = STATE_WORLD_ANIMAL;
+							int money = 10;
 							apdat_.AddMoney(money, 2);
 							int[] cxy = apdat_.map_.GetCellLocation(fw[4], fw[5]);
 							apdat_.AddEffectSurplus(cxy[0], cxy[1], fw[4], fw[5]-fw[6]-20, money);
@@ -438,8 +438,8 @@ namespace form
 				if(apdat_.save_.ints[50] > 0){
 					apdat_.save_.ints[50]--;
 					if(apdat_.save_.ints[50] <= 0){
-						if(((Vector)apdat_.map_.modelTypeTable_[STATE_WORLD_ANIMAL]).Size() > 0){
-							game.Building bld = ((game.Building)((Vector)apdat_.map_.modelTypeTable_[STATE_WORLD_ANIMAL]).ElementAt(0));
+						if(((Vector)apdat_.map_.modelTypeTable_[ChipModel.TYPE_CASKET]).Size() > 0){
+							game.Building bld = ((game.Building)((Vector)apdat_.map_.modelTypeTable_[ChipModel.TYPE_CASKET]).ElementAt(0));
 							bld.SetFukidashi(8, 40);
 							apdat_.ExecEvent(152);
 						}else{
@@ -484,7 +484,7 @@ namespace form
 					}
 					
 					if(allKill){
-						apdat_.save_.ints[56] = apdat_.save_.ints[5] * STATE_JOIN*4 + apdat_.save_.ints[6]*4 + apdat_.save_.ints[7];
+						apdat_.save_.ints[56] = apdat_.save_.ints[5] * 12*4 + apdat_.save_.ints[6]*4 + apdat_.save_.ints[7];
 						apdat_.ExecEvent(176, YEN(50000), new Int32[]{50000});
 					}
 				}
@@ -493,7 +493,7 @@ namespace form
 				int time = 240;
 				ProgressTime(time,frameCount);
 				
-				errLine_ = STATE_TERRITORY_ENABLE;
+				errLine_ = 14;
 				
 				//
 				// 体験版の期間制限
@@ -516,12 +516,12 @@ namespace form
 				//
 				// 最終期限に達した
 				//
-				if(apdat_.save_.ints[STATE_TERRITORY_ENABLE] == 0 && apdat_.save_.ints[5] == 15 && apdat_.save_.ints[6] == 2 && apdat_.save_.ints[7] == 3 && apdat_.save_.ints[8] + time >= 86400){
-					apdat_.save_.ints[STATE_TERRITORY_ENABLE] = 1;
-					apdat_.sysSave_.ints[STATE_CAPTURE] = 1;
+				if(apdat_.save_.ints[14] == 0 && apdat_.save_.ints[5] == 15 && apdat_.save_.ints[6] == 2 && apdat_.save_.ints[7] == 3 && apdat_.save_.ints[8] + time >= 86400){
+					apdat_.save_.ints[14] = 1;
+					apdat_.sysSave_.ints[11] = 1;
 					apdat_.SaveSystem();
 					apdat_.ExecEvent(101, apdat_.save_.strs[0] + "\t" + 16, null);
-					return base.Push(new SubForm(STATE_CASKET));
+					return base.Push(new SubForm(SubForm.TYPE_CLEARPOINT));
 				}
 				
 				errLine_ = 15;
@@ -678,15 +678,15 @@ namespace form
 				if(worldOpenMode_ == 0){
 					if(frame_ >= 5 && frame_ <= 15){
 						SetCursor(
-							Graph.Easing(worldBeginCursor_[0], worldEndCursor_[0], STATE_WORLD_ANIMAL, frame_-5, 0),
-							Graph.Easing(worldBeginCursor_[1], worldEndCursor_[1], STATE_WORLD_ANIMAL, frame_-5, 0)
+							Graph.Easing(worldBeginCursor_[0], worldEndCursor_[0], 10, frame_-5, 0),
+							Graph.Easing(worldBeginCursor_[1], worldEndCursor_[1], 10, frame_-5, 0)
 							);
 						if(frame_ == 15){
 							worldFocusId_ = openLord_.id_;
 						}
 					}
 					if(frame_ <= 25 && frame_ % 4 == 1){
-						apdat_.AddEffectWorldSmoke(curX-5+AppData.Random(STATE_WORLD_ANIMAL), curY, 5+AppData.Random(6));
+						apdat_.AddEffectWorldSmoke(curX-5+AppData.Random(10), curY, 5+AppData.Random(6));
 					}
 					if(frame_ == 40){
 						apdat_.AddEffectWorldExplosion(curX, curY, 0);
@@ -712,7 +712,7 @@ namespace form
 				}else if(worldOpenMode_ == 1){
 					int lid1;
 					if(openLord_.type_ == 1){
-						if(frame_ == STATE_WORLD_ANIMAL){
+						if(frame_ == 10){
 							apdat_.WorldMapRoadUpdate();
 							ResetOffscreenWorld();
 						}
@@ -730,7 +730,7 @@ namespace form
 								lid1 = openLord_.lordlessChara_[i];
 								data.Character c = apdat_.characters_[lid1];
 								if(c.state_ == 0){
-									apdat_.AddPopupScriptBuffer(new Int32[]{STATE_WORLD_ANIMAL, c.id_}, -1, null);
+									apdat_.AddPopupScriptBuffer(new Int32[]{EventData.SCR_CHARACTER, c.id_}, -1, null);
 								}
 							}
 							if(openLord_.customer_ != -1){
@@ -760,7 +760,7 @@ namespace form
 							lid1 = openLord_.lordlessChara_[i];
 							data.Character c = apdat_.characters_[lid1];
 							if(c.state_ == 0){
-								apdat_.AddPopupScriptBuffer(new Int32[]{STATE_WORLD_ANIMAL, c.id_}, -1, null);
+								apdat_.AddPopupScriptBuffer(new Int32[]{EventData.SCR_CHARACTER, c.id_}, -1, null);
 							}
 						}
 						if(openLord_.customer_ != -1){
@@ -839,7 +839,7 @@ namespace form
 						frame_ = 0;
 					}
 					for(int i = 0; i < worldOpenCasket_.Length; i++){
-						if(worldOpenCasket_[i][1] == 4 && worldOpenCasket_[i][2] == STATE_WORLD_ANIMAL){
+						if(worldOpenCasket_[i][1] == 4 && worldOpenCasket_[i][2] == 10){
 							apdat_.PlaySe(17);
 							break;
 						}
@@ -851,8 +851,8 @@ namespace form
 				int curY = worldEndCursor_[1];
 				if(frame_ >= 5 && frame_ <= 15){
 					SetCursor(
-						Graph.Easing(worldBeginCursor_[0], worldEndCursor_[0], STATE_WORLD_ANIMAL, frame_-5, 0),
-						Graph.Easing(worldBeginCursor_[1], worldEndCursor_[1], STATE_WORLD_ANIMAL, frame_-5, 0)
+						Graph.Easing(worldBeginCursor_[0], worldEndCursor_[0], 10, frame_-5, 0),
+						Graph.Easing(worldBeginCursor_[1], worldEndCursor_[1], 10, frame_-5, 0)
 					);
 				}
 				if(frame_ == 20){
@@ -864,8 +864,8 @@ namespace form
 				int curY = worldEndCursor_[1];
 				if(frame_ >= 5 && frame_ <= 15){
 					SetCursor(
-						Graph.Easing(worldBeginCursor_[0], worldEndCursor_[0], STATE_WORLD_ANIMAL, frame_-5, 0),
-						Graph.Easing(worldBeginCursor_[1], worldEndCursor_[1], STATE_WORLD_ANIMAL, frame_-5, 0)
+						Graph.Easing(worldBeginCursor_[0], worldEndCursor_[0], 10, frame_-5, 0),
+						Graph.Easing(worldBeginCursor_[1], worldEndCursor_[1], 10, frame_-5, 0)
 					);
 				}
 				if(frame_ == 20){
@@ -873,7 +873,7 @@ namespace form
 				}
 				if(frame_ == 40){
 					Int32[][] sc = openLord_.GetWinScript();
-					apdat_.save_.ints[STATE_CASKET] = openLord_.talker_;				
+					apdat_.save_.ints[13] = openLord_.talker_;				
 					apdat_.ExecuteScript(sc, true, null, null, 0);
 					
 					data.Character develop = null;

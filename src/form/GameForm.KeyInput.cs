@@ -24,7 +24,7 @@ namespace form
 				focusWait_--;
 				Human newFocus = null;
 				int cPX = apdat_.save_.ints[9];
-				int cPY = apdat_.save_.ints[GameForm.STATE_WORLD_ANIMAL];
+				int cPY = apdat_.save_.ints[10];
 				bool moveCursor = MoveCursor();
 				if (moveCursor)
 				{
@@ -96,7 +96,7 @@ namespace form
 				{
 					if (focus_ != null)
 					{
-						SetCursor(focus_.drawX_, focus_.drawY_ - focus_.GetHeight() - GameForm.STATE_WORLD_ANIMAL);
+						SetCursor(focus_.drawX_, focus_.drawY_ - focus_.GetHeight() - 10);
 					}
 					else
 					{
@@ -129,7 +129,7 @@ namespace form
 							TerritoryData t = apdat_.territoryData_[c.territory_];
 							if (t.state_ == 2 && c.CheckSelect())
 							{
-								if (c.GetModelType() == GameForm.STATE_WORLD_ANIMAL)
+								if (c.GetModelType() == ChipModel.TYPE_CASKET)
 								{
 									casket_ = c;
 									casketMode_ = 0;
@@ -248,7 +248,7 @@ namespace form
 						}
 						else
 						{
-							if (apdat_.IsPushSoftLabel(GameForm.STATE_WORLD_ANIMAL))
+							if (apdat_.IsPushSoftLabel(10))
 							{
 								buildRotate_ = true;
 								RotateBuildModel();
@@ -413,7 +413,7 @@ namespace form
 								}
 								else
 								{
-									if (apdat_.IsPushSoftLabel(GameForm.STATE_WORLD_ANIMAL))
+									if (apdat_.IsPushSoftLabel(10))
 									{
 										RotateBuildModel();
 									}
@@ -616,7 +616,7 @@ namespace form
 									}
 									else
 									{
-										if (apdat_.IsPushSoftLabel(GameForm.STATE_WORLD_ANIMAL))
+										if (apdat_.IsPushSoftLabel(10))
 										{
 											buildRotate_ = true;
 											RotateBuildModel();
@@ -648,8 +648,8 @@ namespace form
 												}
 												if (ld.state_ == 1 || ld.state_ == 2)
 												{
-													int[] pos = apdat_.GetIsometric(ld.position_[0], ld.position_[1], GameForm.STATE_WORLD_ANIMAL, 5);
-													pos[0] = GameForm.STATE_WORLD_ANIMAL + pos[0];
+													int[] pos = apdat_.GetIsometric(ld.position_[0], ld.position_[1], 10, 5);
+													pos[0] = 10 + pos[0];
 													pos[1] = 5 + pos[1] - AppData.WORLDCHIPINFO[apdat_.worldMap_[ld.position_[1]][ld.position_[0]][0]][0] - 4;
 													int ox = pos[0] - worldCursorX_;
 													int oy = (pos[1] - worldCursorY_) * 2;
@@ -759,7 +759,7 @@ namespace form
 												}
 												apdat_.ExecuteScript(cM.execScript_, true, null, null, 0);
 											}
-											if (casketMode_ == 2 && frame_ == GameForm.STATE_WORLD_ANIMAL)
+											if (casketMode_ == 2 && frame_ == 10)
 											{
 												apdat_.PlaySe(17);
 											}
@@ -816,7 +816,7 @@ namespace form
 			int yearShift = 0;
 			if (!Jp() && 100 <= apdat_.save_.ints[5] + 1)
 			{
-				yearShift = GameForm.STATE_WORLD_ANIMAL;
+				yearShift = 10;
 			}
 			if (Jp() || Language.GetLanguageCode() != "en-US")
 			{

@@ -55,7 +55,7 @@ public partial class GameForm : MyFormBase {
 						if (!human.Visible()) {
 							continue;
 						}
-						int left = (int)human.x_ + offX - STATE_WORLD_ANIMAL;
+						int left = (int)human.x_ + offX - 10;
 						int top = (int)human.y_ + offY - height - 30;
 						int boxWidth = 20;
 						int boxHeight = 32;
@@ -73,7 +73,7 @@ public partial class GameForm : MyFormBase {
 				}
 				offscreen.SetStaticsTransform(offX, offY, 0, 1f, 1f);
 				offscreen.SetDynamicsTransform(offX, offY, 0, 1f, 1f);
-				g.SetCameraDepth(camY_ * DLGID_TESTLIMIT);
+				g.SetCameraDepth(camY_ * 100);
 				if (resetOffscreen_) {
 					offscreen.RenderStatics();
 				}
@@ -118,16 +118,16 @@ public partial class GameForm : MyFormBase {
 							if (chip.GetModelType() != 1) {
 								continue;
 							}
-							int[] rect = apdat_.GetBRectSeb(apdat_.resGame_.seb[STATE_WORLD_ANIMAL], chip.GetDrawX(), chip.GetDrawY(), 0);
+							int[] rect = apdat_.GetBRectSeb(apdat_.resGame_.seb[10], chip.GetDrawX(), chip.GetDrawY(), 0);
 							if (camX_ - VIEW_X <= rect[0] + rect[2] && camY_ - VIEW_Y <= rect[1] + rect[3] && camX_ - VIEW_X + VIEW_W >= rect[0] && camY_ - VIEW_Y + VIEW_H >= rect[1]) {
-								int sprite = STATE_WORLD_ANIMAL;
+								int sprite = 10;
 								int frame = 0;
 								int depth = chip.GetDepth(240);
 								int drawY = chip.GetDrawY();
 								if (!chip.IsConstructing()) {
 									drawY -= chip.GetModel().height_;
 								}
-								apdat_.InsertGameObject(0, 3, row * DLGID_TESTLIMIT + col, depth, sprite, frame, chip.GetDrawX(), drawY);
+								apdat_.InsertGameObject(0, 3, row * 100 + col, depth, sprite, frame, chip.GetDrawX(), drawY);
 							}
 						}
 					}
@@ -137,7 +137,7 @@ public partial class GameForm : MyFormBase {
 						for (int i = 0; i < ((java.util.Vector<object>)cursorTerritory.mapchips_).Size(); i++) {
 							MapChip chip = (MapChip)((java.util.Vector<object>)cursorTerritory.mapchips_).ElementAt(i);
 							int slope = chip.GetSlopeIndex();
-							int[] rect = apdat_.GetBRectSeb(apdat_.resGame_.seb[STATE_JOIN], chip.GetDrawX(), chip.GetDrawY(), 0);
+							int[] rect = apdat_.GetBRectSeb(apdat_.resGame_.seb[12], chip.GetDrawX(), chip.GetDrawY(), 0);
 							rect[1] -= 15;
 							rect[3] += 15;
 							if (camX_ - VIEW_X <= rect[0] + rect[2] && camY_ - VIEW_Y <= rect[1] + rect[3] && camX_ - VIEW_X + VIEW_W >= rect[0] && camY_ - VIEW_Y + VIEW_H >= rect[1]) {
@@ -150,7 +150,7 @@ public partial class GameForm : MyFormBase {
 							int[] outline = cursorTerritory.outlines_[i];
 							MapChip chip = apdat_.map_.mapchips_[outline[1]][outline[0]];
 							int slope = chip.GetSlopeIndex();
-							int[] rect = apdat_.GetBRectSeb(apdat_.resGame_.seb[STATE_JOIN], chip.GetDrawX(), chip.GetDrawY(), 0);
+							int[] rect = apdat_.GetBRectSeb(apdat_.resGame_.seb[12], chip.GetDrawX(), chip.GetDrawY(), 0);
 							rect[1] -= 15;
 							rect[3] += 15;
 							if (camX_ - VIEW_X <= rect[0] + rect[2] && camY_ - VIEW_Y <= rect[1] + rect[3] && camX_ - VIEW_X + VIEW_W >= rect[0] && camY_ - VIEW_Y + VIEW_H >= rect[1]) {
@@ -164,7 +164,7 @@ public partial class GameForm : MyFormBase {
 				if (cursorTerritory != null && cursorTerritory.state_ == 2 && cursorSelectable) {
 					if ((cursorHideWait_ > 0 && showCursor) || (state_ == 3 || state_ == 1 || state_ == 2 || state_ == 4)) {
 						if (cursorChip != null) {
-							if (state_ != 1 || constructBlinkWait_ >= STATE_WORLD_ANIMAL) {
+							if (state_ != 1 || constructBlinkWait_ >= 10) {
 								int frame = 0;
 								int drawY = cursorChip.GetDrawY();
 								if (!cursorChip.IsConstructing()) {
@@ -172,16 +172,16 @@ public partial class GameForm : MyFormBase {
 								}
 								MapChip parent = cursorChip.GetParent();
 								if (state_ == 3) {
-									int sprite = STATE_CAPTURE;
+									int sprite = 11;
 									int depth = parent.GetDepth(240) + 1;
-									frame = loopCounter_ / 4 % apdat_.resGame_.seb[STATE_CASKET].GetMaxFrame();
-									apdat_.InsertGameObject(0, 3, cursorChip.yi_ * DLGID_TESTLIMIT + cursorChip.xi_, depth, sprite, frame, cursorChip.GetDrawX(), drawY);
+									frame = loopCounter_ / 4 % apdat_.resGame_.seb[13].GetMaxFrame();
+									apdat_.InsertGameObject(0, 3, cursorChip.yi_ * 100 + cursorChip.xi_, depth, sprite, frame, cursorChip.GetDrawX(), drawY);
 								} else {
 									int depth = parent.GetDepth(240);
 									frame = loopCounter_ / 4 % apdat_.resGame_.seb[27].GetMaxFrame();
-									apdat_.InsertGameObject(0, 3, cursorChip.yi_ * DLGID_TESTLIMIT + cursorChip.xi_, depth, 27, frame, cursorChip.GetDrawX(), drawY);
+									apdat_.InsertGameObject(0, 3, cursorChip.yi_ * 100 + cursorChip.xi_, depth, 27, frame, cursorChip.GetDrawX(), drawY);
 									if (state_ == 4 && buildNo_ == -1) {
-										apdat_.InsertGameObject(0, 3, cursorChip.yi_ * DLGID_TESTLIMIT + cursorChip.xi_, cursorChip.GetDepth(30) - 1, 2, 1, cursorChip.GetDrawX(), cursorChip.GetDrawY() - 5);
+										apdat_.InsertGameObject(0, 3, cursorChip.yi_ * 100 + cursorChip.xi_, cursorChip.GetDepth(30) - 1, 2, 1, cursorChip.GetDrawX(), cursorChip.GetDrawY() - 5);
 									}
 								}
 							}
@@ -209,14 +209,14 @@ public partial class GameForm : MyFormBase {
 								continue;
 							}
 							int power = game.Building.GetAttractionEffectPower(col, row, around[2], around[3]);
-							apdat_.InsertGameObject(0, 3, chip.yi_ * DLGID_TESTLIMIT + chip.xi_, chip.GetDepth() + 15 + 25, 48, power, chip.GetDrawX(), chip.GetDrawY() - chip.GetHeight());
+							apdat_.InsertGameObject(0, 3, chip.yi_ * 100 + chip.xi_, chip.GetDepth() + 15 + 25, 48, power, chip.GetDrawX(), chip.GetDrawY() - chip.GetHeight());
 						}
 					}
 				}
 				if (cursorChip != null && cursorChip.GetModelType() == 1) {
 					game.Building building = cursorChip.GetBuilding();
 					if (building.human_ != null && building.human_.state_ == 5) {
-						apdat_.InsertGameObject(0, 24, cursorChip.yi_ * DLGID_TESTLIMIT + cursorChip.xi_, cursorChip.GetDepth(16) + 50, 0, 1, cursorChip.GetDrawX() + 30, cursorChip.GetDrawY() + 15 - 20);
+						apdat_.InsertGameObject(0, 24, cursorChip.yi_ * 100 + cursorChip.xi_, cursorChip.GetDepth(16) + 50, 0, 1, cursorChip.GetDrawX() + 30, cursorChip.GetDrawY() + 15 - 20);
 					}
 				}
 				for (int i = 0; i < apdat_.territoryData_.Length; i++) {
@@ -228,11 +228,11 @@ public partial class GameForm : MyFormBase {
 						int y = chip.GetDrawY() + 15;
 						apdat_.InsertGameObject(0, 3, -1, chip.GetDepth(15) + 4, 35, 0, x, y);
 						apdat_.InsertGameObject(0, 3, -1, chip.GetDepth(15) + 5, 35, 1 + loopCounter_ / 2 % 3, x, y);
-						apdat_.InsertGameObject(0, 3, -1, chip.GetDepth(315), 35, 4, x, y + STATE_JOIN);
+						apdat_.InsertGameObject(0, 3, -1, chip.GetDepth(315), 35, 4, x, y + 12);
 					}
 				}
-				if (state_ == STATE_CAPTURE && frame_ >= STATE_WORLD_ANIMAL) {
-					int elapsed = frame_ - STATE_WORLD_ANIMAL;
+				if (state_ == STATE_CAPTURE && frame_ >= 10) {
+					int elapsed = frame_ - 10;
 					TerritoryData territory = captureTerritory_;
 					int[] center = territory.center_;
 					int moveX = Graph.Easing(-6, 0, 2, elapsed, 0);
@@ -243,11 +243,11 @@ public partial class GameForm : MyFormBase {
 					int y = chip.GetDrawY() + 15;
 					apdat_.InsertGameObject(0, 3, -1, chip.GetDepth(15) + 4, 35, 0, x, y, 0, -1, 1000 + alpha);
 					apdat_.InsertGameObject(0, 3, -1, chip.GetDepth(15) + 5, 35, 1, x + moveX, y + moveY, 0, -1, 1000 + alpha);
-					if (elapsed >= STATE_WORLD_ANIMAL) {
-						elapsed -= STATE_WORLD_ANIMAL;
+					if (elapsed >= 10) {
+						elapsed -= 10;
 						moveY = Graph.Easing(3, 0, 4, elapsed, 80);
 						alpha = Graph.Easing(0, 255, 4, elapsed + 1, 80);
-						apdat_.InsertGameObject(0, 3, -1, chip.GetDepth(315), 35, 4, x, y + STATE_JOIN + moveY, 0, -1, 1000 + alpha);
+						apdat_.InsertGameObject(0, 3, -1, chip.GetDepth(315), 35, 4, x, y + 12 + moveY, 0, -1, 1000 + alpha);
 					}
 				}
 				g.SetClip((float)VIEW_X, (float)VIEW_Y, (float)VIEW_W, (float)VIEW_H);
@@ -255,11 +255,11 @@ public partial class GameForm : MyFormBase {
 				int[] cell = GetCurCellLocation();
 				if (state_ == 1 || (state_ == 2 && apdat_.map_.CheckLot(cell[0], cell[1]) || (state_ == 4 && replaceFromX_ != -1 || state_ == 3 && buildRoadStartX_ != -1))) {
 					if (apdat_.map_.CheckDataRange(cell[0], cell[1])) {
-						int touchFrame = (buildTouchFrame_ + STATE_TERRITORY_ENABLE) % 20;
-						int sprite = STATE_CASKET;
+						int touchFrame = (buildTouchFrame_ + 14) % 20;
+						int sprite = 13;
 						int frame = 0;
 						if (state_ == 3) {
-							sprite = STATE_CAPTURE;
+							sprite = 11;
 							frame = 1;
 							if (frame >= apdat_.resGame_.seb[sprite].GetMaxFrame()) {
 								frame = apdat_.resGame_.seb[sprite].GetMaxFrame() - 1;
@@ -288,7 +288,7 @@ public partial class GameForm : MyFormBase {
 				}
 				if (cursorSelectable && buildNo_ != -1) {
 					if (state_ == 1 || (state_ == 4 && buildNo_ != -1)) {
-						if (constructBlinkWait_ < STATE_WORLD_ANIMAL && cursorChip != null) {
+						if (constructBlinkWait_ < 10 && cursorChip != null) {
 							ChipModel chipModel = apdat_.chipModels_[buildNo_];
 							if (state_ != 2 || buildRoadStartX_ == -1) {
 								apdat_.DrawChipModel(g, chipModel, cursorChip.GetDrawX(), cursorChip.GetDrawY(), false, buildFrame_, false, (data.Character)null, (Human)null, loopCounter_);
@@ -303,7 +303,7 @@ public partial class GameForm : MyFormBase {
 				if (state_ == 1) {
 					ChipModel chipModel = apdat_.chipModels_[buildNo_];
 					if (cursorChip != null && chipModel.Check(128)) {
-						apdat_.DrawNumImage(g, 34, ":", (long)chipModel.haveNum_, string.Empty, cursorChip.GetDrawX() + 60 + STATE_CAPTURE, cursorChip.GetDrawY() - STATE_TERRITORY_ENABLE, 2, 4);
+						apdat_.DrawNumImage(g, 34, ":", (long)chipModel.haveNum_, string.Empty, cursorChip.GetDrawX() + 60 + 11, cursorChip.GetDrawY() - 14, 2, 4);
 					}
 				}
 				errLine_ = 26;
@@ -354,7 +354,7 @@ public partial class GameForm : MyFormBase {
 					if (state_ == 1 && buildEffectWait_ > 0) {
 						cursorFrame = 0;
 					}
-					apdat_.resCom_.DrawSeb(g, (float)apdat_.save_.ints[9], (float)apdat_.save_.ints[STATE_WORLD_ANIMAL], 4, cursorFrame);
+					apdat_.resCom_.DrawSeb(g, (float)apdat_.save_.ints[9], (float)apdat_.save_.ints[10], 4, cursorFrame);
 				}
 				errLine_ = 32;
 				g.ClearClip();
@@ -385,10 +385,10 @@ public partial class GameForm : MyFormBase {
 				g.SetColor(255, 255, 0);
 				for (int row = 0; row < apdat_.worldMap_.Length; row++) {
 					for (int col = 0; col < apdat_.worldMap_[row].Length; col++) {
-						int[] iso = apdat_.GetIsometric(col, row, STATE_WORLD_ANIMAL, 5);
+						int[] iso = apdat_.GetIsometric(col, row, 10, 5);
 						int tileX = iso[0];
 						int tileY = iso[1];
-						int depth = iso[1] * DLGID_TESTLIMIT;
+						int depth = iso[1] * 100;
 						if (!Math.CheckHitRect(worldCamX_ - AppData.WORLDVIEW_X, worldCamY_ - AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W, AppData.WORLDVIEW_H, tileX, tileY - 20, 20, 30)) {
 							continue;
 						}
@@ -432,7 +432,7 @@ public partial class GameForm : MyFormBase {
 								apdat_.InsertGameObject(0, 20, -1, depth + 500, 7, lordChip, tileX, tileY - stack - 1);
 							}
 							if (apdat_.warLord_ == lord.id_) {
-								apdat_.InsertGameObject(0, 20, -1, depth + 10000, 0, loopCounter_ / STATE_WORLD_ANIMAL % 2, tileX + STATE_WORLD_ANIMAL, tileY - stack - 15);
+								apdat_.InsertGameObject(0, 20, -1, depth + 10000, 0, loopCounter_ / 10 % 2, tileX + 10, tileY - stack - 15);
 							}
 						}
 						if (state_ == 7 && apdat_.worldMapLord_[row][col] != -1 && apdat_.worldMapLord_[row][col] == worldFocusId_) {
@@ -444,25 +444,25 @@ public partial class GameForm : MyFormBase {
 					if (apdat_.lordData_[apdat_.warLord_].type_ == 1 || apdat_.lordData_[apdat_.warLord_].type_ == 5) {
 						LordData lord = apdat_.lordData_[apdat_.warLord_];
 						int[][] route = apdat_.worldMapMarchRoute_[lord.id_];
-						int routeLength = AppData.ClampMin((route.Length - 1) * DLGID_TESTLIMIT - 50 - 25, 0);
+						int routeLength = AppData.ClampMin((route.Length - 1) * 100 - 50 - 25, 0);
 						int progress = 25;
 						if (apdat_.warMarchTimeMax_ == -1) {
 							progress += routeLength;
 						} else {
 							progress += routeLength * apdat_.warMarchTime_ / apdat_.warMarchTimeMax_;
 						}
-						int step = progress / DLGID_TESTLIMIT;
+						int step = progress / 100;
 						int nextStep = AppData.ClampMax(step + 1, route.Length - 1);
-						int stepProgress = progress % DLGID_TESTLIMIT;
-						int[] iso = apdat_.GetIsometric(route[step][0], route[step][1], STATE_WORLD_ANIMAL, 5);
-						int fromX = iso[0] + STATE_WORLD_ANIMAL;
+						int stepProgress = progress % 100;
+						int[] iso = apdat_.GetIsometric(route[step][0], route[step][1], 10, 5);
+						int fromX = iso[0] + 10;
 						int fromY = iso[1] + 5;
-						iso = apdat_.GetIsometric(route[nextStep][0], route[nextStep][1], STATE_WORLD_ANIMAL, 5);
-						int toX = iso[0] + STATE_WORLD_ANIMAL;
+						iso = apdat_.GetIsometric(route[nextStep][0], route[nextStep][1], 10, 5);
+						int toX = iso[0] + 10;
 						int toY = iso[1] + 5;
-						int x = fromX + (toX - fromX) * stepProgress / DLGID_TESTLIMIT;
-						int y = fromY + (toY - fromY) * stepProgress / DLGID_TESTLIMIT;
-						int marchDepth = y * DLGID_TESTLIMIT;
+						int x = fromX + (toX - fromX) * stepProgress / 100;
+						int y = fromY + (toY - fromY) * stepProgress / 100;
+						int marchDepth = y * 100;
 						int direction = 1;
 						if (route[step][1] < route[nextStep][1]) {
 							direction = 2;
@@ -473,7 +473,7 @@ public partial class GameForm : MyFormBase {
 						} else if (route[step][0] > route[nextStep][0]) {
 							direction = 3;
 						}
-						apdat_.InsertGameObject(0, 20, -1, marchDepth, STATE_WORLD_ANIMAL, direction * 5 + loopCounter_ / 4 % 3, x, y - 5);
+						apdat_.InsertGameObject(0, 20, -1, marchDepth, 10, direction * 5 + loopCounter_ / 4 % 3, x, y - 5);
 					}
 				}
 				i4_[0] = AppData.WORLDVIEW_X;
@@ -515,7 +515,7 @@ public partial class GameForm : MyFormBase {
 					}
 					int drawX = Graph.Easing(worldEndCursor_[0], worldEndCursor_[0], 8, elapsed, 20);
 					int drawY = worldEndCursor_[1] + 4;
-					int jump = AppData.Easing2(0, STATE_JOIN, 8, elapsed, 80);
+					int jump = AppData.Easing2(0, 12, 8, elapsed, 80);
 					int pose = 0;
 					if (elapsed <= 4) {
 						pose = 5;
@@ -551,7 +551,7 @@ public partial class GameForm : MyFormBase {
 						if (worldOpenCasket_[i][1] == 1) {
 							x = Graph.Easing(baseX, x, 8, worldOpenCasket_[i][2] + 1, 20);
 							y = Graph.Easing(baseY, y, 8, worldOpenCasket_[i][2] + 1, 20);
-							int jump = AppData.Easing2(0, STATE_JOIN, 8, worldOpenCasket_[i][2] + 1, 80);
+							int jump = AppData.Easing2(0, 12, 8, worldOpenCasket_[i][2] + 1, 80);
 							y -= jump;
 						} else if (worldOpenCasket_[i][1] == 2) {
 							frame = 1;
@@ -559,7 +559,7 @@ public partial class GameForm : MyFormBase {
 							frame = 1;
 						} else if (worldOpenCasket_[i][1] == 4) {
 							frame = 0;
-							if (worldOpenCasket_[i][2] >= STATE_WORLD_ANIMAL) {
+							if (worldOpenCasket_[i][2] >= 10) {
 								frame = -1;
 							}
 						}
@@ -571,12 +571,12 @@ public partial class GameForm : MyFormBase {
 							if (worldOpenCasket_[i][0] != -1) {
 								icon = apdat_.itemData_[worldOpenCasket_[i][0]].icon_;
 							}
-							apdat_.resCom_.DrawSeb(g, (float)(-6 + x), (float)(-7 + y - Graph.Easing(STATE_CASKET, 30, 5, worldOpenCasket_[i][2] - 1, 80)), 20, icon);
+							apdat_.resCom_.DrawSeb(g, (float)(-6 + x), (float)(-7 + y - Graph.Easing(13, 30, 5, worldOpenCasket_[i][2] - 1, 80)), 20, icon);
 						}
-						if (worldOpenCasket_[i][1] == 4 && worldOpenCasket_[i][2] >= STATE_WORLD_ANIMAL) {
-							frame = (worldOpenCasket_[i][2] - STATE_WORLD_ANIMAL) / 2;
+						if (worldOpenCasket_[i][1] == 4 && worldOpenCasket_[i][2] >= 10) {
+							frame = (worldOpenCasket_[i][2] - 10) / 2;
 							if (frame < apdat_.resCom_.seb[5].GetMaxFrame()) {
-								apdat_.resCom_.DrawSeb(g, (float)x, (float)(y + STATE_WORLD_ANIMAL), 5, frame);
+								apdat_.resCom_.DrawSeb(g, (float)x, (float)(y + 10), 5, frame);
 							}
 						}
 					}

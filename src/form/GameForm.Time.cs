@@ -77,7 +77,7 @@ namespace form
                 if (apdat_.save_.ints[7] >= 4) {
                     apdat_.save_.ints[7] = 0;
                     apdat_.save_.ints[6] ++;
-                    if (apdat_.save_.ints[6] >= STATE_JOIN) {
+                    if (apdat_.save_.ints[6] >= 12) {
                         apdat_.save_.ints[6] = 0;
                         apdat_.save_.ints[5] ++;
                     }
@@ -228,7 +228,7 @@ namespace form
                             break;
                         }
                     }
-                    apdat_.save_.ints[STATE_CASKET] = caskeer.id_;
+                    apdat_.save_.ints[13] = caskeer.id_;
                     apdat_.ExecEvent(132, caskeer.name_);
                 }
 
@@ -296,7 +296,7 @@ namespace form
 
         public void DrawLayout(MapChip mc, ResourceManager res, int zlistBits, int x, int y, int seb, int frame, int flag, int depthOffset, int alpha)
         {
-            DrawLayout(mc, res, zlistBits, x, y, seb, frame, flag, depthOffset, alpha, mc.yi_ * DLGID_TESTLIMIT + mc.xi_);
+            DrawLayout(mc, res, zlistBits, x, y, seb, frame, flag, depthOffset, alpha, mc.yi_ * 100 + mc.xi_);
         }
         public void DrawLayout(
             MapChip mc, ResourceManager res, int zlistBits,
@@ -416,7 +416,7 @@ namespace form
 
             bool isWorldMapMode = CheckWorldMode();
             int xx = isWorldMapMode ? worldCursorX_ : apdat_.save_.ints[9];
-            int yy = isWorldMapMode ? worldCursorY_ : apdat_.save_.ints[STATE_WORLD_ANIMAL];
+            int yy = isWorldMapMode ? worldCursorY_ : apdat_.save_.ints[10];
             int ox = xx;
             int oy = yy;
 
@@ -470,7 +470,7 @@ namespace form
                         int maxX = map_.viewX_ + map_.viewW_;
                         int maxY = map_.viewY_ + map_.viewH_;
                         apdat_.save_.ints[9] = AppData.Clamp(apdat_.save_.ints[9] + dirX, map_.viewX_, maxX - 6);
-                        apdat_.save_.ints[STATE_WORLD_ANIMAL] = AppData.Clamp(apdat_.save_.ints[STATE_WORLD_ANIMAL] + dirY, map_.viewY_, maxY - 6);
+                        apdat_.save_.ints[10] = AppData.Clamp(apdat_.save_.ints[10] + dirY, map_.viewY_, maxY - 6);
                         camX_ = AppData.Clamp(camX_ + dirX, map_.viewX_, maxX - GetGameWidth());
                         camY_ = AppData.ClampMin(camY_ + dirY, map_.viewY_);
                         camY_ = AppData.ClampMax(camY_, maxY - GetGameHeight());
@@ -482,7 +482,7 @@ namespace form
                             worldCursorY_ = worldCamY_ + GetGameHeight() / 2;
                         } else {
                             apdat_.save_.ints[9] = camX_ + GetGameWidth() / 2;
-                            apdat_.save_.ints[STATE_WORLD_ANIMAL] = camY_ + GetGameHeight() / 2;
+                            apdat_.save_.ints[10] = camY_ + GetGameHeight() / 2;
                         }
                         touchCursorRevision_ = false;
                     }
@@ -491,7 +491,7 @@ namespace form
                 touchCameraSpeed_.Set(0, 0, 0);
             }
             xx = isWorldMapMode ? worldCursorX_ : apdat_.save_.ints[9];
-            yy = isWorldMapMode ? worldCursorY_ : apdat_.save_.ints[STATE_WORLD_ANIMAL];
+            yy = isWorldMapMode ? worldCursorY_ : apdat_.save_.ints[10];
             bool moved = ox != xx
                       || oy != yy;
             if (moved) {
@@ -597,7 +597,7 @@ namespace form
         }
         private int[] GetCurCellLocation()
         {
-            int[] paxy = GetCellLocation(apdat_.save_.ints[9], apdat_.save_.ints[STATE_WORLD_ANIMAL]);
+            int[] paxy = GetCellLocation(apdat_.save_.ints[9], apdat_.save_.ints[10]);
             getCurCellLocation_tmp[0] = paxy[0];
             getCurCellLocation_tmp[1] = paxy[1];
             return getCurCellLocation_tmp;

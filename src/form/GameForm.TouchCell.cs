@@ -66,10 +66,10 @@ namespace form
         }
         public void ResetCursor()
         {
-            this.apdat_.save_.ints[9] = this.camX_ + (this.view_.GetGameWidth() - VIEW_X) * DLGID_TESTLIMIT / this.GetScale() / 2;
-            this.apdat_.save_.ints[GameForm.STATE_WORLD_ANIMAL] = this.camY_ + (this.view_.GetGameHeight() - VIEW_Y) * DLGID_TESTLIMIT / this.GetScale() / 2;
-            this.worldCursorX_ = this.worldCamX_ + (this.view_.GetGameWidth() - main.AppData.WORLDVIEW_X) * DLGID_TESTLIMIT / this.GetScale() / 2;
-            this.worldCursorY_ = this.worldCamY_ + (this.view_.GetGameHeight() - main.AppData.WORLDVIEW_Y - 94) * DLGID_TESTLIMIT / this.GetScale() / 2;
+            this.apdat_.save_.ints[9] = this.camX_ + (this.view_.GetGameWidth() - VIEW_X) * 100 / this.GetScale() / 2;
+            this.apdat_.save_.ints[10] = this.camY_ + (this.view_.GetGameHeight() - VIEW_Y) * 100 / this.GetScale() / 2;
+            this.worldCursorX_ = this.worldCamX_ + (this.view_.GetGameWidth() - main.AppData.WORLDVIEW_X) * 100 / this.GetScale() / 2;
+            this.worldCursorY_ = this.worldCamY_ + (this.view_.GetGameHeight() - main.AppData.WORLDVIEW_Y - 94) * 100 / this.GetScale() / 2;
         }
         public override int GetHashCode()
         {

@@ -136,7 +136,7 @@ namespace form
 			else if (apdat_.IsPushSoftLabel(3)) 
 			{
 				errFunc_ = -1;
-				return Push (new SubForm (GameForm.STATE_WORLD_ANIMAL));
+				return Push (new SubForm (SubForm.TYPE_SAVE));
 			}
 			else
 			{

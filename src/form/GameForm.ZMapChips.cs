@@ -173,7 +173,7 @@ namespace form {
 								frame = 1;
 								if(frame_ >= 1){
 									int movx = dstx - 6;
-									int movy = dsty - 6 - Graph.Easing(STATE_CASKET, 30, 5, frame_ - 1, 80);
+									int movy = dsty - 6 - Graph.Easing(13, 30, 5, frame_ - 1, 80);
 									int[] r = apdat_.GetBRectSeb(apdat_.resCom_.seb[20], movx, movy, iconNo);
 									int zlistBits = GetZListBitsFront(frontClips, r);
 									if(zlistBits != 0){
@@ -190,8 +190,8 @@ namespace form {
 									InsertGameObject(zlistBits, 4, -1, mc.GetDepth() + 1, 20, iconNo, movx, movy);
 								}
 							}else if(casketMode_ == 2){
-								if(frame_ >= STATE_WORLD_ANIMAL){
-									operateFrame = (frame_ - STATE_WORLD_ANIMAL) / 2;
+								if(frame_ >= 10){
+									operateFrame = (frame_ - 10) / 2;
 									if(operateFrame < apdat_.resCom_.seb[5].GetMaxFrame()){
 										int opex = dstx;
 										int opey = dsty;
@@ -203,7 +203,7 @@ namespace form {
 									}
 								}
 								frame = 0;
-								if(frame_ >= STATE_WORLD_ANIMAL){
+								if(frame_ >= 10){
 									continue;
 								}
 							}
@@ -248,7 +248,7 @@ namespace form {
 								int[] r = apdat_.GetBRectSeb(cma, drawX, tery, frame);
 								int zlistBits = GetZListBitsFront(frontClips, r);
 								if(zlistBits != 0){
-									InsertGameObject(zlistBits, 5, chipModelId * 10000 + mc.yi_ * GameForm.DLGID_TESTLIMIT + mc.xi_, mc.GetDepth() + 1, cm.seb_, frame, drawX, tery, 0, 96);
+									InsertGameObject(zlistBits, 5, chipModelId * 10000 + mc.yi_ * 100 + mc.xi_, mc.GetDepth() + 1, cm.seb_, frame, drawX, tery, 0, 96);
 								}
 							}
 						}
@@ -327,8 +327,8 @@ namespace form {
 						if(modelType == 8){
 							int yaku = building.param_[1];
 							if(yaku > 0){
-								bubbleY = AppData.Easing2(drawY, drawY - STATE_WORLD_ANIMAL, STATE_JOIN, building.param_[2] + 3, 80);
-								if(building.param_[2] < STATE_JOIN){
+								bubbleY = AppData.Easing2(drawY, drawY - 10, 12, building.param_[2] + 3, 80);
+								if(building.param_[2] < 12){
 									building.param_[2] += 1;
 								}
 								this.InsertStockObject(mc, drawX, bubbleY, yaku, frontClips, alpha);
@@ -340,7 +340,7 @@ namespace form {
 							if(yaku > 0){
 								bubbleY = AppData.Easing2(drawY, drawY - 3, 6, building.param_[2] + 2, 80);
 								bubbleX = drawX;
-								bubbleX = bririlin.unity.graph.Graph.Easing(bubbleX, bubbleX - STATE_WORLD_ANIMAL, 6, building.param_[2], 80);
+								bubbleX = bririlin.unity.graph.Graph.Easing(bubbleX, bubbleX - 10, 6, building.param_[2], 80);
 								bubbleY = bririlin.unity.graph.Graph.Easing(bubbleY, bubbleY + 5, 6, building.param_[2], 80);
 								if(building.param_[2] < 6){
 									building.param_[2] += 1;
@@ -396,11 +396,11 @@ namespace form {
 									int movy = bubbleY;
 									int movh = 24;
 									if(mg < 6){
-										movh = bririlin.unity.graph.Graph.Easing(movh, movh + STATE_JOIN, 6, mg, 80);
+										movh = bririlin.unity.graph.Graph.Easing(movh, movh + 12, 6, mg, 80);
 									}else{
-										movh = bririlin.unity.graph.Graph.Easing(movh + STATE_JOIN, movh - STATE_JOIN, 9, mg - 6, -80);
+										movh = bririlin.unity.graph.Graph.Easing(movh + 12, movh - 12, 9, mg - 6, -80);
 									}
-									movx = bririlin.unity.graph.Graph.Easing(movx, drawX + 30 + 1, STATE_JOIN, mg, 0);
+									movx = bririlin.unity.graph.Graph.Easing(movx, drawX + 30 + 1, 12, mg, 0);
 									bubbleRect = apdat_.GetBRectSeb(apdat_.resGame_.seb[41], movx, movy - movh, building.param_[1]);
 									bubbleClipIndex = GetZListBitsFront(frontClips, bubbleRect);
 									if(bubbleClipIndex != 0){
@@ -505,9 +505,9 @@ namespace form {
 										zlistBits = GetZListBitsFront(frontClips, r);
 										if(zlistBits != 0){
 											if(dra == -1){
-												InsertGameObject(zlistBits, 3, -1, mc.GetDepth(0) + i + STATE_WORLD_ANIMAL, 3, depth, x, y - 15);
+												InsertGameObject(zlistBits, 3, -1, mc.GetDepth(0) + i + 10, 3, depth, x, y - 15);
 											}else{
-												InsertGameObjectLayer(zlistBits, 3, -1, mc.GetDepth(0) + i + STATE_WORLD_ANIMAL, 3, depth, x, y - 15, dra);
+												InsertGameObjectLayer(zlistBits, 3, -1, mc.GetDepth(0) + i + 10, 3, depth, x, y - 15, dra);
 											}
 										}
 									}
@@ -529,20 +529,20 @@ namespace form {
 					int h = cm.GetHeightNum(b.frame_);
 					int drawX = mc.GetDrawX() + 30 - (w - 1) * 30 / 2 + (h - 1) * 30 / 2;
 					int drawY = mc.GetDrawY() + 15 - (w - 1) * 15 / 2 - (h - 1) * 15 / 2;
-					int depth = drawY * GameForm.DLGID_TESTLIMIT + 20000;
+					int depth = drawY * 100 + 20000;
 					int fuky = -30 - b.GetHeight();
-					if(cm.Check(2) || b.model_.type_ == STATE_WORLD_ANIMAL){
+					if(cm.Check(2) || b.model_.type_ == data.ChipModel.TYPE_CASKET){
 						fuky = -15;
 					}
 					x = drawX;
 					y = drawY + fuky;
 					if(b.drawFukidashiNo_ != -1){
-						apdat_.InsertGameObject(0, 0, -1, depth, STATE_TERRITORY_ENABLE, b.drawFukidashiNo_, x, y, 0, b.drawFukidashiTime_);
+						apdat_.InsertGameObject(0, 0, -1, depth, 14, b.drawFukidashiNo_, x, y, 0, b.drawFukidashiTime_);
 						if((b.drawFukidashiTime_ += 1) >= b.drawFukidashiTimeMax_){
 							b.drawFukidashiNo_ = -1;
 						}
 					}else if(b.fukidashiNo_ != -1 && state_ == 0){
-						apdat_.InsertGameObject(0, 0, -1, depth, STATE_TERRITORY_ENABLE, b.fukidashiNo_, x, y, 0, b.fukidashiTime_);
+						apdat_.InsertGameObject(0, 0, -1, depth, 14, b.fukidashiNo_, x, y, 0, b.fukidashiTime_);
 					}
 				}
 			}
@@ -591,7 +591,7 @@ namespace form {
 					continue;
 				}
 				depth_ += depth;
-				this.InsertGameObjectLayer(zlistBits, 2, cm.id_ * 10000 + mc.yi_ * GameForm.DLGID_TESTLIMIT + mc.xi_, depth_, cm.seb_, frame, x, y, flag, cm.depthLayers_[frame][i][0], alpha_);
+				this.InsertGameObjectLayer(zlistBits, 2, cm.id_ * 10000 + mc.yi_ * 100 + mc.xi_, depth_, cm.seb_, frame, x, y, flag, cm.depthLayers_[frame][i][0], alpha_);
 			}
 			//領地の上に付く襷の部分
 			if(cm.Check(16) && apdat_.save_.ints[2] == 1){

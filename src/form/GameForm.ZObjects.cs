@@ -29,7 +29,7 @@ namespace form
 
             // background
             MakeZMapChips(frontClips);
-            errLine_ = STATE_CASKET;
+            errLine_ = 13;
 
             // human
             allhumans = apdat_.allHumans_;
@@ -274,7 +274,7 @@ namespace form
                     }
                     if (ctype == 7)
                         InsertGameObjectMapChip(cx, cy, zt + 500, zt2, chip, cmodel, frame, null, a, true);
-                    else if (ctype == STATE_WORLD_ANIMAL)
+                    else if (ctype == ChipModel.TYPE_CASKET)
                     {
                         var cur = GetCursorChip();
                         if (state_ == STATE_CASKET && casketMode_ != 2 && cur == chip)

@@ -573,12 +573,12 @@ namespace form
 
         public void GameScreenLayout(out int width, out int height, out Image.Format format, out Image.Filter filterMode)
         {
-            width = view_.GetGameWidth() * DLGID_TESTLIMIT / 60 + 1;
-            height = view_.GetGameHeight() * DLGID_TESTLIMIT / 60 + 1;
+            width = view_.GetGameWidth() * 100 / 60 + 1;
+            height = view_.GetGameHeight() * 100 / 60 + 1;
             format = Image.Format.A8B8G8R8;
             filterMode = Image.Filter.POINT;
-            float ratio = view_.GetScaleRatio() * scale_ / DLGID_TESTLIMIT;
-            if ((int)ratio % DLGID_TESTLIMIT == 0)
+            float ratio = view_.GetScaleRatio() * scale_ / 100;
+            if ((int)ratio % 100 == 0)
             {
                 filterMode = Image.Filter.POINT;
             }
