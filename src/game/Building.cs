@@ -142,7 +142,7 @@ public class Building {
 						for (int i = 0; i < mapchips_.Length; i++) {
 							for (int j = 0; j < mapchips_[i].Length; j++) {
 								MapChip mapchip = mapchips_[i][j];
-								apdat_.AddEffectConstructSmoke(mapchip.drawX_ + FUKIDASHI_HEIGHT, mapchip.drawY_ + 15,
+								apdat_.AddEffectConstructSmoke(mapchip.drawX_ + 30, mapchip.drawY_ + 15,
 									mapchip.GetAltitudeHeight());
 							}
 						}
@@ -197,9 +197,9 @@ public class Building {
 							f[0] = param_[1];
 							f[3] = int.MaxValue;
 
-							f[4] = mapchip_.drawX_ + FUKIDASHI_HEIGHT + 1;
+							f[4] = mapchip_.drawX_ + 30 + 1;
 							f[5] = mapchip_.drawY_ + 15;
-							f[6] = z + FUKIDASHI_HEIGHT;
+							f[6] = z + 30;
 							f[7] = f[4];
 							f[8] = f[5];
 							f[9] = z + 120;
@@ -1202,8 +1202,8 @@ public class Building {
 		if (work > 0) {
 			work = AppData.ClampMin((work-10)/2, 0);
 			
-			if (work > FUKIDASHI_HEIGHT) {
-				work = FUKIDASHI_HEIGHT + (work - FUKIDASHI_HEIGHT) / 2;
+			if (work > 30) {
+				work = 30 + (work - 30) / 2;
 			}
 			
 			specValue += work;

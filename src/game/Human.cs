@@ -379,13 +379,13 @@ namespace game {
 		/// <param name="charaIndex"> キャラクタインデックス </param>
 		private void _init(int type, int charaIndex) {
 			_init();
-			this.id_ = apdat_.save_.ints[SCR_EVENT];
+			this.id_ = apdat_.save_.ints[15];
 			while(true) {
-				apdat_.save_.ints[SCR_EVENT] = (apdat_.save_.ints[SCR_EVENT] + 1) % Int32.MaxValue;
+				apdat_.save_.ints[15] = (apdat_.save_.ints[15] + 1) % Int32.MaxValue;
 				bool ok = true;
 				for(int i = 0; (i < apdat_.allHumans_.elementCount) && ok; i++) {
 					Human ch = (Human)apdat_.allHumans_.elementData[i];
-					if(ch.id_ == apdat_.save_.ints[SCR_EVENT]) {
+					if(ch.id_ == apdat_.save_.ints[15]) {
 						ok = false;
 					}
 				}
@@ -626,7 +626,7 @@ namespace game {
 										if(script[2] > 0) {
 											break;
 										} else {
-											script[2] = 5 + AppData.Random(SCR_IDLE);
+											script[2] = 5 + AppData.Random(20);
 										}
 									} else {
 										int[] newScript = new int[(script.Length + 1)];
@@ -696,7 +696,7 @@ namespace game {
 							}
 							continue;
 						case SCR_EVENT: {
-								apdat_.save_.ints[SCR_RETURN] = characterIndex_;
+								apdat_.save_.ints[13] = characterIndex_;
 								apdat_.ExecEvent(script[1], apdat_.save_.strs[0] + "\t" + GetCharacter().name_, (int[])null);
 								script_.RemoveElementAt(0);
 							}
@@ -765,7 +765,7 @@ namespace game {
 									form.SubForm cform = new form.SubForm(24);
 									cform.chara_ = chara;
 									apdat_.Push(cform);
-									apdat_.save_.ints[SCR_RETURN] = chara.id_;
+									apdat_.save_.ints[13] = chara.id_;
 									apdat_.ExecuteScript(chara.employScript_, true, (string)null, (int[])null, 0);
 									script_.RemoveElementAt(0);
 									continue;
@@ -775,7 +775,7 @@ namespace game {
 						case SCR_COME_EVENT: {
 								chara = GetCharacter();
 								if(!chara.comeScriptFlag_) {
-									apdat_.save_.ints[SCR_RETURN] = chara.id_;
+									apdat_.save_.ints[13] = chara.id_;
 									apdat_.ExecuteScript(chara.comeScript_, true, (string)null, (int[])null, 0);
 								}
 								chara.comeScriptFlag_ = true;
@@ -788,7 +788,7 @@ namespace game {
 							}
 							continue;
 						case SCR_SCRIPT_BIND: {
-								apdat_.save_.ints[SCR_RETURN] = this.characterIndex_;
+								apdat_.save_.ints[13] = this.characterIndex_;
 								int[] childScript = new int[script.Length - 1];
 								JSystem.Arraycopy(script, 1, childScript, 0, childScript.Length);
 								apdat_.ExecuteScript(childScript, false, (string)null, (int[])null);
@@ -946,14 +946,14 @@ namespace game {
 				if(power_ >= GetPowerMax()) {
 					Action();
 				}
-				if((this.frame_ % SCR_IDLE) == 2) {
+				if((this.frame_ % 20) == 2) {
 					apdat_.AddEffectSteam(this.house_.mapchip_.drawX_ + 30 + 5, this.house_.mapchip_.drawY_ + 15, 20 + this.house_.mapchip_.GetAltitudeHeight());
 				}
 			} else if(this.state_ == STATE_NORMAL) {
 				Action();
 			} else if(this.state_ == STATE_VISIT) {
 				int buyItem = this.visit_.saleItem_;
-				int leftWait = SCR_RETURN_HOME;
+				int leftWait = 25;
 				int rightWait = 40;
 				if(this.visit_.model_.productItems_.Length > 0) {
 					for(int i = 0;i < this.visit_.model_.productItems_.Length;i++) {
@@ -963,8 +963,8 @@ namespace game {
 							break;
 						}
 					}
-					leftWait = SCR_EVENT;
-					rightWait = SCR_RETURN_HOME;
+					leftWait = 15;
+					rightWait = 25;
 				}
 				if(this.frame_ == 1) {
 					this.visit_.visitors_[apdat_.save_.ints[6]]++;
@@ -1076,7 +1076,7 @@ namespace game {
 				}
 				if(this.power_ <= 0) {
 					bool ok = true;
-					if(this.workshop_ != null && this.workshop_.model_.id_ == 103 && apdat_.GetBodyFrame(SCR_PUT, this.frame_) != 0) { // 森林の四つん這いで伐採中はダメ
+					if(this.workshop_ != null && this.workshop_.model_.id_ == 103 && apdat_.GetBodyFrame(11, this.frame_) != 0) { // 森林の四つん這いで伐採中はダメ
 						ok = false;
 					}
 					if(ok) {
@@ -1095,7 +1095,7 @@ namespace game {
 							this.workshop_.productTime_ = AppData.ClampMax(this.workshop_.productTime_ + workshop_.GetProductSpeedRatio(chara.GetStatus(3)), this.workshop_.GetProductTimeMax());
 							if(this.workshop_.productTime_ >= this.workshop_.GetProductTimeMax()) {
 								bool ok = true;
-								if(this.workshop_.model_.id_ == 103 && apdat_.GetBodyFrame(SCR_PUT, this.frame_) != 0) { // 森林の四つん這いで伐採中はダメ
+								if(this.workshop_.model_.id_ == 103 && apdat_.GetBodyFrame(11, this.frame_) != 0) { // 森林の四つん這いで伐採中はダメ
 									ok = false;
 								}
 								if(ok) {
@@ -1209,7 +1209,7 @@ namespace game {
 								item.goodsMakes_++;
 								workshop_.lastFactoryItem_ = item.id_;
 							}
-							if(!this.workshop_.Check(131072) && ((2 <= this.frame_ % SCR_IDLE) && (this.frame_ % SCR_IDLE <= 2 + (workMag - 1)))) {
+							if(!this.workshop_.Check(131072) && ((2 <= this.frame_ % 20) && (this.frame_ % 20 <= 2 + (workMag - 1)))) {
 								apdat_.AddEffectSteam(this.workshop_.mapchip_.drawX_ + 30 + 5, this.workshop_.mapchip_.drawY_ + 15, 24 + this.workshop_.mapchip_.GetAltitudeHeight());
 							}
 						}
@@ -1238,7 +1238,7 @@ namespace game {
 					ReturnHome();
 					return;
 				}
-				bool work = this.frame_ >= SCR_EVENT;
+				bool work = this.frame_ >= 15;
 				if(!logging.IsConstructing() && work) {
 					logging.param_[0] = AppData.ClampMax(logging.param_[0] + workshop_.GetProductSpeedRatio(chara.GetStatus(3)), logging.model_.GetLoggingTime());
 					if(logging.param_[0] >= logging.model_.GetLoggingTime() && ((6 <= (this.frame_ - 10) % 16) && ((this.frame_ - 10) % 16 <= 6 + (workMag - 1)))) {
@@ -1277,11 +1277,11 @@ namespace game {
 					ReturnHome();
 					return;
 				}
-				bool work = this.frame_ >= SCR_EVENT;
+				bool work = this.frame_ >= 15;
 				if(work) {
 					mining.param_[0] = AppData.ClampMax(mining.param_[0] + workshop_.GetProductSpeedRatio(chara.GetStatus(3)), mining.model_.GetMiningTime());
 					if(mining.param_[0] >= mining.model_.GetMiningTime()) {
-						if(((8 <= (this.frame_ - SCR_EVENT) % SCR_IDLE) && ((this.frame_ - SCR_EVENT) % SCR_IDLE <= 8 + (workMag - 1)))) {
+						if(((8 <= (this.frame_ - 15) % 20) && ((this.frame_ - 15) % 20 <= 8 + (workMag - 1)))) {
 							mining.param_[0] = 0;
 							mining.param_[1] = mining.model_.data_[1];
 							mining.param_[2] = 0;
@@ -1291,8 +1291,8 @@ namespace game {
 					} else {
 						AddStamina(STAMINA_WORK);
 					}
-					if((0 <= (this.frame_ - SCR_EVENT) % SCR_IDLE) && ((this.frame_ - SCR_EVENT) % SCR_IDLE <= 0 + (workMag - 1))) {
-						apdat_.AddEffectMine(mining.mapchip_.GetDrawX(), mining.mapchip_.GetDrawY(), 0, SCR_IDLE + mining.frame_, workMag);
+					if((0 <= (this.frame_ - 15) % 20) && ((this.frame_ - 15) % 20 <= 0 + (workMag - 1))) {
+						apdat_.AddEffectMine(mining.mapchip_.GetDrawX(), mining.mapchip_.GetDrawY(), 0, 20 + mining.frame_, workMag);
 					}
 				}
 				if(mining.param_[1] > 0) {
@@ -1375,7 +1375,7 @@ namespace game {
 				int ratio = 0;
 				ratio = (stockMax - stockTotal) * 10 / stockMax;
 				ratio *= ratio;
-				int rangeRate = Graph.Easing(100, 5, SCR_EVENT, range, -20);
+				int rangeRate = Graph.Easing(100, 5, 15, range, -20);
 				ratio = (ratio * rangeRate) / 100;
 				ratio += AppData.ClampMin((around.param_[0] - 1) * 20, 0);
 				if(productRatio_[item.id_] < ratio) {
@@ -1675,7 +1675,7 @@ namespace game {
 						if(points <= 0) {
 							continue;
 						}
-						int rangeRate = Graph.Easing(100, 5, SCR_EVENT, range, -20);
+						int rangeRate = Graph.Easing(100, 5, 15, range, -20);
 						points *= rangeRate;
 						if(targetPoints < points) {
 							targetPoints = points;
@@ -1708,7 +1708,7 @@ namespace game {
 							}
 						}
 						if(this.factoryIdleCount_ <= 1) {
-							AddCommandWait(SCR_IDLE);
+							AddCommandWait(20);
 							AddCommandHead(-1, 22);
 							AddCommandWait(10);
 							AddCommandChoiseProduct();
@@ -1846,10 +1846,10 @@ namespace game {
 				return;
 			}
 			if(this.house_ == null) {
-				if((this.searchHomeCount_ % SCR_IDLE) == 0) {
+				if((this.searchHomeCount_ % 20) == 0) {
 					this.ReturnHome(searchHomeCount_ == 40);
 				}
-				searchHomeCount_ = (searchHomeCount_ + 1) % (SCR_IDLE * 10);
+				searchHomeCount_ = (searchHomeCount_ + 1) % (20 * 10);
 				MapChip around = GetMapChip();
 				if(this.house_ == null) {
 					if(!around.Check(4) || around.Check(16)) {
@@ -1989,9 +1989,9 @@ namespace game {
 			}
 			MapChip mapchip = this.house_.mapchip_;
 			if(state_ == STATE_WORKSHOP && power_ <= 0) {
-				SetFukidashi(2, SCR_IDLE);
+				SetFukidashi(2, 20);
 				if(workshop != null && workshop.Check(131072)) {
-					AddCommandWait(SCR_RETURN_HOME);
+					AddCommandWait(25);
 				}
 			}
 			SetQueue(QUEUETYPE_HOME, (int)mapchip.xi_, (int)mapchip.yi_, 0);
@@ -2351,7 +2351,7 @@ namespace game {
 						if(appearTime >= 7) {
 							frame = 6;
 						}
-						info[3] = SCR_CHOICE_PRODUCT;
+						info[3] = 22;
 						info[6] = offsetY + AppData.Easing2(wy2, wy2 - 35, 14, appearTime, 80);
 						info[4] = apdat_.GetBodyFrame(chara, frame, 0, false, 0);
 						if(appearTime >= 6) {
@@ -2369,12 +2369,12 @@ namespace game {
 							ground[5] = info[5];
 							ground[6] = info[6] - 35;
 							ground[0] = 0;
-							ground[3] = SCR_CHARA_STATE;
+							ground[3] = 14;
 							ground[4] = 7;
 							ground[2] = info[2] + 10;
 						}
 					} else {
-						info[3] = SCR_CHOICE_PRODUCT;
+						info[3] = 22;
 						info[4] = apdat_.GetBodyFrame(chara, 0, 0, false, 0);
 					}
 					int mapResId = appearTime / 2;
@@ -2391,10 +2391,10 @@ namespace game {
 			} else if(state_ == Human.STATE_WORKSHOP && workshop_ != null) {
 				int facilityId = this.workshop_.model_.id_;
 				if(facilityId == 103) {
-					info[3] = apdat_.GetRotateBody(SCR_PUT, dir_);
+					info[3] = apdat_.GetRotateBody(11, dir_);
 					info[4] = apdat_.GetBodyFrame(info[3], frame_);
 				} else if(facilityId == 104) {
-					info[3] = apdat_.GetRotateBody(SCR_QUEUE, dir_);
+					info[3] = apdat_.GetRotateBody(12, dir_);
 					if(this.frame_ < 5) {
 						info[4] = 0;
 					} else if(frame_ < 15) {
@@ -2836,8 +2836,8 @@ namespace game {
 		public int GetDirect(int x1, int y1, int x2, int y2) {
 			int x = x2 - x1;
 			int y = y2 - y1;
-			int x3 = x + (y * 30 / SCR_EVENT);
-			int y3 = y - (x * SCR_EVENT / 30);
+			int x3 = x + (y * 30 / 15);
+			int y3 = y - (x * 15 / 30);
 			float tmpX = x3 >= 0 ? x3 : -x3;
 			float tmpY = y3 >= 0 ? y3 : -y3;
 			if(tmpX > tmpY) {
@@ -3836,7 +3836,7 @@ namespace game {
 		/// </summary>
 		/// <returns> 時間 </returns>
 		public int GetPowerMax() {
-			int work = SCR_IDLE;
+			int work = 20;
 			if(house_ != null) {
 				work = house_.model_.data_[0];
 			}
