@@ -150,11 +150,11 @@ namespace form
                 g.SetColor(select_ == i ? apdat_.COLOR_SELECT_TEXT : apdat_.COLOR_FONT_BLACK);
                 if (pageId == 0)
                 {
-                    g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, x + SubForm.TYPE_UPKEEP, y);
+                    g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, x + 40, y);
                 }
                 else if (pageId == 1) // ステータス
                 {
-                    g.DrawString(LF("10,,+1"), chara.omit_, x + SubForm.TYPE_UPKEEP, y);
+                    g.DrawString(LF("10,,+1"), chara.omit_, x + 40, y);
 
 
                     for (int j = 0; j < Character.MAIN_STATUS.Length; j++)
@@ -174,7 +174,7 @@ namespace form
                 }
                 else if (pageId == 2) // ステータス
                 {
-                    g.DrawString(LF("10,,+1"), chara.omit_, x + SubForm.TYPE_UPKEEP, y);
+                    g.DrawString(LF("10,,+1"), chara.omit_, x + 40, y);
                     g.DrawString(LF("10,+9,+1"), (long)chara.GetStatus(4), x + 90, y, 4);
                     g.DrawString(LF("10,+6,+1"), (long)chara.GetStatus(5), x + 90 + 25, y, 4);
 
@@ -259,8 +259,8 @@ namespace form
                 {
                     if (Jp())
                     {
-                        g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, x + SubForm.TYPE_UPKEEP, y);
-                        int offx = xmax - 10 - SubForm.TYPE_TRAVELER + 24 - 24;
+                        g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, x + 40, y);
+                        int offx = xmax - 10 - 48 + 24 - 24;
                         if (chara.skill_ == -1)
                         {
                             g.SetColor(128, 128, 128);
@@ -276,7 +276,7 @@ namespace form
                     }
                     else
                     {
-                        g.DrawString(LF("10,,+1"), chara.omit_, x + SubForm.TYPE_UPKEEP, y);
+                        g.DrawString(LF("10,,+1"), chara.omit_, x + 40, y);
                         int offx = xmax - 10 - 72 - 5;
                         if (chara.skill_ == -1)
                         {
@@ -294,24 +294,24 @@ namespace form
                 }
                 else if (pageId == 4)
                 {
-                    g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, x + SubForm.TYPE_UPKEEP, y);
+                    g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, x + 40, y);
                     g.DrawString(LF("10,,+1"), YEN(chara.GetCost()), xmax - 10, y, 4);
                 }
                 else if (pageId == 5) // 配属
                 {
-                    g.DrawString(LF("10,,+1"), chara.omit_, x + SubForm.TYPE_UPKEEP, y);
+                    g.DrawString(LF("10,,+1"), chara.omit_, x + 40, y);
                     PushFontSize(g, 10, 1);
                     g.DrawString(LF("10,+9,+1"), (long)chara.GetStatus(0), x + (Jp() ? 92 : 102), y + (Jp() ? 0 : 1), 4);
                     g.DrawString(LF("10,+2,+1"), (long)chara.GetStatus(4), xmax + (Jp() ? -70 : -67), y + (Jp() ? 0 : 1), 4);
 
-                    g.DrawString(LF("10,,+1"), (long)chara.GetStatus(5), xmax - TYPE_REPORT, y + (Jp() ? 0 : 1), 4);
+                    g.DrawString(LF("10,,+1"), (long)chara.GetStatus(5), xmax - 45, y + (Jp() ? 0 : 1), 4);
 
                     BackFontSize(g);
                     g.DrawString(LF("10,+5,+1"), LordData.SOLDIERTYPENAMES[chara.GetSoldierType()], xmax - 10, y, 4);
                 }
                 else if (pageId == 6) // 配属先
                 {
-                    g.DrawString(LF("10,,+1"), chara.omit_, x + SubForm.TYPE_UPKEEP, y);
+                    g.DrawString(LF("10,,+1"), chara.omit_, x + 40, y);
                     int type = chara.GetSoldierType();
                     apdat_.resBattle_.DrawSeb(g, x + 90 + (Jp() ? 0 : 4), y + 12, 15, type * 2);
                     g.DrawString(LF("10,,+1"), LordData.SOLDIERTYPENAMES[type], x + 90 + 10 + (Jp() ? 0 : 4), y);
@@ -320,7 +320,7 @@ namespace form
                 }
                 else if (pageId == 7) // 種族レベルUP
                 {
-                    g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, x + SubForm.TYPE_UPKEEP, y);
+                    g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, x + 40, y);
                     if (!chara.CheckMaxLevel())
                     {
                         int cost = chara.GetLevelUpCost();

@@ -138,7 +138,7 @@ namespace form
                 else if (this.mode_ == 1)
                 {
                     int frame = this.frame_ % 12;
-                    if (this.frame_ >= TYPE_MATERIAL)
+                    if (this.frame_ >= 36)
                     {
                         frame = 100;
                     }
@@ -180,7 +180,7 @@ namespace form
                             this.apdat_.DrawForceNum(g, (long) ld.GetSoldierPowerMax(no2), x3 + 55 + (Jp() ? 0 : 15), y7, 4);
                             if (this.mode_ == 2 && this.value1_ > 0 && this.select_ == n2 && this.frame_ >= 4)
                             {
-                                this.apdat_.DrawNumImage(g, TYPE_FACILITY_GROUP_LIST, ";", this.value1_, "", x3 + 55 + (Jp() ? 0 : 15) + 2 + Graph.Easing(0, 5, 3, this.frame_ - 4, 80), y7 + 1, 0);
+                                this.apdat_.DrawNumImage(g, 41, ";", this.value1_, "", x3 + 55 + (Jp() ? 0 : 15) + 2 + Graph.Easing(0, 5, 3, this.frame_ - 4, 80), y7 + 1, 0);
                             }
                             if (this.mode_ == 0 && ld.GetSoldierPowerMax(no2) < ld.GetSoldierPowerMaxLimit())
                             {
@@ -202,15 +202,15 @@ namespace form
                         {
                             this.apdat_.resCom_.DrawSeb(g, (float) ((p2[WNDRET_BOX_RIGHT] - 10) + 10), (float) (y7 + 5), 10);
                         }
-                        if (this.apdat_.save_.ints[TYPE_FACILITY_LIST + n2] == 1)
+                        if (this.apdat_.save_.ints[42 + n2] == 1)
                         {
                             this.apdat_.resCom_.DrawSeb(g, (float) (x3 - 6), (float) (y7 - 6), 28);
                         }
                     }
                     if (this.mode_ == 2 && this.value1_ <= 0)
                     {
-                        this.apdat_.resCom_.seb[TYPE_TRAVELER].Frame();
-                        this.apdat_.resCom_.DrawSeb(g, (float) (p2[WNDRET_BOX_RIGHT] - 10), (float) (p2[WNDRET_BOX_BOTTOM] - 8), TYPE_TRAVELER);
+                        this.apdat_.resCom_.seb[48].Frame();
+                        this.apdat_.resCom_.DrawSeb(g, (float) (p2[WNDRET_BOX_RIGHT] - 10), (float) (p2[WNDRET_BOX_BOTTOM] - 8), 48);
                     }
                 }
                 else if (this.mode_ == 1)
@@ -220,14 +220,14 @@ namespace form
                     g.DrawString(LF("11,,+1"), LT("<0>の増強中", LordData.SOLDIERTYPENAMES[no]), (float) xx, (float) (y6 + 15), 2);
                     if (this.frame_ >= 50)
                     {
-                        g.SetClip(0.0f, (float) (y6 + TYPE_UPKEEP), 240.0f, 12.0f);
+                        g.SetClip(0.0f, (float) (y6 + 40), 240.0f, 12.0f);
                         g.SetColor(30, 30, 30);
-                        g.DrawString(LF("11,,+1"), "完了", (float) xx, (float) (((y6 + TYPE_UPKEEP) + 12) - AppData.ClampMax(this.frame_ - 50, 12)), 2);
+                        g.DrawString(LF("11,,+1"), "完了", (float) xx, (float) (((y6 + 40) + 12) - AppData.ClampMax(this.frame_ - 50, 12)), 2);
                         g.ClearClip();
                     }
                     else
                     {
-                        this.apdat_.DrawRankingGauge(g, x3 + 20, y6 + TYPE_UPKEEP, ((p2[WNDRET_BOX_RIGHT] - 10) - 20) - (x3 + 20), this.frame_, TYPE_UPKEEP, 0);
+                        this.apdat_.DrawRankingGauge(g, x3 + 20, y6 + 40, ((p2[WNDRET_BOX_RIGHT] - 10) - 20) - (x3 + 20), this.frame_, 40, 0);
                     }
                 }
                 int y8 = GetBoxFooterY(p2[WNDRET_BOX_BOTTOM]);
@@ -261,7 +261,7 @@ namespace form
                 int x22 = p3[WNDRET_BOX_LEFT] + 85;
                 int y10 = GetBoxHeaderY(p3[WNDRET_BOX_TOP]);
                 g.SetColor(30, 30, 30);
-                g.DrawString(LF((string) null, g, this.chara_.name_, 72), this.chara_.name_, (float) (p3[WNDRET_BOX_LEFT] + TYPE_FACILITY_LIST), (float) y10, 2);
+                g.DrawString(LF((string) null, g, this.chara_.name_, 72), this.chara_.name_, (float) (p3[WNDRET_BOX_LEFT] + 42), (float) y10, 2);
                 this.apdat_.resCom_.DrawSeb(g, (float) (x22 + 30), (float) y10, 23);
                 this.apdat_.DrawNumImage(g, 32, (long) this.chara_.level_, x22 + 75, y10, 0, 4);
                 int y11 = p3[WNDRET_BOX_TOP] + 10;
@@ -277,7 +277,7 @@ namespace form
                 else if (this.mode_ == 1)
                 {
                     int frame2 = this.frame_ % 12;
-                    if (this.frame_ >= TYPE_MATERIAL)
+                    if (this.frame_ >= 36)
                     {
                         frame2 = 100;
                     }
@@ -307,7 +307,7 @@ namespace form
                         this.apdat_.DrawForceNum(g, (long) this.qlist1_[n3][0], x22 + 75, y12, 4);
                         if (this.mode_ == 2 && this.qlist1_[n3][1] > 0 && this.frame_ >= 4)
                         {
-                            this.apdat_.DrawNumImage(g, TYPE_FACILITY_GROUP_LIST, ";", (long) this.qlist1_[n3][1], "", x22 + 75 + 2 + Graph.Easing(0, 5, 3, this.frame_ - 4, 80), y12 + 1, 0);
+                            this.apdat_.DrawNumImage(g, 41, ";", (long) this.qlist1_[n3][1], "", x22 + 75 + 2 + Graph.Easing(0, 5, 3, this.frame_ - 4, 80), y12 + 1, 0);
                         }
                     }
                     if (this.mode_ == 2 && this.value1_ >= 1)
@@ -331,8 +331,8 @@ namespace form
                     }
                     if (this.mode_ == 2 && this.value1_ == 2)
                     {
-                        this.apdat_.resCom_.seb[TYPE_TRAVELER].Frame();
-                        this.apdat_.resCom_.DrawSeb(g, (float) (p3[WNDRET_BOX_RIGHT] - 10), (float) (p3[WNDRET_BOX_BOTTOM] - 8), TYPE_TRAVELER);
+                        this.apdat_.resCom_.seb[48].Frame();
+                        this.apdat_.resCom_.DrawSeb(g, (float) (p3[WNDRET_BOX_RIGHT] - 10), (float) (p3[WNDRET_BOX_BOTTOM] - 8), 48);
                     }
                 }
                 else if (this.mode_ == 1)
@@ -342,14 +342,14 @@ namespace form
                     g.DrawString("修行中", (float) xx2, (float) (y11 + 15), 2);
                     if (this.frame_ >= 50)
                     {
-                        g.SetClip(0.0f, (float) (y11 + TYPE_UPKEEP), 240.0f, 12.0f);
+                        g.SetClip(0.0f, (float) (y11 + 40), 240.0f, 12.0f);
                         g.SetColor(30, 30, 30);
-                        g.DrawString("完了", (float) xx2, (float) (((y11 + TYPE_UPKEEP) + 12) - AppData.ClampMax(this.frame_ - 50, 12)), 2);
+                        g.DrawString("完了", (float) xx2, (float) (((y11 + 40) + 12) - AppData.ClampMax(this.frame_ - 50, 12)), 2);
                         g.ClearClip();
                     }
                     else
                     {
-                        this.apdat_.DrawRankingGauge(g, x22 + 20, y11 + TYPE_UPKEEP, ((p3[WNDRET_BOX_RIGHT] - 10) - 20) - (x22 + 20), this.frame_, TYPE_UPKEEP, 0);
+                        this.apdat_.DrawRankingGauge(g, x22 + 20, y11 + 40, ((p3[WNDRET_BOX_RIGHT] - 10) - 20) - (x22 + 20), this.frame_, 40, 0);
                     }
                 }
                 GameView.AddTouch(2);
@@ -425,7 +425,7 @@ namespace form
                 }
                 if (this.list1_.Length > 0)
                 {
-                    int y18 = y16 + TYPE_UPKEEP;
+                    int y18 = y16 + 40;
                     g.SetColor(this.apdat_.COLOR_RULED_LINE);
                     g.DrawLine((float) (p4[WNDRET_BOX_LEFT] + 2), (float) (y18 + 6), 84.0f, (float) (y18 + 6), 1.0f);
                     g.DrawLine(156.0f, (float) (y18 + 6), (float) (p4[WNDRET_BOX_RIGHT] - 3), (float) (y18 + 6), 1.0f);
@@ -460,7 +460,7 @@ namespace form
                 int y23 = GetBoxHeaderY(p5[WNDRET_BOX_TOP]);
                 int x1 = x6 + 20;
                 int x2 = x6 + 90;
-                int x32 = p5[WNDRET_BOX_RIGHT] - TYPE_FACILITY_LIST;
+                int x32 = p5[WNDRET_BOX_RIGHT] - 42;
                 g.SetColor(60, 100, 200);
                 g.DrawString(LF(",-20"), "材料", (float) x1, (float) y23);
                 g.DrawString("在庫", (float) x2, (float) y23, 4);
@@ -484,8 +484,8 @@ namespace form
                         }
                         g.DrawString(this.apdat_.save_.ints[35 + i2] == 1 ? "する" : "しない", (float) x32, (float) y24, 2);
                         int dp = 2 + ((this.loopCounter_ / 5) % 4);
-                        GameView.AddTouch(g, 28, (x32 - 28) - dp, y24 + 6, this.apdat_.resCom_.seb[1], 3, 131072 | AppData.Search(this.list1_, i2), TouchOption.Create().Margin(TYPE_UPKEEP, 5, 20, 20).ExtendValues(1114112 + (i2 << 16) + ((this.apdat_.save_.ints[35 + i2] + 1) % 2)));
-                        GameView.AddTouch(g, 29, (24 + x32) + dp, y24 + 6, this.apdat_.resCom_.seb[1], 1, 131072 | AppData.Search(this.list1_, i2), TouchOption.Create().Margin(5, TYPE_UPKEEP, 20, 20).ExtendValues(1114112 + (i2 << 16) + ((this.apdat_.save_.ints[35 + i2] + 1) % 2)));
+                        GameView.AddTouch(g, 28, (x32 - 28) - dp, y24 + 6, this.apdat_.resCom_.seb[1], 3, 131072 | AppData.Search(this.list1_, i2), TouchOption.Create().Margin(40, 5, 20, 20).ExtendValues(1114112 + (i2 << 16) + ((this.apdat_.save_.ints[35 + i2] + 1) % 2)));
+                        GameView.AddTouch(g, 29, (24 + x32) + dp, y24 + 6, this.apdat_.resCom_.seb[1], 1, 131072 | AppData.Search(this.list1_, i2), TouchOption.Create().Margin(5, 40, 20, 20).ExtendValues(1114112 + (i2 << 16) + ((this.apdat_.save_.ints[35 + i2] + 1) % 2)));
                     }
                     else
                     {
@@ -538,7 +538,7 @@ namespace form
                         this.apdat_.DrawNumImage(g, 62, (long) ch3.level_, x7 + 35, y28 + 2, 0, 4);
                         int color = this.select_ == xi2 ? this.apdat_.COLOR_SELECT_TEXT : this.apdat_.COLOR_FONT_BLACK;
                         g.SetColor(color);
-                        g.DrawString(LF("10,,+1"), ch3.omit_, (float) (x7 + TYPE_UPKEEP), (float) y28);
+                        g.DrawString(LF("10,,+1"), ch3.omit_, (float) (x7 + 40), (float) y28);
                         int x8 = (p6[WNDRET_BOX_RIGHT] - 65) - 35;
                         int xr2 = (p6[WNDRET_BOX_RIGHT] - 10) - 35;
                         if (!Jp())
@@ -577,11 +577,11 @@ namespace form
                     int x9 = p6[WNDRET_BOX_LEFT];
                     g.SetColor(60, 100, 200);
                     g.DrawString("体力", (float) x9, (float) y29);
-                    this.apdat_.DrawNumImage(g, TYPE_FORMATION, (long) ch.GetStatus(0), x9 + 50, y29 + 1, 0, 4);
+                    this.apdat_.DrawNumImage(g, 37, (long) ch.GetStatus(0), x9 + 50, y29 + 1, 0, 4);
                     int x10 = x9 + 56;
                     g.SetColor(60, 100, 200);
                     g.DrawString("攻撃", (float) x10, (float) y29);
-                    this.apdat_.DrawNumImage(g, TYPE_FORMATION, (long) ch.GetStatus(4), x10 + 50, y29 + 1, 0, 4);
+                    this.apdat_.DrawNumImage(g, 37, (long) ch.GetStatus(4), x10 + 50, y29 + 1, 0, 4);
                     int x92 = x10 + 56 + 5;
                     if (skillData != null)
                     {

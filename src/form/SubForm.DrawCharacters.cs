@@ -122,7 +122,7 @@ namespace form
                 y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 g.SetColor(0, 0, 0);
                 g.DrawString(chara.name_, 100f, (float)y, 2);
-                this.apdat_.resCom_.DrawSeb(g, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - SubForm.TYPE_UPKEEP), (float)y, 23);
+                this.apdat_.resCom_.DrawSeb(g, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 40), (float)y, 23);
                 this.apdat_.DrawNumImage(g, 32, (long)chara.level_, box[MyFormBase.WNDRET_BOX_RIGHT], y, 0, 4);
                 y = box[MyFormBase.WNDRET_BOX_TOP] + 9 + 4;
                 int drawX = left;
@@ -399,7 +399,7 @@ namespace form
                         }
                         g.SetColor(60, 100, 200);
                         g.DrawString(LF("10,,+1"), data.Character.STATUSNAME[status], (float)area[0], (float)y);
-                        int sprNo = form.SubForm.TYPE_FORMATION;
+                        int sprNo = 37;
                         if ((m == 0 && chara.GetStatus(1) >= chara.GetStatus(2)) || (m == 1 && chara.GetStatus(1) <= chara.GetStatus(2)))
                         {
                             sprNo = 34;
@@ -470,7 +470,7 @@ namespace form
                     g.SetColor(200, 0, 0);
                 }
                 this.PushFontSize(g, 10, 1);
-                g.DrawString(LF("10,,+1"), (long)count, (float)(x + 85 - 3 - form.SubForm.TYPE_FACILITY_LIST + (MyFormBase.Jp() ? 0 : 20) + countOffset), (float)(y + (MyFormBase.Jp() ? 0 : 1)), 4);
+                g.DrawString(LF("10,,+1"), (long)count, (float)(x + 85 - 3 - 42 + (MyFormBase.Jp() ? 0 : 20) + countOffset), (float)(y + (MyFormBase.Jp() ? 0 : 1)), 4);
                 this.BackFontSize(g);
                 g.SetColor(30, 30, 30);
                 g.DrawString(LF("10,,+1"), LT("", (long)battleForceMax), (float)(x + 85 - 3 + maxOffset), (float)y, 4);
@@ -530,7 +530,7 @@ namespace form
                 {
                     slideWidth = Graph.Easing(-20, 80, 8, this.frame_ - 12, 0) + 8;
                 }
-                y = top + SubForm.TYPE_UPKEEP;
+                y = top + 40;
                 if (this.frame_ < 12)
                 {
                     if (this.frame_ >= 2)
@@ -562,7 +562,7 @@ namespace form
                 if (this.type_ == 23)
                 {
                     ResourceManager resourceManager = this.apdat_.resChip_[this.chipModel_.seb_ / 1000];
-                    g.SetClip((float)(slideX - slideWidth + 1), (float)(top + form.SubForm.TYPE_FACILITY_LIST - 32), 240f, 64f);
+                    g.SetClip((float)(slideX - slideWidth + 1), (float)(top + 42 - 32), 240f, 64f);
                     int chipFrame = main.AppData.ClampMin(this.chipModel_.frame_, 0);
                     int chipX = 85;
                     y = top + 70 - 29;
@@ -592,14 +592,14 @@ namespace form
                 }
                 else if (this.type_ == 24)
                 {
-                    g.SetClip((float)(slideX - slideWidth), (float)(top + form.SubForm.TYPE_FACILITY_LIST - 32), 240f, 64f);
+                    g.SetClip((float)(slideX - slideWidth), (float)(top + 42 - 32), 240f, 64f);
                     this.apdat_.DrawHuman(g, 115, y + 30, 4, this.apdat_.GetBodyFrame(4, this.loopCounter_), this.chara_.id_);
                     this.apdat_.DrawFukidashi(g, 115, y + 30 - 35, 6, 0);
                     g.ClearClip();
                 }
                 else if (this.type_ == 25)
                 {
-                    g.SetClip((float)(slideX - slideWidth), (float)(top + form.SubForm.TYPE_FACILITY_LIST - 32), 240f, 64f);
+                    g.SetClip((float)(slideX - slideWidth), (float)(top + 42 - 32), 240f, 64f);
                     data.ChipModel chipModel = this.apdat_.chipModels_[this.itemData_.saleFacility_[0]];
                     g.SetRenderMode(1, 100, 155);
                     this.apdat_.DrawChipModel(g, chipModel, 70, y + 10, false, main.AppData.ClampMin(chipModel.frame_, 0), true);
@@ -618,7 +618,7 @@ namespace form
                 }
                 else if (this.type_ == 26)
                 {
-                    g.SetClip((float)(slideX - slideWidth), (float)(top + form.SubForm.TYPE_FACILITY_LIST - 32), 240f, 64f);
+                    g.SetClip((float)(slideX - slideWidth), (float)(top + 42 - 32), 240f, 64f);
                     this.apdat_.DrawResident(g, 95, y + 30, 2, this.frame_, this.apdat_.characters_[4].talk_);
                     int iconY = Graph.Easing(y + 15, y - 15, 8, this.frame_ - 20, 80);
                     this.apdat_.resCom_.DrawSebAnchor(g, 115f, (float)iconY, 20, this.itemData_.GetIcon(), 2);
@@ -657,11 +657,11 @@ namespace form
                 {
                     message = LT("<0> <co=3c64c8><1></co> が<br>購入可能になりました!!", data.Character.EQUIPNAME_LONG2[this.itemData_.GetEquipPosition()] + "\t" + this.itemData_.name_);
                 }
-                TextLayout.Draw(g, message, 28f, (float)(top + 90), 182f, 44f, Graphics.GetColorOfRGB(SubForm.TYPE_FORMATION, 35, 54), 4, 34);
+                TextLayout.Draw(g, message, 28f, (float)(top + 90), 182f, 44f, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
                 g.ClearClip();
                 if (this.frame_ >= 27)
                 {
-                    this.apdat_.resCom_.seb[SubForm.TYPE_TRAVELER].Draw(g, 203f, (float)(top + 145), this.apdat_.resCom_.img, -1);
+                    this.apdat_.resCom_.seb[48].Draw(g, 203f, (float)(top + 145), this.apdat_.resCom_.img, -1);
                 }
                 GameView.AddTouch(2);
             }
@@ -691,7 +691,7 @@ namespace form
                     int rotAngle = 60;
                     if (!lordData.CheckCorpsBattle())
                     {
-                        rotAngle = SubForm.TYPE_UPKEEP;
+                        rotAngle = 40;
                     }
                     MakeZStageObject(this.apdat_.stageData_[lordData.field_], outX, fieldY, fieldWidth, fieldHeight, rotAngle, 0);
                     if (soldierPowerMax > 0 && !conquered && this.apdat_.viewFighters_.elementData[soldierType] != null)
@@ -753,7 +753,7 @@ namespace form
                     {
                         state = LT("<0>征伐", this.apdat_.lordData_[this.apdat_.warLord_].name_);
                     }
-                    TextLayout.Draw(LF("10,,+1"), g, state, (float)stateX, (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10 - stateX), 12f, g.GetColor(), 0, SubForm.TYPE_MATERIAL);
+                    TextLayout.Draw(LF("10,,+1"), g, state, (float)stateX, (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10 - stateX), 12f, g.GetColor(), 0, 36);
                     y = box[MyFormBase.WNDRET_BOX_BOTTOM] - 35;
                     data.Character advisor = this.apdat_.characters_[0];
                     this.apdat_.DrawResident(g, box[MyFormBase.WNDRET_BOX_LEFT] + 15, y + 16 + 12, 2, this.loopCounter_, advisor.id_);
@@ -776,7 +776,7 @@ namespace form
                 else if (lordData.type_ == 3)
                 {
                     this.apdat_.resCom_.DrawSeb(g, (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 10 + 7), (float)(y - 1), 23, 0);
-                    this.apdat_.DrawNumImage(g, 32, (long)this.apdat_.save_.ints[SubForm.TYPE_UPKEEP], box[MyFormBase.WNDRET_BOX_LEFT] + 70, y - 1, 0, 4);
+                    this.apdat_.DrawNumImage(g, 32, (long)this.apdat_.save_.ints[40], box[MyFormBase.WNDRET_BOX_LEFT] + 70, y - 1, 0, 4);
                     g.SetColor(60, 100, 200);
                     g.DrawString("報酬", 125f, (float)y);
                     g.SetColor(30, 30, 30);
@@ -1081,7 +1081,7 @@ namespace form
                 int fieldHeight = 60;
                 g.SetColor(0, 0, 0);
                 g.DrawRect2((float)(x - 1), (float)(y - 1), (float)(fieldWidth + 2), (float)(fieldHeight + 2));
-                int rotAngle = SubForm.TYPE_UPKEEP;
+                int rotAngle = 40;
                 if (stageData.lines_ <= 3)
                 {
                     rotAngle = 15;
@@ -1133,7 +1133,7 @@ namespace form
                     g.DrawString(data.LordData.SOLDIERTYPENAMES[soldierType], (float)centerX, (float)y, 2);
                     if (count > 0)
                     {
-                        this.apdat_.DrawNumImage(g, SubForm.TYPE_FACILITY_GROUP_LIST, ";", (long)count, string.Empty, centerX, y + 16, 2, 2);
+                        this.apdat_.DrawNumImage(g, 41, ";", (long)count, string.Empty, centerX, y + 16, 2, 2);
                     }
                 }
                 y = box[MyFormBase.WNDRET_BOX_BOTTOM] - 22;
@@ -1141,7 +1141,7 @@ namespace form
                 g.DrawLine((float)(box[MyFormBase.WNDRET_BOX_LEFT] + 2), (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 3), (float)y, 1f);
                 y += 5;
                 g.SetColor(60, 100, 200);
-                g.DrawString("進軍費用", (float)(box[MyFormBase.WNDRET_BOX_LEFT] + SubForm.TYPE_UPKEEP), (float)y);
+                g.DrawString("進軍費用", (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 40), (float)y);
                 int marchCost = lord.GetMarchCost(this.list1_);
                 if (this.apdat_.CheckMoney(marchCost))
                 {
@@ -1151,7 +1151,7 @@ namespace form
                 {
                     g.SetColor(200, 0, 0);
                 }
-                g.DrawString(YEN((long)marchCost), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - SubForm.TYPE_UPKEEP), (float)y, 4);
+                g.DrawString(YEN((long)marchCost), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 40), (float)y, 4);
                 x = box[MyFormBase.WNDRET_BOX_LEFT] + 5;
                 y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 for (int command = 2; command >= 0; command--)

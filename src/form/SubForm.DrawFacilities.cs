@@ -86,7 +86,7 @@ namespace form
 							}
 						}
 						App.DrawNumImage(
-							g,TYPE_FACILITY_GROUP_LIST,building.GetSpec(1),
+							g,41,building.GetSpec(1),
 							t[WNDRET_BOX_RIGHT]-10,y,0,
 							4
 						);
@@ -225,7 +225,7 @@ namespace form
 				}
 				x=t[WNDRET_BOX_LEFT]+10;
 				int w=t[WNDRET_BOX_RIGHT]-10-x;
-				y=y+TYPE_UPKEEP;
+				y=y+40;
 				int rx=x+17;
 				if(Jp()) {
 					g.SetColor(App.COLOR_RULED_LINE);

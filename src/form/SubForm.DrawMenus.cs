@@ -75,7 +75,7 @@ namespace form
 				this.apdat_.DrawBox(g, 26, 90, 213, 148);
 				
 				TextLayout.Draw(g, this.text_, 26, 105, 187, 32,
-					Graphics.GetColorOfRGB(TYPE_FORMATION, 35, 54),
+					Graphics.GetColorOfRGB(37, 35, 54),
 					6, 34);
 				if(this.type_ != 10 || this.saveState_ == 2)
 				{
@@ -96,7 +96,7 @@ namespace form
 							g.FillRect(x - width / 2 - 5 - 4, 153,
 								width + 10 + 8, 16);
 						}
-						g.SetColor(Graphics.GetColorOfRGB(TYPE_FORMATION, 35, 54));
+						g.SetColor(Graphics.GetColorOfRGB(37, 35, 54));
 						g.DrawString(this.selectButtons_[i], x, 155, 2);
 						
 						if(this.selectButtons_.Length == 1)
@@ -196,7 +196,7 @@ namespace form
 				this.apdat_.resCom_.seb[15].Draw(g, 166, 154, this.apdat_.resCom_.img, -1);
 				this.textLay_.Draw(g, 36, 90);
 				if(this.textLay_.IsEnd() && this.mode_ == 0)
-					this.apdat_.resCom_.seb[TYPE_TRAVELER].Draw(g, 201, 151, this.apdat_.resCom_.img, -1);
+					this.apdat_.resCom_.seb[48].Draw(g, 201, 151, this.apdat_.resCom_.img, -1);
 
 				g.SetColor(Graphics.GetColorOfRGB(7, 7, 7));
 				g.DrawString(talkHuman.name_, 104, 166, 2);
@@ -309,7 +309,7 @@ namespace form
 				
 				TextLayout.Draw(g, this.eventTexts_[this.page_], 28,
 					Y + 90, 182, 44,
-					Graphics.GetColorOfRGB(TYPE_FORMATION, 35, 54),
+					Graphics.GetColorOfRGB(37, 35, 54),
 					4, 34);
 				
 				g.SetClip(30, Y + 2 + 1,
@@ -348,7 +348,7 @@ namespace form
 						
 						this.resEvents_[eventId].seb[1].DrawFrame(
 							g,
-							74 + i * TYPE_SORT_MENU,
+							74 + i * 46,
 							Y + 82 + decInd,
 							this.resEvents_[eventId].img, i,
 							-1);
@@ -359,7 +359,7 @@ namespace form
 				g.ClearClip();
 				
 				if(this.frame_ >= 17)
-					this.apdat_.resCom_.seb[TYPE_TRAVELER].Draw(g,
+					this.apdat_.resCom_.seb[48].Draw(g,
 						203, Y + 145,
 						this.apdat_.resCom_.img, -1);
 				
@@ -369,7 +369,7 @@ namespace form
 			else if(this.type_ == 8)
 			{
 				int[] box = this.DrawWindow(g, 210, 210, "設定", 4, 4,
-					TYPE_VILLAGE, WNDFLAG_BOX);
+					39, WNDFLAG_BOX);
 				int x = box[WNDRET_BOX_LEFT] + 10;
 				int y = box[WNDRET_BOX_TOP] + 10;
 				
@@ -378,12 +378,12 @@ namespace form
 				
 				for(int i = 0;i < CONFIG_NAMES.Length;i++)
 				{
-					int fontAreaWidth = TYPE_MATERIAL;
+					int fontAreaWidth = 36;
 					
 					if(i == CONFIG_BGM || i == CONFIG_SE)
 						fontAreaWidth = 54;
 					else if(i == CONFIG_ORIENTATION)
-						fontAreaWidth = TYPE_TRAVELER;
+						fontAreaWidth = 48;
 					else if(i == CONFIG_FRAMESKIP)
 						fontAreaWidth = 54;
 
@@ -453,7 +453,7 @@ namespace form
 							
 							if(select)
 							{
-								int roundWidth = TYPE_TRAVELER;
+								int roundWidth = 48;
 								
 								if(CONFIG_VALUE_NAMES[i].Length == 3)
 									roundWidth = 24;
@@ -608,16 +608,16 @@ namespace form
 			else if(this.type_ == 9)
 			{
 				int width = 0;
-				if(!Jp())	width = TYPE_UPKEEP;
+				if(!Jp())	width = 40;
 				this.apdat_.DrawWindow(g, 180 + width, 180, 0,
 					"遊び方 " + (this.page_ + 1) + "/" + this.apdat_.manualTexts_.Length);
-				GameView.AddTouch(g, 1, TYPE_DIALOG2 - this.frame_ % 20 / 5 - width / 2,
-					TYPE_FORMATION,
+				GameView.AddTouch(g, 1, 44 - this.frame_ % 20 / 5 - width / 2,
+					37,
 					this.apdat_.resCom_.seb[1], 3, 16);
 				GameView.AddTouch(g, 1, 193 + this.frame_ % 20 / 5 + width / 2,
-					TYPE_FORMATION,
+					37,
 					this.apdat_.resCom_.seb[1], 1, 18);
-				this.apdat_.DrawBox(g, TYPE_FORMATION - width / 2, 55,
+				this.apdat_.DrawBox(g, 37 - width / 2, 55,
 					203 + width / 2, 202);
 				if(this.page_ == this.apdat_.manualTexts_.Length - 1)
 				{
@@ -644,14 +644,14 @@ namespace form
 				}
 				else
 				{
-					this.textLay_.Draw(g, TYPE_TRAVELER - width / 2,
+					this.textLay_.Draw(g, 48 - width / 2,
 						70);
 				}
 				GameView.AddTouch(2, TouchOption.Create(2));
 			}
 			else if(this.type_ == 11)
 			{
-				int[] box = this.DrawWindow(g, 180, 183, "いろは日報", 8, TYPE_UPKEEP,
+				int[] box = this.DrawWindow(g, 180, 183, "いろは日報", 8, 40,
 					8, WNDFLAG_BOX, this.page_, this.pagesNum_);
 				int titleY = GetBoxHeaderY(box[WNDRET_BOX_TOP]);
 				
@@ -717,7 +717,7 @@ namespace form
 						
 						if(this.apdat_.save_.ints[56] != 0)
 						{
-							int y2 = this.apdat_.save_.ints[56] / TYPE_TRAVELER;
+							int y2 = this.apdat_.save_.ints[56] / 48;
 							int m = this.apdat_.save_.ints[56] /
 								4 % 12;
 							int d = this.apdat_.save_.ints[56] %
@@ -840,7 +840,7 @@ namespace form
 							this.apdat_.resCom_.seb[3], this.apdat_.resCom_.img,
 							action + (this.select_ == this.scrollValue_ * 2 + i ? 1 : 0), move, move);
 					
-					GameView.AddTouch(g, 11, x + 66 + 78 * col, ty + TYPE_SORT_MENU + 54 * row,
+					GameView.AddTouch(g, 11, x + 66 + 78 * col, ty + 46 + 54 * row,
 						79 * this.frame_ / 3, 56 * this.frame_ / 3,
 						131072 | this.scrollValue_ * 2 + i,
 						TouchOption.Create(16).Margin(col == 0 ? 10 : 0, 0, 0, 0));
@@ -853,7 +853,7 @@ namespace form
 							73 * this.frame_ / 3, 51 * this.frame_ / 3);
 						
 						int ix = x + 69 + 78 * col + 9 - 2;
-						int iy = ty + 49 + 54 * row + TYPE_DIALOG2 - 2 - 25;
+						int iy = ty + 49 + 54 * row + 44 - 2 - 25;
 						
 						int[] buildItem = this.buildList_[this.buildCategory_][ind2];
 						
@@ -907,7 +907,7 @@ namespace form
 				
 				GameView.AddTouch(g, 14,
 					x + 64 + 164 - 6 + 1,
-					ty + TYPE_SORT_MENU + 1, 3, 163,
+					ty + 46 + 1, 3, 163,
 					262144,
 					TouchOption.Create(new int[]{(this.buildList_[this.buildCategory_].Length + 1) / 2, 3, 131072}));
 				
@@ -1083,7 +1083,7 @@ namespace form
 						
 						y2 += 20;
 						
-						int sep = box[WNDRET_BOX_RIGHT] - 10 - TYPE_UPKEEP;
+						int sep = box[WNDRET_BOX_RIGHT] - 10 - 40;
 						int right = box[WNDRET_BOX_RIGHT] - 10;
 						for(int row = 0;row < 2;row++)
 						{
@@ -1138,7 +1138,7 @@ namespace form
 						g.SetColor(30, 30, 30);
 						string residentName = human == null ? "------" : chara.name_;
 						g.DrawString(LF("10,,+1", g, residentName, 72), residentName,
-							box[WNDRET_BOX_RIGHT] - 10 - TYPE_MATERIAL, y2, 2);
+							box[WNDRET_BOX_RIGHT] - 10 - 36, y2, 2);
 						
 						y2 += 25;
 						
@@ -1170,7 +1170,7 @@ namespace form
 					if(spec != -1)
 					{
 						int sx = infoLeft + 5;
-						int sep = box[WNDRET_BOX_RIGHT] - 10 - TYPE_UPKEEP;
+						int sep = box[WNDRET_BOX_RIGHT] - 10 - 40;
 						int right = box[WNDRET_BOX_RIGHT] - 10;
 						
 						g.SetColor(206, 187, 153);
@@ -1187,7 +1187,7 @@ namespace form
 						}
 						else
 						{
-							this.apdat_.DrawNumImage(g, TYPE_FACILITY_GROUP_LIST, this.building_.GetSpec(1), right - 10, y, 0, 4);
+							this.apdat_.DrawNumImage(g, 41, this.building_.GetSpec(1), right - 10, y, 0, 4);
 						}
 					}
 					

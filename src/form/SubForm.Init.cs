@@ -104,7 +104,7 @@ namespace form {
 				}
 				for(int i = 0; i < 4; i++)record[1] += apdat_.lordGeneral_.GetSoldierPowerMax(i);
 				record[8] = apdat_.save_.ints[55];
-				record[4] = apdat_.save_.ints[TYPE_UPKEEP];
+				record[4] = apdat_.save_.ints[40];
 				int landMax = 728;
 				int terrianLeftNum = apdat_.save_.ints[56];
 				if(terrianLeftNum != 0) {

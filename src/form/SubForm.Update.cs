@@ -378,7 +378,7 @@ namespace form
 					{
 						this.textLay_.Frame();
 					}
-					this.apdat_.resCom_.seb[SubForm.TYPE_TRAVELER].Frame();
+					this.apdat_.resCom_.seb[48].Frame();
 					if (this.canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
 					{
 						if (this.textLay_.IsEnd())
@@ -442,7 +442,7 @@ namespace form
 				}
 				if (this.frame_ >= 17)
 				{
-					this.apdat_.resCom_.seb[SubForm.TYPE_TRAVELER].Frame();
+					this.apdat_.resCom_.seb[48].Frame();
 					if (this.canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
 					{
 						this.page_++;
@@ -1004,7 +1004,7 @@ namespace form
 				{
 					data.Character character2 = this.apdat_.characters_[this.list1_[this.page_]];
 					this.apdat_.SubMoney(character2.GetCost(), 5);
-					this.apdat_.save_.ints[SubForm.TYPE_VILLAGE]++;
+					this.apdat_.save_.ints[39]++;
 					this.apdat_.frmGame_.AppearNewVillager(character2);
 					return base.Pop();
 				}
@@ -1263,7 +1263,7 @@ namespace form
 					}
 					if (this.frame_ >= 27)
 					{
-						this.apdat_.resCom_.seb[SubForm.TYPE_TRAVELER].Frame();
+						this.apdat_.resCom_.seb[48].Frame();
 						if (this.canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
 						{
 							return base.Pop();
