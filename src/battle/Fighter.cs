@@ -587,8 +587,8 @@ namespace battle
 					int[] paintInfo2 = AddPaintInfo();
 					paintInfo2[5] = paintInfo[5] + px;
 					paintInfo2[6] = paintInfo[6] - 28;
-					paintInfo2[0] = SCR_DAMAGE;
-					paintInfo2[3] = SCR_HEAL;
+					paintInfo2[0] = 13;
+					paintInfo2[3] = 23;
 					paintInfo2[4] = gt;
 					paintInfo2[2] = paintInfo[2] + 100 + 90;
 				}
@@ -601,14 +601,14 @@ namespace battle
 				{
 					if (c.talk_ != -1)
 					{
-						paintInfo[0] = SCR_ACTCLEAR;
+						paintInfo[0] = 21;
 						paintInfo[3] = 0;
 						paintInfo[4] = frame % (apdat_.resResident_.seb[paintInfo[3]].GetMaxFrame());
 						paintInfo[8] = c.talk_;
 					}
 					else if (c.body_[0] != -1)
 					{
-						paintInfo[0] = SCR_GUARD;
+						paintInfo[0] = 22;
 						paintInfo[3] = 9;
 						paintInfo[4] = apdat_.GetBodyFrame(9, frame);
 						paintInfo[8] = c.id_;
@@ -626,11 +626,11 @@ namespace battle
 			{
 				if (actType_ == 0 || actType_ == 3)
 				{
-					ead = SCR_RELOAD;
+					ead = 19;
 				}
 				else if (actType_ == 2)
 				{
-					ead = SCR_CHARGE;
+					ead = 20;
 				}
 			}
 			int frame2 = frame;
@@ -638,7 +638,7 @@ namespace battle
 			{
 				frame2 = 0;
 			}
-			paintInfo[0] = SCR_ATTACK;
+			paintInfo[0] = 11;
 			paintInfo[3] = apdat_.GetRotateBody(body, dir_);
 			paintInfo[4] = GetBodyFrame(ead, frame2);
 			if (state_ == Fighter.STATE_SNEAK_HIDE)
@@ -759,7 +759,7 @@ namespace battle
 					}
 					else if (id == SCR_PUT)
 					{
-						paintInfo[4] = GetBodyFrame(ead = SCR_ATTACK, script[1]);
+						paintInfo[4] = GetBodyFrame(ead = 11, script[1]);
 					}
 					else if (id == SCR_ATTACK || id == SCR_SKILL)
 					{
@@ -787,16 +787,16 @@ namespace battle
 						ItemData itemData = GetEquip(0);
 						if (itemData != null && itemData.Check(32))
 						{
-							paintInfo[4] = GetBodyFrame(SCR_GUARD, 3 + script[1]);
+							paintInfo[4] = GetBodyFrame(22, 3 + script[1]);
 						}
 						else
 						{
-							paintInfo[4] = GetBodyFrame(SCR_ACTCLEAR, 3 + script[1]);
+							paintInfo[4] = GetBodyFrame(21, 3 + script[1]);
 						}
 					}
 					else if (id == SCR_HEAL)
 					{
-						paintInfo[4] = GetBodyFrame(SCR_HEAD, script[1]);
+						paintInfo[4] = GetBodyFrame(15, script[1]);
 					}
 					else if (id == SCR_CHANT)
 					{
@@ -925,7 +925,7 @@ namespace battle
 								paintInfo2[3] = pet_[2];
 								paintInfo2[4] = pet_[3];
 								paintInfo2[2] = (int)(-z_ * 100) - 50;
-								paintInfo2[0] = SCR_ATTACK;
+								paintInfo2[0] = 11;
 							}
 						}
 					}
@@ -953,7 +953,7 @@ namespace battle
 					paintInfo2[3] = pet_[2];
 					paintInfo2[4] = pet_[3];
 					paintInfo2[2] = (int)(-z_ * 100) - 50;
-					paintInfo2[0] = SCR_ATTACK;
+					paintInfo2[0] = 11;
 				}
 			}
 
@@ -981,7 +981,7 @@ namespace battle
 						continue;
 					}
 					int[] paintInfo2 = AddPaintInfo();
-					paintInfo2[0] = SCR_RELOAD;
+					paintInfo2[0] = 19;
 					paintInfo2[3] = 8 + sprites[i][8];
 					paintInfo2[2] = paintInfo[2] + 5000;
 					paintInfo2[5] = paintInfo[5] + 32 + sprites[i][6];
@@ -998,7 +998,7 @@ namespace battle
 			if (skillUsing_)
 			{
 				int[] paintInfo2 = AddPaintInfo();
-				paintInfo2[0] = SCR_DAMAGE;
+				paintInfo2[0] = 13;
 				paintInfo2[3] = 26;
 				paintInfo2[4] = 6 + skillFrame_ / 2 % 2;
 				paintInfo2[2] = paintInfo[2] - 1;
@@ -1016,7 +1016,7 @@ namespace battle
 				int[][] tmp = paintInfo_;
 				paintInfo_ = new int[paintNum_+1][];
 				Array.Copy(tmp, 0, paintInfo_, 0, paintNum_);
-				paintInfo_[paintNum_] = new int[SCR_PUT];
+				paintInfo_[paintNum_] = new int[10];
 			}
 			Array.Copy(PAINT_INITIALIZE, 0, paintInfo_[paintNum_], 0, PAINT_INITIALIZE.Length);
 			paintNum_++;
@@ -1229,7 +1229,7 @@ namespace battle
 							}
 							break;
 						case SCR_PUT:
-							if ((script[1] += 1) >= GetMotionLength(SCR_ATTACK))
+							if ((script[1] += 1) >= GetMotionLength(11))
 							{
 								flag_ = BitUtil.Off(flag_, Fighter.FLAG_DROW);
 								((FastVector)script_).RemoveElementAt(0);
@@ -1303,7 +1303,7 @@ namespace battle
 
 										MotionSetData motionSetData = apdat_.motionSetData_[ead];
 										int offense = GetStatus(4);
-										if (script[2] == SCR_DAMAGE || script[2] == SCR_INTERRUPT)
+										if (script[2] == 13 || script[2] == 14)
 										{
 											ItemData shot = apdat_.itemData_[equip_[3]];
 											if (shot.shot_ != -1 && apdat_.motionSetData_[script[2]].Check(4))
@@ -1314,7 +1314,7 @@ namespace battle
 
 										if (motionSetData.Check(4))
 										{
-											if (script[2] == SCR_DAMAGE || script[2] == SCR_INTERRUPT)
+											if (script[2] == 13 || script[2] == 14)
 											{
 												ItemData shot = apdat_.itemData_[equip_[3]];
 												if (shot.shot_ != -1 && apdat_.motionSetData_[script[2]].Check(4))
@@ -1550,7 +1550,7 @@ namespace battle
 							int frameMax = GetMotionLength(script[2]) + motionData.wait_;
 
 							/// 遠距離攻撃の飛翔体が生きているときは終了を延ばす
-							if (script[2] == SCR_INTERRUPT || script[2] == SCR_DAMAGE)
+							if (script[2] == 14 || script[2] == 13)
 							{
 								if (apdat_.frmAction_.CheckFlight())
 								{
@@ -1618,11 +1618,11 @@ namespace battle
 							ItemData equip = GetEquip(0);
 							if (equip != null && equip.Check(32))
 							{
-								MotionEffect(SCR_GUARD, 3 + script[1]);
+								MotionEffect(22, 3 + script[1]);
 							}
 							else
 							{
-								MotionEffect(SCR_ACTCLEAR, 3 + script[1]);
+								MotionEffect(21, 3 + script[1]);
 							}
 							if (script[1] < script[2])
 							{
@@ -1633,8 +1633,8 @@ namespace battle
 						case SCR_HEAL:
 							script[1]++;
 							int body2 = apdat_.GetRotateBody(apdat_.GetEquipSeb(c, 26), dir_);
-							int frame_a = GetBodyFrame(SCR_HEAD, script[1]);
-							int frame_b = GetBodyFrame(SCR_HEAD, script[1] + 1);
+							int frame_a = GetBodyFrame(15, script[1]);
+							int frame_b = GetBodyFrame(15, script[1] + 1);
 							if (frame_a != frame_b || script[1] == -1)
 							{
 								int[] args = apdat_.resBody_.seb[body2].GetSprite(frame_a, 0);
@@ -1650,7 +1650,7 @@ namespace battle
 									}
 								}
 							}
-							if (script[1] < GetMotionLength(SCR_HEAD) + 1)
+							if (script[1] < GetMotionLength(15) + 1)
 							{
 								break;
 							}
@@ -2256,26 +2256,26 @@ namespace battle
 					}
 				}
 			}
-			if (motionId == SCR_DROW || motionId == SCR_PUT)
+			if (motionId == 9 || motionId == 10)
 			{
 				if (c.CheckBackArms())
 				{
-					motionId = SCR_PUT;
+					motionId = 10;
 				}
 				else
 				{
-					motionId = SCR_DROW;
+					motionId = 9;
 				}
 			}
-			if (motionId == SCR_ATTACK || motionId == SCR_SKILL)
+			if (motionId == 11 || motionId == 12)
 			{
 				if (c.CheckBackArms())
 				{
-					motionId = SCR_SKILL;
+					motionId = 12;
 				}
 				else
 				{
-					motionId = SCR_ATTACK;
+					motionId = 11;
 				}
 			}
 			return motionId;
@@ -2366,11 +2366,11 @@ namespace battle
 			flag_ = BitUtil.Off(flag_, 0x4);
 			if (dir_ == 1)
 			{
-				apdat_.frmAction_.AddEffecTorcht((int)x_ + 6, (int)(-z_-h_-GetAltitudeHeight()), (int)((-z_+1)*100), 6, SCR_CHARGE);
+				apdat_.frmAction_.AddEffecTorcht((int)x_ + 6, (int)(-z_-h_-GetAltitudeHeight()), (int)((-z_+1)*100), 6, 20);
 			}
 			else
 			{
-				apdat_.frmAction_.AddEffecTorcht((int)x_ - 6, (int)(-z_-h_-GetAltitudeHeight()), (int)((-z_+1)*100), 7, SCR_CHARGE);
+				apdat_.frmAction_.AddEffecTorcht((int)x_ - 6, (int)(-z_-h_-GetAltitudeHeight()), (int)((-z_+1)*100), 7, 20);
 			}
 		}
 

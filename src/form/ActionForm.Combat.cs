@@ -143,7 +143,7 @@ namespace form {
 		//軍に関係する。
 		/////////////////////////////////
 		public Fighter Death(Fighter fighter) {
-			apdat_.PlaySe(EFFID_POWERUP);
+			apdat_.PlaySe(11);
 			//相方が居たら逃がす。
 			if (fighter.partner_ != null) {
 				Fighter pet = fighter.partner_;
@@ -581,7 +581,7 @@ namespace form {
 		//////////////////////////////////
 		public void Retire() {
 			warWinner_ = 1;
-			apdat_.PlayJingle(WARCAVALRY_SPEED);
+			apdat_.PlayJingle(16);
 			ErasePet();
 			ChangeState(3);
 		}
@@ -718,7 +718,7 @@ namespace form {
 				int cursorX = Int32.MaxValue;
 				int cursorY = Int32.MaxValue;
 				for (int j = 0; j < corpsInfoSkills_.Length; j ++) {
-					apdat_.resBattle_.DrawSeb(g, baseXIconStart, top + EFFID_SKILLICON, 15, j * 2);
+					apdat_.resBattle_.DrawSeb(g, baseXIconStart, top + 12, 15, j * 2);
 					g.SetColor(60, 100, 200);
 					//指導兵種名
 					g.DrawString(LF("10,,+1"), LordData.SOLDIERTYPENAMES[j], baseX + 30, top);
@@ -785,7 +785,7 @@ namespace form {
 				if (cursorX != Int32.MaxValue && corpsInfoSkills_[corpsInfoY_][corpsInfoX_] != - 1) {
 					int equip = apdat_.GetEquipSeb(character, 26);
 					int frame = apdat_.GetBodyFrame(character, 18, 0, true, 0);
-					apdat_.DrawHuman(g, xk2 + 45, top + EFFID_SKILLICON, equip, frame, character.id_);
+					apdat_.DrawHuman(g, xk2 + 45, top + 12, equip, frame, character.id_);
 					g.SetColor(30, 30, 30);
 					g.DrawString(LF("10,,+1", g, character.name_, 72), character.name_, xk2 + 45 + 19, top);
 				}

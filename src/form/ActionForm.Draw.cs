@@ -196,12 +196,12 @@ namespace form
 			int num23 = num3 + 2;
 			int num24 = num22;
 			int num25 = AppData.ClampMax((x - 4) / this.apdat_.warBattleForce_.Length, 31) - 1;
-			int num26 = ActionForm.EFFID_SKILLNAME;
+			int num26 = 13;
 			for (int j = 0; j < this.villagers_.Length; j++)
 			{
 				Character character = this.villagers_[j].GetCharacter();
 				int equipSeb = apdat_.GetEquipSeb(character, 26);
-				g.SetClip((float)num23, (float)num24, (float)num25, (float)ActionForm.EFFID_SKILLNAME);
+				g.SetClip((float)num23, (float)num24, (float)num25, 13f);
 				apdat_.DrawHuman(g, num23 + num25 / 2 - 4, num24 + num26, equipSeb, apdat_.GetBodyFrame(character, 18, 0, true, 0), character.id_);
 				g.ClearClip();
 				apdat_.DrawGauge(g, num23, num24 + num26, num25, this.villagers_[j].hp_, this.villagers_[j].GetStatus(0), apdat_.resBattle_.seb[34]);
@@ -268,7 +268,7 @@ namespace form
 			int num8 = 6;
 			int num9 = num7;
 			int num10 = 0;
-			int num11 = ActionForm.WARCAVALRY_SPEED;
+			int num11 = 16;
 			if (flag)
 			{
 				num8 = 0;
@@ -383,8 +383,8 @@ namespace form
 				w -= 2;
 				num2 = x + 2;
 				num3 = y + 1;
-				x += ActionForm.EFFID_SKILLICON;
-				w -= ActionForm.EFFID_SKILLICON;
+				x += 12;
+				w -= 12;
 			}
 			else
 			{
@@ -392,7 +392,7 @@ namespace form
 				w--;
 				num2 = x + w - 18;
 				num3 = y + 1;
-				w -= ActionForm.EFFID_SKILLICON;
+				w -= 12;
 			}
 			num3++;
 			if (offscreen)

@@ -456,7 +456,7 @@ namespace form
 
             int count = 1;
             if(apdat_.save_.ints[3] == 1)  count = 2;
-            if(bririlin.common.cfg.Config.DEBUG && canvas_.CheckKeyState(WARCAVALRY_SPEED))
+            if(bririlin.common.cfg.Config.DEBUG && canvas_.CheckKeyState(16))
             {
                 count = 20;
                 if(canvas_.CheckKeyState(32))  count = 400;
@@ -562,7 +562,7 @@ namespace form
             }
             loopCounter_ = (loopCounter_ + 1) % int.MaxValue;
 
-            apdat_.resCom_.seb[EFFID_POWERUP].Frame();
+            apdat_.resCom_.seb[11].Frame();
             apdat_.resCom_.seb[10].Frame();
 
             errLine_ = -1;

@@ -105,7 +105,7 @@ public partial class ActionForm : MyFormBase {
 			fpsCount_ ++;
 			if (warReadySkip_) {
 				//平均FPSが低い場合のみスキップONにする
-				if (fpsCount_ > 0 && fpsTotal_ / fpsCount_ < WARCAVALRY_SPEED) {
+				if (fpsCount_ > 0 && fpsTotal_ / fpsCount_ < 16) {
 					frameSkip_ = true;
 				}
 				ChangeState(STATE_READY);
@@ -146,7 +146,7 @@ public partial class ActionForm : MyFormBase {
 							if (frame_ >= 5 && warStatementFlag_ == true) {
 								int[][] es = lord_.GetExecScript();
 								if (es.Length > 0) {
-									apdat_.save_.ints[EFFID_SKILLNAME] = lord_.talker_;
+									apdat_.save_.ints[13] = lord_.talker_;
 									apdat_.ExecuteScript(es, true, null, null, 0);
 									frame_ = 0;
 								}
@@ -188,13 +188,13 @@ public partial class ActionForm : MyFormBase {
 					}
 				}
 				
-				if (apdat_.IsPushSoftLabel(EFFID_SKILLICON, 1048576)) {
+				if (apdat_.IsPushSoftLabel(12, 1048576)) {
 					warReadySkip_ = true;
 					if (warStatementFlag_ == true) {
 						int[][] es = lord_.GetExecScript();
 						if (es.Length > 0) {
 							camX_ = (int) GetEndEnemy().x_ - 200;
-							apdat_.save_.ints[EFFID_SKILLNAME] = lord_.talker_;
+							apdat_.save_.ints[13] = lord_.talker_;
 							apdat_.ExecuteScript(es, true, null, null, 0);
 						}
 						warStatementFlag_ = false;
@@ -297,7 +297,7 @@ public partial class ActionForm : MyFormBase {
 					if (actionType == 3) cameraShitX = 40;
 					
 					if (nearP != null) {
-						doubleCameraToX_[Fighter.TYPE_PLAYER] = (int) nearP.x_ - (WARATTACK_TIME_MAX - cameraShitX);
+						doubleCameraToX_[Fighter.TYPE_PLAYER] = (int) nearP.x_ - (120 - cameraShitX);
 					}
 					if (nearE != null) {
 						doubleCameraToX_[Fighter.TYPE_ENEMY] = (int) nearE.x_ - cameraShitX;
@@ -610,7 +610,7 @@ public partial class ActionForm : MyFormBase {
 							    f.AddCommandAttack(14);
 							}
 							else {
-							    f.AddCommandAttack(EFFID_SKILLNAME);
+							    f.AddCommandAttack(13);
 							}
 						}
 					}
@@ -689,7 +689,7 @@ public partial class ActionForm : MyFormBase {
 									shit = 40 ;
 								}
 
-								Fighter f2 = GetFrontFighter(f, WARATTACK_TIME_MAX, f.gridYi_ , f.gridYi_);
+								Fighter f2 = GetFrontFighter(f, 120, f.gridYi_ , f.gridYi_);
 									
 								if ( f2 != null && f2.type_ == f.type_ ) {
 									f.counterAttack_ = false;
@@ -927,7 +927,7 @@ public partial class ActionForm : MyFormBase {
 						for (int i = 0;i < allFighters_.elementCount;i++) {
 							Fighter f = (Fighter) allFighters_.elementData[i];
 							int[] ary = f.GetFirstScript();
-							if (ary != null && ary[0] == EFFID_POWERUP) {
+							if (ary != null && ary[0] == Fighter.SCR_ATTACK) {
 								waitPowerUp = true;
 								break;
 							}
@@ -1085,13 +1085,13 @@ public partial class ActionForm : MyFormBase {
 						apdat_.PlayJingle( 15 );
 					}
 					else if (warWinner_ == 1) {
-						apdat_.PlayJingle(WARCAVALRY_SPEED);
+						apdat_.PlayJingle(16);
 					}
 
 					//戦兵の場合は将の経験値を上げる
 					if (lord_.type_ == LordData.NORMAL || lord_.type_ == LordData.LORD) {
 						if (warWinner_ == 1 || warWinner_ == -1) {
-							int exp = apdat_.save_.ints[5] * EFFID_SKILLICON * 4 + apdat_.save_.ints[6] * 4 + apdat_.save_.ints[7];
+							int exp = apdat_.save_.ints[5] * 12 * 4 + apdat_.save_.ints[6] * 4 + apdat_.save_.ints[7];
 							int addExp = exp - apdat_.save_.ints[47];
 							int range = Graph.Easing(100, 500, 8, addExp, 0);
 							int get = range / 100;
@@ -1138,7 +1138,7 @@ public partial class ActionForm : MyFormBase {
 				Fighter endP = GetEnd();
 				Fighter endE = GetEndEnemy();
 				if (endP != null) cameraBeginLimit_ = (int) endP.x_ - 40;
-				if (endE != null) cameraLastLimit_ = (int) endE.x_ - WARATTACK_TIME_MAX + 40;
+				if (endE != null) cameraLastLimit_ = (int) endE.x_ - 120 + 40;
 
 				for (int i = 0;i < doubleCameraX_.Length;i++) {
 					doubleCameraX_[i] = AppData.Clamp( doubleCameraX_[i], cameraBeginLimit_, cameraLastLimit_);
@@ -1213,7 +1213,7 @@ public partial class ActionForm : MyFormBase {
 				}
 				else if (warWinner_ == 0) {
 					if (lord_.type_ == LordData.NORMAL || lord_.type_ == LordData.GAMEOVER || lord_.type_ == LordData.IKKO) {
-						apdat_.save_.ints[EFFID_SKILLNAME] = lord_.talker_;
+						apdat_.save_.ints[13] = lord_.talker_;
 						apdat_.ExecuteScript(lord_.GetWinScript(), true, null, null, 0);
 					}
 					fadeType_ = FADE_END;
@@ -1237,7 +1237,7 @@ public partial class ActionForm : MyFormBase {
 					if (lord_.CheckCorpsBattle()) {
 						apdat_.ExecEvent(127);
 					}
-					apdat_.save_.ints[EFFID_SKILLNAME] = lord_.talker_;
+					apdat_.save_.ints[13] = lord_.talker_;
 					apdat_.ExecuteScript(lord_.loseScript_, true, null, null, 0);
 					fadeType_ = FADE_END;
 					apdat_.frmGame_.initState_ = GameForm.INIT_RETURN;
@@ -1368,7 +1368,7 @@ public partial class ActionForm : MyFormBase {
 
 						for (int k2 = 0;k2 < foes.elementCount;k2++) {
 							Fighter f2 = (Fighter) foes.elementData[k2];
-							long hash = f.id_ << f.type_ * WARCAVALRY_SPEED | f2.id_ << f2.type_ * WARCAVALRY_SPEED;
+							long hash = f.id_ << f.type_ * 16 | f2.id_ << f2.type_ * 16;
 							if (f2.soldierType_ == 3) {
 								//処理済みリストをチェックする
 								bool ok = false;
@@ -1404,7 +1404,7 @@ public partial class ActionForm : MyFormBase {
 								f.warOffense_ = AppData.ClampMin( f.warOffense_ - w ,0);
 								f2.Damage(w, false, true, true, f, null);
 								if (f2.CheckShortRange() == false) {
-									if ( f2.SearchScript(EFFID_POWERUP) != -1) {
+									if ( f2.SearchScript(Fighter.SCR_ATTACK) != -1) {
 										f2.ClearScript();
 										f2.AddCommandDamage(10);
 									}
@@ -1414,7 +1414,7 @@ public partial class ActionForm : MyFormBase {
 								f2.warOffense_ = AppData.ClampMin (f2.warOffense_ - l, 0);
 								f.Damage(l, false, true, true, f2, null);
 								if (f.CheckShortRange() == false) {
-									if ( f.SearchScript(EFFID_POWERUP) != -1) {
+									if ( f.SearchScript(Fighter.SCR_ATTACK) != -1) {
 										f.ClearScript();
 										f.AddCommandDamage(10);
 									}

@@ -112,7 +112,7 @@ namespace form
 			if (tmpDate < 0) {
 				tmpDate += 1440;
 			}
-			tmpDate = (tmpDate + WARATTACK_TIME_MAX) % 1440;
+			tmpDate = (tmpDate + 120) % 1440;
 			float moonRad = (float)tmpDate * 360.0f / 1440.0f;
 			int moonDiv = 10;
 			int moonRight = viewX - (camX / moonDiv);
@@ -120,7 +120,7 @@ namespace form
 			float moonX = moonRight + ((this.stage_.distance_ / 2 - 250) / moonDiv) 
 				+ FastMath.Cos(moonRad) * 120;
 			float moonY = moonDown - FastMath.Sin(moonRad) * 90 - 100;
-			this.apdat_.InsertGameObject(0, ActionForm.EFFID_SKILLNAME, -1, objx + 2 + 5000, 3, 0, (int)moonX, (int)moonY);
+			this.apdat_.InsertGameObject(0, 13, -1, objx + 2 + 5000, 3, 0, (int)moonX, (int)moonY);
 			//空登録
 			drawCheckCount_ ++;
 			int wait = 255;
@@ -275,7 +275,7 @@ namespace form
 					if (BririlinMath.CheckHitRect(viewX, viewY, viewWidth, viewHeight, effX + brect[0], effY + brect[1], (int)brect[2], (int)brect[3]) == false) {
 						continue;
 					}
-					apdat_.InsertGameObject(0, EFFID_SKILLICON, -1,
+					apdat_.InsertGameObject(0, 12, -1,
 						data[3] + order, 
 						data[5], effFrames[data[4] / data[6]], effX, effY, 0);
 				} else if (data[0] == 2) {
@@ -284,7 +284,7 @@ namespace form
 					if (BririlinMath.CheckHitRect(viewX, viewY, viewWidth, viewHeight, effX + brect[0], effY + brect[1], (int)brect[2], (int)brect[3]) == false) {
 						continue;
 					}
-					apdat_.InsertGameObject(0, EFFID_SKILLNAME, -1,
+					apdat_.InsertGameObject(0, 13, -1,
 						data[3] + order, 
 						data[5], data[4], effX, effY, 0);
 				} else if (data[0] == 3) {
@@ -293,7 +293,7 @@ namespace form
 					if (BririlinMath.CheckHitRect(viewX, viewY, viewWidth, viewHeight, effX + brect[0], effY + brect[1], (int)brect[2], (int)brect[3]) == false) {
 						continue;
 					}
-					apdat_.InsertGameObject(0, EFFID_SKILLNAME, -1,
+					apdat_.InsertGameObject(0, 13, -1,
 						data[3] + order, 
 						data[5], data[4], effX, effY, 0);
 				} else if (data[0] == 4) {
@@ -302,7 +302,7 @@ namespace form
 					if (BririlinMath.CheckHitRect(viewX, viewY, viewWidth, viewHeight, effX + brect[0], effY + brect[1], (int)brect[2], (int)brect[3]) == false) {
 						continue;
 					}
-					apdat_.InsertGameObject(0, EFFID_SKILLNAME, -1,
+					apdat_.InsertGameObject(0, 13, -1,
 						data[3] + order, 
 						data[5], data[4], effX, effY, 0, -1, wait);
 				} else if (data[0] == 5) {
@@ -311,12 +311,12 @@ namespace form
 						continue;
 					}
 					int mode = 1 + data[4] % 4;
-					apdat_.InsertGameObject(0, EFFID_SKILLNAME, -1, 
+					apdat_.InsertGameObject(0, 13, -1, 
 						data[3] + order, 
 						data[5], mode, effX, effY, 0, -1, wait);
 					int[] brect = apdat_.resBattle_.seb[data[5]].GetSprite(mode, 0);
 					mode = (int)(apdat_.save_.ints[24] / 5) % 2;
-					apdat_.InsertGameObject(0, EFFID_SKILLNAME, -1,
+					apdat_.InsertGameObject(0, 13, -1,
 						data[3] + 1 + order, 
 						9, mode, effX + brect[6], effY + brect[7], 0, -1);
 					apdat_.InsertGameObject(0, 19, -1,
@@ -347,7 +347,7 @@ namespace form
 						int x2 = (int)fighter.x_;
 						int z2 = (int)fighter.z_;
 						int h = (int)fighter.h_ + fighter.GetAltitudeHeight() + fighter.GetRideAltitude();
-						apdat_.InsertGameObject(0, EFFID_SKILLNAME, -1,
+						apdat_.InsertGameObject(0, 13, -1,
 							(int)(- z2 + 1) * 100 + 40 + order,
 							24, data[4], x2 + offsetX,(int)(- z2 - h) + offsetY);
 					}
@@ -358,7 +358,7 @@ namespace form
 						int x2 = (int)fighter.x_;
 						int z2 = (int)fighter.z_;
 						int h = (int)fighter.h_ + fighter.GetAltitudeHeight() + fighter.GetRideAltitude();
-						apdat_.InsertGameObject(0, EFFID_SKILLNAME, -1,
+						apdat_.InsertGameObject(0, 13, -1,
 							(int)(- z2 + 2) * 100 + 50 + order,
 							30, data[4], x2 + offsetX,(int)(- z2 - h) + offsetY);
 					}
@@ -370,7 +370,7 @@ namespace form
 							int x2 = (int)fighter.x_;
 							int z2 = (int)fighter.z_;
 							int h = (int)fighter.h_ + fighter.GetAltitudeHeight();
-							apdat_.InsertGameObject(0, EFFID_SKILLNAME, -1,
+							apdat_.InsertGameObject(0, 13, -1,
 								(int)(- z2 + 1) * 100 + 50 + order,
 								data[3], data[4], x2 + offsetX,(int)(- z2 - h) + offsetY);
 						}
@@ -384,7 +384,7 @@ namespace form
 							int z2 = (int)fighter.z_;
 							int h = (int)fighter.h_ + fighter.GetAltitudeHeight() + fighter.GetRideAltitude();
 							apdat_.InsertGameObject(0, 4, -1,
-								(int)(- z2 + 1) * 100 + CAMERA_SPACE - data[4] + order,
+								(int)(- z2 + 1) * 100 + 90 - data[4] + order,
 								20, data[3], x2 + offsetX - 7, (int)(- z2 - h) + offsetY - 30 - Graph.Easing(0, 20, 6, data[4], 80));
 						}
 					}
@@ -404,7 +404,7 @@ namespace form
 							if (apdat_.save_.ints[2] == 0) {
 								ze = 255;
 							}
-							apdat_.InsertGameObject(0, EFFID_SKILLNAME, -1,
+							apdat_.InsertGameObject(0, 13, -1,
 								(int)(- z2 + 3) * 100 + 50 - data[4] + order,
 								32, data[3], x2 + offsetX,(int)(- z2 - h) + offsetY - 30 - (int)(data[4] / 2), 0, -1, ze);
 						}
