@@ -435,7 +435,7 @@ namespace data {
 						int[] sprite = sprites[j];
 						if (sprite[1] == -9) {
 							if (st < pos)
-								v.AddElement(new int[] { (st << FLAG_RIVER) | pos,
+								v.AddElement(new int[] { (st << 16) | pos,
 										curDepth });
 							curDepth = sprite[7];
 							st = j;
@@ -449,7 +449,7 @@ namespace data {
 						}
 					}
 					if (st < pos)
-						v.AddElement(new int[] { (st << FLAG_RIVER) | pos,
+						v.AddElement(new int[] { (st << 16) | pos,
 								curDepth });
 					depthLayers_[curFrame] = new int[v.Size()][];
 					for (int depth = 0; depth < depthLayers_[curFrame].Length; depth++) {
@@ -500,7 +500,7 @@ namespace data {
 					rotateFrameSize_ = new int[seb.GetMaxFrame()][];
 					int originalDir = rotate_[0][2];
 					for (int i = 0; i < this.rotate_.Length; i++) {
-						if (rotate_[i][2] == ROT_FRAME) {
+						if (rotate_[i][2] == 1) {
 							originalDir = rotate_[i][ROT_DIR];
 							break;
 						}
@@ -563,7 +563,7 @@ namespace data {
 				apdat_.ExecuteScript(findScript_, true, null, null, 0);
 				// 生産チップが発見状態になるか判定
 				for (int i = 0; i < saleItems_.Length; i++) {
-					if (apdat_.itemData_[saleItems_[i]].Check(FLAG_RIVER)) {
+					if (apdat_.itemData_[saleItems_[i]].Check(ItemData.FLAG_DEFAULT_GOODS)) {
 						apdat_.itemData_[saleItems_[i]].Find();
 					}
 				}

@@ -481,7 +481,7 @@ namespace data
 		/** 勝利した時の報酬金額 */
 		public int GetRewardMoney ()
 		{
-			int unit = SOLDIER_ADD; // 20;
+			int unit = 20;
 			int ret = (200 + power_ * 4) * bonusMoney_ / 100;
 			ret = ret / unit * unit;
 			return main.AppData.ClampMin (ret, unit);
@@ -523,7 +523,7 @@ namespace data
 			conNum--;
 			int unit = 30;
 			while (conNum > 0) {
-				int n = main.AppData.ClampMax (SOLDIER_ADD, conNum);
+				int n = main.AppData.ClampMax (20, conNum);
 				conNum -= n;
 				power_ += unit * n;
 				unit = main.AppData.ClampMax (unit + 10, 40);

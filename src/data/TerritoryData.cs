@@ -193,7 +193,7 @@ namespace data
 			MapChip cenmc = null;
 			for (var i=0; i<mapchips_.Size(); i++) {
 				var mc = (MapChip)this.mapchips_.ElementAt(i);
-				if (!mc.Check(4) || mc.Check(TerritoryData.FLAG_VILLAGE)) {
+				if (!mc.Check(4) || mc.Check(ChipModel.FLAG_RIVER)) {
 					continue;
 				}
 				var d = (mc.xi_-cx)*(mc.xi_-cx) + (mc.yi_-cz)*(mc.yi_-cz);

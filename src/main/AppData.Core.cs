@@ -28,21 +28,11 @@ namespace main
 
 		// 1時間の秒数
 		public const int TIME_HOUR = 60 * 60;
-		// ウィンドウ（画面幅）
-		public const int FRAME_TIME = 240;
-		public const int CHIP_ADORNMENT = 120;
-		public const int EVENT_EXPL_MAP = 120;
-		public const int EVENT_GET_SPECIAL_EQUIP = 130;
-		public const int EVENT_NEW_HOUSE = 195;
-		public const int EVENT_SINAGIRE = 160;
-		public const int WINDOW1_WIDTH = 100;
-		public const int WINDOW2_WIDTH = 200;
 
 		// resCom_のSEB番号
 		public const int RESCOM_SEB_NUM5_MONEY = 37;
 		public const int RESCOM_SEB_NUM26 = 46;
 		public const int RESCOM_SEB_LIFE_GAUGE = 50;
-		public const int RESCOM_SEB_EXP_GAUGE = 0;
 		public const int RESCOM_SEB_WNDCORNER = 60;
 
 		// フラグ(save_.ints[11])：所有者のいない領地も探索対象にする

@@ -325,7 +325,7 @@ namespace main
 			if (maximum < largeChange - 1)
 				maximum = largeChange - 1;
 
-			g.SetColor(Graphics.GetColorOfRGB(RESCOM_SEB_WNDCORNER, WINDOW1_WIDTH, WINDOW2_WIDTH));// 一番外枠の色
+			g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));// 一番外枠の色
 
 			g.FillRect(x, y + 1, w - 2, 1);
 			g.FillRect(x, y, 1, h);
@@ -339,9 +339,9 @@ namespace main
             int len = (largeChange * w) / (maximum + 1);
             if (value2 + len > x + w) { len = x + w - value2; }
             if (len <= 0) { return; }
-            g.SetColor(Graphics.GetColorOfRGB(13, EVENT_GET_SPECIAL_EQUIP, 225));	// スクロールバーの色
+            g.SetColor(Graphics.GetColorOfRGB(13, 130, 225));	// スクロールバーの色
             g.FillRect(value2, y, len, h);
-            g.SetColor(Graphics.GetColorOfRGB(RESCOM_SEB_WNDCORNER, WINDOW1_WIDTH, WINDOW2_WIDTH));// 一番外枠の色
+            g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));// 一番外枠の色
             g.FillRect(value2, y, 1, 1);
             g.FillRect(value2, y + h - 1, 1, 1);
             g.FillRect(value2 + len - 1, y, 1, 1);

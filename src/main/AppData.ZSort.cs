@@ -679,7 +679,7 @@ public partial class AppData {
 						resCom_.seb[RESCOM_SEB_LIFE_GAUGE]);
 					if(target2.power_ >= target2.GetPowerMax()) {
 						this.resCom_.DrawSebAnchor(g, params_[5], params_[6] + 2, 25,
-							RESCOM_SEB_EXP_GAUGE);
+							0);
 					} break;
 				}
 				case 25: {
