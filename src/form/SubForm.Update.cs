@@ -29,24 +29,24 @@ namespace form
 				}
 			}
 
-			int num = 0;
+			int dirKeyCount = 0;
 			if (this.canvas_.CheckKeyState(131072))
 			{
-				num++;
+				dirKeyCount++;
 			}
 			if (this.canvas_.CheckKeyState(524288))
 			{
-				num++;
+				dirKeyCount++;
 			}
 			if (this.canvas_.CheckKeyState(65536))
 			{
-				num++;
+				dirKeyCount++;
 			}
 			if (this.canvas_.CheckKeyState(262144))
 			{
-				num++;
+				dirKeyCount++;
 			}
-			if (num > 1)
+			if (dirKeyCount > 1)
 			{
 				this.canvas_.ClearKeyBuffer();
 			}
@@ -93,29 +93,29 @@ namespace form
 			{
 				int x = this.x_ + 81;
 				int y = this.y_;
-				int[] array = this.FrameMenu();
-				if (array != null)
+				int[] menu = this.FrameMenu();
+				if (menu != null)
 				{
-					int num2 = array[0];
-					int num3 = array[1];
-					if (11 == num2)
+					int menuId = menu[0];
+					int menuState = menu[1];
+					if (11 == menuId)
 					{
 						base.Push(new SubForm(17));
 					}
-					else if (12 == num2)
+					else if (12 == menuId)
 					{
 						return base.Push(this.MakeSubMenu(5, x, y, this.select_));
 					}
-					else if (16 == num2)
+					else if (16 == menuId)
 					{
 						this.apdat_.frmGame_.ChangeState(7);
 						return base.Pop();
 					}
-					else if (18 == num2)
+					else if (18 == menuId)
 					{
 						base.Push(new SubForm(29));
 					}
-					else if (19 == num2)
+					else if (19 == menuId)
 					{
 						if (-1 != this.apdat_.save_.ints[25])
 						{
@@ -127,16 +127,16 @@ namespace form
 							base.Push(new SubForm(32));
 						}
 					} 
-					else if (25 == num2)
+					else if (25 == menuId)
 					{
 						SubForm subForm = new SubForm(33);
 						base.Push(subForm);
 					}
-					else if (10 == num2)
+					else if (10 == menuId)
 					{
 						return base.Push(this.MakeSubMenu(3, x, y, this.select_));
 					}
-					else if (0 == num2)
+					else if (0 == menuId)
 					{
 						return base.Push(this.MakeSubMenu(4, x, y, this.select_));
 					}
@@ -151,28 +151,28 @@ namespace form
 			}
 			else if (3 == this.type_)
 			{
-				int[] array2 = this.FrameMenu();
-				if (array2 != null)
+				int[] menu = this.FrameMenu();
+				if (menu != null)
 				{
-					int num4 = array2[0];
-					int num5 = array2[1];
-					if (20 == num4)
+					int menuId = menu[0];
+					int menuState = menu[1];
+					if (20 == menuId)
 					{
 						base.Push(new SubForm(SubForm.TYPE_MATERIAL));
 					}
-					else if (21 == num4)
+					else if (21 == menuId)
 					{
 						base.Push(new SubForm(SubForm.TYPE_VILLAGE));
 					}
-					else if (23 == num4)
+					else if (23 == menuId)
 					{
 						base.Push(new SubForm(SubForm.TYPE_FACILITY_GROUP_LIST));
 					}
-					else if (24 == num4)
+					else if (24 == menuId)
 					{
 						base.Push(new SubForm(SubForm.TYPE_REPORT));
 					}
-					else if (num4 == 35 && num5 == 1)
+					else if (menuId == 35 && menuState == 1)
 					{
                         base.Push(new SubForm(SubForm.TYPE_ANIMAL));
 					}
@@ -181,35 +181,35 @@ namespace form
 			}
 			else if (5 == this.type_)
 			{
-				int[] array3 = this.FrameMenu();
-				if (array3 != null)
+				int[] menu = this.FrameMenu();
+				if (menu != null)
 				{
-					int num6 = array3[0];
-					int num7 = array3[1];
-					if (1 == num7)
+					int menuId = menu[0];
+					int menuState = menu[1];
+					if (1 == menuState)
 					{
-						if (15 == num6)
+						if (15 == menuId)
 						{
-							SubForm subForm2 = new SubForm(22);
-							subForm2.arg1_ = 15;
-							base.Push(subForm2);
+							SubForm charaList = new SubForm(22);
+							charaList.arg1_ = 15;
+							base.Push(charaList);
 						}
-						else if (14 == num6)
+						else if (14 == menuId)
 						{
-							SubForm subForm3 = new SubForm(22);
-							subForm3.arg1_ = 14;
-							base.Push(subForm3);
+							SubForm charaList = new SubForm(22);
+							charaList.arg1_ = 14;
+							base.Push(charaList);
 						}
-						else if (17 == num6)
+						else if (17 == menuId)
 						{
-							SubForm subForm4 = new SubForm(28);
-							base.Push(subForm4);
+							SubForm employForm = new SubForm(28);
+							base.Push(employForm);
 						}
-						else if (13 == num6)
+						else if (13 == menuId)
 						{
-							SubForm subForm5 = new SubForm(22);
-							subForm5.arg1_ = 13;
-							base.Push(subForm5);
+							SubForm charaList = new SubForm(22);
+							charaList.arg1_ = 13;
+							base.Push(charaList);
 						}
 						return this.apdat_.RemoveAllMenuForms();
 					}
@@ -238,24 +238,24 @@ namespace form
 					}
 					this.dialog_ = null;
 				}
-				int[] array4 = this.FrameMenu();
-				if (array4 != null)
+				int[] menu = this.FrameMenu();
+				if (menu != null)
 				{
-					int num8 = array4[0];
-					int num9 = array4[1];
-					if (1 == num8)
+					int menuId = menu[0];
+					int menuState = menu[1];
+					if (1 == menuId)
 					{
 						base.Push(new SubForm(10));
 					}
-					else if (2 == num8)
+					else if (2 == menuId)
 					{
 						base.Push(new SubForm(8));
 					}
-					else if (3 == num8)
+					else if (3 == menuId)
 					{
 						base.Push(new SubForm(9));
 					}
-					else if (4 == num8)
+					else if (4 == menuId)
 					{
 						if (Config.TRIAL_VERSION)
 						{
@@ -263,7 +263,7 @@ namespace form
 						}
 						base.Push(new RankForm());
 					}
-					else if (5 == num8)
+					else if (5 == menuId)
 					{
 						if (GameDefines.B_NeedCallSDKQuit)
 						{
@@ -273,7 +273,7 @@ namespace form
 						this.dialog_ = MakeDialog("ゲームを終了します", SubForm.BUTTONSTR_HAI_IIE, 1);
 						return base.Push(this.dialog_);
 					}
-					else if (9 == num8)
+					else if (9 == menuId)
 					{
 						this.dialog_ = MakeDialog(MyFormBase.En() ? "Return to the title screen without saving?" : "ゲームを保存せず\nタイトルへ戻りますか？", SubForm.BUTTONSTR_HAI_IIE, 1);
 						this.dialog_.dialogId_ = 100; 
@@ -297,23 +297,23 @@ namespace form
 					}
 					this.dialog_ = null;
 				}
-				int[] array5 = this.FrameMenu();
-				if (array5 != null)
+				int[] menu = this.FrameMenu();
+				if (menu != null)
 				{
-					int num10 = array5[0];
-					int num11 = array5[1];
-					if (6 == num10)
+					int menuId = menu[0];
+					int menuState = menu[1];
+					if (6 == menuId)
 					{
 						this.result_ = 0;
 						return base.Pop();
 					}
-					if (7 == num10)
+					if (7 == menuId)
 					{
 						this.result_ = 1;
 						this.dialog_ = MakeDialog("今のセーブデータに\n上書きされます", SubForm.BUTTONSTR_HAI_IIE, 1);
 						return base.Push(this.dialog_);
 					}
-					if (8 == num10)
+					if (8 == menuId)
 					{
 						this.result_ = 2;
 						this.dialog_ = MakeDialog("今のセーブデータは\n消えてしまいます", SubForm.BUTTONSTR_HAI_IIE, 1);
@@ -328,20 +328,20 @@ namespace form
 					this.apdat_.frmAction_.Retire();
 					return this.apdat_.RemoveAllMenuForms();
 				}
-				int[] array6 = this.FrameMenu();
-				if (array6 != null)
+				int[] menu = this.FrameMenu();
+				if (menu != null)
 				{
-					int num12 = array6[0];
-					int num13 = array6[1];
-					if (2 == num12)
+					int menuId = menu[0];
+					int menuState = menu[1];
+					if (2 == menuId)
 					{
 						base.Push(new SubForm(8));
 					}
-					else if (3 == num12)
+					else if (3 == menuId)
 					{
 						base.Push(new SubForm(9));
 					}
-					else if (22 == num12 && num13 == 1)
+					else if (22 == menuId && menuState == 1)
 					{
 						return this.Push("戦場から退却します", SubForm.BUTTONSTR_HAI_IIE);
 					}
@@ -369,12 +369,12 @@ namespace form
 					{
 						this.apdat_.PlaySe(17);
 					}
-					bool flag = true;
+					bool updateText = true;
 					if (1 == this.talkType_ && this.loopCounter_ < 2)
 					{
-						flag = false;
+						updateText = false;
 					}
-					if (flag)
+					if (updateText)
 					{
 						this.textLay_.Frame();
 					}
@@ -402,27 +402,27 @@ namespace form
 							}
 							else
 							{
-								string text = main.AppData.talks_[this.nextIndex_];
+								string talkText = main.AppData.talks_[this.nextIndex_];
 								if (this.talkArg_ != null)
 								{
-									text = this.apdat_.Replace(text, this.talkArg_);
+									talkText = this.apdat_.Replace(talkText, this.talkArg_);
 								}
-								string[] array7 = StringUtil.Split(text, "\t");
-								int num14 = java.lang.JInteger.ParseInt(array7[0]);
+								string[] strList = StringUtil.Split(talkText, "\t");
+								int charaIndex = java.lang.JInteger.ParseInt(strList[0]);
 								int num15 = 0;
-								if (-1 == num14)
+								if (-1 == charaIndex)
 								{
-									num14 = this.apdat_.save_.ints[13];
+									charaIndex = this.apdat_.save_.ints[13];
 								}
-								if (-1 == num14)
+								if (-1 == charaIndex)
 								{
-									num14 = 0;
+									charaIndex = 0;
 									num15 = 0;
 								}
-								this.humanCharaIndex_ = num14;
-								this.nextIndex_ = java.lang.JInteger.ParseInt(array7[2]);
-								this.textAry_ = new string[array7.Length - 3];
-								java.lang.JSystem.Arraycopy(array7, 3, this.textAry_, 0, array7.Length - 3);
+								this.humanCharaIndex_ = charaIndex;
+								this.nextIndex_ = java.lang.JInteger.ParseInt(strList[2]);
+								this.textAry_ = new string[strList.Length - 3];
+								java.lang.JSystem.Arraycopy(strList, 3, this.textAry_, 0, strList.Length - 3);
 								this.textIdx_ = 0;
 								this.textLay_.SetText(this.textAry_[this.textIdx_]);
 							}
@@ -495,7 +495,7 @@ namespace form
 						touchValue = 1;
 					}
 				}
-				int num16 = touchValue;
+				int prevValue = touchValue;
 				if (this.select_ != SubForm.CONFIG_SPEED || 0 != this.apdat_.sysSave_.ints[11])
 				{
 					if (this.canvas_.CheckKeyRepeat(65536))
@@ -507,7 +507,7 @@ namespace form
 						touchValue = (touchValue + 1) % SubForm.CONFIG_VALUE_MAX[this.select_];
 					}
 				}
-				if (num16 != touchValue)
+				if (prevValue != touchValue)
 				{
 					if (SubForm.CONFIG_VALUE_REVERSE[this.select_])
 					{
@@ -532,11 +532,11 @@ namespace form
 					{
 						this.apdat_.SaveSystem();
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
 						if (Config.PRINT)
 						{
-							Log.Info(ex2);
+							Log.Info(ex);
 						}
 					}
 					return base.Pop();
@@ -546,7 +546,7 @@ namespace form
 			{
 				this.frame_ = (this.frame_ + 1) % 20;
 				this.frame2_ = (this.frame2_ + 1) % 2147483647;
-				int num17 = this.page_;
+				int prevPage = this.page_;
 				if (this.canvas_.CheckKeyPulse(1048576) || this.canvas_.CheckKeyRepeat(262144))
 				{
 					this.page_ = (this.page_ + 1) % this.apdat_.manualTexts_.Length;
@@ -555,7 +555,7 @@ namespace form
 				{
 					this.page_ = (this.page_ - 1 + this.apdat_.manualTexts_.Length) % this.apdat_.manualTexts_.Length;
 				}
-				if (num17 != this.page_)
+				if (prevPage != this.page_)
 				{
 					this.textLay_.SetText(this.apdat_.manualTexts_[this.page_]);
 					this.textLay_.Flush();
@@ -578,18 +578,18 @@ namespace form
 						this.apdat_.SaveGame();
 						this.text_ = "ゲームセーブ完了";
 					}
-					catch (Exception ex3)
+					catch (Exception ex)
 					{
 						if (Config.PRINT)
 						{
-							Log.Info(ex3);
+							Log.Info(ex);
 						}
 						this.text_ = string.Concat(new object[]
 						                           {
 							"セーブに失敗しました【",
 							this.apdat_.saveLine_,
 							"】",
-							ex3
+							ex
 						});
 					}
 					this.saveState_ = 2;
@@ -682,18 +682,18 @@ namespace form
 				this.formMan_.DrawAllForms();
 				if (this.frame_ >= 3)
 				{
-					int num18 = 5;
-					if (this.buildList_[this.buildCategory_].Length - 1 > num18)
+					int selectMax = 5;
+					if (this.buildList_[this.buildCategory_].Length - 1 > selectMax)
 					{
-						num18 = this.buildList_[this.buildCategory_].Length - 1;
+						selectMax = this.buildList_[this.buildCategory_].Length - 1;
 					}
-					if (num18 % 2 == 0)
+					if (selectMax % 2 == 0)
 					{
-						num18++;
+						selectMax++;
 					}
-					int num19 = this.buildCategory_;
-					int num20 = this.select_;
-					int num21 = 0;
+					int prevCategory = this.buildCategory_;
+					int prevSelect = this.select_;
+					int categoryDir = 0;
 					if (this.canvas_.CheckKeyRepeat(131072))
 					{
 						if (this.select_ - 2 >= 0)
@@ -702,9 +702,9 @@ namespace form
 						}
 						else
 						{
-							int num22 = this.select_ % 2;
-							this.select_ = num18;
-							if (this.select_ % 2 != num22)
+							int column = this.select_ % 2;
+							this.select_ = selectMax;
+							if (this.select_ % 2 != column)
 							{
 								this.select_ = this.select_ - 1;
 								this.select_ = main.AppData.ClampMin(this.select_, 0);
@@ -713,18 +713,18 @@ namespace form
 					}
 					if (this.canvas_.CheckKeyRepeat(524288))
 					{
-						if (this.select_ + 2 <= num18)
+						if (this.select_ + 2 <= selectMax)
 						{
 							this.select_ += 2;
 						}
 						else
 						{
-							int num23 = this.select_ % 2;
+							int column = this.select_ % 2;
 							this.select_ = 0;
-							if (this.select_ % 2 != num23)
+							if (this.select_ % 2 != column)
 							{
 								this.select_ = this.select_ + 1;
-								this.select_ = main.AppData.ClampMax(this.select_, num18);
+								this.select_ = main.AppData.ClampMax(this.select_, selectMax);
 							}
 						}
 					}
@@ -736,7 +736,7 @@ namespace form
 						}
 						else
 						{
-							num21 = -1;
+							categoryDir = -1;
 						}
 					}
 					if (this.canvas_.CheckKeyRepeat(262144))
@@ -747,20 +747,20 @@ namespace form
 						}
 						else
 						{
-							num21 = 1;
+							categoryDir = 1;
 						}
 					}
-					if (num21 != 0)
+					if (categoryDir != 0)
 					{
-						this.buildCategory_ = (this.buildCategory_ + num21 + 3) % 3;
+						this.buildCategory_ = (this.buildCategory_ + categoryDir + 3) % 3;
 						this.scrollValue_ = 0;
 						this.select_ = 0;
-						if (num21 == -1)
+						if (categoryDir == -1)
 						{
 							this.select_++;
 						}
 					}
-					if (num19 != this.buildCategory_ || num20 != this.select_)
+					if (prevCategory != this.buildCategory_ || prevSelect != this.select_)
 					{
 						if (this.select_ < this.buildList_[this.buildCategory_].Length && this.buildList_[this.buildCategory_][this.select_][0] >= 0 && this.apdat_.chipModels_[this.buildList_[this.buildCategory_][this.select_][1]].Check(64))
 						{
@@ -771,28 +771,28 @@ namespace form
 							this.SetSoftLabel(main.AppData.softLabels_[configData_[this.type_][0]], main.AppData.softLabels_[configData_[this.type_][1]], null, null);
 						}
 					}
-					int num24 = this.select_ / 2;
-					if (num24 >= this.scrollValue_ + 3)
+					int row = this.select_ / 2;
+					if (row >= this.scrollValue_ + 3)
 					{
-						this.scrollValue_ = num24 - 2;
+						this.scrollValue_ = row - 2;
 					}
-					if (num24 < this.scrollValue_)
+					if (row < this.scrollValue_)
 					{
-						this.scrollValue_ = num24;
+						this.scrollValue_ = row;
 					}
 					if (this.canvas_.CheckKeyPulse(1048576))
 					{
 						if (this.select_ < this.buildList_[this.buildCategory_].Length)
 						{
-							int[] array8 = this.buildList_[this.buildCategory_][this.select_];
-							if (-1 == array8[0])
+							int[] buildEntry = this.buildList_[this.buildCategory_][this.select_];
+							if (-1 == buildEntry[0])
 							{
 								if (this.apdat_.frmGame_.DestructMode())
 								{
 									return this.formMan_.ChangeCurrentForm(this.apdat_.frmGame_, false);
 								}
 							}
-							else if (-2 == array8[0])
+							else if (-2 == buildEntry[0])
 							{
 								if (this.apdat_.frmGame_.ReplaceMode(null))
 								{
@@ -801,21 +801,21 @@ namespace form
 							}
 							else
 							{
-								data.ChipModel chipModel2 = this.apdat_.chipModels_[array8[1]];
-								int price_ = chipModel2.price_;
-								if (chipModel2.Check(128) && chipModel2.haveNum_ <= 0)
+								data.ChipModel chipModel = this.apdat_.chipModels_[buildEntry[1]];
+								int price = chipModel.price_;
+								if (chipModel.Check(128) && chipModel.haveNum_ <= 0)
 								{
-									if (this.apdat_.map_.modelTable_[chipModel2.id_].Size() == 0)
+									if (this.apdat_.map_.modelTable_[chipModel.id_].Size() == 0)
 									{
 										return base.Push(MakeDialog("その施設は持っていません"));
 									}
 									return base.Push(MakeDialog("在庫がありません<br>既存の施設を撤去してください"));
 								}
-								else if (!this.apdat_.CheckMoney(price_))
+								else if (!this.apdat_.CheckMoney(price))
 								{
 									return base.Push(MakeDialog("資金が足りません"));
 								}
-								else if (this.apdat_.frmGame_.BuildMode(array8[1], true))
+								else if (this.apdat_.frmGame_.BuildMode(buildEntry[1], true))
 								{
 									this.apdat_.frmGame_.buildEffectWait_ = 0;
 									this.formMan_.ChangeCurrentForm(this.apdat_.frmGame_, false);
@@ -826,7 +826,7 @@ namespace form
 									}
 									else if (this.apdat_.frmGame_.state_ == 2 && !BitUtil.Check(this.apdat_.save_.ints[11], 1024))
 									{
-										base.Push(MakeTalkForm(0, LT("これから<0>を敷きます!!<br>敷き始めたい場所をタッチで決めると、そのままドラッグで<0>を伸ばせます。", chipModel2.name_), string.Empty));
+										base.Push(MakeTalkForm(0, LT("これから<0>を敷きます!!<br>敷き始めたい場所をタッチで決めると、そのままドラッグで<0>を伸ばせます。", chipModel.name_), string.Empty));
 										this.apdat_.save_.ints[11] |= 1024;
 									}
 									return true;
@@ -836,9 +836,9 @@ namespace form
 					}
 					else if (this.apdat_.IsPushSoftLabel(7))
 					{
-						SubForm subForm6 = new SubForm(18);
-						subForm6.chipModel_ = this.apdat_.chipModels_[this.buildList_[this.buildCategory_][this.select_][1]];
-						return base.Push(subForm6);
+						SubForm infoForm = new SubForm(18);
+						infoForm.chipModel_ = this.apdat_.chipModels_[this.buildList_[this.buildCategory_][this.select_][1]];
+						return base.Push(infoForm);
 					}
 				}
 				if (this.apdat_.IsPushSoftLabel(2))
@@ -868,7 +868,7 @@ namespace form
 				{
 					human = this.building_.human_;
 				}
-				int num25 = this.page_;
+				int prevPage = this.page_;
 				if (this.canvas_.CheckKeyRepeat(65536))
 				{
 					this.page_ = (this.page_ - 1 + this.tabs_.Length) % this.tabs_.Length;
@@ -877,12 +877,12 @@ namespace form
 				{
 					this.page_ = (this.page_ + 1) % this.tabs_.Length;
 				}
-				if (num25 != this.page_)
+				if (prevPage != this.page_)
 				{
 					this.scrollValue_ = 0;
 					this.select_ = 0;
 				}
-				int num26 = this.tabs_[this.page_];
+				int tab = this.tabs_[this.page_];
 				if (this.apdat_.IsPushSoftLabel(9))
 				{
 					kfw.panel.MainPanel mainPanel = new kfw.panel.MainPanel(LT("施設の名前変更"), this.building_.name_, 10);
@@ -897,7 +897,7 @@ namespace form
 					});
 					return true;
 				}
-				if (0 == num26)
+				if (0 == tab)
 				{
 					if (this.building_ != null && 3 == this.chipModel_.type_ && this.canvas_.CheckKeyPulse(1048576))
 					{
@@ -914,19 +914,19 @@ namespace form
 					}
 					else if (this.building_ != null && 5 == this.chipModel_.type_ && this.canvas_.CheckKeyPulse(1048576))
 					{
-						SubForm subForm7 = new SubForm(SubForm.TYPE_MATERIAL);
+						SubForm materialForm = new SubForm(SubForm.TYPE_MATERIAL);
 						if (111 == this.chipModel_.id_)
 						{
-							subForm7.select_ = 1;
+							materialForm.select_ = 1;
 						}
 						if (112 == this.chipModel_.id_)
 						{
-							subForm7.select_ = 2;
+							materialForm.select_ = 2;
 						}
-						return base.Push(subForm7);
+						return base.Push(materialForm);
 					}
 				}
-				else if (1 == num26)
+				else if (1 == tab)
 				{
 					if (this.canvas_.CheckKeyRepeat(131072))
 					{
@@ -1002,10 +1002,10 @@ namespace form
 			{
 				if (null != this.dialog_ && 28 == this.type_ && 0 == this.dialog_.result_)
 				{
-					data.Character character2 = this.apdat_.characters_[this.list1_[this.page_]];
-					this.apdat_.SubMoney(character2.GetCost(), 5);
+					data.Character employChara = this.apdat_.characters_[this.list1_[this.page_]];
+					this.apdat_.SubMoney(employChara.GetCost(), 5);
 					this.apdat_.save_.ints[39]++;
-					this.apdat_.frmGame_.AppearNewVillager(character2);
+					this.apdat_.frmGame_.AppearNewVillager(employChara);
 					return base.Pop();
 				}
 				if (this.canvas_.CheckKeyRepeat(65536))
@@ -1016,38 +1016,38 @@ namespace form
 				{
 					this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
 				}
-				data.Character character3 = this.apdat_.characters_[this.list1_[this.page_]];
-				int num27 = this.tabs_[this.tab_];
-				if (1 == num27)
+				data.Character chara = this.apdat_.characters_[this.list1_[this.page_]];
+				int tab = this.tabs_[this.tab_];
+				if (1 == tab)
 				{
 					if (this.canvas_.CheckKeyPulse(1048576))
 					{
-						if (!this.apdat_.CheckMoney(character3.GetCost()))
+						if (!this.apdat_.CheckMoney(chara.GetCost()))
 						{
 							return this.Push("お金が足りません");
 						}
-						return this.Push(LT("<0>を支払い、<br>里の仲間に加えます", YEN((long)character3.GetCost())), SubForm.BUTTONSTR_HAI_IIE);
+						return this.Push(LT("<0>を支払い、<br>里の仲間に加えます", YEN((long)chara.GetCost())), SubForm.BUTTONSTR_HAI_IIE);
 					}
 					else if (this.apdat_.IsPushSoftLabel(2))
 					{
 						return base.Pop();
 					}
 				}
-				else if (2 == num27)
+				else if (2 == tab)
 				{
 					if (this.canvas_.CheckKeyPulse(1048576))
 					{
-						if (!character3.CheckMaxLevel())
+						if (!chara.CheckMaxLevel())
 						{
-							int levelUpCost = character3.GetLevelUpCost();
+							int levelUpCost = chara.GetLevelUpCost();
 							if (!this.apdat_.CheckMoney(levelUpCost))
 							{
 								return this.Push("お金が足りません");
 							}
 							this.apdat_.SubMoney(levelUpCost, 5);
-							SubForm subForm8 = new SubForm(34);
-							subForm8.chara_ = character3;
-							return base.Push(subForm8);
+							SubForm levelUpForm = new SubForm(34);
+							levelUpForm.chara_ = chara;
+							return base.Push(levelUpForm);
 						}
 					}
 					else if (this.apdat_.IsPushSoftLabel(2))
@@ -1057,23 +1057,23 @@ namespace form
 				}
 				else
 				{
-					int num28 = character3.equip_.Length + 1;
+					int rowCount = chara.equip_.Length + 1;
 					if (this.canvas_.CheckKeyRepeat(131072))
 					{
-						this.select_ = (this.select_ - 1 + num28) % num28;
+						this.select_ = (this.select_ - 1 + rowCount) % rowCount;
 					}
 					else if (this.canvas_.CheckKeyRepeat(524288))
 					{
-						this.select_ = (this.select_ + 1 + num28) % num28;
+						this.select_ = (this.select_ + 1 + rowCount) % rowCount;
 					}
 					if (this.canvas_.CheckKeyPulse(1048576))
 					{
-						if (this.select_ < character3.equip_.Length)
+						if (this.select_ < chara.equip_.Length)
 						{
-							SubForm subForm9 = new SubForm(SubForm.TYPE_EQUIP);
-							subForm9.chara_ = character3;
-							subForm9.page_ = this.select_;
-							return base.Push(subForm9);
+							SubForm equipForm = new SubForm(SubForm.TYPE_EQUIP);
+							equipForm.chara_ = chara;
+							equipForm.page_ = this.select_;
+							return base.Push(equipForm);
 						}
 						this.apdat_.ExecEvent(190);
 					}
@@ -1085,21 +1085,21 @@ namespace form
 						}
 						if (this.apdat_.IsPushSoftLabel(8))
 						{
-							character3.SetEquip(this.select_, -1);
+							chara.SetEquip(this.select_, -1);
 						}
 					}
 				}
 				if (this.apdat_.IsPushSoftLabel(6))
 				{
-					game.Human human2 = this.apdat_.SearchHuman(character3.id_);
-					if (null != human2)
+					game.Human human = this.apdat_.SearchHuman(chara.id_);
+					if (null != human)
 					{
 						this.apdat_.frmGame_.ChangeState(0);
-						this.apdat_.frmGame_.StartCatch(human2);
+						this.apdat_.frmGame_.StartCatch(human);
 						return this.Pop(0);
 					}
 					this.apdat_.RemovePopupMessages(100);
-					this.apdat_.AddPopupMessage(0, LT("<co=200,0,0><0>さんは里にいません</co>", character3.name_), 100, 22, SubForm.TYPE_DIALOG2, 0);
+					this.apdat_.AddPopupMessage(0, LT("<co=200,0,0><0>さんは里にいません</co>", chara.name_), 100, 22, SubForm.TYPE_DIALOG2, 0);
 					this.apdat_.frmGame_.ChangeState(0);
 					return this.Pop(0);
 				}
@@ -1191,10 +1191,10 @@ namespace form
 				}
 				else if (this.apdat_.IsPushSoftLabel(16))
 				{
-					SubForm subForm11 = new SubForm(SubForm.TYPE_SORT_MENU);
-					subForm11.list1_ = this.list1_;
-					subForm11.selectList_ = this.selectList_;
-					return base.Push(subForm11);
+					SubForm sortMenu = new SubForm(SubForm.TYPE_SORT_MENU);
+					sortMenu.list1_ = this.list1_;
+					sortMenu.selectList_ = this.selectList_;
+					return base.Push(sortMenu);
 				}
 			}
 			else if (31 == this.type_)
@@ -1216,18 +1216,18 @@ namespace form
 				{
 					if (this.apdat_.IsPushSoftLabel(2))
 					{
-						int num29 = 0;
-						int num30 = 0;
+						int memberCount = 0;
+						int totalCost = 0;
 						for (int k = 0; k < this.selectList_.Length; k++)
 						{
 							if (this.selectList_[k])
 							{
-								num30 += this.apdat_.characters_[this.list1_[k]].GetCost();
-								num29++;
+								totalCost += this.apdat_.characters_[this.list1_[k]].GetCost();
+								memberCount++;
 							}
 						}
 						int battleForceMax = this.apdat_.GetBattleForceMax(this.lordData_);
-						if (-1 != battleForceMax && num29 > battleForceMax)
+						if (-1 != battleForceMax && memberCount > battleForceMax)
 						{
 							return this.Push("参加出来る最大人数を<br>超えています");
 						}
@@ -1237,19 +1237,19 @@ namespace form
 					{
 						if (this.list1_[this.select_] != -1)
 						{
-							SubForm subForm12 = new SubForm(21);
-							subForm12.list1_ = this.list1_;
-							subForm12.page_ = this.select_;
-							return base.Push(subForm12);
+							SubForm charaInfo = new SubForm(21);
+							charaInfo.list1_ = this.list1_;
+							charaInfo.page_ = this.select_;
+							return base.Push(charaInfo);
 						}
 					}
 					else if (this.apdat_.IsPushSoftLabel(16))
 					{
-						SubForm subForm13 = new SubForm(SubForm.TYPE_SORT_MENU);
-						subForm13.list1_ = this.list1_;
-						subForm13.selectList_ = this.selectList_;
-						subForm13.arg1_ = 1;
-						return base.Push(subForm13);
+						SubForm sortMenu = new SubForm(SubForm.TYPE_SORT_MENU);
+						sortMenu.list1_ = this.list1_;
+						sortMenu.selectList_ = this.selectList_;
+						sortMenu.arg1_ = 1;
+						return base.Push(sortMenu);
 					}
 				}
 			}
@@ -1276,16 +1276,16 @@ namespace form
 					{
 						if (0 == this.dialog_.result_)
 						{
-							data.LordData lordData2 = this.apdat_.lordData_[this.list1_[this.page_]];
-							int[] list1_ = this.dialog_.list1_;
-							if (3 == lordData2.type_)
+							data.LordData lordData = this.apdat_.lordData_[this.list1_[this.page_]];
+							int[] members = this.dialog_.list1_;
+							if (3 == lordData.type_)
 							{
 								this.apdat_.save_.ints[51] = 0;
 							}
-							this.WarReady(lordData2, list1_);
-							if (1 == lordData2.type_)
+							this.WarReady(lordData, members);
+							if (1 == lordData.type_)
 							{
-								if (list1_.Length == 0)
+								if (members.Length == 0)
 								{
 									this.apdat_.ExecEvent(123);
 								}
@@ -1295,9 +1295,9 @@ namespace form
 									this.apdat_.ExecEvent(122);
 								}
 							}
-							else if (5 == lordData2.type_)
+							else if (5 == lordData.type_)
 							{
-								if (list1_.Length == 0)
+								if (members.Length == 0)
 								{
 									this.apdat_.ExecEvent(123);
 								}
@@ -1310,20 +1310,20 @@ namespace form
 							else
 							{
 								this.apdat_.save_.ints[13] = this.apdat_.GetBattleForceTalker();
-								if (2 == lordData2.type_)
+								if (2 == lordData.type_)
 								{
-									this.apdat_.ExecEvent(155, lordData2.name_, null);
+									this.apdat_.ExecEvent(155, lordData.name_, null);
 								}
-								else if (4 == lordData2.type_)
+								else if (4 == lordData.type_)
 								{
-									this.apdat_.ExecEvent(155, lordData2.name_, null);
+									this.apdat_.ExecEvent(155, lordData.name_, null);
 								}
 								else
 								{
-									this.apdat_.ExecEvent(156, lordData2.name_, null);
+									this.apdat_.ExecEvent(156, lordData.name_, null);
 								}
 								this.apdat_.warMarchTimeMax_ = -1;
-								this.apdat_.frmAction_.lord_ = lordData2;
+								this.apdat_.frmAction_.lord_ = lordData;
 								this.apdat_.frmGame_.AddCommandFade(1);
 								this.apdat_.frmGame_.AddCommandChangeForm(3);
 							}
@@ -1331,7 +1331,7 @@ namespace form
 						}
 						this.dialog_ = null;
 					}
-					int num31 = this.page_;
+					int prevPage = this.page_;
 					if (this.canvas_.CheckKeyRepeat(65536))
 					{
 						this.page_ = (this.page_ - 1 + this.list1_.Length) % this.list1_.Length;
@@ -1340,42 +1340,42 @@ namespace form
 					{
 						this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
 					}
-					if (null == this.apdat_.viewFighters_ || this.page_ != num31)
+					if (null == this.apdat_.viewFighters_ || this.page_ != prevPage)
 					{
 						this.apdat_.viewFighters_ = new FastVector();
-						data.LordData lordData3 = this.apdat_.lordData_[this.list1_[this.page_]];
+						data.LordData lordData = this.apdat_.lordData_[this.list1_[this.page_]];
 						for (int l = 0; l < 4; l++)
 						{
-							data.Character character4 = null;
-							if (lordData3.soldiersChara_[l] == -1)
+							data.Character chara = null;
+							if (lordData.soldiersChara_[l] == -1)
 							{
-								for (int m = 0; m < lordData3.joinCharacters_.Length; m++)
+								for (int m = 0; m < lordData.joinCharacters_.Length; m++)
 								{
-									if (lordData3.joinCharacters_[m][0] != -1 && this.apdat_.characters_[lordData3.joinCharacters_[m][0]].GetSoldierType() == l)
+									if (lordData.joinCharacters_[m][0] != -1 && this.apdat_.characters_[lordData.joinCharacters_[m][0]].GetSoldierType() == l)
 									{
-										character4 = this.apdat_.characters_[lordData3.joinCharacters_[m][0]];
+										chara = this.apdat_.characters_[lordData.joinCharacters_[m][0]];
 										break;
 									}
 								}
 							}
 							else
 							{
-								character4 = data.Character.seriesTable_[lordData3.soldiersChara_[l]][0];
+								chara = data.Character.seriesTable_[lordData.soldiersChara_[l]][0];
 							}
-							if (character4 == null)
+							if (chara == null)
 							{
 								this.apdat_.viewFighters_.AddElement(null);
 							}
 							else
 							{
-								battle.Fighter fighter = new battle.Fighter(0, character4.id_);
+								battle.Fighter fighter = new battle.Fighter(0, chara.id_);
 								this.apdat_.viewFighters_.AddElement(fighter);
-								data.Character pet = character4.GetPet();
+								data.Character pet = chara.GetPet();
 								if (pet != null && pet.Check(8))
 								{
-									battle.Fighter fighter2 = new battle.Fighter(2, pet.id_);
-									fighter2.partner_ = fighter;
-									fighter.partner_ = fighter2;
+									battle.Fighter petFighter = new battle.Fighter(2, pet.id_);
+									petFighter.partner_ = fighter;
+									fighter.partner_ = petFighter;
 									fighter.posture_ = 2;
 								}
 							}
@@ -1385,27 +1385,27 @@ namespace form
 					{
 						if (this.apdat_.viewFighters_.elementData[n] != null)
 						{
-							battle.Fighter fighter3 = (battle.Fighter)this.apdat_.viewFighters_.elementData[n];
-							fighter3.Update();
-							fighter3.Move();
+							battle.Fighter fighter = (battle.Fighter)this.apdat_.viewFighters_.elementData[n];
+							fighter.Update();
+							fighter.Move();
 						}
 					}
 					if (this.canvas_.CheckKeyPulse(1048576))
 					{
-						data.LordData lordData4 = this.apdat_.lordData_[this.list1_[this.page_]];
-						if (0 == lordData4.id_)
+						data.LordData lordData = this.apdat_.lordData_[this.list1_[this.page_]];
+						if (0 == lordData.id_)
 						{
-							SubForm subForm14 = new SubForm(33);
-							return base.Push(subForm14);
+							SubForm powerUpForm = new SubForm(33);
+							return base.Push(powerUpForm);
 						}
-						if (-1 == this.apdat_.warLord_ && 3 == lordData4.type_ && 0 < this.apdat_.save_.ints[53])
+						if (-1 == this.apdat_.warLord_ && 3 == lordData.type_ && 0 < this.apdat_.save_.ints[53])
 						{
 							this.apdat_.ExecEvent(185);
 						}
-						else if (-1 == this.apdat_.warLord_ && 1 == lordData4.state_)
+						else if (-1 == this.apdat_.warLord_ && 1 == lordData.state_)
 						{
 							this.dialog_ = new SubForm(30);
-							this.dialog_.lordData_ = lordData4;
+							this.dialog_.lordData_ = lordData;
 							return base.Push(this.dialog_);
 						}
 					}
@@ -1425,7 +1425,7 @@ namespace form
 						this.dialog_ = null;
 					}
 					this.frame_ = (this.frame_ + 1) % 20;
-					int num32 = this.page_;
+					int prevPage = this.page_;
 					if (this.canvas_.CheckKeyRepeat(65536))
 					{
 						this.page_ = (this.page_ - 1 + this.tabs_.Length) % this.tabs_.Length;
@@ -1434,7 +1434,7 @@ namespace form
 					{
 						this.page_ = (this.page_ + 1 + this.tabs_.Length) % this.tabs_.Length;
 					}
-					if (num32 != this.page_)
+					if (prevPage != this.page_)
 					{
 						this.select_ = main.AppData.ClampMax(this.select_ - this.scrollValue_, this.qary1_[this.page_].Size() - 1);
 						this.scrollValue_ = 0;
@@ -1459,27 +1459,27 @@ namespace form
 							itemData.RaisePrice();
 							if (itemData.saleNum_ > 0 && !itemData.infinitySale_ && (itemData.saleNum_ -= 1) <= 0)
 							{
-								for (int num33 = 0; num33 < this.qary1_.Length; num33++)
+								for (int tab = 0; tab < this.qary1_.Length; tab++)
 								{
-									for (int num34 = this.qary1_[num33].Size() - 1; num34 >= 0; num34--)
+									for (int index = this.qary1_[tab].Size() - 1; index >= 0; index--)
 									{
-										int num35 = ((java.lang.JInteger)this.qary1_[num33].ElementAt(num34)).IntValue();
-										if (num35 == itemData.id_)
+										int itemId = ((java.lang.JInteger)this.qary1_[tab].ElementAt(index)).IntValue();
+										if (itemId == itemData.id_)
 										{
-											this.qary1_[num33].RemoveElementAt(num34);
+											this.qary1_[tab].RemoveElementAt(index);
 										}
 									}
 								}
 							}
-							SubForm subForm15 = this.apdat_.ExecuteScript(itemData.purchaseScript_, true, null, null, 0);
+							SubForm scriptForm = this.apdat_.ExecuteScript(itemData.purchaseScript_, true, null, null, 0);
 							if (this.qary1_[0].Size() == 0)
 							{
 								this.apdat_.ExecEvent(115);
-								for (int num36 = 0; num36 < this.list2_.Length; num36++)
+								for (int itemId = 0; itemId < this.list2_.Length; itemId++)
 								{
-									if (this.list2_[num36] > 0)
+									if (this.list2_[itemId] > 0)
 									{
-										this.apdat_.itemData_[num36].new_ = false;
+										this.apdat_.itemData_[itemId].new_ = false;
 									}
 								}
 								return base.Pop();
@@ -1497,11 +1497,11 @@ namespace form
 							{
 								this.apdat_.ExecEvent(115, null, null);
 							}
-							for (int num37 = 0; num37 < this.list2_.Length; num37++)
+							for (int itemId = 0; itemId < this.list2_.Length; itemId++)
 							{
-								if (this.list2_[num37] > 0)
+								if (this.list2_[itemId] > 0)
 								{
-									this.apdat_.itemData_[num37].new_ = false;
+									this.apdat_.itemData_[itemId].new_ = false;
 								}
 							}
 							return base.Pop();
@@ -1514,27 +1514,27 @@ namespace form
 				}
 				else if (30 == this.type_)
 				{
-					bool flag2 = false;
+					bool membersChanged = false;
 					if (null != this.dialog_)
 					{
-						java.util.Vector vector2 = new java.util.Vector();
-						for (int num38 = 0; num38 < this.dialog_.selectList_.Length; num38++)
+						java.util.Vector memberVec = new java.util.Vector();
+						for (int index = 0; index < this.dialog_.selectList_.Length; index++)
 						{
-							if (this.dialog_.selectList_[num38])
+							if (this.dialog_.selectList_[index])
 							{
-								vector2.AddElement(new java.lang.JInteger(this.dialog_.list1_[num38]));
+								memberVec.AddElement(new java.lang.JInteger(this.dialog_.list1_[index]));
 							}
 						}
-						this.list1_ = this.apdat_.IntegerVectorToIntAry(vector2);
-						for (int num39 = 0; num39 < this.apdat_.characters_.Length; num39++)
+						this.list1_ = this.apdat_.IntegerVectorToIntAry(memberVec);
+						for (int charaIndex = 0; charaIndex < this.apdat_.characters_.Length; charaIndex++)
 						{
-							this.apdat_.characters_[num39].join_ = false;
+							this.apdat_.characters_[charaIndex].join_ = false;
 						}
-						for (int num40 = 0; num40 < this.list1_.Length; num40++)
+						for (int index = 0; index < this.list1_.Length; index++)
 						{
-							this.apdat_.characters_[this.list1_[num40]].join_ = true;
+							this.apdat_.characters_[this.list1_[index]].join_ = true;
 						}
-						flag2 = true;
+						membersChanged = true;
 						this.dialog_ = null;
 					}
 					if (this.canvas_.CheckKeyRepeat(65536))
@@ -1545,46 +1545,46 @@ namespace form
 					{
 						this.select_ = (this.select_ + 1 + 3) % 3;
 					}
-					if (null == this.apdat_.viewFighters_ || flag2)
+					if (null == this.apdat_.viewFighters_ || membersChanged)
 					{
 						this.apdat_.viewFighters_ = new FastVector();
 						for (int num41 = 0; num41 < this.list1_.Length; num41++)
 						{
-							data.Character character5 = this.apdat_.characters_[this.list1_[num41]];
-							battle.Fighter fighter4 = new battle.Fighter(0, character5.id_);
-							fighter4.warMode_ = true;
-							fighter4.soldierType_ = character5.GetSoldierType();
-							fighter4.flag_ |= 2;
-							this.apdat_.viewFighters_.AddElement(fighter4);
-							data.Character pet2 = character5.GetPet();
-							if (pet2 != null && pet2.Check(8))
+							data.Character chara = this.apdat_.characters_[this.list1_[num41]];
+							battle.Fighter fighter = new battle.Fighter(0, chara.id_);
+							fighter.warMode_ = true;
+							fighter.soldierType_ = chara.GetSoldierType();
+							fighter.flag_ |= 2;
+							this.apdat_.viewFighters_.AddElement(fighter);
+							data.Character pet = chara.GetPet();
+							if (pet != null && pet.Check(8))
 							{
-								battle.Fighter fighter5 = new battle.Fighter(2, pet2.id_);
-								fighter5.x_ = fighter4.x_ - 8f;
-								fighter5.z_ = fighter4.z_ - 3f;
-								fighter5.partner_ = fighter4;
-								fighter4.partner_ = fighter5;
-								fighter4.posture_ = 2;
+								battle.Fighter petFighter = new battle.Fighter(2, pet.id_);
+								petFighter.x_ = fighter.x_ - 8f;
+								petFighter.z_ = fighter.z_ - 3f;
+								petFighter.partner_ = fighter;
+								fighter.partner_ = petFighter;
+								fighter.posture_ = 2;
 							}
 						}
-						for (int num42 = 0; num42 < this.apdat_.viewFighters_.elementCount - 1; num42++)
+						for (int i = 0; i < this.apdat_.viewFighters_.elementCount - 1; i++)
 						{
-							for (int num43 = this.apdat_.viewFighters_.elementCount - 1; num43 > num42; num43--)
+							for (int j = this.apdat_.viewFighters_.elementCount - 1; j > i; j--)
 							{
-								battle.Fighter fighter6 = (battle.Fighter)this.apdat_.viewFighters_.elementData[num43 - 1];
-								battle.Fighter fighter7 = (battle.Fighter)this.apdat_.viewFighters_.elementData[num43];
-								if (fighter6.soldierType_ > fighter7.soldierType_)
+								battle.Fighter prevFighter = (battle.Fighter)this.apdat_.viewFighters_.elementData[j - 1];
+								battle.Fighter nextFighter = (battle.Fighter)this.apdat_.viewFighters_.elementData[j];
+								if (prevFighter.soldierType_ > nextFighter.soldierType_)
 								{
-									main.AppData.ArrayChange(this.apdat_.viewFighters_, num43 - 1, num43);
+									main.AppData.ArrayChange(this.apdat_.viewFighters_, j - 1, j);
 								}
 							}
 						}
 					}
-					for (int num44 = 0; num44 < this.apdat_.viewFighters_.elementCount; num44++)
+					for (int i = 0; i < this.apdat_.viewFighters_.elementCount; i++)
 					{
-						battle.Fighter fighter8 = (battle.Fighter)this.apdat_.viewFighters_.elementData[num44];
-						fighter8.Update();
-						fighter8.Move();
+						battle.Fighter fighter = (battle.Fighter)this.apdat_.viewFighters_.elementData[i];
+						fighter.Update();
+						fighter.Move();
 					}
 					if (this.canvas_.CheckKeyPulse(1048576))
 					{
@@ -1592,46 +1592,46 @@ namespace form
 						{
 							this.dialog_ = new SubForm(31);
 							this.dialog_.lordData_ = this.lordData_;
-							bool[] array9 = new bool[this.apdat_.characters_.Length];
-							for (int num45 = 0; num45 < this.apdat_.characters_.Length; num45++)
+							bool[] joinable = new bool[this.apdat_.characters_.Length];
+							for (int charaIndex = 0; charaIndex < this.apdat_.characters_.Length; charaIndex++)
 							{
-								data.Character character6 = this.apdat_.characters_[num45];
-								if (0 == character6.type_ && 2 == character6.state_)
+								data.Character chara = this.apdat_.characters_[charaIndex];
+								if (0 == chara.type_ && 2 == chara.state_)
 								{
-									array9[num45] = true;
+									joinable[charaIndex] = true;
 								}
 							}
-							java.util.Vector vector3 = new java.util.Vector();
-							for (int num46 = 0; num46 < array9.Length; num46++)
+							java.util.Vector joinableVec = new java.util.Vector();
+							for (int charaIndex = 0; charaIndex < joinable.Length; charaIndex++)
 							{
-								if (array9[num46])
+								if (joinable[charaIndex])
 								{
-									vector3.AddElement(new java.lang.JInteger(num46));
+									joinableVec.AddElement(new java.lang.JInteger(charaIndex));
 								}
 							}
-							if (vector3.Size() == 0)
+							if (joinableVec.Size() == 0)
 							{
 								return this.Push("参加出来る人がいません");
 							}
-							this.dialog_.list1_ = this.apdat_.IntegerVectorToIntAry(vector3);
-							this.dialog_.selectList_ = new bool[vector3.Size()];
-							for (int num47 = 0; num47 < this.list1_.Length; num47++)
+							this.dialog_.list1_ = this.apdat_.IntegerVectorToIntAry(joinableVec);
+							this.dialog_.selectList_ = new bool[joinableVec.Size()];
+							for (int i = 0; i < this.list1_.Length; i++)
 							{
-								int num48 = this.list1_[num47];
-								num48 = main.AppData.Search(this.dialog_.list1_, num48);
-								if (num48 != -1)
+								int listIndex = this.list1_[i];
+								listIndex = main.AppData.Search(this.dialog_.list1_, listIndex);
+								if (listIndex != -1)
 								{
-									this.dialog_.selectList_[num48] = true;
+									this.dialog_.selectList_[listIndex] = true;
 								}
 							}
-							for (int num49 = 0; num49 < this.dialog_.selectList_.Length; num49++)
+							for (int i = 0; i < this.dialog_.selectList_.Length; i++)
 							{
-								for (int num50 = this.dialog_.selectList_.Length - 1; num50 > num49; num50--)
+								for (int j = this.dialog_.selectList_.Length - 1; j > i; j--)
 								{
-									if (!this.dialog_.selectList_[num50 - 1] && this.dialog_.selectList_[num50])
+									if (!this.dialog_.selectList_[j - 1] && this.dialog_.selectList_[j])
 									{
-										main.AppData.ArrayChange(this.dialog_.selectList_, num50 - 1, num50);
-										main.AppData.ArrayChange(this.dialog_.list1_, num50 - 1, num50);
+										main.AppData.ArrayChange(this.dialog_.selectList_, j - 1, j);
+										main.AppData.ArrayChange(this.dialog_.list1_, j - 1, j);
 									}
 								}
 							}
@@ -1643,9 +1643,9 @@ namespace form
 							{
 								return this.Push("参加者がいません");
 							}
-							SubForm subForm16 = new SubForm(SubForm.TYPE_FORMATION);
-							subForm16.list1_ = this.list1_;
-							return base.Push(subForm16);
+							SubForm formationForm = new SubForm(SubForm.TYPE_FORMATION);
+							formationForm.list1_ = this.list1_;
+							return base.Push(formationForm);
 						}
 						else if (2 == this.select_)
 						{
@@ -1673,20 +1673,20 @@ namespace form
 					{
 						if (0 == this.dialog_.result_)
 						{
-							data.ItemData itemData2 = this.apdat_.itemData_[this.list1_[this.select_]];
-							this.apdat_.ExecuteScript(itemData2.labScript_, true, null, null, 0);
-							itemData2.ChangeState(2);
-							this.apdat_.SubMoney(itemData2.labCost_, 6);
-							this.apdat_.save_.ints[25] = itemData2.id_;
+							data.ItemData itemData = this.apdat_.itemData_[this.list1_[this.select_]];
+							this.apdat_.ExecuteScript(itemData.labScript_, true, null, null, 0);
+							itemData.ChangeState(2);
+							this.apdat_.SubMoney(itemData.labCost_, 6);
+							this.apdat_.save_.ints[25] = itemData.id_;
 							this.apdat_.save_.ints[26] = 0;
-							for (int num51 = 0; num51 < this.list2_.Length; num51++)
+							for (int itemId = 0; itemId < this.list2_.Length; itemId++)
 							{
-								if (this.list2_[num51] > 0)
+								if (this.list2_[itemId] > 0)
 								{
-									this.apdat_.itemData_[num51].new_ = false;
+									this.apdat_.itemData_[itemId].new_ = false;
 								}
 							}
-							this.apdat_.AddPopupMessage(0, LT("『<co=0,0,255><0></co>』の研究開始", itemData2.name_));
+							this.apdat_.AddPopupMessage(0, LT("『<co=0,0,255><0></co>』の研究開始", itemData.name_));
 							return base.Pop();
 						}
 						this.dialog_ = null;
@@ -1696,29 +1696,29 @@ namespace form
 					{
 						if (this.list1_.Length == 0)
 						{
-							for (int num52 = 0; num52 < this.list2_.Length; num52++)
+							for (int itemId = 0; itemId < this.list2_.Length; itemId++)
 							{
-								if (this.list2_[num52] > 0)
+								if (this.list2_[itemId] > 0)
 								{
-									this.apdat_.itemData_[num52].new_ = false;
+									this.apdat_.itemData_[itemId].new_ = false;
 								}
 							}
 							return base.Pop();
 						}
-						data.ItemData itemData3 = this.apdat_.itemData_[this.list1_[this.select_]];
-						if (!this.apdat_.CheckMoney(itemData3.labCost_))
+						data.ItemData itemData = this.apdat_.itemData_[this.list1_[this.select_]];
+						if (!this.apdat_.CheckMoney(itemData.labCost_))
 						{
 							return base.Push(MakeDialog("お金が足りません"));
 						}
-						return this.Push(LT("<0>支払い<br><1>を研究します", YEN((long)itemData3.labCost_) + "\t" + itemData3.name_), SubForm.BUTTONSTR_HAI_IIE);
+						return this.Push(LT("<0>支払い<br><1>を研究します", YEN((long)itemData.labCost_) + "\t" + itemData.name_), SubForm.BUTTONSTR_HAI_IIE);
 					}
 					else if (this.apdat_.IsPushSoftLabel(2))
 					{
-						for (int num53 = 0; num53 < this.list2_.Length; num53++)
+						for (int itemId = 0; itemId < this.list2_.Length; itemId++)
 						{
-							if (this.list2_[num53] > 0)
+							if (this.list2_[itemId] > 0)
 							{
-								this.apdat_.itemData_[num53].new_ = false;
+								this.apdat_.itemData_[itemId].new_ = false;
 							}
 						}
 						return base.Pop();
