@@ -28,24 +28,24 @@ namespace form
 				this.VIEW_H = this.view_.GetGameHeight() - this.VIEW_Y - BOTTOM_INFO_BAR;
 				if (this.showDate_ != this.date_)
 				{
-					int num = this.date_;
-					if (num < this.showDate_)
+					int targetDate = this.date_;
+					if (targetDate < this.showDate_)
 					{
-						num += 1440;
+						targetDate += 1440;
 					}
-					int num2 = num - this.showDate_;
+					int dateDiff = targetDate - this.showDate_;
 					if (this.CheckWarMode())
 					{
-						if (num2 > 240 && this.state_ != 3 && (this.state_ != 2 || this.warMode_ != 4))
+						if (dateDiff > 240 && this.state_ != 3 && (this.state_ != 2 || this.warMode_ != 4))
 						{
 							this.showDate_ = ((this.date_ - 60 + 1440) % 1440);
 						}
 						else
 						{
-							num2 = AppData.Clamp(num2 * 4 / 60, 3, num2);
-							int num3 = this.showDate_;
-							this.showDate_ = (this.showDate_ + num2) % 1440;
-							if (num3 < this.date_ && this.date_ <= this.showDate_)
+							dateDiff = AppData.Clamp(dateDiff * 4 / 60, 3, dateDiff);
+							int prevDate = this.showDate_;
+							this.showDate_ = (this.showDate_ + dateDiff) % 1440;
+							if (prevDate < this.date_ && this.date_ <= this.showDate_)
 							{
 								this.showDate_ = this.date_;
 							}
@@ -53,14 +53,14 @@ namespace form
 					}
 					else
 					{
-						num2 = AppData.ClampMax(5, num2);
-						this.showDate_ = (this.showDate_ + num2) % 1440;
+						dateDiff = AppData.ClampMax(5, dateDiff);
+						this.showDate_ = (this.showDate_ + dateDiff) % 1440;
 					}
 				}
-				int num4 = AppData.Clamp(this.scale_, this.GetScaleMin(), this.GetScaleMax() + 40);
-				if (num4 != this.scale_)
+				int scale = AppData.Clamp(this.scale_, this.GetScaleMin(), this.GetScaleMax() + 40);
+				if (scale != this.scale_)
 				{
-					this.SetScale(num4);
+					this.SetScale(scale);
 				}
 				this._draw(g);
 				if (this.corpsInfoState_ != 0)
@@ -71,18 +71,18 @@ namespace form
 				g.ClearClip();
 				if (this.fadeType_ != -1)
 				{
-					int num5 = 0;
+					int fadeAlpha = 0;
 					if (this.fadeType_ == 1)
 					{
-						num5 = Graph.Easing(0, 255, 20, this.fadeFrame_, 0);
+						fadeAlpha = Graph.Easing(0, 255, 20, this.fadeFrame_, 0);
 					}
 					else
 					{
-						num5 = Graph.Easing(255, 0, 20, this.fadeFrame_, 0);
+						fadeAlpha = Graph.Easing(255, 0, 20, this.fadeFrame_, 0);
 					}
-					if (num5 != 0)
+					if (fadeAlpha != 0)
 					{
-						g.SetRenderMode(1, num5, 255 - num5);
+						g.SetRenderMode(1, fadeAlpha, 255 - fadeAlpha);
 						g.SetColor(0, 0, 0);
 						g.FillRect(0f, 0f, (float)this.view_.GetGameWidth(), (float)this.view_.GetGameHeight());
 						g.SetRenderMode();
@@ -98,7 +98,7 @@ namespace form
 
 		public void _draw(Graphics g)
 		{
-			bool flag = this.CheckWarMode();
+			bool warMode = this.CheckWarMode();
 			if (this.corpsInfoState_ == 0)
 			{
 				GameView.AddTouch(g, 2, 0, 0, this.view_.GetGameWidth(), this.view_.GetGameHeight());
@@ -118,37 +118,37 @@ namespace form
 			}
 			if (this.state_ == 2 && this.currentFighter_ != -1 && WARACTION_ORDER[this.currentFighter_] == 0)
 			{
-				int num = 0;
+				int attackFrame = 0;
 				if (this.warAttackTime_ != -1)
 				{
 					int maxFrame = apdat_.resBattle_.seb[25].GetMaxFrame();
-					num = AppData.Clamp((ActionForm.WARATTACK_TIME_MAX - this.warAttackTime_) * (maxFrame - 1) / ActionForm.WARATTACK_TIME_MAX, 0, maxFrame - 1);
+					attackFrame = AppData.Clamp((ActionForm.WARATTACK_TIME_MAX - this.warAttackTime_) * (maxFrame - 1) / ActionForm.WARATTACK_TIME_MAX, 0, maxFrame - 1);
 				}
-				apdat_.resBattle_.DrawSeb(g, 2f, 2f, 25, num);
+				apdat_.resBattle_.DrawSeb(g, 2f, 2f, 25, attackFrame);
 			}
-			int num2 = this.view_.GetSideSoftWidth();
-			int num3 = 0;
-			int num4 = this.view_.GetGameWidth();
-			int x = num4 - num3;
-			int num5 = this.view_.GetGameHeight() - (this.VIEW_Y + this.view_.GetGameHeight() - BOTTOM_INFO_BAR) + 2;
-			int y = this.view_.GetGameHeight() - num5;
-			int num6 = AppData.Sum(this.soldierPower_[0]);
-			int num7 = AppData.Sum(this.soldierPowerMax_[0]);
-			int num8 = AppData.Sum(this.soldierPower_[1]);
-			int num9 = AppData.Sum(this.soldierPowerMax_[1]);
-			int num10 = num6 * 1000 / num7;
-			int num11 = num8 * 1000 / num9;
-			int num12 = num10 + num11;
-			int num13 = num3 + 24;
-			int num14 = x - 48;
-			int num15 = num14 / 2;
-			if (num12 > 0)
+			int sideSoftWidth = this.view_.GetSideSoftWidth();
+			int left = 0;
+			int right = this.view_.GetGameWidth();
+			int x = right - left;
+			int infoHeight = this.view_.GetGameHeight() - (this.VIEW_Y + this.view_.GetGameHeight() - BOTTOM_INFO_BAR) + 2;
+			int y = this.view_.GetGameHeight() - infoHeight;
+			int leftPower = AppData.Sum(this.soldierPower_[0]);
+			int leftPowerMax = AppData.Sum(this.soldierPowerMax_[0]);
+			int rightPower = AppData.Sum(this.soldierPower_[1]);
+			int rightPowerMax = AppData.Sum(this.soldierPowerMax_[1]);
+			int leftRate = leftPower * 1000 / leftPowerMax;
+			int rightRate = rightPower * 1000 / rightPowerMax;
+			int rateSum = leftRate + rightRate;
+			int barX = left + 24;
+			int barWidth = x - 48;
+			int leftBarWidth = barWidth / 2;
+			if (rateSum > 0)
 			{
-				num15 = num10 * num14 / num12;
+				leftBarWidth = leftRate * barWidth / rateSum;
 			}
-			apdat_.DrawSebRepeat(g, num13 + num15, y + 21, apdat_.resBattle_.seb[18], 2, num14 - num15, 3);
-			apdat_.resBattle_.DrawSeb(g, (float)(num13 + num15 - 1), (float)(y + 21), 18, 3);
-			float num16 = x / 240f;
+			apdat_.DrawSebRepeat(g, barX + leftBarWidth, y + 21, apdat_.resBattle_.seb[18], 2, barWidth - leftBarWidth, 3);
+			apdat_.resBattle_.DrawSeb(g, (float)(barX + leftBarWidth - 1), (float)(y + 21), 18, 3);
+			float widthScale = x / 240f;
 			for (int i = 0; i < this.warLords_.Length; i++)
 			{
 				if (this.warDamage_[i] == 0)
@@ -159,230 +159,230 @@ namespace form
 				{
 					this.warDamageFrame_[i] = (this.warDamageFrame_[i] + 1) % 6;
 				}
-				int num17 = this.view_.GetGameHeight() - num5 + 6;
-				int num18 = num3 + x / 4;
+				int damageY = this.view_.GetGameHeight() - infoHeight + 6;
+				int damageX = left + x / 4;
 				if (i == 1)
 				{
-					num18 = num4 - x / 4 - (int)(5f * num16);
+					damageX = right - x / 4 - (int)(5f * widthScale);
 				}
-				int num19 = 0;
+				int numSize = 0;
 				if (this.warDamage_[i] >= 1000)
 				{
-					num19 = 2;
+					numSize = 2;
 				}
 				else if (this.warDamage_[i] >= 100)
 				{
-					num19 = 1;
+					numSize = 1;
 				}
-				int x2 = 0;
+				int padding = 0;
 				int dw = 0;
 				if (this.warDamageFrame_[i] != 0)
 				{
-					x2 = Graph.Easing(6, 0, 3, this.warDamageFrame_[i] - 1, -80);
+					padding = Graph.Easing(6, 0, 3, this.warDamageFrame_[i] - 1, -80);
 					dw = Graph.Easing(10, 0, 3, this.warDamageFrame_[i] - 1, -80);
 				}
-				int[] sprite = apdat_.resBattle_.seb[29].GetSprite(num19, 0);
-				g.DrawScaledImage(apdat_.resBattle_.img[sprite[1]], (float)(num18 + sprite[6] - dw), (float)(num17 + sprite[7] - dw), (float)(sprite[4] + dw * 2), (float)(sprite[5] + dw * 2), sprite[2], sprite[3], sprite[4], sprite[5]);
+				int[] sprite = apdat_.resBattle_.seb[29].GetSprite(numSize, 0);
+				g.DrawScaledImage(apdat_.resBattle_.img[sprite[1]], (float)(damageX + sprite[6] - dw), (float)(damageY + sprite[7] - dw), (float)(sprite[4] + dw * 2), (float)(sprite[5] + dw * 2), sprite[2], sprite[3], sprite[4], sprite[5]);
 				if (this.warDamageFrame_[i] != 0)
 				{
-					num17 += AppData.Easing2(0, -4, 3, this.warDamageFrame_[i], 80);
+					damageY += AppData.Easing2(0, -4, 3, this.warDamageFrame_[i], 80);
 				}
-				apdat_.DrawNumImage(g, 72 + num19, (long)this.warDamage_[i], num18, num17, x2, 34);
+				apdat_.DrawNumImage(g, 72 + numSize, (long)this.warDamage_[i], damageX, damageY, padding, 34);
 			}
-			num3 += num2;
-			num4 -= num2;
-			x = num4 - num3;
-			int num22 = this.y1_;
-			int num23 = num3 + 2;
-			int num24 = num22;
-			int num25 = AppData.ClampMax((x - 4) / this.apdat_.warBattleForce_.Length, 31) - 1;
-			int num26 = 13;
+			left += sideSoftWidth;
+			right -= sideSoftWidth;
+			x = right - left;
+			int baseY = this.y1_;
+			int villagerX = left + 2;
+			int villagerY = baseY;
+			int villagerWidth = AppData.ClampMax((x - 4) / this.apdat_.warBattleForce_.Length, 31) - 1;
+			int villagerHeight = 13;
 			for (int j = 0; j < this.villagers_.Length; j++)
 			{
 				Character character = this.villagers_[j].GetCharacter();
 				int equipSeb = apdat_.GetEquipSeb(character, 26);
-				g.SetClip((float)num23, (float)num24, (float)num25, 13f);
-				apdat_.DrawHuman(g, num23 + num25 / 2 - 4, num24 + num26, equipSeb, apdat_.GetBodyFrame(character, 18, 0, true, 0), character.id_);
+				g.SetClip((float)villagerX, (float)villagerY, (float)villagerWidth, 13f);
+				apdat_.DrawHuman(g, villagerX + villagerWidth / 2 - 4, villagerY + villagerHeight, equipSeb, apdat_.GetBodyFrame(character, 18, 0, true, 0), character.id_);
 				g.ClearClip();
-				apdat_.DrawGauge(g, num23, num24 + num26, num25, this.villagers_[j].hp_, this.villagers_[j].GetStatus(0), apdat_.resBattle_.seb[34]);
+				apdat_.DrawGauge(g, villagerX, villagerY + villagerHeight, villagerWidth, this.villagers_[j].hp_, this.villagers_[j].GetStatus(0), apdat_.resBattle_.seb[34]);
 				if (this.villagers_[j].hp_ <= 0)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)(num23 + num25 / 2), (float)(num24 + 6), 27);
+					apdat_.resBattle_.DrawSeb(g, (float)(villagerX + villagerWidth / 2), (float)(villagerY + 6), 27);
 				}
-				num23 += num25 + 1;
+				villagerX += villagerWidth + 1;
 			}
 			if (this.state_ == 1)
 			{
-				int num27 = this.VIEW_Y + this.VIEW_H / 2;
+				int turnY = this.VIEW_Y + this.VIEW_H / 2;
 				if (3 <= this.frame_ && this.frame_ < 5)
 				{
-					num27 = Graph.Easing(num27 + 4, num27, 2, this.frame_ - 3, 80);
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)num27, 28, this.warTurn_);
+					turnY = Graph.Easing(turnY + 4, turnY, 2, this.frame_ - 3, 80);
+					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)turnY, 28, this.warTurn_);
 				}
 				else if (5 <= this.frame_ && this.frame_ < 18)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)num27, 28, this.warTurn_);
+					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)turnY, 28, this.warTurn_);
 				}
 				else if (18 <= this.frame_)
 				{
-					num27 = Graph.Easing(num27, num27 - 4, 2, this.frame_ - 18, -80);
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)num27, 28, this.warTurn_);
+					turnY = Graph.Easing(turnY, turnY - 4, 2, this.frame_ - 18, -80);
+					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)turnY, 28, this.warTurn_);
 				}
 			}
 			g.SetOrigin(0, 0);
 			if (this.state_ == 3)
 			{
-				int num28 = Graph.Easing(0, 60, 20, this.frame_, 50);
+				int resultY = Graph.Easing(0, 60, 20, this.frame_, 50);
 				if (this.warWinner_ == 0)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)num28, 10, 0);
+					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)resultY, 10, 0);
 				}
 				else if (this.warWinner_ == 1)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)num28, 10, 1);
+					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)resultY, 10, 1);
 				}
 				else if (this.warWinner_ == -1)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)num28, 10, 2);
+					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)resultY, 10, 2);
 				}
 			}
 		}
 
 		private void DrawInfo(Graphics g)
 		{
-			bool flag = this.CheckWarMode();
-			int num = 0;
-			int num2 = this.view_.GetGameWidth();
-			int num3 = num2 - num;
+			bool warMode = this.CheckWarMode();
+			int left = 0;
+			int right = this.view_.GetGameWidth();
+			int areaWidth = right - left;
 			int sideSoftWidth = this.view_.GetSideSoftWidth();
 			int gameWidth = this.view_.GetGameWidth();
-			int num5 = this.view_.GetGameHeight() - (this.VIEW_Y + this.view_.GetGameHeight() - BOTTOM_INFO_BAR) + 2;
+			int infoHeight = this.view_.GetGameHeight() - (this.VIEW_Y + this.view_.GetGameHeight() - BOTTOM_INFO_BAR) + 2;
 			g.BeginGLRender(true);
 			this.UpdateOffscreen(g);
 			g.EndGLRender(false);
 			g.BeginGLRender(true);
-			num5 -= 18;
-			g.SetOrigin(this.VIEW_X, this.view_.GetGameHeight() - num5);
-			g.SetClip(0f, 0f, (float)gameWidth, (float)num5);
-			int num7 = 6;
-			int num8 = 6;
-			int num9 = num7;
-			int num10 = 0;
-			int num11 = 16;
-			if (flag)
+			infoHeight -= 18;
+			g.SetOrigin(this.VIEW_X, this.view_.GetGameHeight() - infoHeight);
+			g.SetClip(0f, 0f, (float)gameWidth, (float)infoHeight);
+			int startY = 6;
+			int rowX = 6;
+			int rowY = startY;
+			int rowWidth = 0;
+			int rowHeight = 16;
+			if (warMode)
 			{
-				num8 = 0;
-				num10 = this.view_.GetGameWidth();
-				num11 = 18;
-				num9 = num7;
-				for (int i = 0; i < 4; i++, num9 += num11)
+				rowX = 0;
+				rowWidth = this.view_.GetGameWidth();
+				rowHeight = 18;
+				rowY = startY;
+				for (int i = 0; i < 4; i++, rowY += rowHeight)
 				{
-					int num12 = -1;
+					int cursorFrame = -1;
 					if (this.state_ == 2 && this.currentFighter_ != -1 && i == ActionForm.WARACTION_ORDER[this.currentFighter_])
 					{
-						num12 = this.currentFighterFrame_;
+						cursorFrame = this.currentFighterFrame_;
 					}
-					if (num12 < 0)
+					if (cursorFrame < 0)
 					{
 						continue;
 					}
-					int num13 = num8 + 1;
-					int num14 = num9 + 1;
-					int num15 = num10 - 2;
-					int num16 = num11 - 2;
-					num12--;
-					if (num12 < 2)
+					int rectX = rowX + 1;
+					int rectY = rowY + 1;
+					int rectW = rowWidth - 2;
+					int rectH = rowHeight - 2;
+					cursorFrame--;
+					if (cursorFrame < 2)
 					{
-						int num17 = 2 - num12 + 1;
+						int grow = 2 - cursorFrame + 1;
 						g.SetColor(255, 255, 0);
-						g.DrawRect2((float)(num13 - num17), (float)(num14 - num17), (float)(num15 + num17 * 2), (float)(num16 + num17 * 2));
-						num17 += 2;
+						g.DrawRect2((float)(rectX - grow), (float)(rectY - grow), (float)(rectW + grow * 2), (float)(rectH + grow * 2));
+						grow += 2;
 						g.SetColor(255, 255, 204);
-						g.DrawRect2((float)(num13 - num17), (float)(num14 - num17), (float)(num15 + num17 * 2), (float)(num16 + num17 * 2));
+						g.DrawRect2((float)(rectX - grow), (float)(rectY - grow), (float)(rectW + grow * 2), (float)(rectH + grow * 2));
 					}
 					else
 					{
-						int num18 = (num12 - 2) % 20;
-						if (num18 < 10)
+						int blinkFrame = (cursorFrame - 2) % 20;
+						if (blinkFrame < 10)
 						{
-							g.SetColor(255, 255, Graph.Easing(255, 0, 10, num18, 0));
+							g.SetColor(255, 255, Graph.Easing(255, 0, 10, blinkFrame, 0));
 						}
 						else
 						{
-							g.SetColor(255, 255, Graph.Easing(0, 255, 10, num18 - 10, 0));
+							g.SetColor(255, 255, Graph.Easing(0, 255, 10, blinkFrame - 10, 0));
 						}
-						g.DrawRect2((float)num13, (float)num14, (float)num15, (float)num16);
-						if (num18 < 10)
+						g.DrawRect2((float)rectX, (float)rectY, (float)rectW, (float)rectH);
+						if (blinkFrame < 10)
 						{
-							g.SetColor(255, 255, Graph.Easing(255, 204, 10, num18, 0));
+							g.SetColor(255, 255, Graph.Easing(255, 204, 10, blinkFrame, 0));
 						}
 						else
 						{
-							g.SetColor(255, 255, Graph.Easing(204, 255, 10, num18 - 10, 0));
+							g.SetColor(255, 255, Graph.Easing(204, 255, 10, blinkFrame - 10, 0));
 						}
-						g.DrawRect2((float)(num13 - 1), (float)(num14 - 1), (float)(num15 + 2), (float)(num16 + 2));
+						g.DrawRect2((float)(rectX - 1), (float)(rectY - 1), (float)(rectW + 2), (float)(rectH + 2));
 					}
 				}
-				num += sideSoftWidth;
-				num2 -= sideSoftWidth;
-				num3 = num2 - num;
-				num9 = num7;
+				left += sideSoftWidth;
+				right -= sideSoftWidth;
+				areaWidth = right - left;
+				rowY = startY;
 				int k = 0;
 				while (k < 4)
 				{
-					for (int num19 = 0; num19 < 2; num19++)
+					for (int side = 0; side < 2; side++)
 					{
-						LordData lordData = this.warLords_[num19];
-						if (this.soldierPowerMax_[num19][k] > 0)
+						LordData lordData = this.warLords_[side];
+						if (this.soldierPowerMax_[side][k] > 0)
 						{
-							num10 = num3 / 2 - 21;
-							if (num19 == 0)
+							rowWidth = areaWidth / 2 - 21;
+							if (side == 0)
 							{
-								num8 = num;
+								rowX = left;
 							}
 							else
 							{
-								num8 = num2 - num10;
+								rowX = right - rowWidth;
 							}
-							this.DrawStatus(g, num8, num9, num10, num11, lordData, -1, k, false);
+							this.DrawStatus(g, rowX, rowY, rowWidth, rowHeight, lordData, -1, k, false);
 						}
 					}
 					k++;
-					num9 += num11;
+					rowY += rowHeight;
 				}
 			}
 			g.ClearClip();
-			for (int num20 = this.effects_.elementCount - 1; num20 >= 0; num20--)
+			for (int effectIndex = this.effects_.elementCount - 1; effectIndex >= 0; effectIndex--)
 			{
-				object[] array = (object[])this.effects_.elementData[num20];
-				int[] array2 = (int[])array[0];
-				int num21 = array2[1];
-				int num22 = array2[2];
-				if (array2[0] == 6)
+				object[] effect = (object[])this.effects_.elementData[effectIndex];
+				int[] effectParams = (int[])effect[0];
+				int effectX = effectParams[1];
+				int effectY = effectParams[2];
+				if (effectParams[0] == 6)
 				{
-					num22 -= array2[4] * 2;
-					apdat_.DrawSeb(g, num21, num22, apdat_.resCom_.seb[54], apdat_.resCom_.img, 3, 1000, 1000, array2[3], -1);
+					effectY -= effectParams[4] * 2;
+					apdat_.DrawSeb(g, effectX, effectY, apdat_.resCom_.seb[54], apdat_.resCom_.img, 3, 1000, 1000, effectParams[3], -1);
 				}
-				if (array2[0] != 9 || array2[4] < 0)
+				if (effectParams[0] != 9 || effectParams[4] < 0)
 				{
 					continue;
 				}
-				apdat_.resCom_.DrawSeb(g, (float)num21, (float)num22, 20, array2[3]);
+				apdat_.resCom_.DrawSeb(g, (float)effectX, (float)effectY, 20, effectParams[3]);
 			}
 			g.EndGLRender(false);
 		}
 
 		private void DrawStatus(Graphics g, int x, int y, int w, int h, LordData lord, int current, int soldierType, bool offscreen)
 		{
-			int num = (lord.state_ != 2) ? 1 : 0;
-			int num2;
-			int num3;
-			if (num == 0)
+			int side = (lord.state_ != 2) ? 1 : 0;
+			int iconX;
+			int iconY;
+			if (side == 0)
 			{
 				x += 2;
 				w -= 2;
-				num2 = x + 2;
-				num3 = y + 1;
+				iconX = x + 2;
+				iconY = y + 1;
 				x += 12;
 				w -= 12;
 			}
@@ -390,125 +390,125 @@ namespace form
 			{
 				x++;
 				w--;
-				num2 = x + w - 18;
-				num3 = y + 1;
+				iconX = x + w - 18;
+				iconY = y + 1;
 				w -= 12;
 			}
-			num3++;
+			iconY++;
 			if (offscreen)
 			{
-				apdat_.resCom_.DrawSeb(g, (float)num2, (float)num3, 71);
+				apdat_.resCom_.DrawSeb(g, (float)iconX, (float)iconY, 71);
 			}
-			if (!offscreen && this.tacticsList_[num][soldierType].Length > 0)
+			if (!offscreen && this.tacticsList_[side][soldierType].Length > 0)
 			{
-				int num4 = this.tacticsList_[num][soldierType][this.tacticsCurrent_[num][soldierType]];
-				apdat_.resCom_.DrawSeb(g, (float)num2, (float)num3, 20, apdat_.skillData_[num4].icon_);
+				int skillId = this.tacticsList_[side][soldierType][this.tacticsCurrent_[side][soldierType]];
+				apdat_.resCom_.DrawSeb(g, (float)iconX, (float)iconY, 20, apdat_.skillData_[skillId].icon_);
 			}
 			if (this.tacticsIconPosition_ == null)
 			{
 				this.tacticsIconPosition_ = JTool.MakeArray<int[][][]>(2, 4, 2);
 			}
-			this.tacticsIconPosition_[num][soldierType][0] = num2;
-			this.tacticsIconPosition_[num][soldierType][1] = num3;
-			int num5 = x + 15;
-			int num6 = y + h;
-			if (num != 0)
+			this.tacticsIconPosition_[side][soldierType][0] = iconX;
+			this.tacticsIconPosition_[side][soldierType][1] = iconY;
+			int soldierX = x + 15;
+			int soldierY = y + h;
+			if (side != 0)
 			{
-				num5 = x + w - 15;
+				soldierX = x + w - 15;
 			}
 			if (!offscreen)
 			{
-				if (this.state_ != 0 && soldierType < 4 && this.soldierPowerShow_[num][soldierType] <= 0)
+				if (this.state_ != 0 && soldierType < 4 && this.soldierPowerShow_[side][soldierType] <= 0)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)num5, (float)num6, 15, num * 10 + soldierType * 2 + 1);
-					apdat_.resBattle_.DrawSeb(g, (float)num5, (float)num6, 14, this.loopCounter_ / 2 % apdat_.resBattle_.seb[14].GetMaxFrame());
+					apdat_.resBattle_.DrawSeb(g, (float)soldierX, (float)soldierY, 15, side * 10 + soldierType * 2 + 1);
+					apdat_.resBattle_.DrawSeb(g, (float)soldierX, (float)soldierY, 14, this.loopCounter_ / 2 % apdat_.resBattle_.seb[14].GetMaxFrame());
 				}
 				else
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)num5, (float)num6, 15, num * 10 + soldierType * 2);
+					apdat_.resBattle_.DrawSeb(g, (float)soldierX, (float)soldierY, 15, side * 10 + soldierType * 2);
 				}
 			}
-			int num8 = y + 3;
-			int num9 = x;
-			int num10 = w - 51;
-			if (num == 0)
+			int gaugeY = y + 3;
+			int gaugeX = x;
+			int gaugeWidth = w - 51;
+			if (side == 0)
 			{
-				num9 = x + w - num10;
+				gaugeX = x + w - gaugeWidth;
 			}
 			if (!offscreen)
 			{
-				if (this.soldierHpBegin_[num][soldierType] == 0)
+				if (this.soldierHpBegin_[side][soldierType] == 0)
 				{
 					return;
 				}
-				if (this.soldierPowerShow_[num][soldierType] != this.soldierPower_[num][soldierType])
+				if (this.soldierPowerShow_[side][soldierType] != this.soldierPower_[side][soldierType])
 				{
 					if (this.state_ == 0 && this.fadeType_ == -1)
 					{
-						int num11 = this.soldierPower_[num][soldierType] - this.soldierPowerShow_[num][soldierType];
-						num11 = AppData.ClampMin(num11 / 20, 2);
-						this.soldierPowerShow_[num][soldierType] = AppData.ClampMax(this.soldierPowerShow_[num][soldierType] + num11, this.soldierPower_[num][soldierType]);
+						int powerStep = this.soldierPower_[side][soldierType] - this.soldierPowerShow_[side][soldierType];
+						powerStep = AppData.ClampMin(powerStep / 20, 2);
+						this.soldierPowerShow_[side][soldierType] = AppData.ClampMax(this.soldierPowerShow_[side][soldierType] + powerStep, this.soldierPower_[side][soldierType]);
 					}
 					else if (this.state_ == 2)
 					{
-						int num12 = this.soldierPowerShow_[num][soldierType];
-						int num13 = this.soldierPower_[num][soldierType] - this.soldierPowerShow_[num][soldierType];
-						if (num13 > 0)
+						int prevPower = this.soldierPowerShow_[side][soldierType];
+						int powerDelta = this.soldierPower_[side][soldierType] - this.soldierPowerShow_[side][soldierType];
+						if (powerDelta > 0)
 						{
-							num13 = AppData.ClampMin(num13 / 5, 1);
+							powerDelta = AppData.ClampMin(powerDelta / 5, 1);
 						}
 						else
 						{
-							num13 = AppData.ClampMax(num13 / 5, -1);
+							powerDelta = AppData.ClampMax(powerDelta / 5, -1);
 						}
-						this.soldierPowerShow_[num][soldierType] += num13;
-						int num14 = this.soldierPowerShow_[num][soldierType];
-						int num15 = this.soldierPowerMax_[num][soldierType];
-						int num16 = num12 * (num10 - 4) / num15;
-						int num17 = num14 * (num10 - 4) / num15;
-						if (num17 < num16)
+						this.soldierPowerShow_[side][soldierType] += powerDelta;
+						int newPower = this.soldierPowerShow_[side][soldierType];
+						int powerMax = this.soldierPowerMax_[side][soldierType];
+						int prevBarWidth = prevPower * (gaugeWidth - 4) / powerMax;
+						int newBarWidth = newPower * (gaugeWidth - 4) / powerMax;
+						if (newBarWidth < prevBarWidth)
 						{
-							int w2 = num16 - num17;
-							if (num == 0)
+							int lostWidth = prevBarWidth - newBarWidth;
+							if (side == 0)
 							{
-								this.AddEffectPower(num9 + 2 + num17, num8 + 2, w2, 0);
+								this.AddEffectPower(gaugeX + 2 + newBarWidth, gaugeY + 2, lostWidth, 0);
 							}
 							else
 							{
-								this.AddEffectPower(num9 + num10 - 2 - num16, num8 + 2, w2, 0);
+								this.AddEffectPower(gaugeX + gaugeWidth - 2 - prevBarWidth, gaugeY + 2, lostWidth, 0);
 							}
 						}
 					}
 				}
 				g.SetColor(255, 255, 255);
-				if (num == 0)
+				if (side == 0)
 				{
-					apdat_.DrawForceNum(g, (long)this.soldierPowerShow_[num][soldierType], num9 - 2, num8, 4);
+					apdat_.DrawForceNum(g, (long)this.soldierPowerShow_[side][soldierType], gaugeX - 2, gaugeY, 4);
 				}
 				else
 				{
-					apdat_.DrawForceNum(g, (long)this.soldierPowerShow_[num][soldierType], num9 + num10 + 2, num8);
+					apdat_.DrawForceNum(g, (long)this.soldierPowerShow_[side][soldierType], gaugeX + gaugeWidth + 2, gaugeY);
 				}
-				if (this.soldierDamageFrame_[num][soldierType] != 0)
+				if (this.soldierDamageFrame_[side][soldierType] != 0)
 				{
-					this.soldierDamageFrame_[num][soldierType] = (this.soldierDamageFrame_[num][soldierType] + 1) % 6;
+					this.soldierDamageFrame_[side][soldierType] = (this.soldierDamageFrame_[side][soldierType] + 1) % 6;
 				}
-				if (num == 0)
+				if (side == 0)
 				{
-					apdat_.DrawSoldierGauge(g, num9, num8, num10, this.soldierPowerShow_[num][soldierType], this.soldierPowerMax_[num][soldierType], false);
+					apdat_.DrawSoldierGauge(g, gaugeX, gaugeY, gaugeWidth, this.soldierPowerShow_[side][soldierType], this.soldierPowerMax_[side][soldierType], false);
 				}
 				else
 				{
-					apdat_.DrawSoldierGauge(g, num9, num8, -num10, this.soldierPowerShow_[num][soldierType], this.soldierPowerMax_[num][soldierType], false);
+					apdat_.DrawSoldierGauge(g, gaugeX, gaugeY, -gaugeWidth, this.soldierPowerShow_[side][soldierType], this.soldierPowerMax_[side][soldierType], false);
 				}
 			}
-			else if (num == 0)
+			else if (side == 0)
 			{
-				apdat_.DrawSoldierGauge(g, num9, num8, num10, this.soldierPowerShow_[num][soldierType], this.soldierPowerMax_[num][soldierType], true);
+				apdat_.DrawSoldierGauge(g, gaugeX, gaugeY, gaugeWidth, this.soldierPowerShow_[side][soldierType], this.soldierPowerMax_[side][soldierType], true);
 			}
 			else
 			{
-				apdat_.DrawSoldierGauge(g, num9, num8, -num10, this.soldierPowerShow_[num][soldierType], this.soldierPowerMax_[num][soldierType], true);
+				apdat_.DrawSoldierGauge(g, gaugeX, gaugeY, -gaugeWidth, this.soldierPowerShow_[side][soldierType], this.soldierPowerMax_[side][soldierType], true);
 			}
 		}
 
