@@ -19,29 +19,29 @@ namespace form
     {
         public void _draw2(Graphics g)
         {
-            bool flag = !sceneMode_;
+            bool drawPopup = !sceneMode_;
             g.SetClip(VIEW_X, VIEW_Y, VIEW_W, VIEW_H);
             if (state_ == 1 || state_ == 4 || state_ == 2 || state_ == 3)
             {
                 if (view_.CheckFirstTouch(18) && !isBuildTrack_ && touchBuildDrag_)
                 {
                     touchBuildDragFrame_++;
-                    int num = 255;
+                    int alpha = 255;
                     if (touchBuildDragFrame_ > 20)
                     {
-                        num = Graph.Easing(255, 0, 20, touchBuildDragFrame_ - 20, 0);
+                        alpha = Graph.Easing(255, 0, 20, touchBuildDragFrame_ - 20, 0);
                     }
-                    if (num > 0)
+                    if (alpha > 0)
                     {
-                        g.SetRenderMode(1, num);
+                        g.SetRenderMode(1, alpha);
                         int[] curCellLocation = GetCurCellLocation();
-                        int num2 = curCellLocation[0];
-                        int num3 = curCellLocation[1];
-                        int[] isometric = apdat_.GetIsometric(num2, num3);
-                        if (apdat_.map_.CheckDataRange(num2, num3))
+                        int cellX = curCellLocation[0];
+                        int cellY = curCellLocation[1];
+                        int[] isometric = apdat_.GetIsometric(cellX, cellY);
+                        if (apdat_.map_.CheckDataRange(cellX, cellY))
                         {
-                            isometric[0] = apdat_.map_.mapchips_[num3][num2].GetDrawX();
-                            isometric[1] = apdat_.map_.mapchips_[num3][num2].GetDrawY();
+                            isometric[0] = apdat_.map_.mapchips_[cellY][cellX].GetDrawX();
+                            isometric[1] = apdat_.map_.mapchips_[cellY][cellX].GetDrawY();
                         }
                         int x = VIEW_X + (isometric[0] + 30 - camX_) * scale_ / 100;
                         int y = VIEW_Y + (isometric[1] + 15 - camY_) * scale_ / 100;
@@ -53,54 +53,54 @@ namespace form
                     }
                     int lastTouchX = view_.lastTouchX;
                     int lastTouchY = view_.lastTouchY;
-                    int num4 = VIEW_W;
-                    int num5 = VIEW_H - 22;
+                    int areaW = VIEW_W;
+                    int areaH = VIEW_H - 22;
                     if (lastTouchY < VIEW_Y + 24)
                     {
-                        apdat_.DrawSebScale(g, VIEW_X, VIEW_Y, apdat_.resGame_.seb[52], 0, num4, -1);
-                        apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + num4 / 2), (float)VIEW_Y, 53, 0);
+                        apdat_.DrawSebScale(g, VIEW_X, VIEW_Y, apdat_.resGame_.seb[52], 0, areaW, -1);
+                        apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + areaW / 2), (float)VIEW_Y, 53, 0);
                     }
-                    if (lastTouchX > VIEW_X + num4 - 24)
+                    if (lastTouchX > VIEW_X + areaW - 24)
                     {
-                        apdat_.DrawSebScale(g, VIEW_X + num4, VIEW_Y, apdat_.resGame_.seb[52], 1, -1, num5);
-                        apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + num4), (float)(VIEW_Y + num5 / 2), 53, 1);
+                        apdat_.DrawSebScale(g, VIEW_X + areaW, VIEW_Y, apdat_.resGame_.seb[52], 1, -1, areaH);
+                        apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + areaW), (float)(VIEW_Y + areaH / 2), 53, 1);
                     }
-                    if (lastTouchY > VIEW_Y + num5 - 24)
+                    if (lastTouchY > VIEW_Y + areaH - 24)
                     {
-                        apdat_.DrawSebScale(g, VIEW_X, VIEW_Y + num5, apdat_.resGame_.seb[52], 2, num4, -1);
-                        apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + num4 / 2), (float)(VIEW_Y + num5), 53, 2);
+                        apdat_.DrawSebScale(g, VIEW_X, VIEW_Y + areaH, apdat_.resGame_.seb[52], 2, areaW, -1);
+                        apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + areaW / 2), (float)(VIEW_Y + areaH), 53, 2);
                     }
                     if (lastTouchX < VIEW_X + 24)
                     {
-                        apdat_.DrawSebScale(g, VIEW_X, VIEW_Y, apdat_.resGame_.seb[52], 3, -1, num5);
-                        apdat_.resGame_.DrawSeb(g, (float)VIEW_X, (float)(VIEW_Y + num5 / 2), 53, 3);
+                        apdat_.DrawSebScale(g, VIEW_X, VIEW_Y, apdat_.resGame_.seb[52], 3, -1, areaH);
+                        apdat_.resGame_.DrawSeb(g, (float)VIEW_X, (float)(VIEW_Y + areaH / 2), 53, 3);
                     }
                 }
             }
             g.ClearClip();
-            int num6 = AppData.ClampMin(view_.GetGameWidth(), 240 + view_.GetSideSoftWidth() * 2);
-            int num7 = view_.GetSideSoftWidth();
-            int num8 = num6 - num7 * 2;
-            int num9 = num7;
-            int num10 = VIEW_Y + VIEW_H;
-            float num11 = (float)AppData.ClampMin(num8, 240) / 240f;
-            bool flag2 = false;
-            if (num8 < 240)
+            int gameWidth = AppData.ClampMin(view_.GetGameWidth(), 240 + view_.GetSideSoftWidth() * 2);
+            int sideWidth = view_.GetSideSoftWidth();
+            int barWidth = gameWidth - sideWidth * 2;
+            int barX = sideWidth;
+            int viewBottom = VIEW_Y + VIEW_H;
+            float barScale = (float)AppData.ClampMin(barWidth, 240) / 240f;
+            bool scaled = false;
+            if (barWidth < 240)
             {
-                g.PushMatrix(Matrix.ScaleTemporary((float)num8 / 240f, (float)num8 / 240f, 0f, 0f));
-                g.BeginLocalCoordination(ref num9, ref num10);
-                num8 = 240;
-                flag2 = true;
+                g.PushMatrix(Matrix.ScaleTemporary((float)barWidth / 240f, (float)barWidth / 240f, 0f, 0f));
+                g.BeginLocalCoordination(ref barX, ref viewBottom);
+                barWidth = 240;
+                scaled = true;
             }
-            int num12 = num9 + num8;
+            int barRight = barX + barWidth;
             int num13 = 32;
-            int num14 = view_.GetGameHeight();
+            int bottom = view_.GetGameHeight();
             if (state_ == 1)
             {
                 ChipModel chipModel = apdat_.chipModels_[buildNo_];
-                string text = chipModel.name_;
-                int num15 = chipModel.price_;
-                apdat_.DrawSebScale(g, num9, num14 - 22, apdat_.resGame_.seb[0], 0, num8, -1);
+                string buildName = chipModel.name_;
+                int buildPrice = chipModel.price_;
+                apdat_.DrawSebScale(g, barX, bottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
                 if (buildEffectWait_ > 0)
                 {
                     string s;
@@ -108,49 +108,49 @@ namespace form
                     {
                         s = LT("", new object[]
 						{
-						    text
+						    buildName
 						});
                     }
                     else
                     {
                         s = LT("", new object[]
 						{
-						    text
+						    buildName
 						});
                     }
                     g.SetColor(255, 255, 255);
-                    g.DrawString(s, (float)(num9 + 8), (float)(num14 - 17 + 1));
+                    g.DrawString(s, (float)(barX + 8), (float)(bottom - 17 + 1));
                 }
                 else
                 {
-                    int num16 = -1;
-                    int num17 = -1;
+                    int impossibleInfo = -1;
+                    int price = -1;
                     MapChip cursorChip = GetCursorChip();
                     if (cursorChip != null)
                     {
                         if (buildPermissions_[(int)cursorChip.yi_][(int)cursorChip.xi_])
                         {
                             g.SetColor(255, 255, 255);
-                            g.DrawString(LT("住所(<0>,<1>)", cursorChip.xi_ + "\t" + cursorChip.yi_), (float)(num9 + 8), (float)(num14 - 17 + 1));
+                            g.DrawString(LT("住所(<0>,<1>)", cursorChip.xi_ + "\t" + cursorChip.yi_), (float)(barX + 8), (float)(bottom - 17 + 1));
                             if (cursorChip != null && cursorChip.GetModelType() == 1)
                             {
-                                DrawHouseResidentInfo(g, num9 + (int)(92f * num11), num14 - 17 + 1, cursorChip);
+                                DrawHouseResidentInfo(g, barX + (int)(92f * barScale), bottom - 17 + 1, cursorChip);
                             }
-                            num17 = num15;
+                            price = buildPrice;
                         }
                         else
                         {
-                            num16 = buildPerInfo_[(int)cursorChip.yi_][(int)cursorChip.xi_];
+                            impossibleInfo = buildPerInfo_[(int)cursorChip.yi_][(int)cursorChip.xi_];
                         }
                     }
                     else
                     {
-                        num16 = 1;
+                        impossibleInfo = 1;
                     }
-                    if (num17 != -1)
+                    if (price != -1)
                     {
-                        string text2 = YEN((long)num17);
-                        if (num17 > apdat_.save_.lngs[0])
+                        string priceText = YEN((long)price);
+                        if (price > apdat_.save_.lngs[0])
                         {
                             g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
                         }
@@ -158,49 +158,49 @@ namespace form
                         {
                             g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
                         }
-                        g.DrawString(text2, (float)(num12 - 8), (float)(num14 - 17 + 1), 4);
+                        g.DrawString(priceText, (float)(barRight - 8), (float)(bottom - 17 + 1), 4);
                     }
-                    if (num16 != -1)
+                    if (impossibleInfo != -1)
                     {
-                        string buildImpossibleExplain = GetBuildImpossibleExplain(num16);
+                        string buildImpossibleExplain = GetBuildImpossibleExplain(impossibleInfo);
                         g.SetColor(255, 255, 255);
-                        g.DrawString(buildImpossibleExplain, (float)(num9 + 8), (float)(num14 - 17 + 1));
+                        g.DrawString(buildImpossibleExplain, (float)(barX + 8), (float)(bottom - 17 + 1));
                     }
                 }
             }
             if (state_ == 3)
             {
-                int num18 = -1;
-                apdat_.DrawSebScale(g, num9, num14 - 22, apdat_.resGame_.seb[0], 0, num8, -1);
-                MapChip cursorChip2 = GetCursorChip();
+                int destructPrice = -1;
+                apdat_.DrawSebScale(g, barX, bottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+                MapChip cursorChip = GetCursorChip();
                 if (buildRoadStartX_ == -1)
                 {
-                    string text3 = null;
-                    if (cursorChip2 != null && cursorChip2.GetModel() != null && buildPermissions_[(int)cursorChip2.yi_][(int)cursorChip2.xi_])
+                    string destructName = null;
+                    if (cursorChip != null && cursorChip.GetModel() != null && buildPermissions_[(int)cursorChip.yi_][(int)cursorChip.xi_])
                     {
-                        ChipModel chipModel2 = cursorChip2.GetModel();
-                        text3 = chipModel2.name_;
-                        num18 = chipModel2.removal_;
+                        ChipModel destructModel = cursorChip.GetModel();
+                        destructName = destructModel.name_;
+                        destructPrice = destructModel.removal_;
                     }
-                    if (text3 != null)
+                    if (destructName != null)
                     {
                         g.SetColor(255, 255, 255);
                         g.DrawString(LT("", new object[]
 						{
-						    text3
-						}), (float)(num9 + 8), (float)(num14 - 17 + 1));
+						    destructName
+						}), (float)(barX + 8), (float)(bottom - 17 + 1));
                     }
                 }
                 else
                 {
                     g.SetColor(255, 255, 255);
-                    g.DrawString("どこまで撤去しますか？", (float)(num9 + 8), (float)(num14 - 17 + 1));
-                    num18 = GetDestructRoadPrice(destructRoadModel_);
+                    g.DrawString("どこまで撤去しますか？", (float)(barX + 8), (float)(bottom - 17 + 1));
+                    destructPrice = GetDestructRoadPrice(destructRoadModel_);
                 }
-                if (num18 > 0)
+                if (destructPrice > 0)
                 {
-                    string text4 = YEN((long)num18);
-                    if (num18 > apdat_.save_.lngs[0])
+                    string priceText = YEN((long)destructPrice);
+                    if (destructPrice > apdat_.save_.lngs[0])
                     {
                         g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
                     }
@@ -208,29 +208,29 @@ namespace form
                     {
                         g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
                     }
-                    g.DrawString(text4, (float)(num12 - 8), (float)(num14 - 17 + 1), 4);
+                    g.DrawString(priceText, (float)(barRight - 8), (float)(bottom - 17 + 1), 4);
                 }
             }
             if (state_ == 2)
             {
                 string name_ = apdat_.chipModels_[buildNo_].name_;
-                apdat_.DrawSebScale(g, num9, num14 - 22, apdat_.resGame_.seb[0], 0, num8, -1);
+                apdat_.DrawSebScale(g, barX, bottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
                 if (buildRoadStartX_ == -1)
                 {
                     g.SetColor(255, 255, 255);
                     g.DrawString(LT("", new object[]
 					{
 					    name_
-					}), (float)(num9 + 8), (float)(num14 - 17 + 1));
+					}), (float)(barX + 8), (float)(bottom - 17 + 1));
                 }
                 else
                 {
                     g.SetColor(255, 255, 255);
-                    g.DrawString("どこまで敷きますか？", (float)(num9 + 8), (float)(num14 - 17 + 1));
+                    g.DrawString("どこまで敷きますか？", (float)(barX + 8), (float)(bottom - 17 + 1));
                     int buildRoadPrice = GetBuildRoadPrice();
                     if (buildRoadPrice != -1)
                     {
-                        string text5 = YEN((long)buildRoadPrice);
+                        string priceText = YEN((long)buildRoadPrice);
                         if (buildRoadPrice > apdat_.save_.lngs[0])
                         {
                             g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
@@ -239,62 +239,62 @@ namespace form
                         {
                             g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
                         }
-                        g.DrawString(text5, (float)(num12 - 8), (float)(num14 - 17 + 1), 4);
+                        g.DrawString(priceText, (float)(barRight - 8), (float)(bottom - 17 + 1), 4);
                     }
                 }
             }
             if (state_ == 4)
             {
-                int num19 = -1;
-                apdat_.DrawSebScale(g, num9, num14 - 22, apdat_.resGame_.seb[0], 0, num8, -1);
-                MapChip cursorChip3 = GetCursorChip();
+                int replacePrice = -1;
+                apdat_.DrawSebScale(g, barX, bottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+                MapChip cursorChip = GetCursorChip();
                 if (buildNo_ == -1)
                 {
-                    string text6 = null;
-                    if (cursorChip3 != null && cursorChip3.GetModel() != null && buildPermissions_[(int)cursorChip3.yi_][(int)cursorChip3.xi_])
+                    string replaceName = null;
+                    if (cursorChip != null && cursorChip.GetModel() != null && buildPermissions_[(int)cursorChip.yi_][(int)cursorChip.xi_])
                     {
-                        ChipModel chipModel3 = cursorChip3.GetModel();
-                        text6 = chipModel3.name_;
+                        ChipModel replaceModel = cursorChip.GetModel();
+                        replaceName = replaceModel.name_;
                     }
-                    if (text6 != null)
+                    if (replaceName != null)
                     {
                         g.SetColor(255, 255, 255);
                         g.DrawString(LT("", new object[]
 						{
-						    text6
-						}), (float)(num9 + 8), (float)(num14 - 17 + 1));
-                        num19 = 20;
+						    replaceName
+						}), (float)(barX + 8), (float)(bottom - 17 + 1));
+                        replacePrice = 20;
                     }
                     else
                     {
                         g.SetColor(255, 255, 255);
-                        g.DrawString("どの施設を配置換えしますか？", (float)(num9 + 8), (float)(num14 - 17 + 1));
+                        g.DrawString("どの施設を配置換えしますか？", (float)(barX + 8), (float)(bottom - 17 + 1));
                     }
                 }
                 else
                 {
                     g.SetColor(255, 255, 255);
-                    if (cursorChip3 != null && cursorChip3.xi_ == replaceFromX_ && cursorChip3.yi_ == replaceFromY_)
+                    if (cursorChip != null && cursorChip.xi_ == replaceFromX_ && cursorChip.yi_ == replaceFromY_)
                     {
-                        if (buildFrame_ == (int)cursorChip3.GetFrame())
+                        if (buildFrame_ == (int)cursorChip.GetFrame())
                         {
-                            g.DrawString("どこに移動しますか？", (float)(num9 + 8), (float)(num14 - 17 + 1));
+                            g.DrawString("どこに移動しますか？", (float)(barX + 8), (float)(bottom - 17 + 1));
                         }
                         else
                         {
-                            g.DrawString("その場で回転します", (float)(num9 + 8), (float)(num14 - 17 + 1));
+                            g.DrawString("その場で回転します", (float)(barX + 8), (float)(bottom - 17 + 1));
                         }
                     }
                     else
                     {
-                        g.DrawString("どこに配置しますか？", (float)(num9 + 8), (float)(num14 - 17 + 1));
-                        num19 = 20;
+                        g.DrawString("どこに配置しますか？", (float)(barX + 8), (float)(bottom - 17 + 1));
+                        replacePrice = 20;
                     }
                 }
-                if (num19 > 0)
+                if (replacePrice > 0)
                 {
-                    string text7 = YEN((long)num19);
-                    if (num19 > apdat_.save_.lngs[0])
+                    string priceText = YEN((long)replacePrice);
+                    if (replacePrice > apdat_.save_.lngs[0])
                     {
                         g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
                     }
@@ -302,7 +302,7 @@ namespace form
                     {
                         g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
                     }
-                    g.DrawString(text7, (float)(num12 - 8), (float)(num14 - 17 + 1), 4);
+                    g.DrawString(priceText, (float)(barRight - 8), (float)(bottom - 17 + 1), 4);
                 }
             }
             if (state_ == 0 && Active())
@@ -314,103 +314,103 @@ namespace form
                     building = touchChip_.GetBuilding();
                 }
                 TerritoryData territory = apdat_.map_.GetTerritory(cellLocation[0], cellLocation[1]);
-                int num20 = (territory == null) ? -1 : territory.state_;
-                if (num20 == 1)
+                int territoryState = (territory == null) ? -1 : territory.state_;
+                if (territoryState == 1)
                 {
-                    apdat_.DrawSebScale(g, num9, num14 - 22, apdat_.resGame_.seb[0], 0, num8, -1);
-                    int num21 = num9 + 8;
-                    int num22 = num14 - 17 + 1;
+                    apdat_.DrawSebScale(g, barX, bottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+                    int textX = barX + 8;
+                    int textY = bottom - 17 + 1;
                     g.SetColor(255, 255, 255);
-                    g.DrawString(LF("10,,+1"), territory.name_, (float)num21, (float)num22);
+                    g.DrawString(LF("10,,+1"), territory.name_, (float)textX, (float)textY);
                     g.SetColor(200, 255, 255);
-                    g.DrawString(LF("10,,+1"), "領主", num9 + 110f * num11, (float)num22);
+                    g.DrawString(LF("10,,+1"), "領主", barX + 110f * barScale, (float)textY);
                     g.SetColor(255, 255, 255);
-                    g.DrawString(LF("10,-10,+1"), apdat_.lordData_[(int)territory.lord_].fname_, num9 + 190f * num11, (float)num22, 2);
+                    g.DrawString(LF("10,-10,+1"), apdat_.lordData_[(int)territory.lord_].fname_, barX + 190f * barScale, (float)textY, 2);
                     if (territory.ruler_ == 3)
                     {
-                        apdat_.DrawResident(g, num12 - 12, num22 + 14, 0, 0, apdat_.characters_[territory.ruler_].talk_);
+                        apdat_.DrawResident(g, barRight - 12, textY + 14, 0, 0, apdat_.characters_[territory.ruler_].talk_);
                     }
                     else
                     {
-                        apdat_.DrawHuman(g, num12 - 12, num22 + 14, 1, 0, territory.ruler_);
+                        apdat_.DrawHuman(g, barRight - 12, textY + 14, 1, 0, territory.ruler_);
                     }
-                    num14 -= 18;
+                    bottom -= 18;
                 }
-                else if (num20 == 0)
+                else if (territoryState == 0)
                 {
                     if (apdat_.map_.mcViewLeft_ <= cellLocation[0] && cellLocation[0] <= apdat_.map_.mcViewRight_ && apdat_.map_.mcViewTop_ <= cellLocation[1] && cellLocation[1] <= apdat_.map_.mcViewBottom_)
                     {
-                        apdat_.DrawSebScale(g, num9, num14 - 22, apdat_.resGame_.seb[0], 0, num8, -1);
-                        int num23 = num9 + 8;
-                        int num24 = num14 - 17 + 1;
+                        apdat_.DrawSebScale(g, barX, bottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+                        int textX = barX + 8;
+                        int textY = bottom - 17 + 1;
                         g.SetColor(255, 255, 255);
-                        g.DrawString(LF("10,,+1"), "この土地は見えていません", (float)num23, (float)num24);
-                        num14 -= 18;
+                        g.DrawString(LF("10,,+1"), "この土地は見えていません", (float)textX, (float)textY);
+                        bottom -= 18;
                     }
                 }
                 else
                 {
                     if (focus_ == null && building != null && (building.model_.type_ == 3 || building.model_.type_ == 5))
                     {
-                        apdat_.DrawSebScale(g, num9, num14 - 22, apdat_.resGame_.seb[0], 0, num8, -1);
-                        int num25 = num9 + 8;
-                        int num26 = num14 - 17 + 1;
+                        apdat_.DrawSebScale(g, barX, bottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+                        int textX = barX + 8;
+                        int textY = bottom - 17 + 1;
                         g.SetColor(60, 100, 200);
                         if (building.model_.type_ == 3)
                         {
                             if (building.saleItem_ == -1)
                             {
                                 g.SetColor(255, 255, 255);
-                                g.DrawString(LF("10,,+1"), building.model_.name_, (float)num25, (float)num26);
+                                g.DrawString(LF("10,,+1"), building.model_.name_, (float)textX, (float)textY);
                                 g.SetColor(200, 0, 0);
-                                g.DrawString(LF("10,,+1"), "営業停止中", (float)(num12 - 10), (float)num26, 4);
+                                g.DrawString(LF("10,,+1"), "営業停止中", (float)(barRight - 10), (float)textY, 4);
                             }
                             else
                             {
-                                apdat_.resCom_.DrawSeb(g, (float)(num9 + 2), (float)(num26 - 1), 20, (int)apdat_.itemData_[building.saleItem_].icon_);
+                                apdat_.resCom_.DrawSeb(g, (float)(barX + 2), (float)(textY - 1), 20, (int)apdat_.itemData_[building.saleItem_].icon_);
                                 g.SetColor(255, 255, 255);
-                                g.DrawString(LF("10,,+1"), apdat_.itemData_[building.saleItem_].name_, (float)(num25 + 15), (float)num26);
-                                num25 += 80;
+                                g.DrawString(LF("10,,+1"), apdat_.itemData_[building.saleItem_].name_, (float)(textX + 15), (float)textY);
+                                textX += 80;
                                 if (!Jp())
                                 {
-                                    num25 += 10;
+                                    textX += 10;
                                 }
-                                int num27 = num25;
-                                apdat_.DrawRankingGauge(g, num27, num26 + 1, (int)(100f * num11), building.GetStockTotal(), building.GetStockMax(), 0);
+                                int gaugeX = textX;
+                                apdat_.DrawRankingGauge(g, gaugeX, textY + 1, (int)(100f * barScale), building.GetStockTotal(), building.GetStockMax(), 0);
                                 g.SetColor(255, 255, 255);
-                                apdat_.DrawMoney(g, num12 - 8, num26 + 2, apdat_.itemData_[building.saleItem_].price_, 4, 35);
+                                apdat_.DrawMoney(g, barRight - 8, textY + 2, apdat_.itemData_[building.saleItem_].price_, 4, 35);
                             }
                         }
                         else if (building.model_.type_ == 5)
                         {
                             g.SetColor(255, 255, 255);
-                            g.DrawString(LF("10,,+1"), apdat_.itemData_[building.GetProductItem()].name_, (float)(num25 + 36), (float)num26, 2);
-                            num25 += 77;
+                            g.DrawString(LF("10,,+1"), apdat_.itemData_[building.GetProductItem()].name_, (float)(textX + 36), (float)textY, 2);
+                            textX += 77;
                             if (!Jp())
                             {
-                                num25 += 10;
+                                textX += 10;
                             }
-                            int num28 = num25;
-                            apdat_.DrawRankingGauge(g, num28, num26 + 1, (int)(100f * num11), building.GetStockTotal(), building.GetStockMax(), 0);
+                            int gaugeX = textX;
+                            apdat_.DrawRankingGauge(g, gaugeX, textY + 1, (int)(100f * barScale), building.GetStockTotal(), building.GetStockMax(), 0);
                             g.SetColor(255, 255, 255);
-                            apdat_.DrawMoney(g, num12 - 8, num26 + 2, apdat_.itemData_[building.GetProductItem()].price_, 4, 35);
+                            apdat_.DrawMoney(g, barRight - 8, textY + 2, apdat_.itemData_[building.GetProductItem()].price_, 4, 35);
                         }
-                        num14 -= 18;
+                        bottom -= 18;
                     }
                     else if (building != null && building.model_.type_ == 1)
                     {
-                        apdat_.DrawSebScale(g, num9, num14 - 22, apdat_.resGame_.seb[0], 0, num8, -1);
-                        int num29 = num9 + 8;
-                        int num30 = num14 - 17 + 1;
+                        apdat_.DrawSebScale(g, barX, bottom - 22, apdat_.resGame_.seb[0], 0, barWidth, -1);
+                        int textX = barX + 8;
+                        int textY = bottom - 17 + 1;
                         g.SetColor(255, 255, 255);
-                        g.DrawString(LF("10,,+1"), building.model_.name_, (float)num29, (float)num30);
+                        g.DrawString(LF("10,,+1"), building.model_.name_, (float)textX, (float)textY);
                         g.SetColor(200, 255, 255);
-                        g.DrawString(LF("10,,+1"), "住民", (float)(int)(100f * num11), (float)num30);
+                        g.DrawString(LF("10,,+1"), "住民", (float)(int)(100f * barScale), (float)textY);
                         Human human_ = building.human_;
                         g.SetColor(255, 255, 255);
                         if (human_ == null)
                         {
-                            g.DrawString(LF("10,,+1"), "------", (float)(int)(185f * num11), (float)num30, 2);
+                            g.DrawString(LF("10,,+1"), "------", (float)(int)(185f * barScale), (float)textY, 2);
                         }
                         else
                         {
@@ -419,14 +419,14 @@ namespace form
 							    g,
 							    human_.GetCharacter().name_,
 							    72
-							}), human_.GetCharacter().name_, (float)(int)(185f * num11), (float)num30, 2);
-                            apdat_.DrawHuman(g, num12 - 12, num30 + 14, 1, 0, human_.characterIndex_);
+							}), human_.GetCharacter().name_, (float)(int)(185f * barScale), (float)textY, 2);
+                            apdat_.DrawHuman(g, barRight - 12, textY + 14, 1, 0, human_.characterIndex_);
                         }
-                        num14 -= 18;
+                        bottom -= 18;
                     }
                 }
             }
-            if (flag2)
+            if (scaled)
             {
                 g.EndLocalCoordination();
                 g.PopMatrix();
@@ -435,94 +435,94 @@ namespace form
             {
                 if (state_ == 0 || state_ == 7)
                 {
-                    int num32 = 2;
-                    int num33 = 2;
+                    int markX = 2;
+                    int markY = 2;
                     if (CheckWorldMode())
                     {
-                        num33 += AppData.WORLDVIEW_Y;
+                        markY += AppData.WORLDVIEW_Y;
                     }
                     else
                     {
-                        num33 += VIEW_Y;
+                        markY += VIEW_Y;
                     }
-                    int num34 = 86400;
-                    int num35 = (apdat_.warMarchTimeMax_ - apdat_.warMarchTime_ + num34 - 1 - 7200) / num34;
-                    apdat_.resGame_.DrawSeb(g, (float)num32, (float)num33, 34);
+                    int daySeconds = 86400;
+                    int days = (apdat_.warMarchTimeMax_ - apdat_.warMarchTime_ + daySeconds - 1 - 7200) / daySeconds;
+                    apdat_.resGame_.DrawSeb(g, (float)markX, (float)markY, 34);
                     bool blank = true;
                     if (Language.GetLanguageCode() == "en-US")
                     {
                         blank = false;
                     }
-                    apdat_.DrawNumImage(g, 65, num35, num32 + 77 + (blank ? 0 : 10), num33 + 13, 0, 68);
+                    apdat_.DrawNumImage(g, 65, days, markX + 77 + (blank ? 0 : 10), markY + 13, 0, 68);
                 }
             }
-            if (apdat_.IsTopForm(this) && flag)
+            if (apdat_.IsTopForm(this) && drawPopup)
             {
                 if (state_ == 0 || state_ == 7 || state_ == 1 || state_ == 2 || state_ == 3)
                 {
-                    int num36 = -1;
+                    int popupId = -1;
                     if (state_ != 0 && state_ != 7)
                     {
-                        num36 = 100;
+                        popupId = 100;
                     }
                     if (state_ == 7)
                     {
-                        num14 = AppData.WORLDVIEW_Y + AppData.WORLDVIEW_H;
-                        g.SetClip(AppData.WORLDVIEW_X, AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W, num14 - AppData.WORLDVIEW_Y);
+                        bottom = AppData.WORLDVIEW_Y + AppData.WORLDVIEW_H;
+                        g.SetClip(AppData.WORLDVIEW_X, AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W, bottom - AppData.WORLDVIEW_Y);
                     }
                     else
                     {
                         if (state_ == 1 || state_ == 2 || state_ == 3)
                         {
-                            num14 -= 22;
+                            bottom -= 22;
                         }
-                        g.SetClip(VIEW_X, VIEW_Y, VIEW_W, num14 - VIEW_Y);
+                        g.SetClip(VIEW_X, VIEW_Y, VIEW_W, bottom - VIEW_Y);
                     }
-                    apdat_.DrawPopupMessage(g, num14, num36);
-                    apdat_.DrawPopupMessage(g, num14, true, num36);
+                    apdat_.DrawPopupMessage(g, bottom, popupId);
+                    apdat_.DrawPopupMessage(g, bottom, true, popupId);
                     g.ClearClip();
                 }
             }
             if (state_ == 13 && casketMode_ == 1)
             {
-                ChipModel chipModel4 = casket_.GetModel();
-                int num37 = 300;
+                ChipModel casketModel = casket_.GetModel();
+                int icon = 300;
                 ItemData itemData = null;
-                string s2 = null;
-                if (chipModel4.execItem_ != -1)
+                string prizeName = null;
+                if (casketModel.execItem_ != -1)
                 {
-                    itemData = apdat_.itemData_[chipModel4.execItem_];
-                    num37 = (int)itemData.icon_;
-                    s2 = itemData.name_;
+                    itemData = apdat_.itemData_[casketModel.execItem_];
+                    icon = (int)itemData.icon_;
+                    prizeName = itemData.name_;
                 }
                 else
                 {
-                    s2 = YEN((long)chipModel4.execItemNum_);
+                    prizeName = YEN((long)casketModel.execItemNum_);
                 }
-                int num38 = VIEW_X + VIEW_H / 2;
-                int num39 = GetGameWidth() / 2;
-                num38 -= 6;
-                int num40 = Graph.Easing(0, 255, 2, frame_, 0);
+                int windowY = VIEW_X + VIEW_H / 2;
+                int centerX = GetGameWidth() / 2;
+                windowY -= 6;
+                int alpha = Graph.Easing(0, 255, 2, frame_, 0);
                 if (frame_ > 20)
                 {
-                    num40 = Graph.Easing(255, 0, 2, frame_ - 20, 0);
+                    alpha = Graph.Easing(255, 0, 2, frame_ - 20, 0);
                 }
-                g.SetRenderMode(1, num40, 255 - num40);
-                apdat_.resWorld_.DrawSeb(g, (float)(view_.GetGameWidth() / 2), (float)num38, 9, 1);
-                num38 -= 14;
+                g.SetRenderMode(1, alpha, 255 - alpha);
+                apdat_.resWorld_.DrawSeb(g, (float)(view_.GetGameWidth() / 2), (float)windowY, 9, 1);
+                windowY -= 14;
                 if (frame_ >= 3)
                 {
-                    int num41 = frame_ - 3;
+                    int textFrame = frame_ - 3;
                     g.SetColor(255, 255, 255);
                     g.DrawStringBold(LT("", new object[]
 					{
-					    s2
-					}), (float)(view_.GetGameWidth() / 2), (float)(num38 + 8 + AppData.ClampMin(2 - num41, 0)), Graphics.GetColorOfRGB(0, 0, 0), 2);
+					    prizeName
+					}), (float)(view_.GetGameWidth() / 2), (float)(windowY + 8 + AppData.ClampMin(2 - textFrame, 0)), Graphics.GetColorOfRGB(0, 0, 0), 2);
                 }
                 if (frame_ >= 5)
                 {
                     apdat_.resCom_.seb[48].Frame();
-                    apdat_.resCom_.DrawSeb(g, (float)(view_.GetGameWidth() / 2 + 85), (float)(num38 + 20), 48);
+                    apdat_.resCom_.DrawSeb(g, (float)(view_.GetGameWidth() / 2 + 85), (float)(windowY + 20), 48);
                 }
                 g.SetRenderMode();
             }
@@ -641,7 +641,7 @@ namespace form
                 ResetOffscreen();
             }
             SetStateSoftLabel(state);
-            int num3 = state_;
+            int oldState = state_;
             frame_ = 0;
             worldMarkLord_ = -1;
             worldMarkLordSelect_ = false;
@@ -651,9 +651,9 @@ namespace form
             {
                 apdat_.save_.ints[11] |= 4;
             }
-            if (CheckWorldMode() && num3 != 8 && num3 != 9 && num3 != 10)
+            if (CheckWorldMode() && oldState != 8 && oldState != 9 && oldState != 10)
             {
-                if (!CheckWorldMode(num3))
+                if (!CheckWorldMode(oldState))
                 {
                     LordData lordData = apdat_.lordData_[0];
                     int[] isometric = apdat_.GetIsometric((int)lordData.position_[0], (int)lordData.position_[1], 10, 5);
@@ -664,26 +664,26 @@ namespace form
                 MakeLordSoldierView();
                 if (state_ == 8)
                 {
-                    LordData lordData2 = openLord_ = apdat_.lordData_[(int)apdat_.warLord_];
+                    LordData openLord = openLord_ = apdat_.lordData_[(int)apdat_.warLord_];
                     apdat_.warLord_ = -1;
                     worldBeginCursor_[0] = worldCursorX_;
                     worldBeginCursor_[1] = worldCursorY_;
-                    int[] isometric2 = apdat_.GetIsometric((int)lordData2.position_[0], (int)lordData2.position_[1], 10, 5);
-                    worldEndCursor_[0] = isometric2[0] + 10;
-                    worldEndCursor_[1] = isometric2[1] + 5 - AppData.WORLDCHIPINFO[apdat_.worldMap_[(int)lordData2.position_[1]][(int)lordData2.position_[0]][0]][0];
+                    int[] isometric = apdat_.GetIsometric((int)openLord.position_[0], (int)openLord.position_[1], 10, 5);
+                    worldEndCursor_[0] = isometric[0] + 10;
+                    worldEndCursor_[1] = isometric[1] + 5 - AppData.WORLDCHIPINFO[apdat_.worldMap_[(int)openLord.position_[1]][(int)openLord.position_[0]][0]][0];
                     worldFocusId_ = -1;
                     worldOpenMode_ = 0;
                     Vector vector = new Vector();
-                    for (int i = 0; i < lordData2.winItems_.Length; i++)
+                    for (int i = 0; i < openLord.winItems_.Length; i++)
                     {
-                        if (lordData2.CheckGetWinItem(i))
+                        if (openLord.CheckGetWinItem(i))
                         {
                             vector.AddElement(new int[]
 							{
-							     lordData2.winItems_[i][0],
+							     openLord.winItems_[i][0],
 							    0,
 							    0,
-							     lordData2.winItems_[i][1]
+							     openLord.winItems_[i][1]
 							});
                         }
                     }
@@ -696,35 +696,35 @@ namespace form
                 }
                 if (state_ == 9)
                 {
-                    LordData lordData3 = openLord_;
-                    int[] appearPosition = lordData3.GetAppearPosition();
+                    LordData openLord = openLord_;
+                    int[] appearPosition = openLord.GetAppearPosition();
                     worldBeginCursor_[0] = worldCursorX_;
                     worldBeginCursor_[1] = worldCursorY_;
-                    int[] isometric3 = apdat_.GetIsometric((int)appearPosition[0], (int)appearPosition[1], 10, 5);
-                    worldEndCursor_[0] = isometric3[0] + 10;
-                    worldEndCursor_[1] = isometric3[1] + 5 - AppData.WORLDCHIPINFO[apdat_.worldMap_[(int)appearPosition[1]][(int)appearPosition[0]][0]][0];
+                    int[] isometric = apdat_.GetIsometric((int)appearPosition[0], (int)appearPosition[1], 10, 5);
+                    worldEndCursor_[0] = isometric[0] + 10;
+                    worldEndCursor_[1] = isometric[1] + 5 - AppData.WORLDCHIPINFO[apdat_.worldMap_[(int)appearPosition[1]][(int)appearPosition[0]][0]][0];
                     worldFocusId_ = -1;
                 }
                 if (state_ == 10)
                 {
-                    LordData lordData4 = openLord_ = apdat_.lordData_[(int)apdat_.warLord_];
+                    LordData openLord = openLord_ = apdat_.lordData_[(int)apdat_.warLord_];
                     apdat_.warLord_ = -1;
                     worldBeginCursor_[0] = worldCursorX_;
                     worldBeginCursor_[1] = worldCursorY_;
-                    int[] isometric4 = apdat_.GetIsometric((int)lordData4.position_[0], (int)lordData4.position_[1], 10, 5);
-                    worldEndCursor_[0] = isometric4[0] + 10;
-                    worldEndCursor_[1] = isometric4[1] + 5 - AppData.WORLDCHIPINFO[apdat_.worldMap_[(int)lordData4.position_[1]][(int)lordData4.position_[0]][0]][0];
-                    int[][] winScript = lordData4.GetWinScript();
+                    int[] isometric = apdat_.GetIsometric((int)openLord.position_[0], (int)openLord.position_[1], 10, 5);
+                    worldEndCursor_[0] = isometric[0] + 10;
+                    worldEndCursor_[1] = isometric[1] + 5 - AppData.WORLDCHIPINFO[apdat_.worldMap_[(int)openLord.position_[1]][(int)openLord.position_[0]][0]][0];
+                    int[][] winScript = openLord.GetWinScript();
                     worldFreeChara_ = -1;
                     for (int i = 0; i < winScript.Length; i++)
                     {
-                        int num4 = winScript[i][0];
-                        if (num4 == 15)
+                        int opcode = winScript[i][0];
+                        if (opcode == 15)
                         {
                             worldFreeChara_ = winScript[i][1];
                             break;
                         }
-                        if (num4 == 9)
+                        if (opcode == 9)
                         {
                             ItemData itemData = apdat_.itemData_[winScript[i][1]];
                             if (itemData.category_ == 4 && itemData.equipSpecial_[0] == 1)
@@ -776,32 +776,32 @@ namespace form
             {
                 return;
             }
-            int[] array = softLabels_[state];
-            if (array != null)
+            int[] labels = softLabels_[state];
+            if (labels != null)
             {
-                int num = array[0];
-                int num2 = array[1];
+                int leftLabel = labels[0];
+                int rightLabel = labels[1];
                 if (state == 1 || (state == 2 && buildRoadStartX_ == -1) || (state == 4 && buildNo_ != -1))
                 {
-                    bool flag = apdat_.chipModels_[buildNo_].CheckRotate();
-                    if (flag && buildNo_ == 31 && GetRotateBuildBridge().Length != 2)
+                    bool canRotate = apdat_.chipModels_[buildNo_].CheckRotate();
+                    if (canRotate && buildNo_ == 31 && GetRotateBuildBridge().Length != 2)
                     {
-                        flag = false;
+                        canRotate = false;
                     }
-                    if (flag)
+                    if (canRotate)
                     {
-                        num = 10;
+                        leftLabel = 10;
                     }
                 }
                 if (state == 0 && apdat_.Check(16))
                 {
-                    num = 13;
+                    leftLabel = 13;
                 }
                 if (state_ == 2 && buildRoadStartX_ != -1)
                 {
-                    num2 = 18;
+                    rightLabel = 18;
                 }
-                SetSoftLabel(AppData.softLabels_[num], AppData.softLabels_[num2], null, null);
+                SetSoftLabel(AppData.softLabels_[leftLabel], AppData.softLabels_[rightLabel], null, null);
             }
         }
     }

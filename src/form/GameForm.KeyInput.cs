@@ -71,17 +71,17 @@ namespace form
 				{
 					if (!trackingFocus_ && cursorHideWait_ > 0)
 					{
-						for (int i_12 = 0; i_12 < apdat_.allHumans_.elementCount; i_12++)
+						for (int i = 0; i < apdat_.allHumans_.elementCount; i++)
 						{
-							Human human_13 = (Human)apdat_.allHumans_.elementData[i_12];
-							if (!human_13.draw_ || !human_13.Visible() || human_13.type_ != 0 && human_13.type_ != 1)
+							Human human = (Human)apdat_.allHumans_.elementData[i];
+							if (!human.draw_ || !human.Visible() || human.type_ != 0 && human.type_ != 1)
 							{
 								continue;
 							}
-							int[] p_14 = human_13.paintInfo_[0];
-							if (BririlinMath.CheckHitPointRect(cPX, cPY, p_14[5] - human_13.paintCalcOffsetX_ - 7, p_14[6] - human_13.paintCalcOffsetY_ - 25, 15, 25))
+							int[] paintInfo = human.paintInfo_[0];
+							if (BririlinMath.CheckHitPointRect(cPX, cPY, paintInfo[5] - human.paintCalcOffsetX_ - 7, paintInfo[6] - human.paintCalcOffsetY_ - 25, 15, 25))
 							{
-								newFocus = human_13;
+								newFocus = human;
 								break;
 							}
 						}
@@ -115,9 +115,9 @@ namespace form
 						}
 						else
 						{
-							SubForm sf_21 = new SubForm(21);
-							sf_21.human_ = focus_;
-							Push(sf_21);
+							SubForm charaInfoForm = new SubForm(21);
+							charaInfoForm.human_ = focus_;
+							Push(charaInfoForm);
 						}
 						return false;
 					}
@@ -138,18 +138,18 @@ namespace form
 								}
 								else
 								{
-									SubForm sf_22 = new SubForm(18);
-									sf_22.mapchip_ = c;
-									return Push(sf_22);
+									SubForm buildInfoForm = new SubForm(18);
+									buildInfoForm.mapchip_ = c;
+									return Push(buildInfoForm);
 								}
 							}
 							else
 							{
 								if (t.state_ == 1)
 								{
-									SubForm sf_23 = new SubForm(20);
-									sf_23.territoryData_ = t;
-									return Push(sf_23);
+									SubForm territoryForm = new SubForm(20);
+									territoryForm.territoryData_ = t;
+									return Push(territoryForm);
 								}
 							}
 						}
@@ -527,24 +527,24 @@ namespace form
 											}
 											else
 											{
-												Human human_8 = null;
-												int humanState_9 = -1;
-												int itemId_10 = -1;
-												string replaceMapChipName_11 = null;
-												bool replaceMapChipNameIsChange_12 = false;
+												Human movedHuman = null;
+												int movedHumanState = -1;
+												int movedItemId = -1;
+												string movedMapChipName = null;
+												bool movedMapChipNameIsChange = false;
 												if (neckBuilding != null)
 												{
 													if (neckBuilding.model_.type_ == 1 && neckBuilding.human_ != null)
 													{
-														human_8 = neckBuilding.human_;
-														humanState_9 = human_8.state_;
+														movedHuman = neckBuilding.human_;
+														movedHumanState = movedHuman.state_;
 													}
 													if (neckBuilding.model_.type_ == 3)
 													{
-														itemId_10 = neckBuilding.saleItem_;
+														movedItemId = neckBuilding.saleItem_;
 													}
-													replaceMapChipName_11 = neckBuilding.name_;
-													replaceMapChipNameIsChange_12 = neckBuilding.isNameChange_;
+													movedMapChipName = neckBuilding.name_;
+													movedMapChipNameIsChange = neckBuilding.isNameChange_;
 												}
 												apdat_.map_.Destruct(neckMapChip, true);
 												apdat_.PlaySe(5);
@@ -568,25 +568,25 @@ namespace form
 												}
 												neckMapChip = apdat_.map_.Build(buildModel.id_, cC.xi_, cC.yi_, false, buildFrame_);
 												neckBuilding = neckMapChip.GetBuilding();
-												ChipModel m_13 = neckMapChip.GetModel();
-												m_13.buildCount_--;
-												if (m_13.type_ == 1 && human_8 != null)
+												ChipModel movedModel = neckMapChip.GetModel();
+												movedModel.buildCount_--;
+												if (movedModel.type_ == 1 && movedHuman != null)
 												{
-													neckBuilding.human_ = human_8;
-													human_8.house_ = neckBuilding;
-													if (humanState_9 == 5)
+													neckBuilding.human_ = movedHuman;
+													movedHuman.house_ = neckBuilding;
+													if (movedHumanState == 5)
 													{
-														human_8.ChangeState(5);
+														movedHuman.ChangeState(5);
 													}
 												}
-												if (m_13.type_ == 3 && itemId_10 != -1)
+												if (movedModel.type_ == 3 && movedItemId != -1)
 												{
-													neckBuilding.saleItem_ = itemId_10;
+													neckBuilding.saleItem_ = movedItemId;
 												}
 												if (neckBuilding != null)
 												{
-													neckBuilding.name_ = replaceMapChipName_11;
-													neckBuilding.isNameChange_ = replaceMapChipNameIsChange_12;
+													neckBuilding.name_ = movedMapChipName;
+													neckBuilding.isNameChange_ = movedMapChipNameIsChange;
 												}
 												ReplaceMode(null);
 												buildEffectWait_ = 40;
@@ -685,9 +685,9 @@ namespace form
 										{
 											SubForm sf = new SubForm(27);
 											Vector v = new Vector();
-											for (int i_24 = 0; i_24 < apdat_.lordData_.Length; i_24++)
+											for (int i = 0; i < apdat_.lordData_.Length; i++)
 											{
-												ld = apdat_.lordData_[i_24];
+												ld = apdat_.lordData_[i];
 												if (ld == null || ld.state_ == 0 || ld.type_ == 0)
 												{
 													continue;
@@ -696,8 +696,8 @@ namespace form
 												{
 													continue;
 												}
-												v.AddElement(new JInteger(i_24));
-												if (i_24 == worldFocusId_)
+												v.AddElement(new JInteger(i));
+												if (i == worldFocusId_)
 												{
 													sf.page_ = v.Size() - 1;
 												}
