@@ -132,9 +132,9 @@ namespace form
                             {
                                 continue;
                             }
-                            int num = AppData.ClampMin(qlist1_[i][1] / 5, 1);
-                            qlist1_[i][1] -= num;
-                            qlist1_[i][0] += num;
+                            int amount = AppData.ClampMin(qlist1_[i][1] / 5, 1);
+                            qlist1_[i][1] -= amount;
+                            qlist1_[i][0] += amount;
                             empty = false;
                         }
                         if (empty)
@@ -279,8 +279,8 @@ namespace form
                 int id = list1_[select_];
                 if (canvas_.CheckKeyRepeat(65536) || canvas_.CheckKeyRepeat(262144) || canvas_.CheckKeyPulse(1048576))
                 {
-                    int num3 = (apdat_.save_.ints[35 + id] + 1) % 2;
-                    apdat_.save_.ints[35 + id] = num3;
+                    int toggled = (apdat_.save_.ints[35 + id] + 1) % 2;
+                    apdat_.save_.ints[35 + id] = toggled;
                 }
                 if (apdat_.IsPushSoftLabel(2))
                 {
@@ -344,11 +344,11 @@ namespace form
                 {
                     if (dialog_.type_ == 47)
                     {
-                        int num6 = dialog_.list1_[dialog_.page_];
+                        int animalId = dialog_.list1_[dialog_.page_];
                         for (int i = 0; i < qlist1_[page_].Length; i++)
                         {
-                            ItemData data5 = apdat_.itemData_[qlist1_[page_][i]];
-                            if (data5.category_ == 4 && data5.equipSpecial_[0] == 1 && data5.equipSpecial_[1] == num6)
+                            ItemData animalItem = apdat_.itemData_[qlist1_[page_][i]];
+                            if (animalItem.category_ == 4 && animalItem.equipSpecial_[0] == 1 && animalItem.equipSpecial_[1] == animalId)
                             {
                                 select_ = i;
                                 ScrollUpdate(qlist1_[page_].Length, 6);
@@ -358,20 +358,20 @@ namespace form
                     }
                     else if (dialog_.result_ == 0)
                     {
-                        int num7 = qlist1_[page_][select_];
-                        ItemData data6 = apdat_.itemData_[num7];
-                        data6.buyNum_++;
-                        data6.stock_++;
-                        apdat_.SubMoney(data6.price_, 3);
-                        data6.RaisePrice();
-                        chara_.SetEquip(page_, data6.id_);
+                        int itemId = qlist1_[page_][select_];
+                        ItemData itemData = apdat_.itemData_[itemId];
+                        itemData.buyNum_++;
+                        itemData.stock_++;
+                        apdat_.SubMoney(itemData.price_, 3);
+                        itemData.RaisePrice();
+                        chara_.SetEquip(page_, itemData.id_);
                         return base.Pop();
                     }
                     dialog_ = null;
                 }
-                int num8 = select_;
+                int prevIndex = select_;
                 ScrollControl(qlist1_[page_].Length, 6);
-                if (num8 != select_)
+                if (prevIndex != select_)
                 {
                     text_ = null;
                 }
@@ -382,7 +382,7 @@ namespace form
                         text_ = null;
                     }
                 }
-                num8 = page_;
+                prevIndex = page_;
                 if (canvas_.CheckKeyRepeat(65536))
                 {
                     page_ = (page_ - 1 + qlist1_.Length) % qlist1_.Length;
@@ -391,7 +391,7 @@ namespace form
                 {
                     page_ = (page_ + 1 + qlist1_.Length) % qlist1_.Length;
                 }
-                if (num8 != page_)
+                if (prevIndex != page_)
                 {
                     select_ = scrollValue_ = 0;
                     for (int i = 0; i < qlist1_[page_].Length; i++)
@@ -415,15 +415,15 @@ namespace form
                     }
                     if (qlist1_[page_].Length > 0)
                     {
-                        int num9 = qlist1_[page_][select_];
-                        if (num9 != -1)
+                        int itemId = qlist1_[page_][select_];
+                        if (itemId != -1)
                         {
-                            ItemData data7 = apdat_.itemData_[num9];
-                            if (chara_.gender_ == 0 && !data7.CheckEquipTerm(4))
+                            ItemData itemData = apdat_.itemData_[itemId];
+                            if (chara_.gender_ == 0 && !itemData.CheckEquipTerm(4))
                             {
                                 text_ = "この装備は女性専用です";
                             }
-                            if (chara_.gender_ == 1 && !data7.CheckEquipTerm(8))
+                            if (chara_.gender_ == 1 && !itemData.CheckEquipTerm(8))
                             {
                                 text_ = "この装備は男性専用です";
                             }
@@ -432,27 +432,27 @@ namespace form
                                 return true;
                             }
                         }
-                        if (chara_.equip_[page_] == num9)
+                        if (chara_.equip_[page_] == itemId)
                         {
                             this.chara_.SetEquip(this.page_, -1);
                         }
                         else
                         {
-                            if (num9 == -1 || apdat_.itemData_[num9].stock_ > 0)
+                            if (itemId == -1 || apdat_.itemData_[itemId].stock_ > 0)
                             {
-                                this.chara_.SetEquip(this.page_, num9);
+                                this.chara_.SetEquip(this.page_, itemId);
                                 return base.Pop();
                             }
-                            if (num9 != -1 && apdat_.itemData_[num9].stock_ == 0)
+                            if (itemId != -1 && apdat_.itemData_[itemId].stock_ == 0)
                             {
-                                ItemData data8 = apdat_.itemData_[num9];
-                                if (data8.state_ == 3 && data8.Check(8) && (data8.saleNum_ > 0 || data8.infinitySale_))
+                                ItemData saleItem = apdat_.itemData_[itemId];
+                                if (saleItem.state_ == 3 && saleItem.Check(8) && (saleItem.saleNum_ > 0 || saleItem.infinitySale_))
                                 {
-                                    if (!apdat_.CheckMoney(data8.price_))
+                                    if (!apdat_.CheckMoney(saleItem.price_))
                                     {
                                         return this.Push("お金が足りません");
                                     }
-                                    return Push(LT("<0>を<br>購入して装備します", data8.name_), BUTTONSTR_HAI_IIE);
+                                    return Push(LT("<0>を<br>購入して装備します", saleItem.name_), BUTTONSTR_HAI_IIE);
                                 }
                             }
                         }
@@ -466,10 +466,10 @@ namespace form
                     }
                     if (apdat_.IsPushSoftLabel(7))
                     {
-                        int num11 = qlist1_[page_][select_];
-                        if (num11 != -1)
+                        int itemId = qlist1_[page_][select_];
+                        if (itemId != -1)
                         {
-                            ItemData animalData = apdat_.itemData_[num11];
+                            ItemData animalData = apdat_.itemData_[itemId];
                             if (animalData.category_ == 4 && animalData.equipSpecial_[0] == 1)
                             {
                                 dialog_ = new SubForm(TYPE_ANIMAL);
@@ -493,8 +493,8 @@ namespace form
                 }
                 if (canvas_.CheckKeyPulse(1048576))
                 {
-                    SubForm form16 = new SubForm(TYPE_UPKEEP);
-                    return base.Push(form16);
+                    SubForm upkeepForm = new SubForm(TYPE_UPKEEP);
+                    return base.Push(upkeepForm);
                 }
                 if (apdat_.IsPushSoftLabel(2))
                 {
@@ -589,44 +589,44 @@ namespace form
             }
             else if (type_ == TYPE_SORT_MENU)
             {
-                int[] array = FrameMenu();
-                if (array != null)
+                int[] menu = FrameMenu();
+                if (menu != null)
                 {
-                    int num = array[0];
+                    int menuId = menu[0];
                     int type = 0;
-                    if (num == 26)
+                    if (menuId == 26)
                     {
                         type = 0;
                     }
-                    else if (num == 27)
+                    else if (menuId == 27)
                     {
                         type = 1;
                     }
-                    else if (num == 28)
+                    else if (menuId == 28)
                     {
                         type = 2;
                     }
-                    else if (num == 29)
+                    else if (menuId == 29)
                     {
                         type = 3;
                     }
-                    else if (num == 30)
+                    else if (menuId == 30)
                     {
                         type = 4;
                     }
-                    else if (num == 31)
+                    else if (menuId == 31)
                     {
                         type = 5;
                     }
-                    else if (num == 32)
+                    else if (menuId == 32)
                     {
                         type = 6;
                     }
-                    else if (num == 33)
+                    else if (menuId == 33)
                     {
                         type = 7;
                     }
-                    else if (num == 34)
+                    else if (menuId == 34)
                     {
                         type = 8;
                     }
@@ -634,58 +634,58 @@ namespace form
                     {
                         for (int j = list1_.Length - 1; j > i; j--)
                         {
-                            Character charaData2 = apdat_.characters_[list1_[j - 1]];
-                            Character data11 = apdat_.characters_[list1_[j]];
-                            int num14 = 0;
-                            int num15 = 0;
+                            Character prevChara = apdat_.characters_[list1_[j - 1]];
+                            Character nextChara = apdat_.characters_[list1_[j]];
+                            int prevValue = 0;
+                            int nextValue = 0;
                             if (type == 0)
                             {
-                                num14 = charaData2.level_;
-                                num15 = data11.level_;
+                                prevValue = prevChara.level_;
+                                nextValue = nextChara.level_;
                             }
                             else if (type == 1)
                             {
-                                num14 = charaData2.GetStatus(4);
-                                num15 = data11.GetStatus(4);
+                                prevValue = prevChara.GetStatus(4);
+                                nextValue = nextChara.GetStatus(4);
                             }
                             else if (type == 2)
                             {
-                                num14 = charaData2.GetStatus(5);
-                                num15 = data11.GetStatus(5);
+                                prevValue = prevChara.GetStatus(5);
+                                nextValue = nextChara.GetStatus(5);
                             }
                             else if (type == 3)
                             {
-                                num14 = charaData2.GetStatus(0);
-                                num15 = data11.GetStatus(0);
+                                prevValue = prevChara.GetStatus(0);
+                                nextValue = nextChara.GetStatus(0);
                             }
                             else if (type == 4)
                             {
-                                num14 = charaData2.GetStatus(1);
-                                num15 = data11.GetStatus(1);
+                                prevValue = prevChara.GetStatus(1);
+                                nextValue = nextChara.GetStatus(1);
                             }
                             else if (type == 5)
                             {
-                                num14 = charaData2.GetStatus(2);
-                                num15 = data11.GetStatus(2);
+                                prevValue = prevChara.GetStatus(2);
+                                nextValue = nextChara.GetStatus(2);
                             }
                             else if (type == 6)
                             {
-                                num14 = charaData2.GetStatus(3);
-                                num15 = data11.GetStatus(3);
+                                prevValue = prevChara.GetStatus(3);
+                                nextValue = nextChara.GetStatus(3);
                             }
                             else if (type == 7)
                             {
-                                num14 = charaData2.GetSoldierType();
-                                num15 = data11.GetSoldierType();
+                                prevValue = prevChara.GetSoldierType();
+                                nextValue = nextChara.GetSoldierType();
                             }
                             else if (type == 8)
                             {
-                                SkillData data12 = charaData2.GetSkill();
-                                SkillData data13 = data11.GetSkill();
-                                num14 = (data12 == null) ? 1000 : data12.id_;
-                                num15 = (data13 == null) ? 1000 : data13.id_;
+                                SkillData prevSkill = prevChara.GetSkill();
+                                SkillData nextSkill = nextChara.GetSkill();
+                                prevValue = (prevSkill == null) ? 1000 : prevSkill.id_;
+                                nextValue = (nextSkill == null) ? 1000 : nextSkill.id_;
                             }
-                            if (list2_[type] == 0 && num14 < num15 || list2_[type] == 1 && num14 > num15)
+                            if (list2_[type] == 0 && prevValue < nextValue || list2_[type] == 1 && prevValue > nextValue)
                             {
                                 AppData.ArrayChange(list1_, j - 1, j);
                                 if (selectList_ != null)
@@ -802,25 +802,25 @@ namespace form
             }
             else
             {
-                int num2 = ((num + showMax) - 1) / showMax * showMax;
-                int num3 = select_ % showMax;
+                int roundedNum = ((num + showMax) - 1) / showMax * showMax;
+                int pagePos = select_ % showMax;
                 if (canvas_.CheckKeyRepeat(131072))
                 {
-                    num3 = (num3 - 1 + showMax) % showMax;
+                    pagePos = (pagePos - 1 + showMax) % showMax;
                 }
                 else if (canvas_.CheckKeyRepeat(524288))
                 {
-                    num3 = (num3 + 1) % showMax;
+                    pagePos = (pagePos + 1) % showMax;
                 }
                 else if (canvas_.CheckKeyRepeat(65536))
                 {
-                    select_ = (select_ - showMax + num2) % num2;
+                    select_ = (select_ - showMax + roundedNum) % roundedNum;
                 }
                 else if (canvas_.CheckKeyRepeat(262144))
                 {
-                    select_ = (select_ + showMax) % num2;
+                    select_ = (select_ + showMax) % roundedNum;
                 }
-                select_ = (select_ / showMax) * showMax + num3;
+                select_ = (select_ / showMax) * showMax + pagePos;
             }
             ScrollUpdateTable(num, showMax);
         }
@@ -852,13 +852,13 @@ namespace form
             {
                 this.menus_ = new int[0][];
             }
-            int[][] array = new int[this.menus_.Length + 1][];
+            int[][] newMenus = new int[this.menus_.Length + 1][];
             if (this.menus_.Length > 0)
             {
-                JSystem.Arraycopy(this.menus_, 0, array, 0, this.menus_.Length);
+                JSystem.Arraycopy(this.menus_, 0, newMenus, 0, this.menus_.Length);
             }
-            array[array.Length - 1] = new int[] { menuId, state };
-            this.menus_ = array;
+            newMenus[newMenus.Length - 1] = new int[] { menuId, state };
+            this.menus_ = newMenus;
         }
 
         private void DrawMenu(Graphics g, int type) {
@@ -867,112 +867,112 @@ namespace form
 
         private void DrawMenu(Graphics g, int type, bool cursor) {
             int menuHeight = menuHeight_ - 1;
-            int num2 = (menuHeight * this.menus_.Length) + 3;
-            int num3 = MENU_WIDTH[type];
+            int totalHeight = (menuHeight * this.menus_.Length) + 3;
+            int menuWidth = MENU_WIDTH[type];
             int x = 0;
             int y = 0;
-            if ((g.GetOriginX() + num3) > this.view_.GetGameWidth())
+            if ((g.GetOriginX() + menuWidth) > this.view_.GetGameWidth())
             {
-                x = this.view_.GetGameWidth() - num3 - g.GetOriginX();
+                x = this.view_.GetGameWidth() - menuWidth - g.GetOriginX();
             }
-            if ((g.GetOriginY() + num2) > this.view_.GetGameHeight())
+            if ((g.GetOriginY() + totalHeight) > this.view_.GetGameHeight())
             {
-                y = this.view_.GetGameHeight() - num2 - g.GetOriginY();
+                y = this.view_.GetGameHeight() - totalHeight - g.GetOriginY();
             }
             g.SetColor(Graphics.GetColorOfRGB(0x20, 0x20, 0x20));
-            int width = num3 * this.frame_ / 3;
-            g.DrawRect(x, y, width, (num2 * this.frame_) / 3);
+            int width = menuWidth * this.frame_ / 3;
+            g.DrawRect(x, y, width, (totalHeight * this.frame_) / 3);
             g.SetColor(Graphics.GetColorOfRGB(0x95, 0x4c, 0x0b));
-            g.DrawRect(x, y, (num3 - 1) * this.frame_ / 3, ((num2 - 1) * this.frame_) / 3);
+            g.DrawRect(x, y, (menuWidth - 1) * this.frame_ / 3, ((totalHeight - 1) * this.frame_) / 3);
             g.SetColor(Graphics.GetColorOfRGB(0x57, 0x2c, 0x17));
-            g.DrawRect(x, y, (num3 - 1) * this.frame_ / 3, 0);
+            g.DrawRect(x, y, (menuWidth - 1) * this.frame_ / 3, 0);
             for (int i = 0; i < this.menus_.Length; i++)
             {
-                int num7 = (this.frame_ * 0x3e8) / 3;
-                int num5 = type * 2;
+                int scale1000 = (this.frame_ * 0x3e8) / 3;
+                int sebFrame = type * 2;
                 if (i == this.select_)
                 {
-                    num5++;
+                    sebFrame++;
                 }
-                this.apdat_.DrawSeb(g, x + 1, y + 1 + (menuHeight * i), apdat_.resCom_.seb[26], apdat_.resCom_.img, num5, num7, num7, -1, menuHeight_);
-                int num8 = x + 10;
+                this.apdat_.DrawSeb(g, x + 1, y + 1 + (menuHeight * i), apdat_.resCom_.seb[26], apdat_.resCom_.img, sebFrame, scale1000, scale1000, -1, menuHeight_);
+                int itemX = x + 10;
                 if (type == 0)
                 {
-                    num8 += 10;
+                    itemX += 10;
                 }
-                int num6 = (y + 5) + (menuHeight * i);
+                int itemY = (y + 5) + (menuHeight * i);
                 if (menuHeight_ == 24)
                 {
-                    num6--;
+                    itemY--;
                 }
                 int tx = 0;
-                int tcy = num6 + 3;
-                string text = LT(MENU_STR[this.menus_[i][0]]).Trim();
+                int tcy = itemY + 3;
+                string label = LT(MENU_STR[this.menus_[i][0]]).Trim();
                 if (this.type_ == 2)
                 {
-                    int num11 = 0;
-                    int num12 = this.menus_[i][0];
-                    switch (num12)
+                    int iconIndex = 0;
+                    int iconMenuId = this.menus_[i][0];
+                    switch (iconMenuId)
                     {
                         case 10:
                             {
-                                num11 = 1;
+                                iconIndex = 1;
                                 break;
                             }
                         case 0:
                             {
-                                num11 = 5;
+                                iconIndex = 5;
                                 break;
                             }
                         case 11:
                             {
-                                num11 = 0;
+                                iconIndex = 0;
                                 break;
                             }
                         case 12:
                             {
-                                num11 = 2;
+                                iconIndex = 2;
                                 break;
                             }
                         default:
                             {
-                                if (num12 == 0x12)
+                                if (iconMenuId == 0x12)
                                 {
-                                    num11 = 4;
+                                    iconIndex = 4;
                                     break;
                                 }
-                                if (num12 == 0x13)
+                                if (iconMenuId == 0x13)
                                 {
-                                    num11 = 3;
+                                    iconIndex = 3;
                                     break;
                                 }
-                                if (num12 == 0x19)
+                                if (iconMenuId == 0x19)
                                 {
-                                    num11 = 6;
+                                    iconIndex = 6;
                                 }
                                 break;
                             }
                     }
                     if (menuHeight_ == 26)
                     {
-                        apdat_.DrawSebScale(g, num8 - 0x10, num6 - 1, apdat_.resCom_.seb[20], num11, 0x13, 0x13);
+                        apdat_.DrawSebScale(g, itemX - 0x10, itemY - 1, apdat_.resCom_.seb[20], iconIndex, 0x13, 0x13);
                     }
                     else
                     {
-                        apdat_.DrawSebScale(g, num8 - 0x10, num6, apdat_.resCom_.seb[20], num11, 0x11, 0x11);
+                        apdat_.DrawSebScale(g, itemX - 0x10, itemY, apdat_.resCom_.seb[20], iconIndex, 0x11, 0x11);
                     }
-                    tx = ((x + (num3 / 2)) + 9);
-                    surface.GameView.AddTouch(g, 8, x, (y + (menuHeight * i)), num3, menuHeight, 131072 | i);
+                    tx = ((x + (menuWidth / 2)) + 9);
+                    surface.GameView.AddTouch(g, 8, x, (y + (menuHeight * i)), menuWidth, menuHeight, 131072 | i);
                 }
                 else
                 {
                     if (this.type_ == 0x10)
                     {
-                        tx = num8 - 4;
+                        tx = itemX - 4;
                     }
                     else
                     {
-                        tx = num8;
+                        tx = itemX;
                     }
                     if (!Jp())
                     {
@@ -982,7 +982,7 @@ namespace form
                     {
                         tx += 3;
                     }
-                    surface.GameView.AddTouch(g, 9, x, (y + (menuHeight * i)), num3, menuHeight, 131072 | i);
+                    surface.GameView.AddTouch(g, 9, x, (y + (menuHeight * i)), menuWidth, menuHeight, 131072 | i);
                 }
                 if (i == select_)
                 {
@@ -1002,73 +1002,73 @@ namespace form
                 }
                 if (this.type_ == 2)
                 {
-                    g.DrawString(text, tx, tcy, 2);
+                    g.DrawString(label, tx, tcy, 2);
                 }
                 else
                 {
-                    g.DrawString(text, tx, tcy);
+                    g.DrawString(label, tx, tcy);
                 }
-                int num13 = this.menus_[i][0];
-                bool flag = false;
-                if (num13 == 11)
+                int menuId = this.menus_[i][0];
+                bool hasNew = false;
+                if (menuId == 11)
                 {
-                    for (int j = 0; j < apdat_.chipModels_.Length && !flag; j++)
+                    for (int j = 0; j < apdat_.chipModels_.Length && !hasNew; j++)
                     {
                         if (apdat_.chipModels_[j] != null)
                         {
-                            flag = apdat_.chipModels_[j].new_;
+                            hasNew = apdat_.chipModels_[j].new_;
                         }
                     }
                 }
-                if (num13 == 0x13)
+                if (menuId == 0x13)
                 {
-                    for (int j = 0; (j < apdat_.itemData_.Length) && !flag; j++)
+                    for (int j = 0; (j < apdat_.itemData_.Length) && !hasNew; j++)
                     {
-                        ItemData data = apdat_.itemData_[j];
-                        if (((data != null) && (data.state_ == 1)) && (data.labTimeMax_ != -1))
+                        ItemData itemData = apdat_.itemData_[j];
+                        if (((itemData != null) && (itemData.state_ == 1)) && (itemData.labTimeMax_ != -1))
                         {
-                            flag = apdat_.itemData_[j].new_;
+                            hasNew = apdat_.itemData_[j].new_;
                         }
                     }
                 }
-                if (num13 == 0x12)
+                if (menuId == 0x12)
                 {
-                    for (int j = 0; (j < apdat_.itemData_.Length) && !flag; j++)
+                    for (int j = 0; (j < apdat_.itemData_.Length) && !hasNew; j++)
                     {
-                        ItemData data2 = apdat_.itemData_[j];
-                        if (((data2 != null) && (data2.state_ == 3)) && data2.Check(8))
+                        ItemData itemData = apdat_.itemData_[j];
+                        if (((itemData != null) && (itemData.state_ == 3)) && itemData.Check(8))
                         {
-                            if ((data2.saleNum_ > 0) || data2.infinitySale_)
+                            if ((itemData.saleNum_ > 0) || itemData.infinitySale_)
                             {
-                                flag = apdat_.itemData_[j].new_;
+                                hasNew = apdat_.itemData_[j].new_;
                             }
                         }
                     }
                 }
-                if (num13 == 0x19)
+                if (menuId == 0x19)
                 {
-                    for (int j = 0; (j < 4) && !flag; j++)
+                    for (int j = 0; (j < 4) && !hasNew; j++)
                     {
                         if (apdat_.save_.ints[0x2a + j] == 1)
                         {
-                            flag = true;
+                            hasNew = true;
                         }
                     }
                 }
-                if (flag)
+                if (hasNew)
                 {
-                    this.apdat_.resCom_.DrawSeb(g, (num8 - 0x12), (num6 - 1), 0x1c);
+                    this.apdat_.resCom_.DrawSeb(g, (itemX - 0x12), (itemY - 1), 0x1c);
                 }
                 if (((i == this.select_) && cursor) && this.apdat_.IsTopForm(this))
                 {
-                    int num15 = 0;
+                    int cursorOffset = 0;
                     if (type == 2)
                     {
-                        num15 = 3;
+                        cursorOffset = 3;
                     }
                     if (x < 120)
                     {
-                        this.apdat_.resCom_.seb[10].Draw(g, (float)((((x + 1) + num3) + 1) + num15), (float)(((y + 5) + (menuHeight * i)) + 8), this.apdat_.resCom_.img, -1);
+                        this.apdat_.resCom_.seb[10].Draw(g, (float)((((x + 1) + menuWidth) + 1) + cursorOffset), (float)(((y + 5) + (menuHeight * i)) + 8), this.apdat_.resCom_.img, -1);
                     }
                     else
                     {
@@ -1100,31 +1100,31 @@ namespace form
             {
                 select_ = (select_ + 1) % menus_.Length;
             }
-            bool flag = false;
+            bool useSideKeys = false;
             if (type_ == 2)
             {
-                flag = true;
+                useSideKeys = true;
             }
             else
             {
                 int formIndex = formMan_.GetFormIndex(this);
                 if (formIndex > 0)
                 {
-                    var form17 = formMan_.GetForm(formIndex - 1);
-                    if (form17.GetId() == 5 && ((SubForm)form17).type_ == 2)
+                    var parentForm = formMan_.GetForm(formIndex - 1);
+                    if (parentForm.GetId() == 5 && ((SubForm)parentForm).type_ == 2)
                     {
-                        flag = true;
+                        useSideKeys = true;
                     }
                 }
             }
 
-            if (canvas_.CheckKeyPulse(1048576) || flag && canvas_.CheckKeyPulse(262144))
+            if (canvas_.CheckKeyPulse(1048576) || useSideKeys && canvas_.CheckKeyPulse(262144))
             {
                 frame_ = 3;
                 formMan_.DrawAllForms();
                 return menus_[select_];
             }
-            if (apdat_.IsPushSoftLabel(2) || flag && canvas_.CheckKeyPulse(65536))
+            if (apdat_.IsPushSoftLabel(2) || useSideKeys && canvas_.CheckKeyPulse(65536))
             {
                 result_ = backResult;
                 base.Pop();
@@ -1137,8 +1137,8 @@ namespace form
         }
 
         private void SetEvent(int index) {
-            int num = eventIds_[index];
-            if (resEvents_[num] == null)
+            int eventId = eventIds_[index];
+            if (resEvents_[eventId] == null)
             {
                 for (int i = 0; i < resEvents_.Length; i++)
                 {
@@ -1148,8 +1148,8 @@ namespace form
                     }
                     resEvents_[i] = null;
                 }
-                resEvents_[num] = new ResourceManager("img" + num + ".inf", "seb" + num + ".inf", null, null, null, null, null);
-                resEvents_[num].Load(bririlin.unity.io.RecordStore.ReadRecord(1, 3), 3);
+                resEvents_[eventId] = new ResourceManager("img" + eventId + ".inf", "seb" + eventId + ".inf", null, null, null, null, null);
+                resEvents_[eventId].Load(bririlin.unity.io.RecordStore.ReadRecord(1, 3), 3);
                 frame_ = 0;
                 if (eventAnim_ != null)
                 {
@@ -1160,15 +1160,15 @@ namespace form
                 }
                 if (type_ == 7)
                 {
-                    if (num == 0)
+                    if (eventId == 0)
                     {
                         jingle_ = 3;
                     }
-                    if (num == 1)
+                    if (eventId == 1)
                     {
                         jingle_ = 4;
                     }
-                    if (num == 2)
+                    if (eventId == 2)
                     {
                         jingle_ = 4;
                     }

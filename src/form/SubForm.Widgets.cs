@@ -28,17 +28,17 @@ namespace form {
                 }
                 else {
 
-                    int left2 = right - ((inputFig_ + 1) * 10 - 2);
+                    int digitLeft = right - ((inputFig_ + 1) * 10 - 2);
                     // 明るく表示
                     g.SetColor(apdat_.COLOR_SELECT_BG);
-                    g.FillRectPoint(left2 - 1, top - 1, left2 + 8 + 1, top + heightL +1);
+                    g.FillRectPoint(digitLeft - 1, top - 1, digitLeft + 8 + 1, top + heightL +1);
 
                     if (apdat_.IsTopForm(this)) {
-                        int y2 = top + 4;
-                        apdat_.resCom_.DrawSebAnchor(g, left - 3, y2, 27, 0, 4);
-                        apdat_.resCom_.DrawSebAnchor(g, right + 3, y2, 27, 1, 1);
-                        apdat_.resCom_.DrawSebAnchor(g, left2 + 4, top - 3, 27, 2, 66);
-                        apdat_.resCom_.DrawSebAnchor(g, left2 + 4, top + heightL + 3, 27, 3, 18);
+                        int arrowY = top + 4;
+                        apdat_.resCom_.DrawSebAnchor(g, left - 3, arrowY, 27, 0, 4);
+                        apdat_.resCom_.DrawSebAnchor(g, right + 3, arrowY, 27, 1, 1);
+                        apdat_.resCom_.DrawSebAnchor(g, digitLeft + 4, top - 3, 27, 2, 66);
+                        apdat_.resCom_.DrawSebAnchor(g, digitLeft + 4, top + heightL + 3, 27, 3, 18);
 
                     }
                 }
@@ -213,9 +213,9 @@ namespace form {
 
             for (int i = 0; i < indexList.Size() - 1; i++) {
                 for (int j = indexList.Size() - 1; j > i; j--) {
-                    Character c1 = apdat_.characters_[((JInteger)indexList.ElementAt(j - 1)).IntValue()];
-                    Character c2 = apdat_.characters_[((JInteger)indexList.ElementAt(j)).IntValue()];
-                    if (ascendingOrder ? c1.GetStatus(status) > c2.GetStatus(status) : c1.GetStatus(status) < c2.GetStatus(status)) {
+                    Character prevChara = apdat_.characters_[((JInteger)indexList.ElementAt(j - 1)).IntValue()];
+                    Character nextChara = apdat_.characters_[((JInteger)indexList.ElementAt(j)).IntValue()];
+                    if (ascendingOrder ? prevChara.GetStatus(status) > nextChara.GetStatus(status) : prevChara.GetStatus(status) < nextChara.GetStatus(status)) {
                         AppData.ArrayChange(indexList, j - 1, j);
                     }
                 }
@@ -264,36 +264,36 @@ namespace form {
                 if (map.Length == 0 || map[0] == -1) {
                     continue;
                 }
-                StageObjectData obj = apdat_.stageObjectData_[map[0]];
+                StageObjectData stageObj = apdat_.stageObjectData_[map[0]];
                 int mw = map[3];
                 if (mw == 0) {
-                    if (obj.Check(4)) {
-                        mw = obj.width_;
+                    if (stageObj.Check(4)) {
+                        mw = stageObj.width_;
                     }
                 }
                 for (int j = map[1]; j < dw + mw; j += mw) {
                     for (int k = 4; k < map.Length; k += 2) {
                         int coord = map[k + 1];
                         if (map[2] == 0) {
-                            coord += obj.coord_[1];
+                            coord += stageObj.coord_[1];
                         }
                         else {
                             coord += map[2];
                         }
-                        int z = (obj.scroll_ - 1) * -100000;
-                        if (obj.type_ == 0) {
+                        int z = (stageObj.scroll_ - 1) * -100000;
+                        if (stageObj.type_ == 0) {
                             z += -50000;
                         }
                         else {
-                            z += (-coord + obj.coord_[0]) * 100;
+                            z += (-coord + stageObj.coord_[0]) * 100;
                         }
-                        int offset1 = obj.coord_[0] - coord;
+                        int yOffset = stageObj.coord_[0] - coord;
 
-                        if (obj.image_[timezone] != -1) {
-                            apdat_.InsertGameObject(0, 17, -1, z, 0, obj.image_[timezone], left + j, top + offset1);
+                        if (stageObj.image_[timezone] != -1) {
+                            apdat_.InsertGameObject(0, 17, -1, z, 0, stageObj.image_[timezone], left + j, top + yOffset);
                         }
                         else {
-                            apdat_.InsertGameObject(0, 17, -1, z, 0, obj.image_[0], left + j, top + offset1, 0 ,  -1, alpha);
+                            apdat_.InsertGameObject(0, 17, -1, z, 0, stageObj.image_[0], left + j, top + yOffset, 0 ,  -1, alpha);
                         }
                     }
                     if (mw == 0) {
@@ -327,11 +327,11 @@ namespace form {
             g.DrawString(LF("10,,+1"), armsType, x + 12, y, 2);
             x += 44;
 
-            int[] list = (item.category_ == 3 || item.category_ == 2) ? ItemData.EQUIPAROMOR_STATUS : ItemData.EQUIPARMS_STATUS;
+            int[] statusList = (item.category_ == 3 || item.category_ == 2) ? ItemData.EQUIPAROMOR_STATUS : ItemData.EQUIPARMS_STATUS;
 
             int count = 0;
-            for (int i = 0; i < list.Length; i++) {
-                int s = list[i];
+            for (int i = 0; i < statusList.Length; i++) {
+                int s = statusList[i];
                 if (item.equipStatus_[s] == 0)
                     continue;
 
