@@ -264,43 +264,43 @@ namespace data
 		public void Load(string src)
 		{
 			int num = 0;
-			string[] array = StringUtil.Split(src, "\t");
-			this.name_ = array[num++];
-			this.category_ = JInteger.ParseInt(array[num++]);
-			this.icon_ = JInteger.ParseInt(array[num++]);
-			this.image_ = JInteger.ParseInt(array[num++]);
-			this.firstStock_ = JInteger.ParseInt(array[num++]);
-			this.firstPrice_ = JInteger.ParseInt(array[num++]);
-			this.labTimeMax_ = JInteger.ParseInt(array[num++]);
-			this.labCost_ = JInteger.ParseInt(array[num++]);
-			this.labScript_ = EventData.ReadScript(array[num++]);
-			this.purchaseData_ = AppData.GetIntArray(array[num++]);
-			this.purchaseRaise_ = JInteger.ParseInt(array[num++]);
-			this.purchaseScript_ = EventData.ReadScript(array[num++]);
-			this.productTime_ = JInteger.ParseInt(array[num++]) * 100;
-			this.productFacility_ = AppData.GetIntArray(array[num++]);
-			this.productMaterial_ = AppData.GetInt2Array(array[num++]);
-			this.saleFacility_ = AppData.GetIntArray(array[num++]);
-			this.armsType_ = JInteger.ParseInt(array[num++]);
-			this.shot_ = JInteger.ParseInt(array[num++]);
-			this.attackCount_ = JInteger.ParseInt(array[num++]);
-			this.throwOffense_ = JInteger.ParseInt(array[num++]);
-			this.length_ = JInteger.ParseInt(array[num++]);
-			this.strikeMotionRatio_ = AppData.GetIntArray(array[num++]);
-			this.targetSide_ = JInteger.ParseInt(array[num++]);
-			this.targetRange_ = JInteger.ParseInt(array[num++]);
-			this.targetReach_ = JInteger.ParseInt(array[num++]);
-			this.equipImages_ = AppData.GetIntArray(array[num++]);
-			this.equipStatus_ = AppData.GetIntArray(array[num++]);
-			this.equipSpecial_ = AppData.GetIntArray(array[num++]);
-			this.equipTerm_ = JInteger.ParseInt(array[num++]);
-			this.data_ = AppData.GetInt2Array(array[num++]);
-			this.timing_ = JInteger.ParseInt(array[num++]);
-			this.termsScript_ = EventData.ReadScript(array[num++]);
-			this.findsScript_ = EventData.ReadScript(array[num++]);
-			this.execsScript_ = EventData.ReadScript(array[num++]);
-			this.explain_ = array[num++];
-			this.flag_ = JInteger.ParseInt(array[num++]);
+			string[] columns = StringUtil.Split(src, "\t");
+			this.name_ = columns[num++];
+			this.category_ = JInteger.ParseInt(columns[num++]);
+			this.icon_ = JInteger.ParseInt(columns[num++]);
+			this.image_ = JInteger.ParseInt(columns[num++]);
+			this.firstStock_ = JInteger.ParseInt(columns[num++]);
+			this.firstPrice_ = JInteger.ParseInt(columns[num++]);
+			this.labTimeMax_ = JInteger.ParseInt(columns[num++]);
+			this.labCost_ = JInteger.ParseInt(columns[num++]);
+			this.labScript_ = EventData.ReadScript(columns[num++]);
+			this.purchaseData_ = AppData.GetIntArray(columns[num++]);
+			this.purchaseRaise_ = JInteger.ParseInt(columns[num++]);
+			this.purchaseScript_ = EventData.ReadScript(columns[num++]);
+			this.productTime_ = JInteger.ParseInt(columns[num++]) * 100;
+			this.productFacility_ = AppData.GetIntArray(columns[num++]);
+			this.productMaterial_ = AppData.GetInt2Array(columns[num++]);
+			this.saleFacility_ = AppData.GetIntArray(columns[num++]);
+			this.armsType_ = JInteger.ParseInt(columns[num++]);
+			this.shot_ = JInteger.ParseInt(columns[num++]);
+			this.attackCount_ = JInteger.ParseInt(columns[num++]);
+			this.throwOffense_ = JInteger.ParseInt(columns[num++]);
+			this.length_ = JInteger.ParseInt(columns[num++]);
+			this.strikeMotionRatio_ = AppData.GetIntArray(columns[num++]);
+			this.targetSide_ = JInteger.ParseInt(columns[num++]);
+			this.targetRange_ = JInteger.ParseInt(columns[num++]);
+			this.targetReach_ = JInteger.ParseInt(columns[num++]);
+			this.equipImages_ = AppData.GetIntArray(columns[num++]);
+			this.equipStatus_ = AppData.GetIntArray(columns[num++]);
+			this.equipSpecial_ = AppData.GetIntArray(columns[num++]);
+			this.equipTerm_ = JInteger.ParseInt(columns[num++]);
+			this.data_ = AppData.GetInt2Array(columns[num++]);
+			this.timing_ = JInteger.ParseInt(columns[num++]);
+			this.termsScript_ = EventData.ReadScript(columns[num++]);
+			this.findsScript_ = EventData.ReadScript(columns[num++]);
+			this.execsScript_ = EventData.ReadScript(columns[num++]);
+			this.explain_ = columns[num++];
+			this.flag_ = JInteger.ParseInt(columns[num++]);
 			if (this.category_ == 7)
 			{
 				this.productTime_ = 1000;
@@ -341,14 +341,14 @@ namespace data
 				}
 				else if (this.category_ == 6)
 				{
-					string explain2 = MyFormBase.LT("“`{0}”[™ì•¨‚ÌŖd—v‚ÌŒ¤‹†‚É¬Œ÷‚µ‚Ü‚µ‚½", this.name_);
+					string successExplain = MyFormBase.LT("“`{0}”[™ì•¨‚ÌŖd—v‚ÌŒ¤‹†‚É¬Œ÷‚µ‚Ü‚µ‚½", this.name_);
 					if (delay)
 					{
-						BaseData.apdat_.AddPopupScriptBuffer(null, 0, explain2);
+						BaseData.apdat_.AddPopupScriptBuffer(null, 0, successExplain);
 					}
 					else
 					{
-						BaseData.apdat_.AddPopupMessage(0, explain2);
+						BaseData.apdat_.AddPopupMessage(0, successExplain);
 					}
 				}
 				else if (this.category_ == 7)
@@ -356,14 +356,14 @@ namespace data
 					ChipModel chipModels = BaseData.apdat_.chipModels_[this.saleFacility_[0]];
 					if (!this.Check(16))
 					{
-						string explain3 = MyFormBase.LT("『<co=0,0,255><0></co>』<co=0,0,255><1></co>で販売可能", this.name_ + "\t" + chipModels.name_);
+						string saleExplain = MyFormBase.LT("『<co=0,0,255><0></co>』<co=0,0,255><1></co>で販売可能", this.name_ + "\t" + chipModels.name_);
 						if (delay)
 						{
-							BaseData.apdat_.AddPopupScriptBuffer(null, 0, explain3);
+							BaseData.apdat_.AddPopupScriptBuffer(null, 0, saleExplain);
 						}
 						else
 						{
-							BaseData.apdat_.AddPopupMessage(0, explain3);
+							BaseData.apdat_.AddPopupMessage(0, saleExplain);
 						}
 						if (!BaseData.apdat_.CheckAlreadyEvent(164))
 						{
@@ -473,12 +473,12 @@ namespace data
 
 		public override bool CheckTerm()
 		{
-			bool flag = BaseData.apdat_.CheckTermScript(this.termsScript_);
-			if (flag)
+			bool satisfied = BaseData.apdat_.CheckTermScript(this.termsScript_);
+			if (satisfied)
 			{
 				this.Find();
 			}
-			return flag;
+			return satisfied;
 		}
 
 		public override bool CheckNotFind()
@@ -515,24 +515,24 @@ namespace data
 				{
 					BaseData.apdat_.save_.ints[11] |= 64;
 				}
-				int num = -1;
-				int num2 = -1;
+				int corpsType = -1;
+				int techId = -1;
 				for (int i = 0; i < this.execsScript_.Length; i++)
 				{
 					if (this.execsScript_[i][0] == 17)
 					{
-						num = this.execsScript_[i][1];
+						corpsType = this.execsScript_[i][1];
 					}
 					if (this.execsScript_[i][0] == 20)
 					{
-						num2 = this.execsScript_[i][1];
+						techId = this.execsScript_[i][1];
 					}
 				}
-				if (num != -1 && !BaseData.apdat_.CheckAlreadyEvent(182))
+				if (corpsType != -1 && !BaseData.apdat_.CheckAlreadyEvent(182))
 				{
-					BaseData.apdat_.ExecEvent(182, LordData.SOLDIERTYPENAMES_LONG[num]);
+					BaseData.apdat_.ExecEvent(182, LordData.SOLDIERTYPENAMES_LONG[corpsType]);
 				}
-				if (num2 != -1 && !BaseData.apdat_.CheckAlreadyEvent(183))
+				if (techId != -1 && !BaseData.apdat_.CheckAlreadyEvent(183))
 				{
 					BaseData.apdat_.ExecEvent(183, this.name_);
 				}
@@ -541,12 +541,12 @@ namespace data
 
 		public int GetProductMaterialTotal()
 		{
-			int num = 0;
+			int total = 0;
 			for (int i = 0; i < this.productMaterial_.Length; i++)
 			{
-				num += this.productMaterial_[i][1];
+				total += this.productMaterial_[i][1];
 			}
-			return num;
+			return total;
 		}
 
 		public int GetEquipPosition()
@@ -603,40 +603,40 @@ namespace data
 			{
 				return;
 			}
-			int num = this.purchaseRaise_;
+			int raise = this.purchaseRaise_;
 			if (this.buyNum_ <= 5)
 			{
-				num = num * 80 / 100;
+				raise = raise * 80 / 100;
 			}
 			else if (this.buyNum_ <= 10)
 			{
-				num = num * 70 / 100;
+				raise = raise * 70 / 100;
 			}
 			else if (this.buyNum_ <= 15)
 			{
-				num = num * 60 / 100;
+				raise = raise * 60 / 100;
 			}
 			else if (this.buyNum_ <= 20)
 			{
-				num = num * 50 / 100;
+				raise = raise * 50 / 100;
 			}
 			else if (this.buyNum_ <= 25)
 			{
-				num = num * 40 / 100;
+				raise = raise * 40 / 100;
 			}
 			else if (this.buyNum_ <= 30)
 			{
-				num = num * 30 / 100;
+				raise = raise * 30 / 100;
 			}
 			else if (this.buyNum_ <= 35)
 			{
-				num = num * 20 / 100;
+				raise = raise * 20 / 100;
 			}
 			else
 			{
-				num = num * 10 / 100;
+				raise = raise * 10 / 100;
 			}
-			this.price_ = AppData.ClampMax(this.price_ + num, 200000);
+			this.price_ = AppData.ClampMax(this.price_ + raise, 200000);
 			this.price_ = this.price_ / 10 * 10;
 		}
 

@@ -74,60 +74,60 @@ namespace data
 					adat.stageObjectData_[i].NewGame();
 				}
 			}
-			var list = new java.util.Vector();
+			var roads = new java.util.Vector();
 			for (var x=0; x<this.objects_[0].Length; x++) {
-				int[] obj0 = null;
+				int[] road = null;
 				int empty = 0;
 				for (var z=0; z<this.objects_.Length; z++) {
 					if (this.objects_[z][x].Length == 0) {
 						continue;
 					}
-					var obj = this.objects_[z][x];
-					if (obj[0] == -1) {
-						obj = this.referTable_[z][x];
+					var entry = this.objects_[z][x];
+					if (entry[0] == -1) {
+						entry = this.referTable_[z][x];
 					}
-					if (obj.Length == 0 || obj[0] == -1) {
+					if (entry.Length == 0 || entry[0] == -1) {
 						continue;
 					}
-					var sobj = adat.stageObjectData_[obj[0]];
+					var sobj = adat.stageObjectData_[entry[0]];
 					if (sobj.Check(StageObjectData.FLAG_SHELTER)) {
 						empty++;
 					}
-					if (obj0 == null && sobj.type_ == StageObjectData.TYPE_ROAD) {
-						obj0 = new int[] {
+					if (road == null && sobj.type_ == StageObjectData.TYPE_ROAD) {
+						road = new int[] {
 							sobj.id_,
 							0,//xposから自動算出
 							sobj.width_,
 							0,
 						};
 						if (sobj.Check(StageObjectData.FLAG_BATTTLE)) {
-							obj0[ROADP_FLAG] |= ROADFLAG_BATTLE;
+							road[ROADP_FLAG] |= ROADFLAG_BATTLE;
 						}
 					}
 				}
-				if (obj0 != null) {
-					if (BitUtil.Check(obj0[ROADP_FLAG], ROADFLAG_BATTLE) && empty > 0) {
-						obj0[ROADP_FLAG] |= ROADFLAG_SNEAK;
+				if (road != null) {
+					if (BitUtil.Check(road[ROADP_FLAG], ROADFLAG_BATTLE) && empty > 0) {
+						road[ROADP_FLAG] |= ROADFLAG_SNEAK;
 					}
-					list.AddElement(obj0);
+					roads.AddElement(road);
 				}
 			}
-			this.roadList_ = new int[list.Size()][];
+			this.roadList_ = new int[roads.Size()][];
 			for (var i=0; i<roadList_.Length; i++) {
-				this.roadList_[i] = (int[])list.ElementAt(i);
+				this.roadList_[i] = (int[])roads.ElementAt(i);
 				if (i > 0) {
 					this.roadList_[i][ROADP_POSITION] = roadList_[i-1][ROADP_POSITION] + roadList_[i-1][ROADP_DISTANCE];
 				}
 			}
 			this.altitude_ = new int[this.roadList_.Length+1];
 			for (var i=0; i<this.roadList_.Length; i++) {
-				var obj = this.roadList_[i];
-				this.altitude_[i+1] = this.altitude_[i]+apdat_.stageObjectData_[obj[ROADP_STGOBJECT]].altitude_;
+				var road = this.roadList_[i];
+				this.altitude_[i+1] = this.altitude_[i]+apdat_.stageObjectData_[road[ROADP_STGOBJECT]].altitude_;
 			}
 			distance_ = 0;
 			for (var i=0; i<this.roadList_.Length; i++) {
-				var obj = this.roadList_[i];
-				distance_ += apdat_.stageObjectData_[obj[ROADP_STGOBJECT]].width_;
+				var road = this.roadList_[i];
+				distance_ += apdat_.stageObjectData_[road[ROADP_STGOBJECT]].width_;
 			}
 			lines_ = adat.stageObjectData_[roadList_[0][ROADP_STGOBJECT]].lines_;
 		}

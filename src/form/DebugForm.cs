@@ -197,12 +197,12 @@ namespace form
                 i++)
             {
                 if (apdat_.resBody_.img[i] == null) continue;
-                int data = i;
+                int bodyId = i;
                 if (i < 100)
                 {
-                    data = i - 10;
+                    bodyId = i - 10;
                 }
-                vec.AddElement(new java.lang.JInteger(data));
+                vec.AddElement(new java.lang.JInteger(bodyId));
             }
             bodyList_ = java.util.JTool.MakeArray<int[][]>(new int[] { vec.Size(), 2 });
             for (int i = 0; i < vec.Size(); i++)
@@ -447,8 +447,8 @@ namespace form
                 TalkObject t = (TalkObject)talks_.ElementAt(i);
                 for (int j = talks_.Size() - 1; j >= i + 1; j--)
                 {
-                    TalkObject t2 = (TalkObject)talks_.ElementAt(j);
-                    if (t.key_.Equals(t2.key_))
+                    TalkObject other = (TalkObject)talks_.ElementAt(j);
+                    if (t.key_.Equals(other.key_))
                     {
                         talks_.RemoveElementAt(j);
                     }
@@ -1053,22 +1053,22 @@ namespace form
 
                     if (tmp != actionStructIndex_[actionSelect_])
                     {
-                        int num = actionStructList_[actionSelect_][actionStructIndex_[actionSelect_]];
+                        int partId = actionStructList_[actionSelect_][actionStructIndex_[actionSelect_]];
                         if (actionSelect_ == 0)
                         {
-                            c.head_ = num;
+                            c.head_ = partId;
                         }
                         else
                         {
                             int index = actionSelect_ - 1;
                             if (index >= c.equipImages_.Length)
                             {
-                                int[] tmp1 = new int[index + 1];
-                                AppData.ArrayInit(tmp1, -1);
-                                java.lang.JSystem.Arraycopy(c.equipImages_, 0, tmp1, 0, c.equipImages_.Length);
-                                c.equipImages_ = tmp1;
+                                int[] newImages = new int[index + 1];
+                                AppData.ArrayInit(newImages, -1);
+                                java.lang.JSystem.Arraycopy(c.equipImages_, 0, newImages, 0, c.equipImages_.Length);
+                                c.equipImages_ = newImages;
                             }
-                            c.equipImages_[index] = num;
+                            c.equipImages_[index] = partId;
                         }
                         c.UpdateRenderInfo();
                     }
@@ -1117,23 +1117,23 @@ namespace form
                                 }
                                 else if (actionSetId == 13 || actionSetId == 14)
                                 {
-                                    FlightData data3 = apdat_.flightData_[1];
+                                    FlightData shotData = apdat_.flightData_[1];
                                     if (actionFighter_.equip_[3] != -1 && apdat_.itemData_[actionFighter_.equip_[3]].shot_ != -1)
                                     {
-                                        data3 = apdat_.flightData_[apdat_.itemData_[actionFighter_.equip_[3]].shot_];
+                                        shotData = apdat_.flightData_[apdat_.itemData_[actionFighter_.equip_[3]].shot_];
                                     }
-                                    flight_.AddElement(new int[] { data3.id_, x, y, 0, x, y });
+                                    flight_.AddElement(new int[] { shotData.id_, x, y, 0, x, y });
                                 }
                                 else if (arms == 3 || arms == 4)
                                 {
                                     ItemData item = apdat_.itemData_[actionFighter_.equip_[0]];
-                                    FlightData data1 = apdat_.flightData_[item.shot_];
+                                    FlightData shotData = apdat_.flightData_[item.shot_];
                                     x += item.length_;
-                                    if (data1.type_ == 0)
+                                    if (shotData.type_ == 0)
                                     {
-                                        x += data1.speed_;
+                                        x += shotData.speed_;
                                     }
-                                    flight_.AddElement(new int[] { data1.id_, x, y, 0, x, y });
+                                    flight_.AddElement(new int[] { shotData.id_, x, y, 0, x, y });
                                 }
                             }
                         }
@@ -1286,17 +1286,17 @@ namespace form
                 vec.AddElement(new java.lang.JInteger(i));
             }
             actionBaseMotions_ = apdat_.IntegerVectorToIntAry(vec);
-            bool flag = false;
+            bool found = false;
             for (int i = 0; i < actionBaseMotions_.Length; i++)
             {
                 if (before == actionBaseMotions_[i])
                 {
                     actionBaseIndex_ = i;
-                    flag = true;
+                    found = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 actionBaseIndex_ = 3;
             }
@@ -1305,11 +1305,11 @@ namespace form
                 if (before == actionBaseMotions_[i])
                 {
                     actionBaseIndex_ = i;
-                    flag = true;
+                    found = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 actionBaseIndex_ = 0;
             }
@@ -1319,7 +1319,7 @@ namespace form
                 if (before == actionBaseMotions_[i])
                 {
                     actionBaseIndex_ = i;
-                    flag = true;
+                    found = true;
                     break;
                 }
             }
@@ -1448,8 +1448,8 @@ namespace form
                 int x = 0, y = 0;
                 for (int i = 0; i < bodyList_.Length; i++)
                 {
-                    int gender2 = bodyList_[i][1];
-                    if (gender != -1 && gender2 != -1 && gender != gender2) continue;
+                    int bodyGender = bodyList_[i][1];
+                    if (gender != -1 && bodyGender != -1 && gender != bodyGender) continue;
                     DrawHuman(g, 15 + x * 29, 60 + 45 * y, 5, 0, bodyList_[i][0], headList_[headIndex_][0]);
 
                     apdat_.DrawNumImage(g, 39, bodyList_[i][0] - 40, 15 + x * 29, 60 + 45 * y + 1, 0, 2);
@@ -1515,17 +1515,17 @@ namespace form
                 for (int i = 0; i < flight_.Size(); i++)
                 {
                     int[] objs = (int[])flight_.ElementAt(i);
-                    FlightData data1 = apdat_.flightData_[objs[0]];
+                    FlightData flightData = apdat_.flightData_[objs[0]];
                     frame = 0;
-                    if (data1.type_ == 1 || data1.type_ == 5)
+                    if (flightData.type_ == 1 || flightData.type_ == 5)
                     {
                         frame = objs[3] % 2;
                     }
 
-                    int[][] spr = apdat_.resFlight_.seb[data1.sebR_].GetSprites(frame);
+                    int[][] spr = apdat_.resFlight_.seb[flightData.sebR_].GetSprites(frame);
                     for (int j = 0; j < spr.Length; j++)
                     {
-                        apdat_.DrawSebImage(g, objs[1], objs[2], spr[j], apdat_.resFlight_.img[data1.image_]);
+                        apdat_.DrawSebImage(g, objs[1], objs[2], spr[j], apdat_.resFlight_.img[flightData.image_]);
                     }
                 }
 
@@ -1585,8 +1585,8 @@ namespace form
                         }
                         else if (i == 6)
                         {
-                            string[] s2 = { "立ち", "座り", "騎乗" };
-                            g.DrawString(s2[actionFighter_.posture_], 180, y,
+                            string[] postureNames = { "立ち", "座り", "騎乗" };
+                            g.DrawString(postureNames[actionFighter_.posture_], 180, y,
                               2
                             );
                         }
