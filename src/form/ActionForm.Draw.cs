@@ -113,8 +113,8 @@ namespace form
 			}
 			if (apdat_.offGameScreen_ != null)
 			{
-				g.DrawScaledImage(apdat_.offGameScreen_.Image, (float)this.VIEW_X, (float)this.VIEW_Y, (float)this.VIEW_W, (float)this.VIEW_H, this.VIEW_X, this.VIEW_Y, this.GetGameWidth(), this.GetGameHeight());
-				g.DrawImage(apdat_.offScreenBottomBar_.Image, 0f, (float)(this.view_.GetGameHeight() - BOTTOM_INFO_BAR), 0, this.view_.GetGameHeight() - BOTTOM_INFO_BAR, this.view_.GetGameWidth(), BOTTOM_INFO_BAR);
+				g.DrawScaledImage(apdat_.offGameScreen_.Image, this.VIEW_X, this.VIEW_Y, this.VIEW_W, this.VIEW_H, this.VIEW_X, this.VIEW_Y, this.GetGameWidth(), this.GetGameHeight());
+				g.DrawImage(apdat_.offScreenBottomBar_.Image, 0f, this.view_.GetGameHeight() - BOTTOM_INFO_BAR, 0, this.view_.GetGameHeight() - BOTTOM_INFO_BAR, this.view_.GetGameWidth(), BOTTOM_INFO_BAR);
 			}
 			if (this.state_ == 2 && this.currentFighter_ != -1 && WARACTION_ORDER[this.currentFighter_] == 0)
 			{
@@ -147,7 +147,7 @@ namespace form
 				leftBarWidth = leftRate * barWidth / rateSum;
 			}
 			apdat_.DrawSebRepeat(g, barX + leftBarWidth, y + 21, apdat_.resBattle_.seb[18], 2, barWidth - leftBarWidth, 3);
-			apdat_.resBattle_.DrawSeb(g, (float)(barX + leftBarWidth - 1), (float)(y + 21), 18, 3);
+			apdat_.resBattle_.DrawSeb(g, barX + leftBarWidth - 1, y + 21, 18, 3);
 			float widthScale = x / 240f;
 			for (int i = 0; i < this.warLords_.Length; i++)
 			{
@@ -182,7 +182,7 @@ namespace form
 					dw = Graph.Easing(10, 0, 3, this.warDamageFrame_[i] - 1, -80);
 				}
 				int[] sprite = apdat_.resBattle_.seb[29].GetSprite(numSize, 0);
-				g.DrawScaledImage(apdat_.resBattle_.img[sprite[1]], (float)(damageX + sprite[6] - dw), (float)(damageY + sprite[7] - dw), (float)(sprite[4] + dw * 2), (float)(sprite[5] + dw * 2), sprite[2], sprite[3], sprite[4], sprite[5]);
+				g.DrawScaledImage(apdat_.resBattle_.img[sprite[1]], damageX + sprite[6] - dw, damageY + sprite[7] - dw, sprite[4] + dw * 2, sprite[5] + dw * 2, sprite[2], sprite[3], sprite[4], sprite[5]);
 				if (this.warDamageFrame_[i] != 0)
 				{
 					damageY += AppData.Easing2(0, -4, 3, this.warDamageFrame_[i], 80);
@@ -201,13 +201,13 @@ namespace form
 			{
 				Character character = this.villagers_[j].GetCharacter();
 				int equipSeb = apdat_.GetEquipSeb(character, 26);
-				g.SetClip((float)villagerX, (float)villagerY, (float)villagerWidth, 13f);
+				g.SetClip(villagerX, villagerY, villagerWidth, 13f);
 				apdat_.DrawHuman(g, villagerX + villagerWidth / 2 - 4, villagerY + villagerHeight, equipSeb, apdat_.GetBodyFrame(character, 18, 0, true, 0), character.id_);
 				g.ClearClip();
 				apdat_.DrawGauge(g, villagerX, villagerY + villagerHeight, villagerWidth, this.villagers_[j].hp_, this.villagers_[j].GetStatus(0), apdat_.resBattle_.seb[34]);
 				if (this.villagers_[j].hp_ <= 0)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)(villagerX + villagerWidth / 2), (float)(villagerY + 6), 27);
+					apdat_.resBattle_.DrawSeb(g, villagerX + villagerWidth / 2, villagerY + 6, 27);
 				}
 				villagerX += villagerWidth + 1;
 			}
@@ -217,16 +217,16 @@ namespace form
 				if (3 <= this.frame_ && this.frame_ < 5)
 				{
 					turnY = Graph.Easing(turnY + 4, turnY, 2, this.frame_ - 3, 80);
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)turnY, 28, this.warTurn_);
+					apdat_.resBattle_.DrawSeb(g, this.view_.GetGameWidth() / 2, turnY, 28, this.warTurn_);
 				}
 				else if (5 <= this.frame_ && this.frame_ < 18)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)turnY, 28, this.warTurn_);
+					apdat_.resBattle_.DrawSeb(g, this.view_.GetGameWidth() / 2, turnY, 28, this.warTurn_);
 				}
 				else if (18 <= this.frame_)
 				{
 					turnY = Graph.Easing(turnY, turnY - 4, 2, this.frame_ - 18, -80);
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)turnY, 28, this.warTurn_);
+					apdat_.resBattle_.DrawSeb(g, this.view_.GetGameWidth() / 2, turnY, 28, this.warTurn_);
 				}
 			}
 			g.SetOrigin(0, 0);
@@ -235,15 +235,15 @@ namespace form
 				int resultY = Graph.Easing(0, 60, 20, this.frame_, 50);
 				if (this.warWinner_ == 0)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)resultY, 10, 0);
+					apdat_.resBattle_.DrawSeb(g, this.view_.GetGameWidth() / 2, resultY, 10, 0);
 				}
 				else if (this.warWinner_ == 1)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)resultY, 10, 1);
+					apdat_.resBattle_.DrawSeb(g, this.view_.GetGameWidth() / 2, resultY, 10, 1);
 				}
 				else if (this.warWinner_ == -1)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)(this.view_.GetGameWidth() / 2), (float)resultY, 10, 2);
+					apdat_.resBattle_.DrawSeb(g, this.view_.GetGameWidth() / 2, resultY, 10, 2);
 				}
 			}
 		}
@@ -263,7 +263,7 @@ namespace form
 			g.BeginGLRender(true);
 			infoHeight -= 18;
 			g.SetOrigin(this.VIEW_X, this.view_.GetGameHeight() - infoHeight);
-			g.SetClip(0f, 0f, (float)gameWidth, (float)infoHeight);
+			g.SetClip(0f, 0f, gameWidth, infoHeight);
 			int startY = 6;
 			int rowX = 6;
 			int rowY = startY;
@@ -295,10 +295,10 @@ namespace form
 					{
 						int grow = 2 - cursorFrame + 1;
 						g.SetColor(255, 255, 0);
-						g.DrawRect2((float)(rectX - grow), (float)(rectY - grow), (float)(rectW + grow * 2), (float)(rectH + grow * 2));
+						g.DrawRect2(rectX - grow, rectY - grow, rectW + grow * 2, rectH + grow * 2);
 						grow += 2;
 						g.SetColor(255, 255, 204);
-						g.DrawRect2((float)(rectX - grow), (float)(rectY - grow), (float)(rectW + grow * 2), (float)(rectH + grow * 2));
+						g.DrawRect2(rectX - grow, rectY - grow, rectW + grow * 2, rectH + grow * 2);
 					}
 					else
 					{
@@ -311,7 +311,7 @@ namespace form
 						{
 							g.SetColor(255, 255, Graph.Easing(0, 255, 10, blinkFrame - 10, 0));
 						}
-						g.DrawRect2((float)rectX, (float)rectY, (float)rectW, (float)rectH);
+						g.DrawRect2(rectX, rectY, rectW, rectH);
 						if (blinkFrame < 10)
 						{
 							g.SetColor(255, 255, Graph.Easing(255, 204, 10, blinkFrame, 0));
@@ -320,7 +320,7 @@ namespace form
 						{
 							g.SetColor(255, 255, Graph.Easing(204, 255, 10, blinkFrame - 10, 0));
 						}
-						g.DrawRect2((float)(rectX - 1), (float)(rectY - 1), (float)(rectW + 2), (float)(rectH + 2));
+						g.DrawRect2(rectX - 1, rectY - 1, rectW + 2, rectH + 2);
 					}
 				}
 				left += sideSoftWidth;
@@ -367,7 +367,7 @@ namespace form
 				{
 					continue;
 				}
-				apdat_.resCom_.DrawSeb(g, (float)effectX, (float)effectY, 20, effectParams[3]);
+				apdat_.resCom_.DrawSeb(g, effectX, effectY, 20, effectParams[3]);
 			}
 			g.EndGLRender(false);
 		}
@@ -397,12 +397,12 @@ namespace form
 			iconY++;
 			if (offscreen)
 			{
-				apdat_.resCom_.DrawSeb(g, (float)iconX, (float)iconY, 71);
+				apdat_.resCom_.DrawSeb(g, iconX, iconY, 71);
 			}
 			if (!offscreen && this.tacticsList_[side][soldierType].Length > 0)
 			{
 				int skillId = this.tacticsList_[side][soldierType][this.tacticsCurrent_[side][soldierType]];
-				apdat_.resCom_.DrawSeb(g, (float)iconX, (float)iconY, 20, apdat_.skillData_[skillId].icon_);
+				apdat_.resCom_.DrawSeb(g, iconX, iconY, 20, apdat_.skillData_[skillId].icon_);
 			}
 			if (this.tacticsIconPosition_ == null)
 			{
@@ -420,12 +420,12 @@ namespace form
 			{
 				if (this.state_ != 0 && soldierType < 4 && this.soldierPowerShow_[side][soldierType] <= 0)
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)soldierX, (float)soldierY, 15, side * 10 + soldierType * 2 + 1);
-					apdat_.resBattle_.DrawSeb(g, (float)soldierX, (float)soldierY, 14, this.loopCounter_ / 2 % apdat_.resBattle_.seb[14].GetMaxFrame());
+					apdat_.resBattle_.DrawSeb(g, soldierX, soldierY, 15, side * 10 + soldierType * 2 + 1);
+					apdat_.resBattle_.DrawSeb(g, soldierX, soldierY, 14, this.loopCounter_ / 2 % apdat_.resBattle_.seb[14].GetMaxFrame());
 				}
 				else
 				{
-					apdat_.resBattle_.DrawSeb(g, (float)soldierX, (float)soldierY, 15, side * 10 + soldierType * 2);
+					apdat_.resBattle_.DrawSeb(g, soldierX, soldierY, 15, side * 10 + soldierType * 2);
 				}
 			}
 			int gaugeY = y + 3;
@@ -519,11 +519,11 @@ namespace form
 			apdat_.Zsort(0, false);
 			if (this.clipFlag && this.clipFlag2 || !this.CheckMorning())
 			{
-				g.SetClip((float)viewX, (float)viewY, (float)viewWidth, (float)viewHeight);
+				g.SetClip(viewX, viewY, viewWidth, viewHeight);
 			}
 			else if (this.clipFlag)
 			{
-				g.SetImageClip((float)viewX, (float)viewY, (float)viewWidth, (float)viewHeight);
+				g.SetImageClip(viewX, viewY, viewWidth, viewHeight);
 			}
 			apdat_.DrawZSortObjects(g, 0);
 			if (this.clipFlag)

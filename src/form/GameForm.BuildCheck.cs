@@ -384,7 +384,7 @@ public partial class GameForm : MyFormBase {
                 rotate = 0;
             }
             Human human = apdat_.CreateHuman(1, chara.id_);
-            human.SetPosition((float) cellCenter[0], (float) cellCenter[1], rotate);
+            human.SetPosition(cellCenter[0], cellCenter[1], rotate);
             human.ChangeState(0);
             human.exitGate_ = (gate + 1) % typeMapChips.Length;
             building = typeMapChips[human.exitGate_];
@@ -653,7 +653,7 @@ public partial class GameForm : MyFormBase {
             target = firstChip;
         }
         Human newcomer = apdat_.CreateHuman(0, chara.id_);
-        newcomer.SetPosition((float) (target.drawX_ + 30), (float) (target.drawY_ + 15), 1);
+        newcomer.SetPosition(target.drawX_ + 30, target.drawY_ + 15, 1);
         newcomer.ChangeState(0);
         newcomer.hideCount_ = 7;
         if (skip) {

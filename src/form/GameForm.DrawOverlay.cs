@@ -45,10 +45,10 @@ namespace form
                         }
                         int x = VIEW_X + (isometric[0] + 30 - camX_) * scale_ / 100;
                         int y = VIEW_Y + (isometric[1] + 15 - camY_) * scale_ / 100;
-                        apdat_.resGame_.DrawSeb(g, (float)(x + 60), (float)(y - 30), 54, 0);
-                        apdat_.resGame_.DrawSeb(g, (float)(x + 60), (float)(y + 30), 54, 1);
-                        apdat_.resGame_.DrawSeb(g, (float)(x - 60), (float)(y + 30), 54, 2);
-                        apdat_.resGame_.DrawSeb(g, (float)(x - 60 - 2), (float)(y - 30 - 7), 54, 3);
+                        apdat_.resGame_.DrawSeb(g, x + 60, y - 30, 54, 0);
+                        apdat_.resGame_.DrawSeb(g, x + 60, y + 30, 54, 1);
+                        apdat_.resGame_.DrawSeb(g, x - 60, y + 30, 54, 2);
+                        apdat_.resGame_.DrawSeb(g, x - 60 - 2, y - 30 - 7, 54, 3);
                         g.SetRenderMode();
                     }
                     int lastTouchX = view_.lastTouchX;
@@ -58,22 +58,22 @@ namespace form
                     if (lastTouchY < VIEW_Y + 24)
                     {
                         apdat_.DrawSebScale(g, VIEW_X, VIEW_Y, apdat_.resGame_.seb[52], 0, areaW, -1);
-                        apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + areaW / 2), (float)VIEW_Y, 53, 0);
+                        apdat_.resGame_.DrawSeb(g, VIEW_X + areaW / 2, VIEW_Y, 53, 0);
                     }
                     if (lastTouchX > VIEW_X + areaW - 24)
                     {
                         apdat_.DrawSebScale(g, VIEW_X + areaW, VIEW_Y, apdat_.resGame_.seb[52], 1, -1, areaH);
-                        apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + areaW), (float)(VIEW_Y + areaH / 2), 53, 1);
+                        apdat_.resGame_.DrawSeb(g, VIEW_X + areaW, VIEW_Y + areaH / 2, 53, 1);
                     }
                     if (lastTouchY > VIEW_Y + areaH - 24)
                     {
                         apdat_.DrawSebScale(g, VIEW_X, VIEW_Y + areaH, apdat_.resGame_.seb[52], 2, areaW, -1);
-                        apdat_.resGame_.DrawSeb(g, (float)(VIEW_X + areaW / 2), (float)(VIEW_Y + areaH), 53, 2);
+                        apdat_.resGame_.DrawSeb(g, VIEW_X + areaW / 2, VIEW_Y + areaH, 53, 2);
                     }
                     if (lastTouchX < VIEW_X + 24)
                     {
                         apdat_.DrawSebScale(g, VIEW_X, VIEW_Y, apdat_.resGame_.seb[52], 3, -1, areaH);
-                        apdat_.resGame_.DrawSeb(g, (float)VIEW_X, (float)(VIEW_Y + areaH / 2), 53, 3);
+                        apdat_.resGame_.DrawSeb(g, VIEW_X, VIEW_Y + areaH / 2, 53, 3);
                     }
                 }
             }
@@ -119,7 +119,7 @@ namespace form
 						});
                     }
                     g.SetColor(255, 255, 255);
-                    g.DrawString(s, (float)(barX + 8), (float)(bottom - 17 + 1));
+                    g.DrawString(s, barX + 8, bottom - 17 + 1);
                 }
                 else
                 {
@@ -131,7 +131,7 @@ namespace form
                         if (buildPermissions_[(int)cursorChip.yi_][(int)cursorChip.xi_])
                         {
                             g.SetColor(255, 255, 255);
-                            g.DrawString(LT("住所(<0>,<1>)", cursorChip.xi_ + "\t" + cursorChip.yi_), (float)(barX + 8), (float)(bottom - 17 + 1));
+                            g.DrawString(LT("住所(<0>,<1>)", cursorChip.xi_ + "\t" + cursorChip.yi_), barX + 8, bottom - 17 + 1);
                             if (cursorChip != null && cursorChip.GetModelType() == 1)
                             {
                                 DrawHouseResidentInfo(g, barX + (int)(92f * barScale), bottom - 17 + 1, cursorChip);
@@ -158,13 +158,13 @@ namespace form
                         {
                             g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
                         }
-                        g.DrawString(priceText, (float)(barRight - 8), (float)(bottom - 17 + 1), 4);
+                        g.DrawString(priceText, barRight - 8, bottom - 17 + 1, 4);
                     }
                     if (impossibleInfo != -1)
                     {
                         string buildImpossibleExplain = GetBuildImpossibleExplain(impossibleInfo);
                         g.SetColor(255, 255, 255);
-                        g.DrawString(buildImpossibleExplain, (float)(barX + 8), (float)(bottom - 17 + 1));
+                        g.DrawString(buildImpossibleExplain, barX + 8, bottom - 17 + 1);
                     }
                 }
             }
@@ -188,13 +188,13 @@ namespace form
                         g.DrawString(LT("", new object[]
 						{
 						    destructName
-						}), (float)(barX + 8), (float)(bottom - 17 + 1));
+						}), barX + 8, bottom - 17 + 1);
                     }
                 }
                 else
                 {
                     g.SetColor(255, 255, 255);
-                    g.DrawString("どこまで撤去しますか？", (float)(barX + 8), (float)(bottom - 17 + 1));
+                    g.DrawString("どこまで撤去しますか？", barX + 8, bottom - 17 + 1);
                     destructPrice = GetDestructRoadPrice(destructRoadModel_);
                 }
                 if (destructPrice > 0)
@@ -208,7 +208,7 @@ namespace form
                     {
                         g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
                     }
-                    g.DrawString(priceText, (float)(barRight - 8), (float)(bottom - 17 + 1), 4);
+                    g.DrawString(priceText, barRight - 8, bottom - 17 + 1, 4);
                 }
             }
             if (state_ == 2)
@@ -221,12 +221,12 @@ namespace form
                     g.DrawString(LT("", new object[]
 					{
 					    name_
-					}), (float)(barX + 8), (float)(bottom - 17 + 1));
+					}), barX + 8, bottom - 17 + 1);
                 }
                 else
                 {
                     g.SetColor(255, 255, 255);
-                    g.DrawString("どこまで敷きますか？", (float)(barX + 8), (float)(bottom - 17 + 1));
+                    g.DrawString("どこまで敷きますか？", barX + 8, bottom - 17 + 1);
                     int buildRoadPrice = GetBuildRoadPrice();
                     if (buildRoadPrice != -1)
                     {
@@ -239,7 +239,7 @@ namespace form
                         {
                             g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
                         }
-                        g.DrawString(priceText, (float)(barRight - 8), (float)(bottom - 17 + 1), 4);
+                        g.DrawString(priceText, barRight - 8, bottom - 17 + 1, 4);
                     }
                 }
             }
@@ -262,13 +262,13 @@ namespace form
                         g.DrawString(LT("", new object[]
 						{
 						    replaceName
-						}), (float)(barX + 8), (float)(bottom - 17 + 1));
+						}), barX + 8, bottom - 17 + 1);
                         replacePrice = 20;
                     }
                     else
                     {
                         g.SetColor(255, 255, 255);
-                        g.DrawString("どの施設を配置換えしますか？", (float)(barX + 8), (float)(bottom - 17 + 1));
+                        g.DrawString("どの施設を配置換えしますか？", barX + 8, bottom - 17 + 1);
                     }
                 }
                 else
@@ -278,16 +278,16 @@ namespace form
                     {
                         if (buildFrame_ == (int)cursorChip.GetFrame())
                         {
-                            g.DrawString("どこに移動しますか？", (float)(barX + 8), (float)(bottom - 17 + 1));
+                            g.DrawString("どこに移動しますか？", barX + 8, bottom - 17 + 1);
                         }
                         else
                         {
-                            g.DrawString("その場で回転します", (float)(barX + 8), (float)(bottom - 17 + 1));
+                            g.DrawString("その場で回転します", barX + 8, bottom - 17 + 1);
                         }
                     }
                     else
                     {
-                        g.DrawString("どこに配置しますか？", (float)(barX + 8), (float)(bottom - 17 + 1));
+                        g.DrawString("どこに配置しますか？", barX + 8, bottom - 17 + 1);
                         replacePrice = 20;
                     }
                 }
@@ -302,7 +302,7 @@ namespace form
                     {
                         g.SetColor(Graphics.GetColorOfRGB(0, 200, 200));
                     }
-                    g.DrawString(priceText, (float)(barRight - 8), (float)(bottom - 17 + 1), 4);
+                    g.DrawString(priceText, barRight - 8, bottom - 17 + 1, 4);
                 }
             }
             if (state_ == 0 && Active())
@@ -321,11 +321,11 @@ namespace form
                     int textX = barX + 8;
                     int textY = bottom - 17 + 1;
                     g.SetColor(255, 255, 255);
-                    g.DrawString(LF("10,,+1"), territory.name_, (float)textX, (float)textY);
+                    g.DrawString(LF("10,,+1"), territory.name_, textX, textY);
                     g.SetColor(200, 255, 255);
-                    g.DrawString(LF("10,,+1"), "領主", barX + 110f * barScale, (float)textY);
+                    g.DrawString(LF("10,,+1"), "領主", barX + 110f * barScale, textY);
                     g.SetColor(255, 255, 255);
-                    g.DrawString(LF("10,-10,+1"), apdat_.lordData_[(int)territory.lord_].fname_, barX + 190f * barScale, (float)textY, 2);
+                    g.DrawString(LF("10,-10,+1"), apdat_.lordData_[(int)territory.lord_].fname_, barX + 190f * barScale, textY, 2);
                     if (territory.ruler_ == 3)
                     {
                         apdat_.DrawResident(g, barRight - 12, textY + 14, 0, 0, apdat_.characters_[territory.ruler_].talk_);
@@ -344,7 +344,7 @@ namespace form
                         int textX = barX + 8;
                         int textY = bottom - 17 + 1;
                         g.SetColor(255, 255, 255);
-                        g.DrawString(LF("10,,+1"), "この土地は見えていません", (float)textX, (float)textY);
+                        g.DrawString(LF("10,,+1"), "この土地は見えていません", textX, textY);
                         bottom -= 18;
                     }
                 }
@@ -361,15 +361,15 @@ namespace form
                             if (building.saleItem_ == -1)
                             {
                                 g.SetColor(255, 255, 255);
-                                g.DrawString(LF("10,,+1"), building.model_.name_, (float)textX, (float)textY);
+                                g.DrawString(LF("10,,+1"), building.model_.name_, textX, textY);
                                 g.SetColor(200, 0, 0);
-                                g.DrawString(LF("10,,+1"), "営業停止中", (float)(barRight - 10), (float)textY, 4);
+                                g.DrawString(LF("10,,+1"), "営業停止中", barRight - 10, textY, 4);
                             }
                             else
                             {
-                                apdat_.resCom_.DrawSeb(g, (float)(barX + 2), (float)(textY - 1), 20, (int)apdat_.itemData_[building.saleItem_].icon_);
+                                apdat_.resCom_.DrawSeb(g, barX + 2, textY - 1, 20, (int)apdat_.itemData_[building.saleItem_].icon_);
                                 g.SetColor(255, 255, 255);
-                                g.DrawString(LF("10,,+1"), apdat_.itemData_[building.saleItem_].name_, (float)(textX + 15), (float)textY);
+                                g.DrawString(LF("10,,+1"), apdat_.itemData_[building.saleItem_].name_, textX + 15, textY);
                                 textX += 80;
                                 if (!Jp())
                                 {
@@ -384,7 +384,7 @@ namespace form
                         else if (building.model_.type_ == 5)
                         {
                             g.SetColor(255, 255, 255);
-                            g.DrawString(LF("10,,+1"), apdat_.itemData_[building.GetProductItem()].name_, (float)(textX + 36), (float)textY, 2);
+                            g.DrawString(LF("10,,+1"), apdat_.itemData_[building.GetProductItem()].name_, textX + 36, textY, 2);
                             textX += 77;
                             if (!Jp())
                             {
@@ -403,14 +403,14 @@ namespace form
                         int textX = barX + 8;
                         int textY = bottom - 17 + 1;
                         g.SetColor(255, 255, 255);
-                        g.DrawString(LF("10,,+1"), building.model_.name_, (float)textX, (float)textY);
+                        g.DrawString(LF("10,,+1"), building.model_.name_, textX, textY);
                         g.SetColor(200, 255, 255);
-                        g.DrawString(LF("10,,+1"), "住民", (float)(int)(100f * barScale), (float)textY);
+                        g.DrawString(LF("10,,+1"), "住民", (float)(int)(100f * barScale), textY);
                         Human human_ = building.human_;
                         g.SetColor(255, 255, 255);
                         if (human_ == null)
                         {
-                            g.DrawString(LF("10,,+1"), "------", (float)(int)(185f * barScale), (float)textY, 2);
+                            g.DrawString(LF("10,,+1"), "------", (float)(int)(185f * barScale), textY, 2);
                         }
                         else
                         {
@@ -419,7 +419,7 @@ namespace form
 							    g,
 							    human_.GetCharacter().name_,
 							    72
-							}), human_.GetCharacter().name_, (float)(int)(185f * barScale), (float)textY, 2);
+							}), human_.GetCharacter().name_, (float)(int)(185f * barScale), textY, 2);
                             apdat_.DrawHuman(g, barRight - 12, textY + 14, 1, 0, human_.characterIndex_);
                         }
                         bottom -= 18;
@@ -447,7 +447,7 @@ namespace form
                     }
                     int daySeconds = 86400;
                     int days = (apdat_.warMarchTimeMax_ - apdat_.warMarchTime_ + daySeconds - 1 - 7200) / daySeconds;
-                    apdat_.resGame_.DrawSeb(g, (float)markX, (float)markY, 34);
+                    apdat_.resGame_.DrawSeb(g, markX, markY, 34);
                     bool blank = true;
                     if (Language.GetLanguageCode() == "en-US")
                     {
@@ -508,7 +508,7 @@ namespace form
                     alpha = Graph.Easing(255, 0, 2, frame_ - 20, 0);
                 }
                 g.SetRenderMode(1, alpha, 255 - alpha);
-                apdat_.resWorld_.DrawSeb(g, (float)(view_.GetGameWidth() / 2), (float)windowY, 9, 1);
+                apdat_.resWorld_.DrawSeb(g, view_.GetGameWidth() / 2, windowY, 9, 1);
                 windowY -= 14;
                 if (frame_ >= 3)
                 {
@@ -517,12 +517,12 @@ namespace form
                     g.DrawStringBold(LT("", new object[]
 					{
 					    prizeName
-					}), (float)(view_.GetGameWidth() / 2), (float)(windowY + 8 + AppData.ClampMin(2 - textFrame, 0)), Graphics.GetColorOfRGB(0, 0, 0), 2);
+					}), view_.GetGameWidth() / 2, windowY + 8 + AppData.ClampMin(2 - textFrame, 0), Graphics.GetColorOfRGB(0, 0, 0), 2);
                 }
                 if (frame_ >= 5)
                 {
                     apdat_.resCom_.seb[48].Frame();
-                    apdat_.resCom_.DrawSeb(g, (float)(view_.GetGameWidth() / 2 + 85), (float)(windowY + 20), 48);
+                    apdat_.resCom_.DrawSeb(g, view_.GetGameWidth() / 2 + 85, windowY + 20, 48);
                 }
                 g.SetRenderMode();
             }

@@ -250,7 +250,7 @@ public partial class GameForm : MyFormBase {
 						apdat_.InsertGameObject(0, 3, -1, chip.GetDepth(315), 35, 4, x, y + 12 + moveY, 0, -1, 1000 + alpha);
 					}
 				}
-				g.SetClip((float)VIEW_X, (float)VIEW_Y, (float)VIEW_W, (float)VIEW_H);
+				g.SetClip(VIEW_X, VIEW_Y, VIEW_W, VIEW_H);
 				apdat_.DrawZSortObjects(g, 0, BitUtil.Off(-1, 1));
 				int[] cell = GetCurCellLocation();
 				if (state_ == 1 || (state_ == 2 && apdat_.map_.CheckLot(cell[0], cell[1]) || (state_ == 4 && replaceFromX_ != -1 || state_ == 3 && buildRoadStartX_ != -1))) {
@@ -319,19 +319,19 @@ public partial class GameForm : MyFormBase {
 						if (slope == -1) {
 							int[] rect = apdat_.GetBRectSeb(apdat_.resGame_.seb[55], x, y, 0);
 							if (Math.CheckHitRect(camX_ - VIEW_X, camY_ - VIEW_Y, VIEW_W, VIEW_H, rect[0], rect[1], rect[2], rect[3])) {
-								apdat_.resGame_.seb[55].DrawFrame(g, (float)x, (float)y, apdat_.resGame_.img, 0, -1);
+								apdat_.resGame_.seb[55].DrawFrame(g, x, y, apdat_.resGame_.img, 0, -1);
 							}
 						} else {
 							if (slope == 0 || slope == 2) {
 								int[] rect = apdat_.GetBRectSeb(apdat_.resGame_.seb[55], x, y, 1);
 								if (Math.CheckHitRect(camX_ - VIEW_X, camY_ - VIEW_Y, VIEW_W, VIEW_H, rect[0], rect[1], rect[2], rect[3])) {
-									apdat_.resGame_.seb[55].DrawFrame(g, (float)x, (float)y, apdat_.resGame_.img, 1, -1);
+									apdat_.resGame_.seb[55].DrawFrame(g, x, y, apdat_.resGame_.img, 1, -1);
 								}
 							}
 							if (slope == 1 || slope == 3) {
 								int[] rect = apdat_.GetBRectSeb(apdat_.resGame_.seb[55], x, y, 2);
 								if (Math.CheckHitRect(camX_ - VIEW_X, camY_ - VIEW_Y, VIEW_W, VIEW_H, rect[0], rect[1], rect[2], rect[3])) {
-									apdat_.resGame_.seb[55].DrawFrame(g, (float)x, (float)y, apdat_.resGame_.img, 2, -1);
+									apdat_.resGame_.seb[55].DrawFrame(g, x, y, apdat_.resGame_.img, 2, -1);
 								}
 							}
 						}
@@ -342,7 +342,7 @@ public partial class GameForm : MyFormBase {
 				}
 				errLine_ = 31;
 				if (apdat_.IsTopForm(this) && !trackingFocus_ && cursorHideWait_ > 0 && showCursor && focus_ != null && state_ != STATE_JOIN) {
-					apdat_.resCom_.DrawSeb(g, (float)(focus_.paintInfo_[0][5] - offX), (float)(focus_.headTopY_ - 4), 9, 0);
+					apdat_.resCom_.DrawSeb(g, focus_.paintInfo_[0][5] - offX, focus_.headTopY_ - 4, 9, 0);
 				}
 				if (apdat_.IsTopForm(this) && cursorHideWait_ > 0 && !trackingFocus_ && showCursor && state_ != STATE_JOIN) {
 					int cursorFrame = 0;
@@ -354,7 +354,7 @@ public partial class GameForm : MyFormBase {
 					if (state_ == 1 && buildEffectWait_ > 0) {
 						cursorFrame = 0;
 					}
-					apdat_.resCom_.DrawSeb(g, (float)apdat_.save_.ints[9], (float)apdat_.save_.ints[10], 4, cursorFrame);
+					apdat_.resCom_.DrawSeb(g, apdat_.save_.ints[9], apdat_.save_.ints[10], 4, cursorFrame);
 				}
 				errLine_ = 32;
 				g.ClearClip();
@@ -482,7 +482,7 @@ public partial class GameForm : MyFormBase {
 				i4_[3] = AppData.WORLDVIEW_H;
 				apdat_.DrawEffect3D(0, 0, i4_, true);
 				apdat_.Zsort(0);
-				g.SetClip((float)AppData.WORLDVIEW_X, (float)AppData.WORLDVIEW_Y, (float)AppData.WORLDVIEW_W, (float)AppData.WORLDVIEW_H);
+				g.SetClip(AppData.WORLDVIEW_X, AppData.WORLDVIEW_Y, AppData.WORLDVIEW_W, AppData.WORLDVIEW_H);
 				apdat_.DrawZSortObjects(g, 0);
 				g.ClearClip();
 				if (state_ == STATE_WORLD_ANIMAL && worldFreeChara_ != -1 && frame_ > 20) {
@@ -524,7 +524,7 @@ public partial class GameForm : MyFormBase {
 					}
 					data.Character character = apdat_.characters_[worldFreeChara_];
 					if (jump > 0) {
-						apdat_.resGame_.DrawSeb(g, (float)drawX, (float)drawY, 28, character.shadow_);
+						apdat_.resGame_.DrawSeb(g, drawX, drawY, 28, character.shadow_);
 					}
 					bodySeb = apdat_.GetEquipSeb(character, bodySeb);
 					int bodyFrame = apdat_.GetBodyFrame(character, pose, frame_, false, 0);
@@ -564,25 +564,25 @@ public partial class GameForm : MyFormBase {
 							}
 						}
 						if (frame != -1) {
-							apdat_.resWorld_.DrawSeb(g, (float)x, (float)y, 8, frame);
+							apdat_.resWorld_.DrawSeb(g, x, y, 8, frame);
 						}
 						if (worldOpenCasket_[i][1] == 2 && worldOpenCasket_[i][2] >= 1) {
 							int icon = 300;
 							if (worldOpenCasket_[i][0] != -1) {
 								icon = apdat_.itemData_[worldOpenCasket_[i][0]].icon_;
 							}
-							apdat_.resCom_.DrawSeb(g, (float)(-6 + x), (float)(-7 + y - Graph.Easing(13, 30, 5, worldOpenCasket_[i][2] - 1, 80)), 20, icon);
+							apdat_.resCom_.DrawSeb(g, -6 + x, -7 + y - Graph.Easing(13, 30, 5, worldOpenCasket_[i][2] - 1, 80), 20, icon);
 						}
 						if (worldOpenCasket_[i][1] == 4 && worldOpenCasket_[i][2] >= 10) {
 							frame = (worldOpenCasket_[i][2] - 10) / 2;
 							if (frame < apdat_.resCom_.seb[5].GetMaxFrame()) {
-								apdat_.resCom_.DrawSeb(g, (float)x, (float)(y + 10), 5, frame);
+								apdat_.resCom_.DrawSeb(g, x, y + 10, 5, frame);
 							}
 						}
 					}
 				}
 				if (state_ == 7 && apdat_.IsTopForm(this) && showCursor && !view_.CheckTouch(18) && touchCameraSpeed_.GetX() == 0f && touchCameraSpeed_.GetZ() == 0f) {
-					apdat_.resCom_.DrawSeb(g, (float)worldCursorX_, (float)worldCursorY_, 4);
+					apdat_.resCom_.DrawSeb(g, worldCursorX_, worldCursorY_, 4);
 				}
 			}
 			finally

@@ -20,12 +20,12 @@ namespace form
                 DrawScroll(g, p, this.list1_.Length, 6, 0, 131072);
                 y = GetBoxHeaderY(p[WNDRET_BOX_TOP]);
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                g.DrawString("費用", (float) (p[WNDRET_BOX_RIGHT] - 10), (float) y, 4);
+                g.DrawString("費用", p[WNDRET_BOX_RIGHT] - 10, y, 4);
                 y = p[WNDRET_BOX_TOP] + 10;
                 if (this.list1_.Length == 0)
                 {
                     g.SetColor(30, 30, 30);
-                    g.DrawString(LF("10,,+1"), "研究出来る物がありません", 120.0f, (float) y, 2);
+                    g.DrawString(LF("10,,+1"), "研究出来る物がありません", 120.0f, y, 2);
                 }
                 for (int n = this.scrollValue_; n < this.scrollValue_ + 6 && n < this.list1_.Length; n++)
                 {
@@ -33,32 +33,32 @@ namespace form
                     if (this.select_ == n)
                     {
                         g.SetColor(this.apdat_.COLOR_SELECT_BG);
-                        g.FillRect((float) (x + 20 - 1), (float) (y - 1), (float) (((p[WNDRET_BOX_RIGHT] - 10) - (x + 20)) + 1), 14.0f);
+                        g.FillRect(x + 20 - 1, y - 1, ((p[WNDRET_BOX_RIGHT] - 10) - (x + 20)) + 1, 14.0f);
                     }
                     int bx = x + 20;
                     GameView.AddTouch(g, 11, bx - 1, y - 1, ((p[WNDRET_BOX_RIGHT] - 10) - bx) + 2, 14, 131072 | n, TouchOption.Create(16));
-                    this.apdat_.resCom_.DrawSeb(g, (float) x, (float) (y - 1), 20, id.GetIcon());
+                    this.apdat_.resCom_.DrawSeb(g, x, y - 1, 20, id.GetIcon());
                     g.SetColor(30, 30, 30);
                     if (this.select_ == n)
                     {
                         g.SetColor(this.apdat_.COLOR_SELECT_TEXT);
                     }
-                    g.DrawString(LF("10,,+1"), id.name_, (float) (x + 20), (float) y);
+                    g.DrawString(LF("10,,+1"), id.name_, x + 20, y);
                     if (!this.apdat_.CheckMoney(id.labCost_))
                     {
                         g.SetColor(200, 0, 0);
                     }
-                    g.DrawString(LF("10,,+1"), YEN((long) id.labCost_), (float) (p[WNDRET_BOX_RIGHT] - 10), (float) y, 4);
+                    g.DrawString(LF("10,,+1"), YEN((long) id.labCost_), p[WNDRET_BOX_RIGHT] - 10, y, 4);
                     if (id.new_)
                     {
-                        this.apdat_.resCom_.DrawSeb(g, (float) (x - 6), (float) (y - 2), 28);
+                        this.apdat_.resCom_.DrawSeb(g, x - 6, y - 2, 28);
                         int[] iArr = this.list2_;
                         int i = id.id_;
                         iArr[i] = iArr[i] + 1;
                     }
                     if (this.select_ == n)
                     {
-                        this.apdat_.resCom_.seb[11].Draw(g, (float) (x - 10), (float) (y + 6), this.apdat_.resCom_.img, -1);
+                        this.apdat_.resCom_.seb[11].Draw(g, x - 10, y + 6, this.apdat_.resCom_.img, -1);
                     }
                     y += 16;
                 }
@@ -71,7 +71,7 @@ namespace form
                 if (item != null)
                 {
                     g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                    g.DrawLine((float) (p[WNDRET_BOX_LEFT] + 2), (float) y2, (float) (p[WNDRET_BOX_RIGHT] - 3), (float) y2, 1.0f);
+                    g.DrawLine(p[WNDRET_BOX_LEFT] + 2, y2, p[WNDRET_BOX_RIGHT] - 3, y2, 1.0f);
                     if (item.category_ == 7)
                     {
                         y2 += 4;
@@ -81,14 +81,14 @@ namespace form
                             int[] pm = item.productMaterial_[i2];
                             int[] area = this.apdat_.GetEvenlyDivisionArea(p[WNDRET_BOX_LEFT] + 10, 140, 10, i2, 2);
                             g.SetColor(60, 100, 200);
-                            g.DrawString(this.apdat_.itemData_[pm[0]].name_, (float) area[0], (float) y2);
+                            g.DrawString(this.apdat_.itemData_[pm[0]].name_, area[0], y2);
                             g.SetColor(30, 30, 30);
-                            g.DrawString(LT("<0>個", (long) pm[1]), (float) area[1], (float) y2, 4);
+                            g.DrawString(LT("<0>個", (long) pm[1]), area[1], y2, 4);
                         }
                         g.SetColor(60, 100, 200);
-                        g.DrawString("売価", (float) (p[WNDRET_BOX_RIGHT] - 50), (float) y2, 4);
+                        g.DrawString("売価", p[WNDRET_BOX_RIGHT] - 50, y2, 4);
                         g.SetColor(30, 30, 30);
-                        g.DrawString(YEN((long) item.price_), (float) (p[WNDRET_BOX_RIGHT] - 10), (float) y2, 4);
+                        g.DrawString(YEN((long) item.price_), p[WNDRET_BOX_RIGHT] - 10, y2, 4);
                     }
                     else if (item.CheckEquip())
                     {
@@ -97,7 +97,7 @@ namespace form
                     else
                     {
                         g.SetColor(60, 100, 200);
-                        g.DrawString2(item.explain_, 120.0f, (float) (y2 + 4), 2);
+                        g.DrawString2(item.explain_, 120.0f, y2 + 4, 2);
                     }
                 }
                 int y3 = GetBoxFooterY(p[WNDRET_BOX_BOTTOM]);
@@ -106,15 +106,15 @@ namespace form
                     if (item != null && item.CheckEquip())
                     {
                         g.SetColor(60, 100, 200);
-                        g.DrawString2(item.explain_, 120.0f, (float) y3, 2);
+                        g.DrawString2(item.explain_, 120.0f, y3, 2);
                         return;
                     }
                     g.SetColor(60, 100, 200);
-                    g.DrawString("タッチで研究を開始します", 120.0f, (float) y3, 2);
+                    g.DrawString("タッチで研究を開始します", 120.0f, y3, 2);
                     return;
                 }
                 g.SetColor(30, 30, 30);
-                g.DrawString2(LT("<co=60,100,200><0></co>で販売出来ます", this.apdat_.chipModels_[item.saleFacility_[0]].name_), 120.0f, (float) y3, 2);
+                g.DrawString2(LT("<co=60,100,200><0></co>で販売出来ます", this.apdat_.chipModels_[item.saleFacility_[0]].name_), 120.0f, y3, 2);
             }
             else if (this.type_ == 33)
             {
@@ -126,8 +126,8 @@ namespace form
                 int y5 = GetBoxHeaderY(p2[WNDRET_BOX_TOP]);
                 int y6 = p2[WNDRET_BOX_TOP] + 10;
                 int bodyH = 72;
-                this.apdat_.resGame_.DrawSeb(g, (float) ((p2[WNDRET_BOX_LEFT] + 5) + 2), (float) ((p2[WNDRET_BOX_TOP] + 5) + 2), 24, 1);
-                g.SetClip((float) ((p2[WNDRET_BOX_LEFT] + 5) + 2), (float) ((p2[WNDRET_BOX_TOP] + 5) + 2), 50.0f, (float) bodyH);
+                this.apdat_.resGame_.DrawSeb(g, (p2[WNDRET_BOX_LEFT] + 5) + 2, (p2[WNDRET_BOX_TOP] + 5) + 2, 24, 1);
+                g.SetClip((p2[WNDRET_BOX_LEFT] + 5) + 2, (p2[WNDRET_BOX_TOP] + 5) + 2, 50.0f, bodyH);
                 int bx2 = (p2[WNDRET_BOX_LEFT] + 5) + 20;
                 int by = ((p2[WNDRET_BOX_TOP] + 5) + bodyH) - 5;
                 data.Character chara = data.Character.seriesTable_[ld.soldiersChara_[no]][0];
@@ -156,7 +156,7 @@ namespace form
                         if (this.mode_ == 0 && this.select_ == n2)
                         {
                             g.SetColor(this.apdat_.COLOR_SELECT_BG);
-                            g.FillRect((float) (x3 - 1), (float) (y7 - 1), (float) (((p2[WNDRET_BOX_RIGHT] - 10) - x3) + 2), 14.0f);
+                            g.FillRect(x3 - 1, y7 - 1, ((p2[WNDRET_BOX_RIGHT] - 10) - x3) + 2, 14.0f);
                         }
                         if (this.mode_ == 0)
                         {
@@ -174,7 +174,7 @@ namespace form
                         {
                             g.SetColor(128, 128, 128);
                         }
-                        g.DrawString(LF("10,,+1"), LordData.SOLDIERTYPENAMES[no2], (float) x3, (float) y7);
+                        g.DrawString(LF("10,,+1"), LordData.SOLDIERTYPENAMES[no2], x3, y7);
                         if (enable)
                         {
                             this.apdat_.DrawForceNum(g, (long) ld.GetSoldierPowerMax(no2), x3 + 55 + (Jp() ? 0 : 15), y7, 4);
@@ -190,39 +190,39 @@ namespace form
                                 {
                                     g.SetColor(200, 0, 0);
                                 }
-                                g.DrawString(LF("10,,+1"), YEN((long) cost), (float) (p2[WNDRET_BOX_RIGHT] - 10), (float) y7, 4);
+                                g.DrawString(LF("10,,+1"), YEN((long) cost), p2[WNDRET_BOX_RIGHT] - 10, y7, 4);
                             }
                         }
                         else
                         {
                             g.SetColor(128, 128, 128);
-                            g.DrawString(LF("10,,+1"), "運用不可", (float) (p2[WNDRET_BOX_RIGHT] - 10), (float) y7, 4);
+                            g.DrawString(LF("10,,+1"), "運用不可", p2[WNDRET_BOX_RIGHT] - 10, y7, 4);
                         }
                         if (this.mode_ == 0 && this.select_ == n2)
                         {
-                            this.apdat_.resCom_.DrawSeb(g, (float) ((p2[WNDRET_BOX_RIGHT] - 10) + 10), (float) (y7 + 5), 10);
+                            this.apdat_.resCom_.DrawSeb(g, (p2[WNDRET_BOX_RIGHT] - 10) + 10, y7 + 5, 10);
                         }
                         if (this.apdat_.save_.ints[42 + n2] == 1)
                         {
-                            this.apdat_.resCom_.DrawSeb(g, (float) (x3 - 6), (float) (y7 - 6), 28);
+                            this.apdat_.resCom_.DrawSeb(g, x3 - 6, y7 - 6, 28);
                         }
                     }
                     if (this.mode_ == 2 && this.value1_ <= 0)
                     {
                         this.apdat_.resCom_.seb[48].Frame();
-                        this.apdat_.resCom_.DrawSeb(g, (float) (p2[WNDRET_BOX_RIGHT] - 10), (float) (p2[WNDRET_BOX_BOTTOM] - 8), 48);
+                        this.apdat_.resCom_.DrawSeb(g, p2[WNDRET_BOX_RIGHT] - 10, p2[WNDRET_BOX_BOTTOM] - 8, 48);
                     }
                 }
                 else if (this.mode_ == 1)
                 {
                     int xx = x3 + (((p2[WNDRET_BOX_RIGHT] - 10) - x3) / 2);
                     g.SetColor(60, 100, 100);
-                    g.DrawString(LF("11,,+1"), LT("<0>の増強中", LordData.SOLDIERTYPENAMES[no]), (float) xx, (float) (y6 + 15), 2);
+                    g.DrawString(LF("11,,+1"), LT("<0>の増強中", LordData.SOLDIERTYPENAMES[no]), xx, y6 + 15, 2);
                     if (this.frame_ >= 50)
                     {
-                        g.SetClip(0.0f, (float) (y6 + 40), 240.0f, 12.0f);
+                        g.SetClip(0.0f, y6 + 40, 240.0f, 12.0f);
                         g.SetColor(30, 30, 30);
-                        g.DrawString(LF("11,,+1"), "完了", (float) xx, (float) (((y6 + 40) + 12) - AppData.ClampMax(this.frame_ - 50, 12)), 2);
+                        g.DrawString(LF("11,,+1"), "完了", xx, ((y6 + 40) + 12) - AppData.ClampMax(this.frame_ - 50, 12), 2);
                         g.ClearClip();
                     }
                     else
@@ -242,14 +242,14 @@ namespace form
                     {
                         if (this.apdat_.save_.ints[28 + this.list1_[this.select_]] == 0)
                         {
-                            g.DrawString("この部隊はまだ運用出来ません", 120.0f, (float) y8, 2);
+                            g.DrawString("この部隊はまだ運用出来ません", 120.0f, y8, 2);
                             return;
                         }
-                        g.DrawString("タッチで兵力を増強します", 120.0f, (float) y8, 2);
+                        g.DrawString("タッチで兵力を増強します", 120.0f, y8, 2);
                     }
                     else
                     {
-                        g.DrawString("これ以上増やせません", 120.0f, (float) y8, 2);
+                        g.DrawString("これ以上増やせません", 120.0f, y8, 2);
                     }
                 }
             }
@@ -261,13 +261,13 @@ namespace form
                 int x22 = p3[WNDRET_BOX_LEFT] + 85;
                 int y10 = GetBoxHeaderY(p3[WNDRET_BOX_TOP]);
                 g.SetColor(30, 30, 30);
-                g.DrawString(LF((string) null, g, this.chara_.name_, 72), this.chara_.name_, (float) (p3[WNDRET_BOX_LEFT] + 42), (float) y10, 2);
-                this.apdat_.resCom_.DrawSeb(g, (float) (x22 + 30), (float) y10, 23);
+                g.DrawString(LF((string) null, g, this.chara_.name_, 72), this.chara_.name_, p3[WNDRET_BOX_LEFT] + 42, y10, 2);
+                this.apdat_.resCom_.DrawSeb(g, x22 + 30, y10, 23);
                 this.apdat_.DrawNumImage(g, 32, (long) this.chara_.level_, x22 + 75, y10, 0, 4);
                 int y11 = p3[WNDRET_BOX_TOP] + 10;
                 int bodyH2 = 72;
-                this.apdat_.resGame_.DrawSeb(g, (float) ((p3[WNDRET_BOX_LEFT] + 5) + 2), (float) ((p3[WNDRET_BOX_TOP] + 5) + 2), 24, 2);
-                g.SetClip((float) ((p3[WNDRET_BOX_LEFT] + 5) + 2), (float) ((p3[WNDRET_BOX_TOP] + 5) + 2), 70.0f, (float) bodyH2);
+                this.apdat_.resGame_.DrawSeb(g, (p3[WNDRET_BOX_LEFT] + 5) + 2, (p3[WNDRET_BOX_TOP] + 5) + 2, 24, 2);
+                g.SetClip((p3[WNDRET_BOX_LEFT] + 5) + 2, (p3[WNDRET_BOX_TOP] + 5) + 2, 70.0f, bodyH2);
                 int bx3 = ((p3[WNDRET_BOX_LEFT] + 5) + 20) + 5;
                 int by2 = ((p3[WNDRET_BOX_TOP] + 5) + bodyH2) - 5;
                 if (this.mode_ == 0 || this.mode_ == 2)
@@ -293,7 +293,7 @@ namespace form
                         if (this.mode_ == 0 && this.select_ == n3)
                         {
                             g.SetColor(this.apdat_.COLOR_SELECT_BG);
-                            g.FillRect((float) (x22 - 1), (float) (y12 - 1), (float) (((p3[WNDRET_BOX_RIGHT] - 10) - x22) + 2), 14.0f);
+                            g.FillRect(x22 - 1, y12 - 1, ((p3[WNDRET_BOX_RIGHT] - 10) - x22) + 2, 14.0f);
                         }
                         if (this.mode_ == 0 && this.select_ == n3)
                         {
@@ -303,7 +303,7 @@ namespace form
                         {
                             g.SetColor(30, 30, 30);
                         }
-                        g.DrawString(Character.STATUSNAME[no3], (float) x22, (float) y12);
+                        g.DrawString(Character.STATUSNAME[no3], x22, y12);
                         this.apdat_.DrawForceNum(g, (long) this.qlist1_[n3][0], x22 + 75, y12, 4);
                         if (this.mode_ == 2 && this.qlist1_[n3][1] > 0 && this.frame_ >= 4)
                         {
@@ -313,7 +313,7 @@ namespace form
                     if (this.mode_ == 2 && this.value1_ >= 1)
                     {
                         int y13 = p3[WNDRET_BOX_BOTTOM] - 18;
-                        g.SetClip(0.0f, (float) (y13 - 1), 240.0f, 14.0f);
+                        g.SetClip(0.0f, y13 - 1, 240.0f, 14.0f);
                         if (this.value1_ == 1)
                         {
                             y13 = (y13 + 12) - AppData.ClampMax(this.frame_, 12);
@@ -321,30 +321,30 @@ namespace form
                         g.SetColor(60, 100, 200);
                         if (this.skillData_ != null)
                         {
-                            g.DrawString2(LT("<0> <co=30,30,30>を習得しました!!</co>", this.skillData_.name_), 120.0f, (float) y13, 2);
+                            g.DrawString2(LT("<0> <co=30,30,30>を習得しました!!</co>", this.skillData_.name_), 120.0f, y13, 2);
                         }
                         else
                         {
-                            g.DrawString("能力値が上昇しました!!", 120.0f, (float) y13, 2);
+                            g.DrawString("能力値が上昇しました!!", 120.0f, y13, 2);
                         }
                         g.ClearClip();
                     }
                     if (this.mode_ == 2 && this.value1_ == 2)
                     {
                         this.apdat_.resCom_.seb[48].Frame();
-                        this.apdat_.resCom_.DrawSeb(g, (float) (p3[WNDRET_BOX_RIGHT] - 10), (float) (p3[WNDRET_BOX_BOTTOM] - 8), 48);
+                        this.apdat_.resCom_.DrawSeb(g, p3[WNDRET_BOX_RIGHT] - 10, p3[WNDRET_BOX_BOTTOM] - 8, 48);
                     }
                 }
                 else if (this.mode_ == 1)
                 {
                     int xx2 = x22 + (((p3[WNDRET_BOX_RIGHT] - 10) - x22) / 2);
                     g.SetColor(60, 100, 100);
-                    g.DrawString("修行中", (float) xx2, (float) (y11 + 15), 2);
+                    g.DrawString("修行中", xx2, y11 + 15, 2);
                     if (this.frame_ >= 50)
                     {
-                        g.SetClip(0.0f, (float) (y11 + 40), 240.0f, 12.0f);
+                        g.SetClip(0.0f, y11 + 40, 240.0f, 12.0f);
                         g.SetColor(30, 30, 30);
-                        g.DrawString("完了", (float) xx2, (float) (((y11 + 40) + 12) - AppData.ClampMax(this.frame_ - 50, 12)), 2);
+                        g.DrawString("完了", xx2, ((y11 + 40) + 12) - AppData.ClampMax(this.frame_ - 50, 12), 2);
                         g.ClearClip();
                     }
                     else
@@ -399,7 +399,7 @@ namespace form
                     move = move + LT("タッチで変更");
                 }
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                g.DrawString(move, 120.0f, (float) y15, 2);
+                g.DrawString(move, 120.0f, y15, 2);
                 int y16 = p4[WNDRET_BOX_TOP] + 10;
                 for (int i = 0; i < 2; i++)
                 {
@@ -407,7 +407,7 @@ namespace form
                     if (i == idx_vilName)
                     {
                         g.SetColor(60, 100, 200);
-                        g.DrawString(LF("10,,+1"), "里の名前", (float) (p4[WNDRET_BOX_LEFT] + 10), (float) y17);
+                        g.DrawString(LF("10,,+1"), "里の名前", p4[WNDRET_BOX_LEFT] + 10, y17);
                         g.SetColor(30, 30, 30);
                         int[] s = DrawCommand(LF("10,,+1", g, this.textAry_[i], 84), g, this.textAry_[i], p4[WNDRET_BOX_RIGHT] - 10, y17, 4, this.select_ == idx_vilName, this.select_ == idx_vilName);
                         GameView.AddTouch(g, 2, s[0], s[1], s[2], s[3], 131072 | idx_vilName, TouchOption.Create(256));
@@ -415,9 +415,9 @@ namespace form
                     else if (i == idx_firName)
                     {
                         g.SetColor(60, 100, 200);
-                        g.DrawString(LF("10,,+1"), "家の苗字", (float) (p4[WNDRET_BOX_LEFT] + 10), (float) y17);
+                        g.DrawString(LF("10,,+1"), "家の苗字", p4[WNDRET_BOX_LEFT] + 10, y17);
                         g.SetColor(30, 30, 30);
-                        g.DrawString(LF("10,,+1"), "家", (float) (p4[WNDRET_BOX_RIGHT] - 10), (float) y17, 4);
+                        g.DrawString(LF("10,,+1"), "家", p4[WNDRET_BOX_RIGHT] - 10, y17, 4);
                         g.SetColor(30, 30, 30);
                         int[] s2 = DrawCommand(LF("10,-5,+1", g, this.textAry_[i], 79), g, this.textAry_[i], ((p4[WNDRET_BOX_RIGHT] - 10) - 12) - 10, y17, 4, this.select_ == idx_firName, this.select_ == idx_firName);
                         GameView.AddTouch(g, 2, s2[0], s2[1], s2[2], s2[3], 131072 | idx_firName, TouchOption.Create(256));
@@ -427,19 +427,19 @@ namespace form
                 {
                     int y18 = y16 + 40;
                     g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                    g.DrawLine((float) (p4[WNDRET_BOX_LEFT] + 2), (float) (y18 + 6), 84.0f, (float) (y18 + 6), 1.0f);
-                    g.DrawLine(156.0f, (float) (y18 + 6), (float) (p4[WNDRET_BOX_RIGHT] - 3), (float) (y18 + 6), 1.0f);
+                    g.DrawLine(p4[WNDRET_BOX_LEFT] + 2, y18 + 6, 84.0f, y18 + 6, 1.0f);
+                    g.DrawLine(156.0f, y18 + 6, p4[WNDRET_BOX_RIGHT] - 3, y18 + 6, 1.0f);
                     g.SetColor(60, 100, 200);
-                    g.DrawString(LF("10,,+1"), "村人の作成", 120.0f, (float) y18, 2);
+                    g.DrawString(LF("10,,+1"), "村人の作成", 120.0f, y18, 2);
                     int y19 = y18 + 20;
                     g.SetColor(60, 100, 200);
-                    g.DrawString(LF("10,,+1"), "名前", 80.0f, (float) y19);
+                    g.DrawString(LF("10,,+1"), "名前", 80.0f, y19);
                     g.SetColor(30, 30, 30);
                     int[] s3 = DrawCommand(LF("10,,+1", g, this.textAry_[2], 72), g, this.textAry_[2], p4[WNDRET_BOX_RIGHT] - 10, y19, 4, this.select_ == idx_chaName, this.select_ == idx_chaName);
                     GameView.AddTouch(g, 2, s3[0], s3[1], s3[2], s3[3], 131072 | idx_chaName, TouchOption.Create(256));
                     int y20 = y19 + 20;
                     g.SetColor(60, 100, 200);
-                    g.DrawString(LF("10,,+1"), "ｺﾋﾟｰ元", 80.0f, (float) y20);
+                    g.DrawString(LF("10,,+1"), "ｺﾋﾟｰ元", 80.0f, y20);
                     g.SetColor(30, 30, 30);
                     int[] s4 = DrawCommand(LF("10,,+1"), g, this.apdat_.characters_[this.list1_[this.value1_]].name_, p4[WNDRET_BOX_RIGHT] - 10, y20, 4, this.select_ == idx_chaDat, this.select_ == idx_chaDat);
                     GameView.AddTouch(g, 2, s4[0], s4[1], s4[2], s4[3], 131072 | idx_chaDat, TouchOption.Create(256));
@@ -462,9 +462,9 @@ namespace form
                 int x2 = x6 + 90;
                 int x32 = p5[WNDRET_BOX_RIGHT] - 42;
                 g.SetColor(60, 100, 200);
-                g.DrawString(LF(",-20"), "材料", (float) x1, (float) y23);
-                g.DrawString("在庫", (float) x2, (float) y23, 4);
-                g.DrawString("販売許可", (float) x32, (float) y23, 2);
+                g.DrawString(LF(",-20"), "材料", x1, y23);
+                g.DrawString("在庫", x2, y23, 4);
+                g.DrawString("販売許可", x32, y23, 2);
                 int y24 = p5[WNDRET_BOX_TOP] + 12;
                 int xi = this.list1_[this.select_];
                 for (int i2 = 0; i2 < 3; i2++)
@@ -472,17 +472,17 @@ namespace form
                     ItemData id2 = this.apdat_.itemData_[i2];
                     if (id2.state_ == 3)
                     {
-                        this.apdat_.resCom_.DrawSeb(g, (float) x6, (float) (y24 - 1), 20, id2.icon_);
+                        this.apdat_.resCom_.DrawSeb(g, x6, y24 - 1, 20, id2.icon_);
                         g.SetColor(30, 30, 30);
-                        g.DrawString(id2.name_, (float) x1, (float) y24);
-                        g.DrawString(LT("<0>個", (long) this.list2_[i2]), (float) x2, (float) y24, 4);
+                        g.DrawString(id2.name_, x1, y24);
+                        g.DrawString(LT("<0>個", (long) this.list2_[i2]), x2, y24, 4);
                         if (xi == i2)
                         {
                             g.SetColor(this.apdat_.COLOR_SELECT_BG);
-                            g.FillRect((float) (x32 - 23), (float) (y24 - 1), 46.0f, 14.0f);
+                            g.FillRect(x32 - 23, y24 - 1, 46.0f, 14.0f);
                             g.SetColor(this.apdat_.COLOR_SELECT_TEXT);
                         }
-                        g.DrawString(this.apdat_.save_.ints[35 + i2] == 1 ? "する" : "しない", (float) x32, (float) y24, 2);
+                        g.DrawString(this.apdat_.save_.ints[35 + i2] == 1 ? "する" : "しない", x32, y24, 2);
                         int dp = 2 + ((this.loopCounter_ / 5) % 4);
                         GameView.AddTouch(g, 28, (x32 - 28) - dp, y24 + 6, this.apdat_.resCom_.seb[1], 3, 131072 | AppData.Search(this.list1_, i2), TouchOption.Create().Margin(40, 5, 20, 20).ExtendValues(1114112 + (i2 << 16) + ((this.apdat_.save_.ints[35 + i2] + 1) % 2)));
                         GameView.AddTouch(g, 29, (24 + x32) + dp, y24 + 6, this.apdat_.resCom_.seb[1], 1, 131072 | AppData.Search(this.list1_, i2), TouchOption.Create().Margin(5, 40, 20, 20).ExtendValues(1114112 + (i2 << 16) + ((this.apdat_.save_.ints[35 + i2] + 1) % 2)));
@@ -490,14 +490,14 @@ namespace form
                     else
                     {
                         g.SetColor(128, 128, 128);
-                        g.DrawString("----", (float) x1, (float) y24);
-                        g.DrawString("--", (float) x2, (float) y24, 4);
+                        g.DrawString("----", x1, y24);
+                        g.DrawString("--", x2, y24, 4);
                     }
                     y24 += 24;
                 }
                 int y25 = GetBoxFooterY(p5[WNDRET_BOX_BOTTOM]);
                 g.SetColor(60, 100, 200);
-                g.DrawString("左右キーで販売許可の切り替え", 120.0f, (float) y25, 2);
+                g.DrawString("左右キーで販売許可の切り替え", 120.0f, y25, 2);
             }
             else if (this.type_ == TYPE_FORMATION)
             {
@@ -507,9 +507,9 @@ namespace form
                 int xr = p6[WNDRET_BOX_RIGHT] - 10;
                 GameView.AddTouch(g, 16, p6[WNDRET_BOX_RIGHT] + 2, p6[WNDRET_BOX_TOP] + 1, 3, (p6[WNDRET_BOX_BOTTOM] - p6[WNDRET_BOX_TOP]) - 2, 262144, TouchOption.Create(new int[] { this.list1_.Length, 7, 131072 }));
                 int y27 = GetBoxHeaderY(p6[WNDRET_BOX_TOP]);
-                this.apdat_.resCom_.DrawSebAnchor(g, (float) (x7 + 35), (float) y27, 23, 4);
+                this.apdat_.resCom_.DrawSebAnchor(g, x7 + 35, y27, 23, 4);
                 g.SetColor(60, 100, 200);
-                g.DrawString("配置箇所", (float) (p6[WNDRET_BOX_RIGHT] - 10) - 3.0f, (float) y27, 4);
+                g.DrawString("配置箇所", (float) (p6[WNDRET_BOX_RIGHT] - 10) - 3.0f, y27, 4);
                 int y28 = p6[WNDRET_BOX_TOP] + 9;
                 for (int xi2 = this.scrollValue_; xi2 < this.scrollValue_ + 7 && xi2 < this.list1_.Length; xi2++)
                 {
@@ -517,11 +517,11 @@ namespace form
                     {
                         int gi = this.list1_[xi2] - 1000;
                         g.SetColor(200, 240, 255);
-                        g.FillRect((float) (p6[WNDRET_BOX_LEFT] + 5), (float) (y28 - 1), (float) (p6[WNDRET_BOX_WIDTH] - 10), 14.0f);
-                        this.apdat_.resBattle_.DrawSeb(g, 85.0f, (float) ((y28 + 12) + 2), 15, gi * 2);
-                        this.apdat_.resBattle_.DrawSeb(g, 155.0f, (float) ((y28 + 12) + 2), 15, gi * 2);
+                        g.FillRect(p6[WNDRET_BOX_LEFT] + 5, y28 - 1, p6[WNDRET_BOX_WIDTH] - 10, 14.0f);
+                        this.apdat_.resBattle_.DrawSeb(g, 85.0f, (y28 + 12) + 2, 15, gi * 2);
+                        this.apdat_.resBattle_.DrawSeb(g, 155.0f, (y28 + 12) + 2, 15, gi * 2);
                         g.SetColor(0, 0, 0);
-                        g.DrawString(LordData.SOLDIERTYPENAMES_LONG[gi], 120.0f, (float) y28, 2);
+                        g.DrawString(LordData.SOLDIERTYPENAMES_LONG[gi], 120.0f, y28, 2);
                     }
                     else
                     {
@@ -529,16 +529,16 @@ namespace form
                         if (this.select_ == xi2)
                         {
                             g.SetColor(this.apdat_.COLOR_SELECT_BG);
-                            g.FillRect((float) (x7 - 1), (float) (y28 - 1), (float) (66 + (Jp() ? 0 : 12)), 14.0f);
+                            g.FillRect(x7 - 1, y28 - 1, 66 + (Jp() ? 0 : 12), 14.0f);
                         }
-                        g.SetClip(0.0f, (float) ((y28 + 13) - 16), 240.0f, 240.0f);
+                        g.SetClip(0.0f, (y28 + 13) - 16, 240.0f, 240.0f);
                         this.apdat_.DrawHuman(g, x7 + 7, y28 + 13, 1, 1, ch3.id_, 0, -1, -1);
                         g.ClearClip();
                         GameView.AddTouch(g, 11, x7, y28 - 1, 64, 14, 131072 | xi2);
                         this.apdat_.DrawNumImage(g, 62, (long) ch3.level_, x7 + 35, y28 + 2, 0, 4);
                         int color = this.select_ == xi2 ? this.apdat_.COLOR_SELECT_TEXT : this.apdat_.COLOR_FONT_BLACK;
                         g.SetColor(color);
-                        g.DrawString(LF("10,,+1"), ch3.omit_, (float) (x7 + 40), (float) y28);
+                        g.DrawString(LF("10,,+1"), ch3.omit_, x7 + 40, y28);
                         int x8 = (p6[WNDRET_BOX_RIGHT] - 65) - 35;
                         int xr2 = (p6[WNDRET_BOX_RIGHT] - 10) - 35;
                         if (!Jp())
@@ -558,10 +558,10 @@ namespace form
                             if (ch3.formation_ == ii)
                             {
                                 g.SetColor(this.apdat_.COLOR_SELECT_BG);
-                                g.FillRect((float) ((xx3 - (wdt / 2)) - 1), (float) (y28 - 1), (float) (wdt + 2), 14.0f);
+                                g.FillRect((xx3 - (wdt / 2)) - 1, y28 - 1, wdt + 2, 14.0f);
                                 g.SetColor(this.apdat_.COLOR_SELECT_TEXT);
                             }
-                            g.DrawString(LF("8,,+2"), Character.FORMATIONNAME[ii], (float) xx3, (float) y28, 2);
+                            g.DrawString(LF("8,,+2"), Character.FORMATIONNAME[ii], xx3, y28, 2);
                         }
                         int dp2 = 0 + ((this.loopCounter_ / 5) % 4);
                         GameView.AddTouch(g, 28, ((x8 - dp2) - 5) - 1, y28 + 6, this.apdat_.resCom_.seb[1], 3, 131072 | xi2, TouchOption.Create().Margin(30, 10, 5, 5).ExtendValues(1376256 | BitUtil.Join((sbyte) ch3.id_, (sbyte) (((ch3.formation_ - 1) + 3) % 3))).Flag(2));
@@ -576,18 +576,18 @@ namespace form
                     SkillData skillData = ch.GetSkill();
                     int x9 = p6[WNDRET_BOX_LEFT];
                     g.SetColor(60, 100, 200);
-                    g.DrawString("体力", (float) x9, (float) y29);
+                    g.DrawString("体力", x9, y29);
                     this.apdat_.DrawNumImage(g, 37, (long) ch.GetStatus(0), x9 + 50, y29 + 1, 0, 4);
                     int x10 = x9 + 56;
                     g.SetColor(60, 100, 200);
-                    g.DrawString("攻撃", (float) x10, (float) y29);
+                    g.DrawString("攻撃", x10, y29);
                     this.apdat_.DrawNumImage(g, 37, (long) ch.GetStatus(4), x10 + 50, y29 + 1, 0, 4);
                     int x92 = x10 + 56 + 5;
                     if (skillData != null)
                     {
                         g.SetColor(30, 30, 30);
-                        this.apdat_.resCom_.DrawSeb(g, (float) x92, (float) (y29 - 1), 20, skillData.icon_);
-                        g.DrawString(LF("10,,+1"), skillData.name_, (float) (x92 + 20), (float) y29);
+                        this.apdat_.resCom_.DrawSeb(g, x92, y29 - 1, 20, skillData.icon_);
+                        g.DrawString(LF("10,,+1"), skillData.name_, x92 + 20, y29);
                     }
                 }
             }
@@ -614,16 +614,16 @@ namespace form
                     label = label + "装備";
                 }
                 g.SetColor(60, 100, 200);
-                g.DrawString(label, (float) (x10 + 30), (float) y30);
+                g.DrawString(label, x10 + 30, y30);
                 if (this.page_ == 0)
                 {
-                    g.DrawString("攻撃力", (float) ((p7[WNDRET_BOX_RIGHT] - 60) + 6), (float) y30, 4);
+                    g.DrawString("攻撃力", (p7[WNDRET_BOX_RIGHT] - 60) + 6, y30, 4);
                 }
                 else if (this.page_ == 2)
                 {
-                    g.DrawString("防御力", (float) ((p7[WNDRET_BOX_RIGHT] - 60) + 6), (float) y30, 4);
+                    g.DrawString("防御力", (p7[WNDRET_BOX_RIGHT] - 60) + 6, y30, 4);
                 }
-                g.DrawString("残り", (float) (p7[WNDRET_BOX_RIGHT] - 10), (float) y30, 4);
+                g.DrawString("残り", p7[WNDRET_BOX_RIGHT] - 10, y30, 4);
                 int y32 = p7[WNDRET_BOX_TOP] + 7;
                 for (int i3 = this.scrollValue_; i3 < this.scrollValue_ + 6 && i3 < list.Length; i3++)
                 {
@@ -631,7 +631,7 @@ namespace form
                     g.SetColor(0, 0, 255);
                     if (item2.id_ == this.chara_.equip_[this.page_])
                     {
-                        g.DrawString(LF("10,,+1"), "E", (float) x10, (float) y32);
+                        g.DrawString(LF("10,,+1"), "E", x10, y32);
                     }
                     int color2 = this.select_ == i3 ? this.apdat_.COLOR_SELECT_TEXT : Graphics.GetColorOfRGB(30, 30, 30);
                     if (item2.id_ == this.chara_.equip_[this.page_])
@@ -639,13 +639,13 @@ namespace form
                         g.SetColor(0, 0, 255);
                         int x102 = x10 + 30;
                         g.SetColor(180, 220, 255);
-                        g.FillRect((float) (x102 - 1), (float) (y32 - 1), (float) (((p7[WNDRET_BOX_RIGHT] - 10) - x102) + 2), 14.0f);
+                        g.FillRect(x102 - 1, y32 - 1, ((p7[WNDRET_BOX_RIGHT] - 10) - x102) + 2, 14.0f);
                     }
                     if (this.select_ == i3)
                     {
                         int x103 = x10 + 30;
                         g.SetColor(this.apdat_.COLOR_SELECT_BG);
-                        g.FillRect((float) (x103 - 1), (float) (y32 - 1), (float) (((p7[WNDRET_BOX_RIGHT] - 10) - x103) + 2), 14.0f);
+                        g.FillRect(x103 - 1, y32 - 1, ((p7[WNDRET_BOX_RIGHT] - 10) - x103) + 2, 14.0f);
                     }
                     int x104 = x10 + 30;
                     TouchOption vo = TouchOption.Create(16);
@@ -660,17 +660,17 @@ namespace form
                         color2 = Graphics.GetColorOfRGB(128, 128, 128);
                     }
                     g.SetColor(color2);
-                    g.DrawString(LF("10,,+1"), item2.name_, (float) (x10 + 30), (float) y32);
-                    g.DrawString(LF("10,,+1"), LT("<0>個", (long) item2.stock_), (float) (p7[WNDRET_BOX_RIGHT] - 10), (float) y32, 4);
+                    g.DrawString(LF("10,,+1"), item2.name_, x10 + 30, y32);
+                    g.DrawString(LF("10,,+1"), LT("<0>個", (long) item2.stock_), p7[WNDRET_BOX_RIGHT] - 10, y32, 4);
                     if (this.page_ == 0)
                     {
-                        g.DrawString(LF("10,+10,+1"), (long) item2.equipStatus_[4], (float) (p7[WNDRET_BOX_RIGHT] - 60), (float) y32, 4);
+                        g.DrawString(LF("10,+10,+1"), (long) item2.equipStatus_[4], p7[WNDRET_BOX_RIGHT] - 60, y32, 4);
                     }
                     else if (this.page_ == 2)
                     {
                         if (item2.equipStatus_[5] != 0)
                         {
-                            g.DrawString(LF("10,,+1"), (long) item2.equipStatus_[5], (float) (p7[WNDRET_BOX_RIGHT] - 60), (float) y32, 4);
+                            g.DrawString(LF("10,,+1"), (long) item2.equipStatus_[5], p7[WNDRET_BOX_RIGHT] - 60, y32, 4);
                         }
                     }
                     else if (this.page_ == 1)
@@ -680,23 +680,23 @@ namespace form
                             if (item2.equipStatus_[i4] != 0)
                             {
                                 g.SetColor(60, 100, 200);
-                                g.DrawString(LF("10,,+1"), Character.STATUSNAME_2CHARA[i4], (float) (((p7[WNDRET_BOX_RIGHT] + 6) - 60) - 20), (float) y32, 4);
+                                g.DrawString(LF("10,,+1"), Character.STATUSNAME_2CHARA[i4], ((p7[WNDRET_BOX_RIGHT] + 6) - 60) - 20, y32, 4);
                                 g.SetColor(30, 30, 30);
-                                g.DrawString(LF("10,,+1"), "+" + item2.equipStatus_[i4], (float) (((p7[WNDRET_BOX_RIGHT] + 6) - 60) + 6), (float) y32, 4);
+                                g.DrawString(LF("10,,+1"), "+" + item2.equipStatus_[i4], ((p7[WNDRET_BOX_RIGHT] + 6) - 60) + 6, y32, 4);
                                 break;
                             }
                         }
                     }
                     if (this.select_ == i3)
                     {
-                        this.apdat_.resCom_.seb[11].Draw(g, (float) (x10 - 10), (float) (y32 + 6), this.apdat_.resCom_.img, -1);
+                        this.apdat_.resCom_.seb[11].Draw(g, x10 - 10, y32 + 6, this.apdat_.resCom_.img, -1);
                     }
                     y32 += 16;
                 }
                 if (list.Length == 0)
                 {
                     g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
-                    g.DrawString(LF("10,,+1"), "装備品がありません", 120.0f, (float) y32, 2);
+                    g.DrawString(LF("10,,+1"), "装備品がありません", 120.0f, y32, 2);
                 }
                 int y33 = p7[WNDRET_BOX_BOTTOM] - 21;
                 ItemData item3 = null;
@@ -709,34 +709,34 @@ namespace form
                 int y34 = GetBoxFooterY(p7[WNDRET_BOX_BOTTOM]);
                 if (item3 != null && item3.stock_ <= 0 && item3.id_ != this.chara_.equip_[this.page_])
                 {
-                    this.apdat_.resCom_.DrawSeb(g, (float) (p7[WNDRET_BOX_LEFT] + 16), (float) (y34 - 3), 53);
+                    this.apdat_.resCom_.DrawSeb(g, p7[WNDRET_BOX_LEFT] + 16, y34 - 3, 53);
                     this.apdat_.DrawResident(g, p7[WNDRET_BOX_LEFT] + 4, y34 + 15, 1, 1, this.apdat_.characters_[4].talk_);
                     if (item3.state_ == 3 && item3.Check(8) && (item3.saleNum_ > 0 || item3.infinitySale_))
                     {
                         g.SetColor(60, 100, 200);
-                        g.DrawString("タッチで購入可能。", (float) (p7[WNDRET_BOX_LEFT] + 25), (float) y34);
+                        g.DrawString("タッチで購入可能。", p7[WNDRET_BOX_LEFT] + 25, y34);
                         g.SetColor(30, 30, 30);
                         if (!this.apdat_.CheckMoney(item3.price_))
                         {
                             g.SetColor(200, 0, 0);
                         }
-                        g.DrawString(YEN((long) item3.price_), (float) (p7[WNDRET_BOX_RIGHT] - 10), (float) y34, 4);
+                        g.DrawString(YEN((long) item3.price_), p7[WNDRET_BOX_RIGHT] - 10, y34, 4);
                     }
                     else
                     {
                         g.SetColor(200, 0, 0);
-                        g.DrawString("取り扱いしていません。", (float) (p7[WNDRET_BOX_LEFT] + 25), (float) y34);
+                        g.DrawString("取り扱いしていません。", p7[WNDRET_BOX_LEFT] + 25, y34);
                     }
                 }
                 else if (this.text_ != null)
                 {
                     g.SetColor(200, 0, 0);
-                    g.DrawString(this.text_, 120.0f, (float) y34, 2);
+                    g.DrawString(this.text_, 120.0f, y34, 2);
                 }
                 else if (item3 != null)
                 {
                     g.SetColor(60, 100, 200);
-                    g.DrawString2(item3.explain_, 120.0f, (float) y34, 2);
+                    g.DrawString2(item3.explain_, 120.0f, y34, 2);
                 }
             }
             else if (this.type_ == TYPE_VILLAGE)
@@ -745,20 +745,20 @@ namespace form
                 int x12 = p8[WNDRET_BOX_LEFT] + 10;
                 int y35 = GetBoxHeaderY(p8[WNDRET_BOX_TOP]);
                 g.SetColor(60, 100, 200);
-                g.DrawString(this.apdat_.save_.strs[0], 120.0f, (float) y35, 2);
+                g.DrawString(this.apdat_.save_.strs[0], 120.0f, y35, 2);
                 int y36 = p8[WNDRET_BOX_TOP] + 14;
                 g.SetColor(60, 100, 200);
-                g.DrawString("維持費", (float) x12, (float) y36);
+                g.DrawString("維持費", x12, y36);
                 g.SetColor(30, 30, 30);
                 int[] s6 = DrawCommand(g, LT("<0>/月", YEN((long) this.apdat_.GetUpkeep())), 100, y36, (p8[WNDRET_BOX_RIGHT] - 10) - 100, 2, this.select_ == 0, this.select_ == 0);
                 GameView.AddTouch(g, 2, s6[0], s6[1], s6[2], s6[3]);
                 int y37 = y36 + 18;
                 g.SetColor(60, 100, 200);
-                g.DrawString("幕府領", (float) x12, (float) y37);
+                g.DrawString("幕府領", x12, y37);
                 g.SetColor(30, 30, 30);
-                g.DrawString(LT("<0>国", (long) this.apdat_.GetConquestTotal()), 115.0f, (float) y37, 4);
+                g.DrawString(LT("<0>国", (long) this.apdat_.GetConquestTotal()), 115.0f, y37, 4);
                 g.SetColor(60, 100, 200);
-                g.DrawString("村人", 125.0f, (float) y37);
+                g.DrawString("村人", 125.0f, y37);
                 int residentNum = 0;
                 for (int i5 = 0; i5 < this.apdat_.characters_.Length; i5++)
                 {
@@ -768,14 +768,14 @@ namespace form
                     }
                 }
                 g.SetColor(30, 30, 30);
-                g.DrawString(LT("", (long) residentNum), (float) (p8[WNDRET_BOX_RIGHT] - 10), (float) y37, 4);
+                g.DrawString(LT("", (long) residentNum), p8[WNDRET_BOX_RIGHT] - 10, y37, 4);
                 int y38 = y37 + 16;
                 int y39 = y38 + 5;
                 g.SetColor(60, 100, 200);
-                g.DrawString("技術", 120.0f, (float) y39, 2);
+                g.DrawString("技術", 120.0f, y39, 2);
                 g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                g.DrawLine((float) (p8[WNDRET_BOX_LEFT] + 2), (float) (y39 + 5), 100.0f, (float) (y39 + 5), 1.0f);
-                g.DrawLine(140.0f, (float) (y39 + 5), (float) (p8[WNDRET_BOX_RIGHT] - 3), (float) (y39 + 5), 1.0f);
+                g.DrawLine(p8[WNDRET_BOX_LEFT] + 2, y39 + 5, 100.0f, y39 + 5, 1.0f);
+                g.DrawLine(140.0f, y39 + 5, p8[WNDRET_BOX_RIGHT] - 3, y39 + 5, 1.0f);
                 int y40 = y39 + 21;
                 for (int i6 = 0; i6 < this.apdat_.technology_.Length; i6++)
                 {
@@ -791,7 +791,7 @@ namespace form
                     }
                     int index = AppData.TECKORDER[i6];
                     g.SetColor(60, 100, 200);
-                    g.DrawString(LF("10,,+1"), LT(AppData.TECKNAME[index]).Trim(), (float) (area2[0] + ((Jp() || i6 % 2 != 0) ? 0 : -6)), (float) y41);
+                    g.DrawString(LF("10,,+1"), LT(AppData.TECKNAME[index]).Trim(), area2[0] + ((Jp() || i6 % 2 != 0) ? 0 : -6), y41);
                     int right = 4;
                     if (i6 % 2 == 0)
                     {
@@ -802,17 +802,17 @@ namespace form
                     {
                         if (k < this.apdat_.technology_[index])
                         {
-                            this.apdat_.resCom_.DrawSebAnchor(g, (float) xx4, (float) (y41 - 1), 20, this.apdat_.technologyIcon_[index], 4);
+                            this.apdat_.resCom_.DrawSebAnchor(g, xx4, y41 - 1, 20, this.apdat_.technologyIcon_[index], 4);
                         }
                         else
                         {
-                            this.apdat_.resCom_.DrawSebAnchor(g, (float) xx4, (float) (y41 - 1), 76, 0, 4);
+                            this.apdat_.resCom_.DrawSebAnchor(g, xx4, y41 - 1, 76, 0, 4);
                         }
                         xx4 += 15;
                     }
                 }
                 int y42 = GetBoxFooterY(p8[WNDRET_BOX_BOTTOM]);
-                g.DrawString("技術が上がると装備が増えます", 120.0f, (float) y42, 2);
+                g.DrawString("技術が上がると装備が増えます", 120.0f, y42, 2);
             }
             else if (this.type_ == TYPE_REPORT)
             {
@@ -822,8 +822,8 @@ namespace form
                 int y43 = p9[WNDRET_BOX_TOP];
                 int y44 = GetBoxHeaderY(p9[WNDRET_BOX_TOP]);
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                g.DrawString("収入", (float) (x13 + 83), (float) y44);
-                g.DrawString("支出", (float) (x13 + 156), (float) y44);
+                g.DrawString("収入", x13 + 83, y44);
+                g.DrawString("支出", x13 + 156, y44);
                 int y45 = p9[WNDRET_BOX_TOP];
                 long inc = 0;
                 long dec = 0;
@@ -837,27 +837,27 @@ namespace form
                     inc += ii2;
                     dec += dd;
                     g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                    g.DrawString(LF("10,,+1"), label2, (float) (x13 + 53), (float) y46, 4);
+                    g.DrawString(LF("10,,+1"), label2, x13 + 53, y46, 4);
                     if (BitUtil.Check(AppData.REPORTFLAGS[i7], 1))
                     {
                         g.SetColor(Graphics.GetColorOfRGB(30, 30, 230));
-                        g.DrawString(LF("10,,+1"), YEN(ii2), (float) (x13 + 119), (float) y46, 4);
+                        g.DrawString(LF("10,,+1"), YEN(ii2), x13 + 119, y46, 4);
                     }
                     if (BitUtil.Check(AppData.REPORTFLAGS[i7], 2))
                     {
                         g.SetColor(Graphics.GetColorOfRGB(230, 30, 30));
-                        g.DrawString(LF("10,,+1"), YEN(dd), (float) (x13 + 197), (float) y46, 4);
+                        g.DrawString(LF("10,,+1"), YEN(dd), x13 + 197, y46, 4);
                     }
                     g.SetColor(Graphics.GetColorOfRGB(240, 240, 255));
-                    g.DrawLine((float) (x13 + 24), (float) (y46 + 12), (float) (p9[WNDRET_BOX_RIGHT] - 6), (float) (y46 + 12), 1.0f);
+                    g.DrawLine(x13 + 24, y46 + 12, p9[WNDRET_BOX_RIGHT] - 6, y46 + 12, 1.0f);
                 }
                 int y47 = GetBoxFooterY(p9[WNDRET_BOX_BOTTOM]);
                 g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-                g.DrawString("合計", (float) (x13 + 53), (float) y47, 4);
+                g.DrawString("合計", x13 + 53, y47, 4);
                 g.SetColor(Graphics.GetColorOfRGB(30, 30, 230));
-                g.DrawString(YEN(inc), (float) (x13 + 119), (float) y47, 4);
+                g.DrawString(YEN(inc), x13 + 119, y47, 4);
                 g.SetColor(Graphics.GetColorOfRGB(230, 30, 30));
-                g.DrawString(YEN(dec), (float) (x13 + 197), (float) y47, 4);
+                g.DrawString(YEN(dec), x13 + 197, y47, 4);
             }
             else if (this.type_ == TYPE_FACILITY_GROUP_LIST)
             {
@@ -866,9 +866,9 @@ namespace form
                 int y48 = GetBoxHeaderY(p10[WNDRET_BOX_TOP]);
                 DrawScroll(g, p10, this.list1_.Length, 7, 0, 131072);
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                g.DrawString("名前", (float) (p10[WNDRET_BOX_LEFT] + 10), (float) y48);
-                g.DrawString("建築", (float) (p10[WNDRET_BOX_RIGHT] - 90), (float) y48, 4);
-                g.DrawString("先月利益", (float) (p10[WNDRET_BOX_RIGHT] - 10), (float) y48, 4);
+                g.DrawString("名前", p10[WNDRET_BOX_LEFT] + 10, y48);
+                g.DrawString("建築", p10[WNDRET_BOX_RIGHT] - 90, y48, 4);
+                g.DrawString("先月利益", p10[WNDRET_BOX_RIGHT] - 10, y48, 4);
                 int y49 = p10[WNDRET_BOX_TOP] + 7;
                 for (int i8 = 0; i8 < 7; i8++)
                 {
@@ -883,7 +883,7 @@ namespace form
                         if (this.select_ == no5)
                         {
                             g.SetColor(this.apdat_.COLOR_SELECT_BG);
-                            g.FillRect((float) (x14 - 1), (float) (y49 - 1), (float) (((p10[WNDRET_BOX_RIGHT] - 10) - x14) + 1), 14.0f);
+                            g.FillRect(x14 - 1, y49 - 1, ((p10[WNDRET_BOX_RIGHT] - 10) - x14) + 1, 14.0f);
                         }
                         int xx5 = x14;
                         GameView.AddTouch(g, 11, xx5 - 1, y49 - 1, ((p10[WNDRET_BOX_RIGHT] - 10) - xx5) + 2, 14, 131072 | no5);
@@ -900,7 +900,7 @@ namespace form
                         {
                             g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
                         }
-                        g.DrawString(LF("10,,+1"), name, (float) x14, (float) y49);
+                        g.DrawString(LF("10,,+1"), name, x14, y49);
                         int num = 0;
                         int profit = 0;
                         if (chipModel == null)
@@ -921,7 +921,7 @@ namespace form
                             profit = chipModel.lastMonthProfit_;
                         }
                         g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-                        g.DrawString(LF("10,,+1"), LT("", (long) num), (float) (p10[WNDRET_BOX_RIGHT] - 90), (float) y49, 4);
+                        g.DrawString(LF("10,,+1"), LT("", (long) num), p10[WNDRET_BOX_RIGHT] - 90, y49, 4);
                         if (((long) profit) < 0)
                         {
                             g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
@@ -930,17 +930,17 @@ namespace form
                         {
                             g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
                         }
-                        g.DrawString(LF("10,,+1"), YEN((long) profit), (float) (p10[WNDRET_BOX_RIGHT] - 10), (float) y49, 4);
+                        g.DrawString(LF("10,,+1"), YEN((long) profit), p10[WNDRET_BOX_RIGHT] - 10, y49, 4);
                         if (this.select_ == no5)
                         {
-                            this.apdat_.resCom_.seb[11].Draw(g, (float) (x14 - 10), (float) (y49 + 6), this.apdat_.resCom_.img, -1);
+                            this.apdat_.resCom_.seb[11].Draw(g, x14 - 10, y49 + 6, this.apdat_.resCom_.img, -1);
                         }
                         y49 += 16;
                     }
                 }
                 int y50 = GetBoxFooterY(p10[WNDRET_BOX_BOTTOM]);
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                g.DrawString("合計", (float) x14, (float) y50);
+                g.DrawString("合計", x14, y50);
                 int profit2 = 0;
                 for (int i9 = 0; i9 < this.list1_.Length; i9++)
                 {
@@ -954,7 +954,7 @@ namespace form
                     }
                 }
                 g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-                g.DrawString(LT("<0>種類", (long) AppData.ClampMin(this.list1_.Length - 1, 0)), (float) (x14 + 65), (float) y50, 4);
+                g.DrawString(LT("<0>種類", (long) AppData.ClampMin(this.list1_.Length - 1, 0)), x14 + 65, y50, 4);
                 if (((long) profit2) < 0)
                 {
                     g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
@@ -963,7 +963,7 @@ namespace form
                 {
                     g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
                 }
-                g.DrawString(YEN((long) profit2), (float) (p10[WNDRET_BOX_RIGHT] - 10), (float) y50, 4);
+                g.DrawString(YEN((long) profit2), p10[WNDRET_BOX_RIGHT] - 10, y50, 4);
             }
             else
             {

@@ -21,30 +21,30 @@ namespace form
                 g.SetColor(60, 100, 200);
                 if (!this.territoryData_.Check(32))
                 {
-                    g.DrawString("土地の権利証と交換出来ます", 120f, (float)y, 2);
+                    g.DrawString("土地の権利証と交換出来ます", 120f, y, 2);
                 }
                 else
                 {
-                    g.DrawString("戦闘に勝利すると領地が獲得可能", 120f, (float)y, 2);
+                    g.DrawString("戦闘に勝利すると領地が獲得可能", 120f, y, 2);
                 }
                 y = box[MyFormBase.WNDRET_BOX_TOP] + 11;
                 int labelX = left + 60;
                 int rowY = y + 2;
                 int valueX = labelX + (24 + (box[MyFormBase.WNDRET_BOX_RIGHT] - (labelX + 24)) / 2);
                 g.SetColor(60, 100, 200);
-                g.DrawString(LF("10,,+1"), "地名", (float)labelX, (float)rowY);
+                g.DrawString(LF("10,,+1"), "地名", labelX, rowY);
                 g.SetColor(30, 30, 30);
-                g.DrawString(LF("10,,+1"), this.territoryData_.name_, (float)valueX, (float)rowY, 2);
+                g.DrawString(LF("10,,+1"), this.territoryData_.name_, valueX, rowY, 2);
                 rowY += 18;
                 g.SetColor(60, 100, 200);
-                g.DrawString(LF("10,,+1"), "面積", (float)labelX, (float)rowY);
+                g.DrawString(LF("10,,+1"), "面積", labelX, rowY);
                 g.SetColor(30, 30, 30);
-                g.DrawString(LF("10,,+1"), LT("<0> ﾏｽ", (long)this.territoryData_.area_), (float)valueX, (float)rowY, 2);
+                g.DrawString(LF("10,,+1"), LT("<0> ﾏｽ", (long)this.territoryData_.area_), valueX, rowY, 2);
                 rowY += 18;
                 g.SetColor(60, 100, 200);
-                g.DrawString(LF("10,,+1"), "領主", (float)labelX, (float)rowY);
+                g.DrawString(LF("10,,+1"), "領主", labelX, rowY);
                 g.SetColor(30, 30, 30);
-                g.DrawString(LF("10,,+1"), this.apdat_.lordData_[this.territoryData_.lord_].fname_, (float)valueX, (float)rowY, 2);
+                g.DrawString(LF("10,,+1"), this.apdat_.lordData_[this.territoryData_.lord_].fname_, valueX, rowY, 2);
                 int charaX = left + 20;
                 int charaY = rowY + 10;
                 if (ruler.talk_ != -1)
@@ -59,23 +59,23 @@ namespace form
                 rowY = box[MyFormBase.WNDRET_BOX_BOTTOM] - 21;
                 if (!this.territoryData_.Check(32))
                 {
-                    this.apdat_.resCom_.DrawSeb(g, (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 55), (float)(rowY - 1), 20, 33);
+                    this.apdat_.resCom_.DrawSeb(g, box[MyFormBase.WNDRET_BOX_LEFT] + 55, rowY - 1, 20, 33);
                     g.SetColor(30, 30, 30);
-                    g.DrawString(LF("10,,+1"), "残り", (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 55 + 25), (float)rowY);
+                    g.DrawString(LF("10,,+1"), "残り", box[MyFormBase.WNDRET_BOX_LEFT] + 55 + 25, rowY);
                     this.apdat_.DrawNumImage(g, 33, (long)this.apdat_.save_.ints[33], box[MyFormBase.WNDRET_BOX_RIGHT] - 55 - 20, rowY, 0, 4);
                     g.SetColor(30, 30, 30);
-                    g.DrawString(LF("10,,+1"), "枚", (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 55), (float)rowY, 4);
+                    g.DrawString(LF("10,,+1"), "枚", box[MyFormBase.WNDRET_BOX_RIGHT] - 55, rowY, 4);
                 }
                 else
                 {
                     g.SetColor(60, 100, 200);
-                    g.DrawString(LF("10,,+1"), "攻略費用", 110f, (float)rowY, 4);
+                    g.DrawString(LF("10,,+1"), "攻略費用", 110f, rowY, 4);
                     g.SetColor(30, 30, 30);
                     if (!this.apdat_.CheckMoney(this.territoryData_.cost_))
                     {
                         g.SetColor(200, 0, 0);
                     }
-                    g.DrawString(LF("10,,+1"), YEN((long)this.territoryData_.cost_), 130f, (float)rowY);
+                    g.DrawString(LF("10,,+1"), YEN((long)this.territoryData_.cost_), 130f, rowY);
                 }
                 y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 if (!this.territoryData_.Check(32))
@@ -88,13 +88,13 @@ namespace form
                     else
                     {
                         g.SetColor(200, 0, 0);
-                        g.DrawString("土地の権利証がありません", 120f, (float)y, 2);
+                        g.DrawString("土地の権利証がありません", 120f, y, 2);
                     }
                 }
                 else if (!this.territoryData_.capture_)
                 {
                     g.SetColor(200, 0, 0);
-                    g.DrawString("まだ攻略出来ません", 120f, (float)y, 2);
+                    g.DrawString("まだ攻略出来ません", 120f, y, 2);
                 }
                 else
                 {
@@ -121,8 +121,8 @@ namespace form
                 DrawScroll(g, box, this.tabs_.Length, 1, 0, 1048576);
                 y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 g.SetColor(0, 0, 0);
-                g.DrawString(chara.name_, 100f, (float)y, 2);
-                this.apdat_.resCom_.DrawSeb(g, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 40), (float)y, 23);
+                g.DrawString(chara.name_, 100f, y, 2);
+                this.apdat_.resCom_.DrawSeb(g, box[MyFormBase.WNDRET_BOX_RIGHT] - 40, y, 23);
                 this.apdat_.DrawNumImage(g, 32, (long)chara.level_, box[MyFormBase.WNDRET_BOX_RIGHT], y, 0, 4);
                 y = box[MyFormBase.WNDRET_BOX_TOP] + 9 + 4;
                 int drawX = left;
@@ -141,8 +141,8 @@ namespace form
                         game.Human human = this.apdat_.SearchHuman(chara.id_);
                         if (human != null && human.house_ != null)
                         {
-                            g.SetClip((float)(box[MyFormBase.WNDRET_BOX_LEFT] + 3), (float)(box[MyFormBase.WNDRET_BOX_TOP] - 2), (float)(100 - (box[MyFormBase.WNDRET_BOX_LEFT] + 3)), 240f);
-                            this.apdat_.resChip_[0].DrawSeb(g, (float)(drawX - 55 - 2), (float)(drawY - 28 - 5), human.house_.model_.seb_, 0);
+                            g.SetClip(box[MyFormBase.WNDRET_BOX_LEFT] + 3, box[MyFormBase.WNDRET_BOX_TOP] - 2, 100 - (box[MyFormBase.WNDRET_BOX_LEFT] + 3), 240f);
+                            this.apdat_.resChip_[0].DrawSeb(g, drawX - 55 - 2, drawY - 28 - 5, human.house_.model_.seb_, 0);
                             g.ClearClip();
                         }
                         drawY -= 5;
@@ -164,22 +164,22 @@ namespace form
                         {
                             int dividerX = drawX + 17;
                             g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                            g.DrawRect2((float)(drawX - 1), (float)(drawY - 3), (float)(areaWidth + 2), 18f);
-                            g.DrawLine((float)dividerX, (float)(drawY - 3), (float)dividerX, (float)(drawY - 2 + 12 + 6 - 2), 1f);
+                            g.DrawRect2(drawX - 1, drawY - 3, areaWidth + 2, 18f);
+                            g.DrawLine(dividerX, drawY - 3, dividerX, drawY - 2 + 12 + 6 - 2, 1f);
                             g.SetColor(255, 255, 255);
-                            g.FillRect((float)drawX, (float)(drawY - 2), (float)(dividerX - drawX), 16f);
+                            g.FillRect(drawX, drawY - 2, dividerX - drawX, 16f);
                             string label = "技";
                             if (i < data.Character.EQUIPNAME_OMIT.Length)
                             {
                                 label = data.Character.EQUIPNAME_OMIT[i];
                             }
                             g.SetColor(60, 100, 200);
-                            g.DrawString(LF("10,,+1"), label, (float)(drawX + (dividerX - drawX) / 2 + 1), (float)drawY, 2);
+                            g.DrawString(LF("10,,+1"), label, drawX + (dividerX - drawX) / 2 + 1, drawY, 2);
                             bool selected = this.select_ == i && tab == 0;
                             if (selected)
                             {
                                 g.SetColor(this.apdat_.COLOR_SELECT_BG);
-                                g.FillRect((float)(dividerX + 1 + 1), (float)(drawY - 2 + 1), (float)(drawX + areaWidth - (dividerX + 1) - 2), 14f);
+                                g.FillRect(dividerX + 1 + 1, drawY - 2 + 1, drawX + areaWidth - (dividerX + 1) - 2, 14f);
                                 cursorX = drawX - 10;
                                 cursorY = drawY + 6;
                             }
@@ -197,17 +197,17 @@ namespace form
                             }
                             if (i < data.Character.EQUIPNAME_OMIT.Length)
                             {
-                                g.DrawString(LF("8,,+2"), (chara.equip_[i] == -1) ? "-" : this.apdat_.itemData_[chara.equip_[i]].name_, (float)(dividerX + (drawX + areaWidth - dividerX) / 2 + 1), (float)drawY, 2);
+                                g.DrawString(LF("8,,+2"), (chara.equip_[i] == -1) ? "-" : this.apdat_.itemData_[chara.equip_[i]].name_, dividerX + (drawX + areaWidth - dividerX) / 2 + 1, drawY, 2);
                             }
                             else if (chara.skill_ == -1)
                             {
-                                g.DrawString(LF("8,,+2"), "-", (float)(dividerX + (drawX + areaWidth - dividerX) / 2 + 1), (float)drawY, 2);
+                                g.DrawString(LF("8,,+2"), "-", dividerX + (drawX + areaWidth - dividerX) / 2 + 1, drawY, 2);
                             }
                             else
                             {
                                 data.SkillData skill = chara.GetSkill();
-                                this.apdat_.resCom_.DrawSeb(g, (float)(dividerX + 2), (float)(drawY - 1), 20, skill.icon_);
-                                g.DrawString(LF("8,,+2"), skill.name_, (float)(dividerX + 18), (float)drawY);
+                                this.apdat_.resCom_.DrawSeb(g, dividerX + 2, drawY - 1, 20, skill.icon_);
+                                g.DrawString(LF("8,,+2"), skill.name_, dividerX + 18, drawY);
                             }
                             drawY += 17;
                         }
@@ -219,18 +219,18 @@ namespace form
                             int status = data.Character.OFFDEF_STATUS[j];
                             int labelX = drawX;
                             g.SetColor(60, 100, 200);
-                            g.DrawString(LF("10,,+1"), data.Character.STATUSNAME_OMIT[status], (float)labelX, (float)drawY);
+                            g.DrawString(LF("10,,+1"), data.Character.STATUSNAME_OMIT[status], labelX, drawY);
                             int gaugeX = labelX + 24 + 2;
                             int gaugeEnd = box[MyFormBase.WNDRET_BOX_RIGHT] - 10 - 18 - 4;
                             this.apdat_.DrawRankingGauge(g, gaugeX, drawY, gaugeEnd - gaugeX, chara.GetStatus(status), data.Character.STATUSMAX[status], 1);
                             g.SetColor(30, 30, 30);
                             this.PushFontSize(g, 10, 1);
-                            g.DrawString(LF("10,,+1"), (long)chara.GetStatus(status), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)drawY, 4);
+                            g.DrawString(LF("10,,+1"), (long)chara.GetStatus(status), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, drawY, 4);
                             this.BackFontSize(g);
                             drawY += 17;
                         }
                         g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                        g.DrawLine((float)drawX, (float)drawY, (float)(drawX + areaWidth), (float)drawY, 1f);
+                        g.DrawLine(drawX, drawY, drawX + areaWidth, drawY, 1f);
                         drawY += 7;
                         int rowStep = 16;
                         if (tab == 0)
@@ -242,13 +242,13 @@ namespace form
                         {
                             int status = data.Character.MAIN_STATUS[k];
                             g.SetColor(60, 100, 200);
-                            g.DrawString(LF("10,,+1"), data.Character.STATUSNAME[status], (float)drawX, (float)drawY);
+                            g.DrawString(LF("10,,+1"), data.Character.STATUSNAME[status], drawX, drawY);
                             int gaugeX = drawX + 24 + 2;
                             int gaugeEnd = box[MyFormBase.WNDRET_BOX_RIGHT] - 10 - 18 - 4;
                             this.apdat_.DrawRankingGauge(g, gaugeX, drawY, gaugeEnd - gaugeX, chara.GetStatus(status), data.Character.STATUSMAX[status], 2);
                             g.SetColor(30, 30, 30);
                             this.PushFontSize(g, 10, 1);
-                            g.DrawString(LF("10,,+1"), (long)chara.GetStatus(status), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)drawY, 4);
+                            g.DrawString(LF("10,,+1"), (long)chara.GetStatus(status), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, drawY, 4);
                             this.BackFontSize(g);
                             drawY += rowStep;
                         }
@@ -256,14 +256,14 @@ namespace form
                         {
                             drawY--;
                             g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                            g.DrawLine((float)drawX, (float)drawY, (float)(drawX + areaWidth), (float)drawY, 1f);
+                            g.DrawLine(drawX, drawY, drawX + areaWidth, drawY, 1f);
                             drawY += 5;
                             g.SetColor(60, 100, 200);
-                            g.DrawString(LF("10,,+1"), "費用", (float)drawX, (float)drawY);
+                            g.DrawString(LF("10,,+1"), "費用", drawX, drawY);
                             if (chara.CheckMaxLevel())
                             {
                                 g.SetColor(30, 30, 30);
-                                g.DrawString(LF("10,,+1"), "------", (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)drawY, 4);
+                                g.DrawString(LF("10,,+1"), "------", box[MyFormBase.WNDRET_BOX_RIGHT] - 10, drawY, 4);
                             }
                             else
                             {
@@ -273,17 +273,17 @@ namespace form
                                 {
                                     g.SetColor(200, 0, 0);
                                 }
-                                g.DrawString(LF("10,,+1"), YEN((long)cost), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)drawY, 4);
+                                g.DrawString(LF("10,,+1"), YEN((long)cost), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, drawY, 4);
                             }
                         }
-                        this.apdat_.resCom_.DrawSeb(g, (float)cursorX, (float)cursorY, 11);
+                        this.apdat_.resCom_.DrawSeb(g, cursorX, cursorY, 11);
                         y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                         if (tab == 2)
                         {
                             if (chara.CheckMaxLevel())
                             {
                                 g.SetColor(60, 100, 200);
-                                g.DrawString("最大レベルに達しています", 120f, (float)y, 2);
+                                g.DrawString("最大レベルに達しています", 120f, y, 2);
                             }
                             else
                             {
@@ -295,7 +295,7 @@ namespace form
                         else if (this.select_ < chara.equip_.Length)
                         {
                             g.SetColor(60, 100, 200);
-                            g.DrawString("タッチで装備を変更します", 120f, (float)y, 2);
+                            g.DrawString("タッチで装備を変更します", 120f, y, 2);
                         }
                         else
                         {
@@ -303,14 +303,14 @@ namespace form
                             if (skill == null)
                             {
                                 g.SetColor(60, 100, 200);
-                                g.DrawString("技能を習得していません", 120f, (float)y, 2);
+                                g.DrawString("技能を習得していません", 120f, y, 2);
                             }
                             else
                             {
                                 g.SetColor(60, 100, 200);
-                                g.DrawString(LF("10,,+1"), skill.Check(2) ? "部隊" : "個人", (float)box[MyFormBase.WNDRET_BOX_LEFT], (float)y);
+                                g.DrawString(LF("10,,+1"), skill.Check(2) ? "部隊" : "個人", box[MyFormBase.WNDRET_BOX_LEFT], y);
                                 g.SetColor(30, 30, 30);
-                                g.DrawString2(LF("10,-5,+1"), skill.explain_, 144f, (float)y, 2);
+                                g.DrawString2(LF("10,-5,+1"), skill.explain_, 144f, y, 2);
                             }
                         }
                     }
@@ -320,7 +320,7 @@ namespace form
                         drawX = left + (105 - left) / 2;
                         drawY = y + 15;
                         int spriteWidth = this.apdat_.resGame_.seb[24].GetSprite(0, 0)[4];
-                        this.apdat_.resGame_.DrawSeb(g, (float)(drawX - spriteWidth / 2), (float)drawY, 24, 0);
+                        this.apdat_.resGame_.DrawSeb(g, drawX - spriteWidth / 2, drawY, 24, 0);
                         drawY += 55;
                         int equipSeb = this.apdat_.GetEquipSeb(chara, 26);
                         this.apdat_.DrawHuman(g, drawX, drawY, equipSeb, this.apdat_.GetBodyFrame(chara, 0, this.loopCounter_, false, 0), chara.id_);
@@ -331,24 +331,24 @@ namespace form
                         {
                             int status = data.Character.MAIN_STATUS[l];
                             g.SetColor(60, 100, 200);
-                            g.DrawString(LF("10,,+1"), data.Character.STATUSNAME[status], (float)drawX, (float)drawY);
+                            g.DrawString(LF("10,,+1"), data.Character.STATUSNAME[status], drawX, drawY);
                             int gaugeX = drawX + 24 + 2;
                             int gaugeEnd = box[MyFormBase.WNDRET_BOX_RIGHT] - 10 - 18 - 4;
                             this.apdat_.DrawRankingGauge(g, gaugeX, drawY, gaugeEnd - gaugeX, chara.GetStatus(status), data.Character.STATUSMAX[status], 2);
                             g.SetColor(30, 30, 30);
-                            g.DrawString(LF("10,,+1"), (long)chara.GetStatus(status), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)drawY, 4);
+                            g.DrawString(LF("10,,+1"), (long)chara.GetStatus(status), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, drawY, 4);
                             drawY += 17;
                         }
                         drawX = 110;
                         drawY = box[MyFormBase.WNDRET_BOX_BOTTOM] - 24;
                         g.SetColor(60, 100, 200);
-                        g.DrawString(LF("10,,+1"), "交渉費用", (float)drawX, (float)drawY, 4);
+                        g.DrawString(LF("10,,+1"), "交渉費用", drawX, drawY, 4);
                         g.SetColor(30, 30, 30);
                         if (!this.apdat_.CheckMoney(chara.GetCost()))
                         {
                             g.SetColor(200, 0, 0);
                         }
-                        g.DrawString(LF("10,,+1"), YEN((long)chara.GetCost()), (float)(drawX + 56), (float)drawY, 4);
+                        g.DrawString(LF("10,,+1"), YEN((long)chara.GetCost()), drawX + 56, drawY, 4);
                         y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                         g.SetColor(30, 30, 30);
                         int[] cmd = DrawCommand(g, "登用する", 120, y, 2, true, 10, true);
@@ -381,14 +381,14 @@ namespace form
                 {
                     data.SkillData skill = chara.GetSkill();
                     g.SetColor(60, 100, 200);
-                    g.DrawString(LF("10,,+1"), skill.Check(2) ? "部隊" : "個人", (float)box[MyFormBase.WNDRET_BOX_LEFT], (float)y);
+                    g.DrawString(LF("10,,+1"), skill.Check(2) ? "部隊" : "個人", box[MyFormBase.WNDRET_BOX_LEFT], y);
                     g.SetColor(30, 30, 30);
-                    g.DrawString2(LF("10,-5,+1"), skill.explain_, 144f, (float)y, 2);
+                    g.DrawString2(LF("10,-5,+1"), skill.explain_, 144f, y, 2);
                 }
                 else if (this.tabs_[this.page_] == 8 && chara != null)
                 {
                     g.SetColor(30, 30, 30);
-                    g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 5 + (105 - (box[MyFormBase.WNDRET_BOX_LEFT] + 5)) / 2), (float)y, 2);
+                    g.DrawString(LF("10,,+1", g, chara.name_, 72), chara.name_, box[MyFormBase.WNDRET_BOX_LEFT] + 5 + (105 - (box[MyFormBase.WNDRET_BOX_LEFT] + 5)) / 2, y, 2);
                     for (int m = 0; m < 2; m++)
                     {
                         int[] area = this.apdat_.GetEvenlyDivisionArea(110, (int)(box[MyFormBase.WNDRET_BOX_RIGHT] - 5), 10, m, 2);
@@ -398,7 +398,7 @@ namespace form
                             status = 2;
                         }
                         g.SetColor(60, 100, 200);
-                        g.DrawString(LF("10,,+1"), data.Character.STATUSNAME[status], (float)area[0], (float)y);
+                        g.DrawString(LF("10,,+1"), data.Character.STATUSNAME[status], area[0], y);
                         int sprNo = 37;
                         if ((m == 0 && chara.GetStatus(1) >= chara.GetStatus(2)) || (m == 1 && chara.GetStatus(1) <= chara.GetStatus(2)))
                         {
@@ -412,11 +412,11 @@ namespace form
                     g.SetColor(60, 100, 200);
                     if (this.type_ == 22)
                     {
-                        g.DrawString("タッチで詳細を見ます", 120f, (float)y, 2);
+                        g.DrawString("タッチで詳細を見ます", 120f, y, 2);
                     }
                     else if (this.type_ == SubForm.TYPE_TAKECHARA)
                     {
-                        g.DrawString("タッチでコピーします", 120f, (float)y, 2);
+                        g.DrawString("タッチでコピーします", 120f, y, 2);
                     }
                 }
             }
@@ -450,13 +450,13 @@ namespace form
                     }
                 }
                 g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                g.DrawLine((float)(box[MyFormBase.WNDRET_BOX_LEFT] + 2), (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 3), (float)y, 1f);
+                g.DrawLine(box[MyFormBase.WNDRET_BOX_LEFT] + 2, y, box[MyFormBase.WNDRET_BOX_RIGHT] - 3, y, 1f);
                 y += 3;
                 g.SetColor(60, 100, 200);
-                g.DrawString(LF("10,,+1"), "計", (float)(x + 1), (float)y, 17);
+                g.DrawString(LF("10,,+1"), "計", x + 1, y, 17);
                 g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                g.DrawLine((float)(x + 14 + (MyFormBase.Jp() ? 0 : 18)), (float)(y - 3), (float)(x + 14 + (MyFormBase.Jp() ? 0 : 18)), (float)(y - 4 + 18), 1f);
-                g.DrawLine((float)(x + 90), (float)(y - 3), (float)(x + 90), (float)(y - 4 + 18), 1f);
+                g.DrawLine(x + 14 + (MyFormBase.Jp() ? 0 : 18), y - 3, x + 14 + (MyFormBase.Jp() ? 0 : 18), y - 4 + 18, 1f);
+                g.DrawLine(x + 90, y - 3, x + 90, y - 4 + 18, 1f);
                 int countOffset = 0;
                 int maxOffset = 0;
                 if (!MyFormBase.Jp() && Language.GetLanguageCode() != "en-US")
@@ -470,20 +470,20 @@ namespace form
                     g.SetColor(200, 0, 0);
                 }
                 this.PushFontSize(g, 10, 1);
-                g.DrawString(LF("10,,+1"), (long)count, (float)(x + 85 - 3 - 42 + (MyFormBase.Jp() ? 0 : 20) + countOffset), (float)(y + (MyFormBase.Jp() ? 0 : 1)), 4);
+                g.DrawString(LF("10,,+1"), (long)count, x + 85 - 3 - 42 + (MyFormBase.Jp() ? 0 : 20) + countOffset, y + (MyFormBase.Jp() ? 0 : 1), 4);
                 this.BackFontSize(g);
                 g.SetColor(30, 30, 30);
-                g.DrawString(LF("10,,+1"), LT("", (long)battleForceMax), (float)(x + 85 - 3 + maxOffset), (float)y, 4);
+                g.DrawString(LF("10,,+1"), LT("", (long)battleForceMax), x + 85 - 3 + maxOffset, y, 4);
                 cost += this.lordData_.GetMarchCost();
                 g.SetColor(30, 30, 30);
                 if (!this.apdat_.CheckMoney(cost))
                 {
                     g.SetColor(200, 0, 0);
                 }
-                g.DrawString(LF("10,,+1"), YEN((long)cost), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+                g.DrawString(LF("10,,+1"), YEN((long)cost), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, y, 4);
                 y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                g.DrawString("参加する人を選択してください", 120f, (float)y, 2);
+                g.DrawString("参加する人を選択してください", 120f, y, 2);
             }
             else if (this.type_ == 23 || this.type_ == 24 || this.type_ == 25 || this.type_ == 26)
             {
@@ -521,9 +521,9 @@ namespace form
                 int top = 56;
                 int y = top + 80;
                 int animFrame = main.AppData.ClampMin(this.loopCounter_ - 5, 0);
-                this.resEvents_[eventId].seb[0].DrawFrame(g, 29f, (float)(top + 2), this.resEvents_[eventId].img, 0, -1);
-                this.resEvents_[eventId].DrawSeb(g, 40f, (float)y, 1, animFrame % this.resEvents_[eventId].seb[1].GetMaxFrame());
-                this.resEvents_[eventId].DrawSeb(g, 195f, (float)y, 2, animFrame % this.resEvents_[eventId].seb[2].GetMaxFrame());
+                this.resEvents_[eventId].seb[0].DrawFrame(g, 29f, top + 2, this.resEvents_[eventId].img, 0, -1);
+                this.resEvents_[eventId].DrawSeb(g, 40f, y, 1, animFrame % this.resEvents_[eventId].seb[1].GetMaxFrame());
+                this.resEvents_[eventId].DrawSeb(g, 195f, y, 2, animFrame % this.resEvents_[eventId].seb[2].GetMaxFrame());
                 int slideX = 158;
                 int slideWidth = 0;
                 if (this.frame_ >= 12)
@@ -535,7 +535,7 @@ namespace form
                 {
                     if (this.frame_ >= 2)
                     {
-                        this.resEvents_[eventId].DrawSeb(g, (float)slideX, (float)Graph.Easing(y - 4, y, 2, this.frame_ - 2, 0), 3, 0);
+                        this.resEvents_[eventId].DrawSeb(g, slideX, (float)Graph.Easing(y - 4, y, 2, this.frame_ - 2, 0), 3, 0);
                     }
                 }
                 else
@@ -543,15 +543,15 @@ namespace form
                     int openWidth = slideWidth - 8;
                     if (openWidth > 0)
                     {
-                        g.SetClip((float)(slideX - openWidth - 1), 0f, (float)(openWidth + 2), 240f);
+                        g.SetClip(slideX - openWidth - 1, 0f, openWidth + 2, 240f);
                         for (int offset = -1; offset < openWidth + 1; offset += 8)
                         {
-                            this.resEvents_[eventId].DrawSeb(g, (float)(slideX - openWidth + offset), (float)y, 3, 3);
+                            this.resEvents_[eventId].DrawSeb(g, slideX - openWidth + offset, y, 3, 3);
                         }
                         g.ClearClip();
                     }
-                    this.resEvents_[eventId].DrawSeb(g, (float)slideX, (float)y, 3, 2);
-                    this.resEvents_[eventId].DrawSeb(g, (float)(slideX - openWidth), (float)y, 3, 1);
+                    this.resEvents_[eventId].DrawSeb(g, slideX, y, 3, 2);
+                    this.resEvents_[eventId].DrawSeb(g, slideX - openWidth, y, 3, 1);
                 }
                 this.frame_++;
                 int textHeight = main.AppData.ClampMin(this.frame_ - 10, 0) * 3;
@@ -562,7 +562,7 @@ namespace form
                 if (this.type_ == 23)
                 {
                     ResourceManager resourceManager = this.apdat_.resChip_[this.chipModel_.seb_ / 1000];
-                    g.SetClip((float)(slideX - slideWidth + 1), (float)(top + 42 - 32), 240f, 64f);
+                    g.SetClip(slideX - slideWidth + 1, top + 42 - 32, 240f, 64f);
                     int chipFrame = main.AppData.ClampMin(this.chipModel_.frame_, 0);
                     int chipX = 85;
                     y = top + 70 - 29;
@@ -592,47 +592,47 @@ namespace form
                 }
                 else if (this.type_ == 24)
                 {
-                    g.SetClip((float)(slideX - slideWidth), (float)(top + 42 - 32), 240f, 64f);
+                    g.SetClip(slideX - slideWidth, top + 42 - 32, 240f, 64f);
                     this.apdat_.DrawHuman(g, 115, y + 30, 4, this.apdat_.GetBodyFrame(4, this.loopCounter_), this.chara_.id_);
                     this.apdat_.DrawFukidashi(g, 115, y + 30 - 35, 6, 0);
                     g.ClearClip();
                 }
                 else if (this.type_ == 25)
                 {
-                    g.SetClip((float)(slideX - slideWidth), (float)(top + 42 - 32), 240f, 64f);
+                    g.SetClip(slideX - slideWidth, top + 42 - 32, 240f, 64f);
                     data.ChipModel chipModel = this.apdat_.chipModels_[this.itemData_.saleFacility_[0]];
                     g.SetRenderMode(1, 100, 155);
                     this.apdat_.DrawChipModel(g, chipModel, 70, y + 10, false, main.AppData.ClampMin(chipModel.frame_, 0), true);
                     g.SetRenderMode();
                     int iconY = Graph.Easing(y + 15, y - 15, 8, this.frame_ - 20, 80);
-                    this.apdat_.resCom_.DrawSebAnchor(g, 115f, (float)iconY, 20, this.itemData_.GetIcon(), 2);
+                    this.apdat_.resCom_.DrawSebAnchor(g, 115f, iconY, 20, this.itemData_.GetIcon(), 2);
                     g.ClearClip();
                     if (this.frame_ >= 27)
                     {
                         int sprFrame = this.frame_ - 27;
                         if (sprFrame < this.apdat_.resCom_.seb[69].GetMaxFrame())
                         {
-                            this.apdat_.resCom_.DrawSeb(g, 115f, (float)(iconY + 7), 69, sprFrame);
+                            this.apdat_.resCom_.DrawSeb(g, 115f, iconY + 7, 69, sprFrame);
                         }
                     }
                 }
                 else if (this.type_ == 26)
                 {
-                    g.SetClip((float)(slideX - slideWidth), (float)(top + 42 - 32), 240f, 64f);
+                    g.SetClip(slideX - slideWidth, top + 42 - 32, 240f, 64f);
                     this.apdat_.DrawResident(g, 95, y + 30, 2, this.frame_, this.apdat_.characters_[4].talk_);
                     int iconY = Graph.Easing(y + 15, y - 15, 8, this.frame_ - 20, 80);
-                    this.apdat_.resCom_.DrawSebAnchor(g, 115f, (float)iconY, 20, this.itemData_.GetIcon(), 2);
+                    this.apdat_.resCom_.DrawSebAnchor(g, 115f, iconY, 20, this.itemData_.GetIcon(), 2);
                     g.ClearClip();
                     if (this.frame_ >= 27)
                     {
                         int sprFrame = this.frame_ - 27;
                         if (sprFrame < this.apdat_.resCom_.seb[69].GetMaxFrame())
                         {
-                            this.apdat_.resCom_.DrawSeb(g, 115f, (float)(iconY + 7), 69, sprFrame);
+                            this.apdat_.resCom_.DrawSeb(g, 115f, iconY + 7, 69, sprFrame);
                         }
                     }
                 }
-                g.SetClip(28f, (float)(top + 90), 182f, (float)textHeight);
+                g.SetClip(28f, top + 90, 182f, textHeight);
                 string message = null;
                 if (this.type_ == 23)
                 {
@@ -657,11 +657,11 @@ namespace form
                 {
                     message = LT("<0> <co=3c64c8><1></co> が<br>購入可能になりました!!", data.Character.EQUIPNAME_LONG2[this.itemData_.GetEquipPosition()] + "\t" + this.itemData_.name_);
                 }
-                TextLayout.Draw(g, message, 28f, (float)(top + 90), 182f, 44f, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
+                TextLayout.Draw(g, message, 28f, top + 90, 182f, 44f, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
                 g.ClearClip();
                 if (this.frame_ >= 27)
                 {
-                    this.apdat_.resCom_.seb[48].Draw(g, 203f, (float)(top + 145), this.apdat_.resCom_.img, -1);
+                    this.apdat_.resCom_.seb[48].Draw(g, 203f, top + 145, this.apdat_.resCom_.img, -1);
                 }
                 GameView.AddTouch(2);
             }
@@ -675,10 +675,10 @@ namespace form
                 y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 if (lordData.kamon_ != -1)
                 {
-                    this.apdat_.resCom_.DrawSeb(g, (float)box[MyFormBase.WNDRET_BOX_LEFT], (float)(y - 5), 22, lordData.kamon_);
+                    this.apdat_.resCom_.DrawSeb(g, box[MyFormBase.WNDRET_BOX_LEFT], y - 5, 22, lordData.kamon_);
                 }
                 g.SetColor(30, 30, 30);
-                g.DrawString(lordData.fname_, 120f, (float)y, 2);
+                g.DrawString(lordData.fname_, 120f, y, 2);
                 y = box[MyFormBase.WNDRET_BOX_TOP] + 8;
                 int fieldY = box[MyFormBase.WNDRET_BOX_TOP] + 7;
                 int fieldHeight = 55;
@@ -713,11 +713,11 @@ namespace form
                         }
                     }
                     this.apdat_.Zsort(0);
-                    g.SetClip((float)outX, (float)fieldY, (float)fieldWidth, (float)fieldHeight);
+                    g.SetClip(outX, fieldY, fieldWidth, fieldHeight);
                     this.apdat_.DrawZSortObjects(g, 0);
                     g.ClearClip();
                     g.SetColor(30, 30, 30);
-                    g.DrawRect2((float)outX, (float)fieldY, (float)fieldWidth, (float)fieldHeight);
+                    g.DrawRect2(outX, fieldY, fieldWidth, fieldHeight);
                     if (conquered)
                     {
                         continue;
@@ -726,13 +726,13 @@ namespace form
                     {
                         g.SetColor(0, 0, 0);
                         g.SetRenderMode(1, 28, 128);
-                        g.FillRect((float)(outX + 1), (float)(fieldY + 1), (float)(fieldWidth - 2), (float)(fieldHeight - 2));
+                        g.FillRect(outX + 1, fieldY + 1, fieldWidth - 2, fieldHeight - 2);
                         g.SetRenderMode();
                     }
                     else
                     {
                         g.SetColor(255, 255, 255);
-                        g.DrawStringBold(LF("10,,+1"), data.LordData.SOLDIERTYPENAMES_LONG[soldierType], (float)(outX + fieldWidth / 2), (float)(fieldY + 3), Graphics.GetColorOfRGB(30, 30, 30), 2);
+                        g.DrawStringBold(LF("10,,+1"), data.LordData.SOLDIERTYPENAMES_LONG[soldierType], outX + fieldWidth / 2, fieldY + 3, Graphics.GetColorOfRGB(30, 30, 30), 2);
                         this.apdat_.DrawForceNum(g, (long)lordData.GetSoldierPowerMax(soldierType), outX + fieldWidth - 2, fieldY + fieldHeight - 2, 68);
                     }
                 }
@@ -740,12 +740,12 @@ namespace form
                 if (lordData == this.apdat_.lordGeneral_)
                 {
                     g.SetColor(60, 100, 200);
-                    g.DrawString(LF("10,,+1"), "領国", (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 10), (float)y);
+                    g.DrawString(LF("10,,+1"), "領国", box[MyFormBase.WNDRET_BOX_LEFT] + 10, y);
                     g.SetColor(30, 30, 30);
-                    g.DrawString(LF("10,,+1"), LT("<0>ヶ国", (long)this.apdat_.GetConquestTotal()), 95f, (float)y, 4);
+                    g.DrawString(LF("10,,+1"), LT("<0>ヶ国", (long)this.apdat_.GetConquestTotal()), 95f, y, 4);
                     string state = LT("状態");
                     g.SetColor(60, 100, 200);
-                    g.DrawString(LF("10,,+1"), state, 105f, (float)y);
+                    g.DrawString(LF("10,,+1"), state, 105f, y);
                     int stateX = 105 + g.GetFont((Font)null).StringWidth(LF("10,,+1"), state) + 3;
                     state = "待機中";
                     g.SetColor(30, 30, 30);
@@ -753,44 +753,44 @@ namespace form
                     {
                         state = LT("<0>征伐", this.apdat_.lordData_[this.apdat_.warLord_].name_);
                     }
-                    TextLayout.Draw(LF("10,,+1"), g, state, (float)stateX, (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10 - stateX), 12f, g.GetColor(), 0, 36);
+                    TextLayout.Draw(LF("10,,+1"), g, state, stateX, y, box[MyFormBase.WNDRET_BOX_RIGHT] - 10 - stateX, 12f, g.GetColor(), 0, 36);
                     y = box[MyFormBase.WNDRET_BOX_BOTTOM] - 35;
                     data.Character advisor = this.apdat_.characters_[0];
                     this.apdat_.DrawResident(g, box[MyFormBase.WNDRET_BOX_LEFT] + 15, y + 16 + 12, 2, this.loopCounter_, advisor.id_);
-                    TextLayout.Draw(LF("10,,+1"), g, LT("幕府軍の部隊内容です<br>里から <co=30,30,30><0>名</co> 参加可能です", (long)this.apdat_.GetBattleForceMax(lordData)), (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 35), (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 5 - (box[MyFormBase.WNDRET_BOX_LEFT] + 35)), 28f, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
+                    TextLayout.Draw(LF("10,,+1"), g, LT("幕府軍の部隊内容です<br>里から <co=30,30,30><0>名</co> 参加可能です", (long)this.apdat_.GetBattleForceMax(lordData)), box[MyFormBase.WNDRET_BOX_LEFT] + 35, y, box[MyFormBase.WNDRET_BOX_RIGHT] - 5 - (box[MyFormBase.WNDRET_BOX_LEFT] + 35), 28f, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
                 }
                 else if (lordData.type_ == 2)
                 {
                     y = box[MyFormBase.WNDRET_BOX_BOTTOM] - 35;
                     data.Character advisor = this.apdat_.characters_[0];
                     this.apdat_.DrawResident(g, box[MyFormBase.WNDRET_BOX_LEFT] + 15, y + 16 + 12, 2, this.loopCounter_, advisor.id_);
-                    TextLayout.Draw(LF("10,,+1"), g, LT("道が狭いので幕府は不参加<br>里から <co=30,30,30><0>名</co> 参加可能です", (long)this.apdat_.GetBattleForceMax(lordData)), (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 35), (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 5 - (box[MyFormBase.WNDRET_BOX_LEFT] + 35)), 28f, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
+                    TextLayout.Draw(LF("10,,+1"), g, LT("道が狭いので幕府は不参加<br>里から <co=30,30,30><0>名</co> 参加可能です", (long)this.apdat_.GetBattleForceMax(lordData)), box[MyFormBase.WNDRET_BOX_LEFT] + 35, y, box[MyFormBase.WNDRET_BOX_RIGHT] - 5 - (box[MyFormBase.WNDRET_BOX_LEFT] + 35), 28f, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
                 }
                 else if (lordData.type_ == 4)
                 {
                     int bottomY = box[MyFormBase.WNDRET_BOX_BOTTOM] - 35;
                     data.Character advisor = this.apdat_.characters_[0];
                     this.apdat_.DrawResident(g, box[MyFormBase.WNDRET_BOX_LEFT] + 15, bottomY + 16 + 12 + 3, 1, 1, advisor.id_);
-                    TextLayout.Draw(LF("10,,+1"), g, "道が狭いので幕府は不参加", (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 35), (float)(bottomY + 16), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 5 - (box[MyFormBase.WNDRET_BOX_LEFT] + 35)), 12f, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
+                    TextLayout.Draw(LF("10,,+1"), g, "道が狭いので幕府は不参加", box[MyFormBase.WNDRET_BOX_LEFT] + 35, bottomY + 16, box[MyFormBase.WNDRET_BOX_RIGHT] - 5 - (box[MyFormBase.WNDRET_BOX_LEFT] + 35), 12f, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
                 }
                 else if (lordData.type_ == 3)
                 {
-                    this.apdat_.resCom_.DrawSeb(g, (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 10 + 7), (float)(y - 1), 23, 0);
+                    this.apdat_.resCom_.DrawSeb(g, box[MyFormBase.WNDRET_BOX_LEFT] + 10 + 7, y - 1, 23, 0);
                     this.apdat_.DrawNumImage(g, 32, (long)this.apdat_.save_.ints[40], box[MyFormBase.WNDRET_BOX_LEFT] + 70, y - 1, 0, 4);
                     g.SetColor(60, 100, 200);
-                    g.DrawString("報酬", 125f, (float)y);
+                    g.DrawString("報酬", 125f, y);
                     g.SetColor(30, 30, 30);
-                    g.DrawString(YEN((long)this.apdat_.GetImperialBonus()), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+                    g.DrawString(YEN((long)this.apdat_.GetImperialBonus()), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, y, 4);
                     y = box[MyFormBase.WNDRET_BOX_BOTTOM] - 35;
                     data.Character advisor = this.apdat_.characters_[0];
                     this.apdat_.DrawResident(g, box[MyFormBase.WNDRET_BOX_LEFT] + 15, y + 16 + 12, 2, this.loopCounter_, advisor.id_);
-                    TextLayout.Draw(LF("10,,+1"), g, LT("国王と模擬戦を行います<br>里から <co=30,30,30><0>名</co> 参加可能です", (long)this.apdat_.GetBattleForceMax(lordData)), (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 35), (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 5 - (box[MyFormBase.WNDRET_BOX_LEFT] + 35)), 28f, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
+                    TextLayout.Draw(LF("10,,+1"), g, LT("国王と模擬戦を行います<br>里から <co=30,30,30><0>名</co> 参加可能です", (long)this.apdat_.GetBattleForceMax(lordData)), box[MyFormBase.WNDRET_BOX_LEFT] + 35, y, box[MyFormBase.WNDRET_BOX_RIGHT] - 5 - (box[MyFormBase.WNDRET_BOX_LEFT] + 35), 28f, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
                 }
                 else if (lordData.type_ == 5)
                 {
                     data.Character advisor = this.apdat_.characters_[0];
                     this.apdat_.DrawResident(g, box[MyFormBase.WNDRET_BOX_LEFT] + 15, y + 16 + 16 + 12, 2, this.loopCounter_, advisor.id_);
-                    TextLayout.Draw(LF("10,,+1"), g, "天下分け目の最終決戦です!!<br>徳川の野望を打ち砕き、<br>真の平和を実現させましょう!!", (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 35), (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 5 - (box[MyFormBase.WNDRET_BOX_LEFT] + 35)), 44f, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
+                    TextLayout.Draw(LF("10,,+1"), g, "天下分け目の最終決戦です!!<br>徳川の野望を打ち砕き、<br>真の平和を実現させましょう!!", box[MyFormBase.WNDRET_BOX_LEFT] + 35, y, box[MyFormBase.WNDRET_BOX_RIGHT] - 5 - (box[MyFormBase.WNDRET_BOX_LEFT] + 35), 44f, Graphics.GetColorOfRGB(60, 100, 200), 4, 0);
                 }
                 if ((lordData != this.apdat_.lordGeneral_ && lordData.type_ == 1) || lordData.type_ == 4)
                 {
@@ -812,9 +812,9 @@ namespace form
                             itemData = this.apdat_.itemData_[lordData.winItems_[row][0]];
                         }
                         g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                        g.DrawRect((float)(box[MyFormBase.WNDRET_BOX_LEFT] + 10), (float)rowY, (float)(33 + ((!MyFormBase.Jp()) ? 14 : 0)), (float)(rowHeight - 1));
+                        g.DrawRect(box[MyFormBase.WNDRET_BOX_LEFT] + 10, rowY, 33 + ((!MyFormBase.Jp()) ? 14 : 0), rowHeight - 1);
                         g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                        g.DrawRect((float)nameX, (float)rowY, (float)(rightX - nameX), (float)(rowHeight - 1));
+                        g.DrawRect(nameX, rowY, rightX - nameX, rowHeight - 1);
                         if (row >= lordData.winItems_.Length)
                         {
                             continue;
@@ -829,18 +829,18 @@ namespace form
                             label = "お店";
                         }
                         g.SetColor(60, 100, 200);
-                        g.DrawString(LF("10,,+1"), label, (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 10 + 5 + 12 + ((!MyFormBase.Jp()) ? 14 : 0) / 2), (float)(rowY + 3), 2);
+                        g.DrawString(LF("10,,+1"), label, box[MyFormBase.WNDRET_BOX_LEFT] + 10 + 5 + 12 + ((!MyFormBase.Jp()) ? 14 : 0) / 2, rowY + 3, 2);
                         if (itemData != null)
                         {
-                            this.apdat_.resCom_.DrawSeb(g, (float)(nameX + 2), (float)(rowY + 3 - 1), 20, itemData.icon_);
+                            this.apdat_.resCom_.DrawSeb(g, nameX + 2, rowY + 3 - 1, 20, itemData.icon_);
                             g.SetColor(30, 30, 30);
-                            g.DrawString(LF("10,,+1"), itemData.name_, (float)(nameX + 2 + 20), (float)(rowY + 3));
+                            g.DrawString(LF("10,,+1"), itemData.name_, nameX + 2 + 20, rowY + 3);
                         }
                         else
                         {
-                            this.apdat_.resCom_.DrawSeb(g, (float)(nameX + 2), (float)(rowY + 3 - 1), 20, 300);
+                            this.apdat_.resCom_.DrawSeb(g, nameX + 2, rowY + 3 - 1, 20, 300);
                             g.SetColor(30, 30, 30);
-                            g.DrawString(LF("10,,+1"), YEN((long)lordData.winItems_[row][1]), (float)(nameX + 2 + 20), (float)(rowY + 3));
+                            g.DrawString(LF("10,,+1"), YEN((long)lordData.winItems_[row][1]), nameX + 2 + 20, rowY + 3);
                         }
                     }
                 }
@@ -875,7 +875,7 @@ namespace form
                     {
                         int prepareTime = 2880 * 60;
                         g.SetColor(30, 30, 30);
-                        TextLayout.Draw(g, LT("演習場の準備 <co=60,100,200><0>%</co> 完了", (long)((prepareTime - this.apdat_.save_.ints[53]) * 100 / prepareTime)), (float)(box[MyFormBase.WNDRET_LEFT] + 5), (float)y, (float)(box[MyFormBase.WNDRET_WIDTH] - 10), 12f, g.GetColor(), 0, 34);
+                        TextLayout.Draw(g, LT("演習場の準備 <co=60,100,200><0>%</co> 完了", (long)((prepareTime - this.apdat_.save_.ints[53]) * 100 / prepareTime)), box[MyFormBase.WNDRET_LEFT] + 5, y, box[MyFormBase.WNDRET_WIDTH] - 10, 12f, g.GetColor(), 0, 34);
                     }
                 }
                 else if (this.apdat_.warLord_ == -1)
@@ -897,7 +897,7 @@ namespace form
                     else if (lordData.state_ == 2)
                     {
                         g.SetColor(60, 100, 200);
-                        TextLayout.Draw(g, "この勢力は攻略済みです", (float)(box[MyFormBase.WNDRET_LEFT] + 5), (float)y, (float)(box[MyFormBase.WNDRET_WIDTH] - 10), 12f, g.GetColor(), 0, 34);
+                        TextLayout.Draw(g, "この勢力は攻略済みです", box[MyFormBase.WNDRET_LEFT] + 5, y, box[MyFormBase.WNDRET_WIDTH] - 10, 12f, g.GetColor(), 0, 34);
                     }
                 }
                 else
@@ -908,7 +908,7 @@ namespace form
                     {
                         progress = this.apdat_.warMarchTime_ * 100 / this.apdat_.warMarchTimeMax_;
                     }
-                    TextLayout.Draw(g, LT("<0>領へ <co=60,100,200><1>%</co> 進軍中", this.apdat_.lordData_[this.apdat_.warLord_].name_ + "\t" + progress), (float)(box[MyFormBase.WNDRET_LEFT] + 5), (float)y, (float)(box[MyFormBase.WNDRET_WIDTH] - 10), 12f, g.GetColor(), 0, 34);
+                    TextLayout.Draw(g, LT("<0>領へ <co=60,100,200><1>%</co> 進軍中", this.apdat_.lordData_[this.apdat_.warLord_].name_ + "\t" + progress), box[MyFormBase.WNDRET_LEFT] + 5, y, box[MyFormBase.WNDRET_WIDTH] - 10, 12f, g.GetColor(), 0, 34);
                 }
             }
             else if (this.type_ == 29)
@@ -920,32 +920,32 @@ namespace form
                 java.util.Vector items = this.qary1_[this.page_];
                 DrawScroll(g, box, items.Size(), 6, 0, 131072);
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                g.DrawString("価格", (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+                g.DrawString("価格", box[MyFormBase.WNDRET_BOX_RIGHT] - 10, y, 4);
                 int attackX = box[MyFormBase.WNDRET_BOX_RIGHT] - 95;
                 int defenseX = box[MyFormBase.WNDRET_BOX_RIGHT] - 65;
                 if (this.mode_ == 0)
                 {
-                    g.DrawString("所有", (float)(defenseX - 10), (float)y, 2);
+                    g.DrawString("所有", defenseX - 10, y, 2);
                 }
                 else
                 {
-                    g.DrawString("攻撃", (float)attackX, (float)y, 2);
-                    g.DrawString("防御", (float)defenseX, (float)y, 2);
+                    g.DrawString("攻撃", attackX, y, 2);
+                    g.DrawString("防御", defenseX, y, 2);
                 }
                 attackX += 2;
                 defenseX -= 2;
                 this.apdat_.DrawResident(g, x, y + 15, 1, 1, this.apdat_.characters_[4].talk_);
                 if (this.tabs_[this.page_] == -1)
                 {
-                    g.DrawString("全て", (float)(x + 20), (float)y);
+                    g.DrawString("全て", x + 20, y);
                 }
                 else if (this.tabs_[this.page_] == -2)
                 {
-                    g.DrawString("その他", (float)(x + 20), (float)y);
+                    g.DrawString("その他", x + 20, y);
                 }
                 else
                 {
-                    g.DrawString(data.ItemData.CATEGORYNAMES[this.tabs_[this.page_]], (float)(x + 20), (float)y);
+                    g.DrawString(data.ItemData.CATEGORYNAMES[this.tabs_[this.page_]], x + 20, y);
                 }
                 y = box[MyFormBase.WNDRET_BOX_TOP] + 7;
                 for (int index = this.scrollValue_; index < this.scrollValue_ + 6; index++)
@@ -961,18 +961,18 @@ namespace form
                     {
                         int selX = x + 20;
                         g.SetColor(this.apdat_.COLOR_SELECT_BG);
-                        g.FillRect((float)(selX - 1), (float)(y - 1), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10 - selX + 2), 14f);
+                        g.FillRect(selX - 1, y - 1, box[MyFormBase.WNDRET_BOX_RIGHT] - 10 - selX + 2, 14f);
                     }
                     int touchX = x + 20;
                     GameView.AddTouch(g, 11, touchX - 1, y - 1, box[MyFormBase.WNDRET_BOX_RIGHT] - 10 - touchX + 2, 14, 131072 | index, TouchOption.Create(16));
                     g.SetColor(textColor);
-                    g.DrawString(LF("10,,+1"), item.name_, (float)(x + 20), (float)y, 17);
+                    g.DrawString(LF("10,,+1"), item.name_, x + 20, y, 17);
                     g.SetColor((!this.apdat_.CheckMoney(item.price_)) ? Graphics.GetColorOfRGB(200, 0, 0) : textColor);
-                    g.DrawString(LF("10,,+1"), YEN((long)item.price_), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 10), (float)y, 4);
+                    g.DrawString(LF("10,,+1"), YEN((long)item.price_), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, y, 4);
                     this.apdat_.DrawIcon(g, x, y - 3, item.icon_);
                     if (item.new_)
                     {
-                        this.apdat_.resCom_.DrawSeb(g, (float)(x - 6), (float)(y - 2), 28);
+                        this.apdat_.resCom_.DrawSeb(g, x - 6, y - 2, 28);
                     }
                     if (this.mode_ == 1 && item.CheckEquip())
                     {
@@ -986,7 +986,7 @@ namespace form
                             {
                                 g.SetColor(30, 30, 30);
                             }
-                            g.DrawString(LF("10,,+1"), (long)item.equipStatus_[4], (float)attackX, (float)y, 2);
+                            g.DrawString(LF("10,,+1"), (long)item.equipStatus_[4], attackX, y, 2);
                         }
                         if (item.equipStatus_[5] != 0)
                         {
@@ -998,7 +998,7 @@ namespace form
                             {
                                 g.SetColor(30, 30, 30);
                             }
-                            g.DrawString(LF("10,,+1"), (long)item.equipStatus_[5], (float)defenseX, (float)y, 2);
+                            g.DrawString(LF("10,,+1"), (long)item.equipStatus_[5], defenseX, y, 2);
                         }
                     }
                     else if (this.mode_ == 0)
@@ -1017,11 +1017,11 @@ namespace form
                             }
                         }
                         g.SetColor(30, 30, 30);
-                        g.DrawString(LF("10,+6,+1"), (long)owned, (float)(defenseX - 10), (float)y, 2);
+                        g.DrawString(LF("10,+6,+1"), (long)owned, defenseX - 10, y, 2);
                     }
                     if (this.select_ == index)
                     {
-                        this.apdat_.resCom_.seb[11].Draw(g, (float)(x - 10), (float)(y + 6), this.apdat_.resCom_.img, -1);
+                        this.apdat_.resCom_.seb[11].Draw(g, x - 10, y + 6, this.apdat_.resCom_.img, -1);
                     }
                     y += 16;
                     if (item.new_)
@@ -1032,7 +1032,7 @@ namespace form
                 if (items.Size() == 0)
                 {
                     g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-                    g.DrawString(LF("10,,+1"), "在庫切れです", 120f, (float)y, 2);
+                    g.DrawString(LF("10,,+1"), "在庫切れです", 120f, y, 2);
                 }
                 y = box[MyFormBase.WNDRET_BOX_BOTTOM] - 21;
                 data.ItemData selectedItem = null;
@@ -1047,11 +1047,11 @@ namespace form
                 else
                 {
                     g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                    g.DrawLine((float)(box[MyFormBase.WNDRET_BOX_LEFT] + 2), (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 3), (float)y, 1f);
+                    g.DrawLine(box[MyFormBase.WNDRET_BOX_LEFT] + 2, y, box[MyFormBase.WNDRET_BOX_RIGHT] - 3, y, 1f);
                     g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
                     if (selectedItem != null)
                     {
-                        g.DrawString2(LF("10,,+1"), selectedItem.explain_, 120f, (float)(y + 4), 2);
+                        g.DrawString2(LF("10,,+1"), selectedItem.explain_, 120f, y + 4, 2);
                     }
                 }
                 x = box[MyFormBase.WNDRET_BOX_LEFT] + 5;
@@ -1059,12 +1059,12 @@ namespace form
                 if (selectedItem != null && selectedItem.CheckEquip())
                 {
                     g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                    g.DrawString2(selectedItem.explain_, 120f, (float)y, 2);
+                    g.DrawString2(selectedItem.explain_, 120f, y, 2);
                 }
                 else
                 {
                     g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
-                    g.DrawString("タッチで購入します", 120f, (float)y, 2);
+                    g.DrawString("タッチで購入します", 120f, y, 2);
                 }
             }
             else if (this.type_ == 30)
@@ -1075,12 +1075,12 @@ namespace form
                 int x = box[MyFormBase.WNDRET_BOX_LEFT] + 10;
                 int y = GetBoxHeaderY(box[MyFormBase.WNDRET_BOX_TOP]);
                 g.SetColor(60, 100, 200);
-                g.DrawString("合戦に参加する人を選びましょう", 120f, (float)y, 2);
+                g.DrawString("合戦に参加する人を選びましょう", 120f, y, 2);
                 y = box[MyFormBase.WNDRET_BOX_TOP] + 7;
                 int fieldWidth = box[MyFormBase.WNDRET_BOX_WIDTH] - 20;
                 int fieldHeight = 60;
                 g.SetColor(0, 0, 0);
-                g.DrawRect2((float)(x - 1), (float)(y - 1), (float)(fieldWidth + 2), (float)(fieldHeight + 2));
+                g.DrawRect2(x - 1, y - 1, fieldWidth + 2, fieldHeight + 2);
                 int rotAngle = 40;
                 if (stageData.lines_ <= 3)
                 {
@@ -1112,7 +1112,7 @@ namespace form
                     }
                 }
                 this.apdat_.Zsort(0);
-                g.ClipRect((float)x, (float)y, (float)fieldWidth, (float)fieldHeight, true);
+                g.ClipRect(x, y, fieldWidth, fieldHeight, true);
                 this.apdat_.DrawZSortObjects(g, 0);
                 g.ClearClip();
                 y += fieldHeight + 5;
@@ -1130,7 +1130,7 @@ namespace form
                         }
                     }
                     g.SetColor(60, 100, 200);
-                    g.DrawString(data.LordData.SOLDIERTYPENAMES[soldierType], (float)centerX, (float)y, 2);
+                    g.DrawString(data.LordData.SOLDIERTYPENAMES[soldierType], centerX, y, 2);
                     if (count > 0)
                     {
                         this.apdat_.DrawNumImage(g, 41, ";", (long)count, string.Empty, centerX, y + 16, 2, 2);
@@ -1138,10 +1138,10 @@ namespace form
                 }
                 y = box[MyFormBase.WNDRET_BOX_BOTTOM] - 22;
                 g.SetColor(this.apdat_.COLOR_RULED_LINE);
-                g.DrawLine((float)(box[MyFormBase.WNDRET_BOX_LEFT] + 2), (float)y, (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 3), (float)y, 1f);
+                g.DrawLine(box[MyFormBase.WNDRET_BOX_LEFT] + 2, y, box[MyFormBase.WNDRET_BOX_RIGHT] - 3, y, 1f);
                 y += 5;
                 g.SetColor(60, 100, 200);
-                g.DrawString("進軍費用", (float)(box[MyFormBase.WNDRET_BOX_LEFT] + 40), (float)y);
+                g.DrawString("進軍費用", box[MyFormBase.WNDRET_BOX_LEFT] + 40, y);
                 int marchCost = lord.GetMarchCost(this.list1_);
                 if (this.apdat_.CheckMoney(marchCost))
                 {
@@ -1151,7 +1151,7 @@ namespace form
                 {
                     g.SetColor(200, 0, 0);
                 }
-                g.DrawString(YEN((long)marchCost), (float)(box[MyFormBase.WNDRET_BOX_RIGHT] - 40), (float)y, 4);
+                g.DrawString(YEN((long)marchCost), box[MyFormBase.WNDRET_BOX_RIGHT] - 40, y, 4);
                 x = box[MyFormBase.WNDRET_BOX_LEFT] + 5;
                 y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 for (int command = 2; command >= 0; command--)

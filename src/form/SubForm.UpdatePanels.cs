@@ -1068,11 +1068,11 @@ namespace form
                     }
                     if (x < 120)
                     {
-                        this.apdat_.resCom_.seb[10].Draw(g, (float)((((x + 1) + menuWidth) + 1) + cursorOffset), (float)(((y + 5) + (menuHeight * i)) + 8), this.apdat_.resCom_.img, -1);
+                        this.apdat_.resCom_.seb[10].Draw(g, (((x + 1) + menuWidth) + 1) + cursorOffset, ((y + 5) + (menuHeight * i)) + 8, this.apdat_.resCom_.img, -1);
                     }
                     else
                     {
-                        this.apdat_.resCom_.seb[11].Draw(g, (float)(x - 2), (float)(((y + 5) + (menuHeight * i)) + 8), this.apdat_.resCom_.img, -1);
+                        this.apdat_.resCom_.seb[11].Draw(g, x - 2, ((y + 5) + (menuHeight * i)) + 8, this.apdat_.resCom_.img, -1);
                     }
                 }
             }
