@@ -149,7 +149,7 @@ namespace form
                     }
                     if (price != -1)
                     {
-                        string priceText = YEN((long)price);
+                        string priceText = YEN(price);
                         if (price > apdat_.save_.lngs[0])
                         {
                             g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
@@ -199,7 +199,7 @@ namespace form
                 }
                 if (destructPrice > 0)
                 {
-                    string priceText = YEN((long)destructPrice);
+                    string priceText = YEN(destructPrice);
                     if (destructPrice > apdat_.save_.lngs[0])
                     {
                         g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
@@ -230,7 +230,7 @@ namespace form
                     int buildRoadPrice = GetBuildRoadPrice();
                     if (buildRoadPrice != -1)
                     {
-                        string priceText = YEN((long)buildRoadPrice);
+                        string priceText = YEN(buildRoadPrice);
                         if (buildRoadPrice > apdat_.save_.lngs[0])
                         {
                             g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
@@ -293,7 +293,7 @@ namespace form
                 }
                 if (replacePrice > 0)
                 {
-                    string priceText = YEN((long)replacePrice);
+                    string priceText = YEN(replacePrice);
                     if (replacePrice > apdat_.save_.lngs[0])
                     {
                         g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
@@ -497,7 +497,7 @@ namespace form
                 }
                 else
                 {
-                    prizeName = YEN((long)casketModel.execItemNum_);
+                    prizeName = YEN(casketModel.execItemNum_);
                 }
                 int windowY = VIEW_X + VIEW_H / 2;
                 int centerX = GetGameWidth() / 2;

@@ -48,7 +48,7 @@ namespace form
                     {
                         g.SetColor(200, 0, 0);
                     }
-                    g.DrawString(LF("10,,+1"), YEN((long) id.labCost_), p[WNDRET_BOX_RIGHT] - 10, y, 4);
+                    g.DrawString(LF("10,,+1"), YEN(id.labCost_), p[WNDRET_BOX_RIGHT] - 10, y, 4);
                     if (id.new_)
                     {
                         this.apdat_.resCom_.DrawSeb(g, x - 6, y - 2, 28);
@@ -88,7 +88,7 @@ namespace form
                         g.SetColor(60, 100, 200);
                         g.DrawString("売価", p[WNDRET_BOX_RIGHT] - 50, y2, 4);
                         g.SetColor(30, 30, 30);
-                        g.DrawString(YEN((long) item.price_), p[WNDRET_BOX_RIGHT] - 10, y2, 4);
+                        g.DrawString(YEN(item.price_), p[WNDRET_BOX_RIGHT] - 10, y2, 4);
                     }
                     else if (item.CheckEquip())
                     {
@@ -190,7 +190,7 @@ namespace form
                                 {
                                     g.SetColor(200, 0, 0);
                                 }
-                                g.DrawString(LF("10,,+1"), YEN((long) cost), p2[WNDRET_BOX_RIGHT] - 10, y7, 4);
+                                g.DrawString(LF("10,,+1"), YEN(cost), p2[WNDRET_BOX_RIGHT] - 10, y7, 4);
                             }
                         }
                         else
@@ -720,7 +720,7 @@ namespace form
                         {
                             g.SetColor(200, 0, 0);
                         }
-                        g.DrawString(YEN((long) item3.price_), p7[WNDRET_BOX_RIGHT] - 10, y34, 4);
+                        g.DrawString(YEN(item3.price_), p7[WNDRET_BOX_RIGHT] - 10, y34, 4);
                     }
                     else
                     {
@@ -930,7 +930,7 @@ namespace form
                         {
                             g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
                         }
-                        g.DrawString(LF("10,,+1"), YEN((long) profit), p10[WNDRET_BOX_RIGHT] - 10, y49, 4);
+                        g.DrawString(LF("10,,+1"), YEN(profit), p10[WNDRET_BOX_RIGHT] - 10, y49, 4);
                         if (this.select_ == no5)
                         {
                             this.apdat_.resCom_.seb[11].Draw(g, x14 - 10, y49 + 6, this.apdat_.resCom_.img, -1);
@@ -963,7 +963,7 @@ namespace form
                 {
                     g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
                 }
-                g.DrawString(YEN((long) profit2), p10[WNDRET_BOX_RIGHT] - 10, y50, 4);
+                g.DrawString(YEN(profit2), p10[WNDRET_BOX_RIGHT] - 10, y50, 4);
             }
             else
             {

@@ -75,7 +75,7 @@ namespace form
                     {
                         g.SetColor(200, 0, 0);
                     }
-                    g.DrawString(LF("10,,+1"), YEN((long)this.territoryData_.cost_), 130f, rowY);
+                    g.DrawString(LF("10,,+1"), YEN(this.territoryData_.cost_), 130f, rowY);
                 }
                 y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 if (!this.territoryData_.Check(32))
@@ -273,7 +273,7 @@ namespace form
                                 {
                                     g.SetColor(200, 0, 0);
                                 }
-                                g.DrawString(LF("10,,+1"), YEN((long)cost), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, drawY, 4);
+                                g.DrawString(LF("10,,+1"), YEN(cost), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, drawY, 4);
                             }
                         }
                         this.apdat_.resCom_.DrawSeb(g, cursorX, cursorY, 11);
@@ -480,7 +480,7 @@ namespace form
                 {
                     g.SetColor(200, 0, 0);
                 }
-                g.DrawString(LF("10,,+1"), YEN((long)cost), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, y, 4);
+                g.DrawString(LF("10,,+1"), YEN(cost), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, y, 4);
                 y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
                 g.DrawString("参加する人を選択してください", 120f, y, 2);
@@ -840,7 +840,7 @@ namespace form
                         {
                             this.apdat_.resCom_.DrawSeb(g, nameX + 2, rowY + 3 - 1, 20, 300);
                             g.SetColor(30, 30, 30);
-                            g.DrawString(LF("10,,+1"), YEN((long)lordData.winItems_[row][1]), nameX + 2 + 20, rowY + 3);
+                            g.DrawString(LF("10,,+1"), YEN(lordData.winItems_[row][1]), nameX + 2 + 20, rowY + 3);
                         }
                     }
                 }
@@ -968,7 +968,7 @@ namespace form
                     g.SetColor(textColor);
                     g.DrawString(LF("10,,+1"), item.name_, x + 20, y, 17);
                     g.SetColor((!this.apdat_.CheckMoney(item.price_)) ? Graphics.GetColorOfRGB(200, 0, 0) : textColor);
-                    g.DrawString(LF("10,,+1"), YEN((long)item.price_), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, y, 4);
+                    g.DrawString(LF("10,,+1"), YEN(item.price_), box[MyFormBase.WNDRET_BOX_RIGHT] - 10, y, 4);
                     this.apdat_.DrawIcon(g, x, y - 3, item.icon_);
                     if (item.new_)
                     {
@@ -1151,7 +1151,7 @@ namespace form
                 {
                     g.SetColor(200, 0, 0);
                 }
-                g.DrawString(YEN((long)marchCost), box[MyFormBase.WNDRET_BOX_RIGHT] - 40, y, 4);
+                g.DrawString(YEN(marchCost), box[MyFormBase.WNDRET_BOX_RIGHT] - 40, y, 4);
                 x = box[MyFormBase.WNDRET_BOX_LEFT] + 5;
                 y = GetBoxFooterY(box[MyFormBase.WNDRET_BOX_BOTTOM]);
                 for (int command = 2; command >= 0; command--)

@@ -1710,7 +1710,7 @@ namespace form
 						{
 							return base.Push(MakeDialog("お金が足りません"));
 						}
-						return this.Push(LT("<0>支払い<br><1>を研究します", YEN((long)itemData.labCost_) + "\t" + itemData.name_), SubForm.BUTTONSTR_HAI_IIE);
+						return this.Push(LT("<0>支払い<br><1>を研究します", YEN(itemData.labCost_) + "\t" + itemData.name_), SubForm.BUTTONSTR_HAI_IIE);
 					}
 					else if (this.apdat_.IsPushSoftLabel(2))
 					{
