@@ -287,13 +287,14 @@ public class Building {
 		fukidashiNo_ = -1;
 		drawFukidashiNo_ = -1;
 
-		if (model_ != null)
+		if (model_ != null) {
 			model_.buildCount_++;
-		if (model_ != null && Check(1048576)) {
-			if (Language.Japanese())
-				name_ = "その" + model.buildCount_;
-			else
-				name_ = "#" + model.buildCount_;
+			if (Check(1048576)) {
+				if (Language.Japanese())
+					name_ = "その" + model.buildCount_;
+				else
+					name_ = "#" + model.buildCount_;
+			}
 		}
 
 		model = apdat_.ConvertRotateModel(model);
