@@ -90,6 +90,8 @@ public class BattleTests
 		LordData yamada = apdat.lordData_[1];
 		Assert.Equal(yamada.id_, apdat.warLord_);
 		Assert.Equal(yamada.GetMarchTime(), apdat.warMarchTimeMax_);
+		// the route to a daimyo costs by its length, beside the characters' fees
+		Assert.True(yamada.GetMarchCost() > 0);
 		Assert.NotEmpty(apdat.warBattleForce_);
 		Assert.Equal(3, apdat.characters_[apdat.warBattleForce_[0]].state_);
 		apdat.frmGame_.ProgressTime(apdat.warMarchTimeMax_, 1);

@@ -21,9 +21,9 @@ public class HttpObjectTests
 		listener.Prefixes.Add(url);
 		listener.Start();
 		Task server = Task.Run(() => {
-			foreach (string body in new string[] { "OK\nhello", "NG\n5\nbad request" }) {
+			foreach (string body in new string[] { "OK\nhello", "NG\n5\nbad request", "OK\n" }) {
 				HttpListenerContext c = listener.GetContext();
-				byte[] b = Encoding.UTF8.GetBytes(body);
+				byte[] b = Encoding.UTF8.GetBytes(body + (body == "OK\n" ? c.Request.RawUrl : ""));
 				c.Response.OutputStream.Write(b, 0, b.Length);
 				c.Response.Close();
 			}
@@ -32,6 +32,10 @@ public class HttpObjectTests
 			HttpObject http = new HttpObject();
 			Assert.Equal("hello", Encoding.UTF8.GetString(http.Connect(url + "a", Encoding.UTF8.GetBytes("x=1"), true)));
 			Assert.ThrowsAny<Exception>(() => http.Connect(url + "b", null, true));
+			// the NULLGWDOCOMO marker is taken out of the URL before it is sent
+			Task<byte[]> marked = Task.Run(() => http.Connect(url + "cNULLGWDOCOMO", null, true));
+			Assert.True(marked.Wait(10000), "Connect did not return");
+			Assert.StartsWith("/c?", Encoding.UTF8.GetString(marked.Result));
 			server.Wait(5000);
 		} finally {
 			listener.Stop();

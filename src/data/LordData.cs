@@ -408,6 +408,7 @@ namespace data
 			if (type_ == TYPE_DAIMYO || type_ == TYPE_TOKUGAWA) {
 				int[][] route = apdat_.worldMapMarchRoute_ [id_];
 				int routeSize = route.Length - 2;
+				ret = routeSize * 100;
 			} else if (type_ == TYPE_VILLAGE) {
 				for (int i = 0; i < apdat_.territoryData_.Length; i++) {
 					if (apdat_.territoryData_ [i].lord_ != id_)

@@ -298,12 +298,15 @@ namespace form
                                 }
                             }
 
-                            int seb = apdat_.GetEquipSeb(chara, 27);
-                            int frame = apdat_.GetBodyFrame(chara, 3, loopCounter_, true, 0);
+                            if (chara != null)
+                            {
+                                int seb = apdat_.GetEquipSeb(chara, 27);
+                                int frame = apdat_.GetBodyFrame(chara, 3, loopCounter_, true, 0);
 
-                            apdat_.DrawHuman(g, view_.GetGameWidth() - 80 - 20, ry2 + ry_add - 4 - 3, seb, frame, chara.id_);
-                            apdat_.DrawHuman(g, view_.GetGameWidth() - 80, ry2 + ry_add - 4, seb, frame, chara.id_);
-                            apdat_.DrawHuman(g, view_.GetGameWidth() - 80 + 20, ry2 + ry_add - 4 + 3, seb, frame, chara.id_);
+                                apdat_.DrawHuman(g, view_.GetGameWidth() - 80 - 20, ry2 + ry_add - 4 - 3, seb, frame, chara.id_);
+                                apdat_.DrawHuman(g, view_.GetGameWidth() - 80, ry2 + ry_add - 4, seb, frame, chara.id_);
+                                apdat_.DrawHuman(g, view_.GetGameWidth() - 80 + 20, ry2 + ry_add - 4 + 3, seb, frame, chara.id_);
+                            }
                         }
                     }
                 }
