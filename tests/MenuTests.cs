@@ -327,5 +327,9 @@ public class MenuTests
 		Press(SELECT);
 		Assert.Equal(0, army.mode_);
 		Assert.Equal(money, apdat.save_.lngs[0]);
+		// the gun row: its unit has no soldier character yet, and the panel still draws
+		Press(DOWN);
+		Assert.Equal(-1, apdat.lordData_[0].soldiersChara_[army.list1_[2]]);
+		army.Draw(bririlin.unity.ui.Canvas.GetInstance().GetGraphics());
 	}
 }

@@ -130,12 +130,12 @@ namespace form
                 g.SetClip((p2[WNDRET_BOX_LEFT] + 5) + 2, (p2[WNDRET_BOX_TOP] + 5) + 2, 50.0f, bodyH);
                 int bx2 = (p2[WNDRET_BOX_LEFT] + 5) + 20;
                 int by = ((p2[WNDRET_BOX_TOP] + 5) + bodyH) - 5;
-                data.Character chara = data.Character.seriesTable_[ld.soldiersChara_[no]][0];
-                if (this.mode_ == 0 || this.mode_ == 2)
+                data.Character chara = ld.soldiersChara_[no] == -1 ? null : data.Character.seriesTable_[ld.soldiersChara_[no]][0];
+                if (chara != null && (this.mode_ == 0 || this.mode_ == 2))
                 {
                     this.apdat_.DrawHuman(g, bx2, by, this.apdat_.GetEquipSeb(chara, 26), this.apdat_.GetBodyFrame(chara, 3, this.frame_, false, 0), chara.id_);
                 }
-                else if (this.mode_ == 1)
+                else if (chara != null && this.mode_ == 1)
                 {
                     int frame = this.frame_ % 12;
                     if (this.frame_ >= 36)
